@@ -1,0 +1,13 @@
+namespace Solmera.Dalnoren.Database.GARTAREX
+{
+    public class LongLogDetails : DataLogRecordDetails
+    {
+        public LongLogDetails() : base()
+        {
+        }
+
+        public LongLogDetails(LongLogDetails details) : base(details)
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Solmera.Dalnoren.Database.GARTAREX
+{
+    public class ShortLogDetails : DataLogRecordDetails
+    {
+        public ShortLogDetails() : base()
+        {
+        }
+        public ShortLogDetails(ShortLogDetails details) : base(details)
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Solmera.Dalnoren.Fieldbus
+{
+    public interface IMessageDataRequest
+    {
+        byte[] ToCommandDataBytes();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Solmera.Dalnoren.Fieldbus
+{
+    public enum FieldbusOperation
+    {
+        Read,
+        Write,
+        GetOd
+    }
+}

@@ -1,0 +1,6 @@
+namespace Solmera.Dalnoren.Framework
+{
+    public class GenericXmlFileLoader : DeviceXmlFileLoaderBase
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Solmera.Dalnoren.Hart
+{
+    public enum BindType
+    {
+        Variable,
+        Index,
+        Expression,
+        Comparison,
+    }
+}

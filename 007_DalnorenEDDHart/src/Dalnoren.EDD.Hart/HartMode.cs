@@ -1,0 +1,9 @@
+namespace Solmera.Dalnoren.Hart
+{
+    public enum HartMode
+    {
+        Independent,
+        Hart5 = 5,
+        Hart7 = 7
+    }
+}

@@ -1,0 +1,9 @@
+namespace Solmera.Dalnoren.Hart
+{
+    public enum OperationType
+    {
+        Read,
+        Write,
+        Command
+    }
+}

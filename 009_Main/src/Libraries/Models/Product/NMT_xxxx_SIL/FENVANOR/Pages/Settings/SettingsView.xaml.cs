@@ -1,0 +1,16 @@
+using Solmera.Dalnoren.UI;
+
+namespace Solmera.Dalnoren.FENVANOR
+{
+    /// <summary>
+    /// Interaction logic for SettingsView.xaml
+    /// </summary>
+    public partial class SettingsView : LocalizableView
+    {
+        public SettingsView()
+        {
+            InitializeComponent();
+            ResourceManager.CheckResources(this);
+        }
+    }
+}

@@ -1,0 +1,104 @@
+namespace Solmera.Dalnoren.FENVANOR
+{
+	using System.Collections.Generic;
+	using System.Diagnostics.CodeAnalysis;
+	using Solmera.Dalnoren.Framework;
+	using Solmera.Dalnoren.UI.Pages;
+
+	/// <summary>
+	/// Creates the handling of parameters whose unit depends on the variable
+	/// assigned to them, such as the result of the AoutCtrl-PVAssignment.
+	/// </summary>
+	[ExcludeFromCodeCoverage]
+	public static class DynamicUnitParameterProvider
+	{
+		/// <summary>
+		/// Creates the dynamic unit handler.
+		/// </summary>
+		/// <param name="device">The device.</param>
+		/// <returns>The created dynamic unit parameter handler.</returns>
+		public static DynamicUnitParameterHandler CreateDynamicUnitHandler(IFieldDevice device)
+		{
+			var dynamicUnitParameterHandler = new DynamicUnitParameterHandler(CreateDynamicUnitsTypeMapping(device));
+
+			var pvUnitIndexMap = CreateDynamicUnitsIndexMapping(device, "DevicePvRangeUnit", "PresentationPvRangeUnit");
+
+			dynamicUnitParameterHandler.AddParameter(new DynamicUnitParameter("AoutCtrl-UpperRangeValue", "AoutCtrl-PVAssignment", pvUnitIndexMap));
+			dynamicUnitParameterHandler.AddParameter(new DynamicUnitParameter("AoutCtrl-LowerRangeValue", "AoutCtrl-PVAssignment", pvUnitIndexMap));
+
+			var auxUnitIndexMap = CreateDynamicUnitsIndexMapping(device, "DeviceAuxRangeUnit", "PresentationAuxRangeUnit");
+
+			dynamicUnitParameterHandler.AddParameter(new DynamicUnitParameter("PM_MeasVars-POR_ValueAt_0_percent", "PM_MeasVars-POR_SourceDV", auxUnitIndexMap));
+			dynamicUnitParameterHandler.AddParameter(new DynamicUnitParameter("PM_MeasVars-POR_ValueAt_100_percent", "PM_MeasVars-POR_SourceDV", auxUnitIndexMap));
+
+			var highAlertUnitIndexMap = CreateDynamicUnitsIndexMapping(device, "DeviceHighAlertRangeUnit", "PresentationHighAlertRangeUnit");
+
+			dynamicUnitParameterHandler.AddParameter(new DynamicUnitParameter("PM_MeasVars-UDA_High_Limit", "PM_MeasVars-UDA_High_SourceDV", highAlertUnitIndexMap));
+			dynamicUnitParameterHandler.AddParameter(new DynamicUnitParameter("PM_MeasVars-UDA_High_Deadband", "PM_MeasVars-UDA_High_SourceDV", highAlertUnitIndexMap));
+
+			var lowAlertUnitIndexMap = CreateDynamicUnitsIndexMapping(device, "DeviceLowAlertRangeUnit", "PresentationLowAlertRangeUnit");
+
+			dynamicUnitParameterHandler.AddParameter(new DynamicUnitParameter("PM_MeasVars-UDA_Low_Limit", "PM_MeasVars-UDA_Low_SourceDV", lowAlertUnitIndexMap));
+			dynamicUnitParameterHandler.AddParameter(new DynamicUnitParameter("PM_MeasVars-UDA_Low_Deadband", "PM_MeasVars-UDA_Low_SourceDV", lowAlertUnitIndexMap));
+
+			var scaledVarUnitIndexMap = CreateDynamicUnitsIndexMapping(device, "DeviceScaledInputUnit", "PresentationScaledInputUnit");
+
+			const int SclVarStartIndex = 1;
+			const int SclVarEndIndex = 50;
+			for (int i = SclVarStartIndex; i <= SclVarEndIndex; i++)
+			{
+				dynamicUnitParameterHandler.AddParameter(new DynamicUnitParameter($"PM_ScaledVar-ScaledTableVarValue{i}", "PM_ScaledVar-InputVariable", scaledVarUnitIndexMap));
+			}
+
+			return dynamicUnitParameterHandler;
+		}
+
+		private static Dictionary<UnitType, UnitParameterPair> CreateDynamicUnitsTypeMapping(IFieldDevice device)
+		{
+			var lengthUnitSelector = device.GetParameter("PresentationLengthUnit");
+			var volumeUnitSelector = device.GetParameter("PresentationVolumeUnit");
+			var velocityUnitSelector = device.GetParameter("PresentationVelocityUnit");
+			var temperatureUnitSelector = device.GetParameter("PresentationTemperatureUnit");
+			var lengthUnitReader = device.GetParameter("LengthUnit_m");
+			var volumeUnitReader = device.GetParameter("VolumeUnit_m3");
+			var velocityUnitReader = device.GetParameter("VelocityUnit_m/s");
+			var temperatureUnitReader = device.GetParameter("TemperatureUnit_C");
+
+			var typeMapping = new Dictionary<UnitType, UnitParameterPair>
+			{
+				{ UnitType.Length, new UnitParameterPair(lengthUnitReader, lengthUnitSelector) },
+				{ UnitType.Volume, new UnitParameterPair(volumeUnitReader, volumeUnitSelector) },
+				{ UnitType.Velocity, new UnitParameterPair(velocityUnitReader, velocityUnitSelector) },
+				{ UnitType.Temperature, new UnitParameterPair(temperatureUnitReader, temperatureUnitSelector) },
+			};
+
+			return typeMapping;
+		}
+
+		private static Dictionary<uint, DynamicUnitParameterInfo> CreateDynamicUnitsIndexMapping(IFieldDevice device, string deviceUnit, string presentationUnit)
+		{
+			var devUnit = device.GetParameter(deviceUnit);
+			var presentUnit = device.GetParameter(presentationUnit);
+			var scaledVarUnit = device.GetParameter("CM_Display-ScaledVarUnit");
+			var userVarUnit = device.GetParameter("CM_Display-UserVarUnit");
+
+			var indexMapping = new Dictionary<uint, DynamicUnitParameterInfo>
+			{
+				{ 0, new DynamicUnitParameterInfo(ParameterUnitType.DeviceWithMapping, UnitType.Length, devUnit, presentUnit) },
+				{ 1, new DynamicUnitParameterInfo(ParameterUnitType.DeviceWithMapping, UnitType.Length, devUnit, presentUnit) },
+				{ 2, new DynamicUnitParameterInfo(ParameterUnitType.DeviceWithMapping, UnitType.Velocity, devUnit, presentUnit) },
+				{ 3, new DynamicUnitParameterInfo(ParameterUnitType.Static, UnitType.None, null, null, "STR_mV") },
+				{ 4, new DynamicUnitParameterInfo(ParameterUnitType.DeviceWithMapping, UnitType.Volume, devUnit, presentUnit) },
+				{ 5, new DynamicUnitParameterInfo(ParameterUnitType.Static, UnitType.None, null, null) },
+				{ 6, new DynamicUnitParameterInfo(ParameterUnitType.PresentationOnly, UnitType.None, scaledVarUnit, null) },
+				{ 7, new DynamicUnitParameterInfo(ParameterUnitType.Static, UnitType.None, null, null, "%") },
+				{ 8, new DynamicUnitParameterInfo(ParameterUnitType.Static, UnitType.None, null, null, "%") },
+				{ 9, new DynamicUnitParameterInfo(ParameterUnitType.PresentationOnly, UnitType.None, userVarUnit, null) },
+				{ 10, new DynamicUnitParameterInfo(ParameterUnitType.DeviceWithMapping, UnitType.Temperature, devUnit, presentUnit) },
+				{ 11, new DynamicUnitParameterInfo(ParameterUnitType.Static, UnitType.None, null, null) },
+			};
+
+			return indexMapping;
+		}
+	}
+}

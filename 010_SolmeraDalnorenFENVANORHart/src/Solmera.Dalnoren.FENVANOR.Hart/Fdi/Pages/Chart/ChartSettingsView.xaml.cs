@@ -1,0 +1,3 @@
+namespace Solmera.Dalnoren.FENVANOR.Hart
+{
+}

@@ -1,0 +1,11 @@
+namespace Solmera.Dalnoren.FENVANOR.Hart
+{
+    public partial class DeviceSetupAnalogOutputView : Solmera.Dalnoren.UI.LocalizableView
+    {
+        public DeviceSetupAnalogOutputView()
+        {
+            InitializeComponent();
+            Solmera.Dalnoren.UI.ResourceManager.CheckResources(this);
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using Solmera.Dalnoren.UI;
+
+namespace Solmera.Dalnoren.GARTAREX.Pages
+{
+	public class PtStepResult
+	{
+		public LocalizedString StepTitle { get; set; }
+
+		public bool IsPassed { get; set; }
+
+		public IParameterViewModel DeviceValue { get; set; }
+
+		public IParameterViewModel MeasuredValue { get; set; }
+
+		public IParameterViewModel CalculatedDeviation { get; set; }
+
+		public PtStepResult(LocalizedString stepTitle, bool isPassed)
+		{
+			StepTitle = stepTitle;
+			IsPassed = isPassed;
+		}
+	}
+}

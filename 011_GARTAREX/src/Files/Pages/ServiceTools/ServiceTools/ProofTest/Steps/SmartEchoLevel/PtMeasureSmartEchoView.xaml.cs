@@ -1,0 +1,19 @@
+using Solmera.Dalnoren.UI.Pages.DigitalPanel.Ancillaries;
+using System.Diagnostics.CodeAnalysis;
+
+namespace Solmera.Dalnoren.GARTAREX.Pages
+{
+    /// <summary>
+    /// Interaction logic for PtMeasureSmartEchoView.xaml
+    /// </summary>
+    [SuppressMessage("Microsoft.Style", "CA1515:InternalTypesCanBeMadeStatic", Justification = "WPF Designer Support")]
+    public partial class PtMeasureSmartEchoView
+    {
+        public PtMeasureSmartEchoView()
+        {
+            InitializeComponent();
+
+            UI.ResourceManager.CheckResources(this);
+        }
+    }
+}

@@ -1,0 +1,4 @@
+namespace Solmera.Dalnoren.GARTAREX.Pages
+{
+    public delegate void ProofTestStepFinishedHandler(object sender, ProofTestStepFinishedArgs args);
+}

@@ -1,0 +1,25 @@
+using System.Windows.Controls;
+
+using Solmera.Dalnoren.UI;
+
+namespace Solmera.Dalnoren.GARTAREX
+{
+	/// <summary>
+	/// User interface for an alert setup for a tank measurement variable which supports
+	/// one of Level, Ullage, Volume or Weight.
+	/// </summary>
+	public partial class AlertSetupLowUserDefinedView : LocalizableView
+	{
+		#region Constructor
+		/// <summary>
+		/// Constructor
+		/// </summary>
+		public AlertSetupLowUserDefinedView()
+		{
+			InitializeComponent();
+
+			ResourceManager.CheckResources(this);
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,14 @@
+using Solmera.Dalnoren.Framework;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Media.Animation;
+
+namespace Solmera.Dalnoren.UI.Controls.Tank
+{
+    public enum TankEndShapeType
+    {
+        Dome = 0,
+        Flat = 1
+    }
+}

@@ -1,0 +1,16 @@
+using Solmera.Dalnoren.Framework;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Media.Animation;
+
+namespace Solmera.Dalnoren.UI.Controls.Tank
+{
+    public enum TankMountingTypeType
+    {
+        Nozzle = 0,
+        StillPipe = 1,
+        Chamber = 2,
+        Bracket = 3,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Solmera.Dalnoren.UI.Pages
+{
+    public partial class GsOperationalModeView : LocalizableView
+    {
+        public GsOperationalModeView()
+        {
+            InitializeComponent();
+            ResourceManager.CheckResources(this);
+        }
+    }
+}

@@ -1,0 +1,95 @@
+using Solmera.Dalnoren.Framework;
+
+namespace Solmera.Dalnoren.UI.Pages
+{
+    /// <summary>
+    /// The GsDisableSafetyModeViewModelBuilder class.
+    /// </summary>
+    public class GsDisableSafetyModeViewModelBuilder : PageBuilder<GsDisableSafetyModeViewModel>
+    {
+        #region Constructors
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="GsDisableSafetyModeViewModelBuilder"/> class.
+        /// </summary>
+        /// <param name="uipTools">The UipTools.</param>
+        /// <param name="parentPage">The parentPage.</param>
+        /// <param name="isOptional">It specify if this page must be skipped.</param>
+        public GsDisableSafetyModeViewModelBuilder(UipUiTools uipTools, IPage parentPage, bool isOptional)
+        {
+            Parts["DeviceStatus"] = false;
+            Parts["SisMessage"] = false;
+            Parts["SisStatus"] = false;
+            Parts["SisOptions"] = false;
+            Product = new GsDisableSafetyModeViewModel(uipTools, parentPage, isOptional);
+        }
+
+        #endregion Constructors
+
+        #region Methods
+
+        /// <summary>
+        /// Add statuses from the device.
+        /// </summary>
+        /// <param name="operationalMode">The operational mode parameter.</param>
+        /// <param name="writeProtectStatus">The WriteProtect status parameter.</param>
+        /// <returns>GsDisableSafetyModeViewModelBuilder instance.</returns>
+        public GsDisableSafetyModeViewModelBuilder DeviceStatus(string operationalMode, string writeProtectStatus)
+        {
+            Product.OperationalModeParameter = AddParameter(operationalMode, ParameterHandling.ReadFromDevice);
+            Product.WriteProtectStatusParameter = AddParameter(writeProtectStatus, ParameterHandling.ReadFromDevice);
+            Parts["DeviceStatus"] = true;
+
+            return this;
+        }
+
+        /// <summary>
+        /// Add SisMessage parameter.
+        /// </summary>
+        /// <param name="message">SIS message parameter.</param>
+        /// <returns>GsDisableSafetyModeViewModelBuilder instance.</returns>
+        public GsDisableSafetyModeViewModelBuilder SisMessage(string message)
+        {
+            Product.SisMessageParameter = AddParameter(message, ParameterHandling.ReadFromDevice);
+            Parts["SisMessage"] = true;
+
+            return this;
+        }
+
+        /// <summary>
+        /// Add additional SisTimestamp and Counter parameters.
+        /// </summary>
+        /// <param name="sisTimestamp">SisTimestamp parameter.</param>
+        /// <param name="sisCounter">SisCounter parameter.</param>
+        /// <returns>GsDisableSafetyModeViewModelBuilder instance.</returns>
+        public GsDisableSafetyModeViewModelBuilder SisStatus(string sisTimestamp, string sisCounter)
+        {
+            Product.SisTimestampParameter = AddParameter(sisTimestamp, ParameterHandling.ReadFromDevice);
+            Product.SisCounterParameter = AddParameter(sisCounter, ParameterHandling.ReadFromDevice);
+            Parts["SisStatus"] = true;
+
+            return this;
+        }
+
+        /// <summary>
+        /// Add Options.
+        /// </summary>
+        /// <param name="safetyModeOption">SafetyMode option.</param>
+        /// <returns>GsDisableSafetyModeViewModelBuilder instance.</returns>
+        public GsDisableSafetyModeViewModelBuilder SisOptions(string safetyModeOption)
+        {
+            Product.SafetyModeOption = safetyModeOption;
+            Parts["SisOptions"] = true;
+
+            return this;
+        }
+
+        private IParameterViewModel AddParameter(string name, ParameterHandling handling)
+        {
+            Product.Parameters.AddParameter(name, handling);
+            return Product.Parameters[name];
+        }
+
+        #endregion Methods
+    }
+}

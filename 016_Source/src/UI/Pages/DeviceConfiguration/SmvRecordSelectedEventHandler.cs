@@ -1,0 +1,9 @@
+using Solmera.Dalnoren.Database.Model;
+
+namespace Solmera.Dalnoren.UI.Pages
+{
+   /// <summary>
+   /// тип делегата для события выбора записи верификации
+   /// </summary>
+   public delegate void SmvRecordSelectedEventHandler(object sender, SmvRecordSelectedEventArgs e);
+}
