@@ -14,6 +14,30 @@ namespace Solmera.Dalnoren.Framework
     public class DeviceIniFileLoader : IDeviceFileLoader
     {
         /// <summary>
+        /// Gets the file name "MMTT_GSW.ini": manufacturer id and device type in hex, GSW revision.
+        /// </summary>
+        public string GetFileName(FieldDeviceInfo deviceInfo)
+        {
+            var solmeraDeviceInformation = (SolmeraFieldDeviceInfo)deviceInfo;
+            return solmeraDeviceInformation.ManufacturerId.ToString("X2") + solmeraDeviceInformation.DeviceType.ToString("X2") + "_" + solmeraDeviceInformation.GswRevision + ".ini";
+        }
+
+        /// <summary>
+        /// Loads the registers, units and commands into the model.
+        /// </summary>
+        public bool Load(StreamReader stream, FieldDeviceModel model)
+        {
+            return LoadInfo(stream, model);
+        }
+
+        /// <summary>
+        /// Nothing to remove besides what the model resets.
+        /// </summary>
+        public void Unload(FieldDeviceModel model)
+        {
+        }
+
+        /// <summary>
         /// Loads device drom given stream.
         /// </summary>
         /// <param name="stream">Stream for loading device.</param>

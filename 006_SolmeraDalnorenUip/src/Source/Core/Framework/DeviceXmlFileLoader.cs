@@ -14,6 +14,29 @@ namespace Solmera.Dalnoren.Framework
         #region Field Device Load File Operations
 
         /// <summary>
+        /// Gets the file name "MMTT_RR.xml": manufacturer id, device type and device revision in hex.
+        /// </summary>
+        public virtual string GetFileName(FieldDeviceInfo deviceInfo)
+        {
+            return deviceInfo.ManufacturerId.ToString("X2") + deviceInfo.DeviceType.ToString("X2") + "_" + deviceInfo.DeviceRevision.ToString("X2") + ".xml";
+        }
+
+        /// <summary>
+        /// Loads the paramerizations and relations into the model.
+        /// </summary>
+        public virtual bool Load(StreamReader stream, FieldDeviceModel model)
+        {
+            return LoadInfo(stream, model);
+        }
+
+        /// <summary>
+        /// Nothing to remove besides what the model resets.
+        /// </summary>
+        public virtual void Unload(FieldDeviceModel model)
+        {
+        }
+
+        /// <summary>
         /// Loads the paramerizations and relations from the given xml source.
         /// </summary>
         /// <param name="stream">The filestream of the source.</param>

@@ -22,6 +22,20 @@ namespace Solmera.Dalnoren.Framework
             return deviceInfo.DeviceType.ToString("X2") + "_" + deviceInfo.DeviceRevision.ToString("X2") + ".xml";
         }
 
+        /// <summary>
+        /// Loads the file into the device, which must be a <see cref="FieldDeviceModel"/>.
+        /// </summary>
+        public bool LoadInfo(StreamReader stream, IFieldDeviceLoad device)
+        {
+            var model = device as FieldDeviceModel;
+            if (model == null)
+            {
+                throw new ArgumentException("Passed device reference should be a FieldDeviceModel.", "device");
+            }
+
+            return Load(stream, model);
+        }
+
         // Load a device model from a file
         public virtual bool Load(StreamReader stream, FieldDeviceModel model)
         {

@@ -1,0 +1,18 @@
+namespace Solmera.Dalnoren.Framework
+{
+    /// <summary>
+    /// How the items of a subscription are kept up to date.
+    /// </summary>
+    public enum SubscriptionMode
+    {
+        /// <summary>
+        /// The subscription manager reads the items at the update rate.
+        /// </summary>
+        Poll,
+
+        /// <summary>
+        /// The items are only reported when they are read by others.
+        /// </summary>
+        Monitor
+    }
+}

@@ -1,0 +1,11 @@
+namespace Solmera.Dalnoren.Framework
+{
+    /// <summary>
+    /// The outcome of a request sent over a connection.
+    /// </summary>
+    public enum AsyncStatus
+    {
+        Success,
+        Error
+    }
+}

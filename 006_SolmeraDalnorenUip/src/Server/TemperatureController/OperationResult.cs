@@ -1,0 +1,15 @@
+namespace Solmera.Dalnoren.Framework
+{
+    /// <summary>
+    /// The outcome of an <see cref="Operation"/>.
+    /// </summary>
+    public enum OperationResult
+    {
+        Undefined,
+        Completed,
+        Success = Completed,
+        Aborted,
+        TimeoutElapsed,
+        Error
+    }
+}

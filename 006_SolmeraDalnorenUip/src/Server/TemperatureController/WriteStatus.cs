@@ -1,0 +1,14 @@
+namespace Solmera.Dalnoren.Framework
+{
+    /// <summary>
+    /// The outcome of writing one parameter.
+    /// </summary>
+    public enum WriteStatus
+    {
+        None,
+        Completed,
+        Unknown,
+        NotSupported,
+        InvalidName
+    }
+}

@@ -1,0 +1,11 @@
+namespace Solmera.Dalnoren.Framework
+{
+    /// <summary>
+    /// The kind of a device register.
+    /// </summary>
+    public enum RegisterType
+    {
+        Input,
+        Holding
+    }
+}

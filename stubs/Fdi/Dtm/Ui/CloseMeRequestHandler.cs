@@ -1,0 +1,11 @@
+// Stand-in for the FDI host interface (not the vendor's code), written from its callers in this repository.
+// Callers: 004_FdiUI .../Fdi.UI/UserInterfaceBase.cs (this.CloseMeRequestCallback()); 008 .../PluginAdapter.cs
+// (new CloseMeRequestHandler(CloseMeRequestCallback), a void method without parameters).
+
+namespace Fdi.Dtm.Ui
+{
+    /// <summary>
+    /// Called by a UIP to ask the host to close it.
+    /// </summary>
+    public delegate void CloseMeRequestHandler();
+}
