@@ -9,6 +9,16 @@ namespace Solmera.Dalnoren.Framework
         Error,
         Warning,
         Info,
-        Debug
+        Debug,
+
+        /// <summary>
+        /// Service details such as the 65k commands sent (same as <see cref="Debug"/>).
+        /// </summary>
+        Service = Debug,
+
+        /// <summary>
+        /// Data exchanged with the device (same as <see cref="Debug"/>).
+        /// </summary>
+        Data = Debug
     }
 }

@@ -6,6 +6,16 @@ namespace Solmera.Dalnoren.Framework
     public enum AsyncStatus
     {
         Success,
-        Error
+        Error,
+
+        /// <summary>
+        /// Same as <see cref="Success"/>.
+        /// </summary>
+        Ok = Success,
+
+        /// <summary>
+        /// Same as <see cref="Success"/>.
+        /// </summary>
+        Successful = Success
     }
 }

@@ -8,6 +8,7 @@ namespace Solmera.Dalnoren.Framework
         Undefined,
         Completed,
         Success = Completed,
+        Ok = Completed,
         Aborted,
         TimeoutElapsed,
         Error

@@ -9,6 +9,21 @@ namespace Solmera.Dalnoren.Framework
         Completed,
         Unknown,
         NotSupported,
-        InvalidName
+        InvalidName,
+
+        /// <summary>
+        /// The value was written (same as <see cref="Completed"/>).
+        /// </summary>
+        Ok = Completed,
+
+        /// <summary>
+        /// The value was written (same as <see cref="Completed"/>).
+        /// </summary>
+        Success = Completed,
+
+        /// <summary>
+        /// The write failed (same as <see cref="Unknown"/>).
+        /// </summary>
+        Error = Unknown
     }
 }

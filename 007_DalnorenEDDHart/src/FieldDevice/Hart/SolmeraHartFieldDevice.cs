@@ -8,7 +8,7 @@ using Solmera.Dalnoren.Framework;
 
 namespace Solmera.Dalnoren.Hart
 {
-  public class SolmeraHartFieldDevice : HartFieldDevice, ISolmeraFieldDevice
+  public class SolmeraHartFieldDevice : HartFieldDevice, ISolmeraFieldDevice, ISolmeraFieldDeviceLoad
   {
     #region Private Members
 
@@ -249,7 +249,7 @@ namespace Solmera.Dalnoren.Hart
     {
       UnloadDeviceInfo();
       SetDeviceState(FieldDeviceState.Loading);
-      if (new SolmeraDeviceInformationLoader(new HartDeviceXmlFileLoader(), new DeviceIniFileLoader()).LoadDeviceInfo(deviceInformation, this, deviceFilesAssembly))
+      if (new SolmeraDeviceInformationLoader(new GenericXmlFileLoader(), new DeviceIniFileLoader()).LoadDeviceInfo(deviceInformation, this, deviceFilesAssembly))
       {
         UpdateDeviceInformation(deviceInformation);
         SetDeviceState(FieldDeviceState.Loaded);

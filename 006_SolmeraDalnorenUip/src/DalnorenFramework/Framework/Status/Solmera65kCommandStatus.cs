@@ -9,6 +9,56 @@ namespace Solmera.Dalnoren.Framework
         Running = 1,
         Failed = 2,
         Timeout = 3,
-        CommFailure = 100
+        CommFailure = 100,
+
+        /// <summary>
+        /// The command could not be sent, or the device's answer to it was missing or too short.
+        /// </summary>
+        SendingError = 101,
+
+        /// <summary>
+        /// The device refused the command with a response code (in the detailed status).
+        /// </summary>
+        DeviceError = 102,
+
+        /// <summary>
+        /// The command was cancelled before its outcome was known.
+        /// </summary>
+        Cancelled = 103,
+
+        /// <summary>
+        /// The device's communication reported an error for the command (error class in the detailed status).
+        /// </summary>
+        HardwareFailure = 104,
+
+        /// <summary>
+        /// Same as <see cref="Success"/>.
+        /// </summary>
+        Ok = Success,
+
+        /// <summary>
+        /// Same as <see cref="Success"/>.
+        /// </summary>
+        Succeeded = Success,
+
+        /// <summary>
+        /// The device reports the command failed (same as <see cref="Failed"/>).
+        /// </summary>
+        Error = Failed,
+
+        /// <summary>
+        /// Same as <see cref="Timeout"/>.
+        /// </summary>
+        ErrorTimeout = Timeout,
+
+        /// <summary>
+        /// Same as <see cref="SendingError"/>.
+        /// </summary>
+        ErrorDevice = SendingError,
+
+        /// <summary>
+        /// Same as <see cref="DeviceError"/>.
+        /// </summary>
+        ErrorCommand = DeviceError
     }
 }

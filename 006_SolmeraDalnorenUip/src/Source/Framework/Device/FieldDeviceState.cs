@@ -7,6 +7,21 @@ namespace Solmera.Dalnoren.Framework
     {
         Initialized,
         Loading,
-        Ready
+        Ready,
+
+        /// <summary>
+        /// The device information is loaded (same as <see cref="Ready"/>).
+        /// </summary>
+        Loaded = Ready,
+
+        /// <summary>
+        /// The device information is loaded (same as <see cref="Ready"/>).
+        /// </summary>
+        Online = Ready,
+
+        /// <summary>
+        /// The device information is loaded (same as <see cref="Ready"/>).
+        /// </summary>
+        Available = Ready
     }
 }

@@ -35,6 +35,10 @@ namespace Solmera.Dalnoren.Hart
 
             List<IParameter> paramsToRead = new List<IParameter>();
             List<HartDataRequest> hartRequest = PrepareReadHartDataRequest(model, parameters, ref paramsToRead);
+            if (hartRequest.Count == 0)
+            {
+                return CompleteUnrequestedRead(model, parameters, callback, asyncState); // no parameter has a HART command
+            }
 
             SimpleOperation operation = new SimpleOperation(parameters, callback, asyncState);
             SimpleOperation subOperation = BeginSendHartData(hartRequest, priority, ar => ReadParametersCallback(ar, model), null) as SimpleOperation;
@@ -220,6 +224,10 @@ namespace Solmera.Dalnoren.Hart
             }
 
             List<HartDataRequest> hartRequest = PrepareWriteHartDataRequest(model, parameters);
+            if (hartRequest.Count == 0)
+            {
+                return CompleteUnrequestedWrite(model, parameters, callback, asyncState); // no parameter has a HART command
+            }
 
             SimpleOperation operation = new SimpleOperation(parameters, callback, asyncState);
             SimpleOperation subOperation = BeginSendHartData(hartRequest, priority, ar => WriteParametersCallback(ar, model), null) as SimpleOperation;

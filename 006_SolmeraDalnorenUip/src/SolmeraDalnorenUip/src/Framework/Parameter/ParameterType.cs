@@ -13,6 +13,21 @@ namespace Solmera.Dalnoren.Framework
         ReverseAscii,
         Date,
         Enumerated,
-        Bitfield
+        Bitfield,
+        UInt32 = UnsignedInteger,
+        Uint32 = UnsignedInteger,
+        Ascii_REV = ReverseAscii,
+
+        /// <summary>
+        /// A register holding an enumeration (same as <see cref="Enumerated"/>).
+        /// </summary>
+        SByte = Enumerated,
+
+        /// <summary>
+        /// A register holding bits (same as <see cref="Bitfield"/>).
+        /// </summary>
+        Byte = Bitfield,
+
+        BitEnumerated = Bitfield
     }
 }

@@ -6,6 +6,8 @@ namespace Solmera.Dalnoren.Framework
     public enum RegisterType
     {
         Input,
-        Holding
+        Holding,
+        InputRegisters = Input,
+        HoldingRegisters = Holding
     }
 }

@@ -27,6 +27,82 @@ namespace Solmera.Dalnoren.Framework
         Meter = 41,
         Inch = 42,
         Centimeter = 43,
-        Millimeter = 44
+        Millimeter = 44,
+
+        // Names of the HART unit converter (HartUnitConverter). Where the unit is one of the above, the name is
+        // an alias; the other units get numbers from 1000 on, outside the device's unit codes, so that
+        // GenericUnitConverter takes no device code for them.
+        DEG_C = Celsius,
+        DEG_F = Fahrenheit,
+        FPS = FootPerSecond,
+        MPS = MeterPerSecond,
+        M3 = CubicMeter,
+        FT3 = CubicFoot,
+        BARREL = Barrel,
+
+        /// <summary>
+        /// Foot per minute.
+        /// </summary>
+        FPM = 1000,
+
+        /// <summary>
+        /// Meter per minute.
+        /// </summary>
+        MPM = 1001,
+
+        /// <summary>
+        /// Cubic foot per minute.
+        /// </summary>
+        FT3_PER_MINUTE = 1010,
+
+        /// <summary>
+        /// Cubic foot per hour.
+        /// </summary>
+        FT3_PER_HOUR = 1011,
+
+        /// <summary>
+        /// Cubic foot per day.
+        /// </summary>
+        FT3_PER_DAY = 1012,
+
+        /// <summary>
+        /// Cubic meter per hour.
+        /// </summary>
+        M3_PER_HOUR = 1013,
+
+        /// <summary>
+        /// Cubic meter per day.
+        /// </summary>
+        M3_PER_DAY = 1014,
+
+        /// <summary>
+        /// Cubic foot total, lower scale (a total unit of HART; its scale factor is not given).
+        /// </summary>
+        FT3_LOWER = 1020,
+
+        /// <summary>
+        /// Cubic foot total, higher scale (a total unit of HART; its scale factor is not given).
+        /// </summary>
+        FT3_HIGHER = 1021,
+
+        /// <summary>
+        /// Cubic meter total, lower scale (a total unit of HART; its scale factor is not given).
+        /// </summary>
+        M3_LOWER = 1022,
+
+        /// <summary>
+        /// Cubic meter total, higher scale (a total unit of HART; its scale factor is not given).
+        /// </summary>
+        M3_HIGHER = 1023,
+
+        /// <summary>
+        /// Barrel total, lower scale (a total unit of HART; its scale factor is not given).
+        /// </summary>
+        BARREL_LOWER = 1024,
+
+        /// <summary>
+        /// Inch of water (a pressure).
+        /// </summary>
+        IN_H2O = 1030
     }
 }

@@ -9,6 +9,17 @@ namespace Solmera.Dalnoren.Framework
         Length,
         Volume,
         Velocity,
-        Temperature
+        Temperature,
+
+        /// <summary>
+        /// A volume per time.
+        /// </summary>
+        Flow,
+
+        /// <summary>
+        /// A totalized volume (HART total units). Not an alias of <see cref="Volume"/>: the names of the
+        /// known unit parameters are made of the type's name ("VolumeUnit_m3").
+        /// </summary>
+        Total
     }
 }
