@@ -83,7 +83,7 @@ namespace Solmera.Dalnoren.Database.GARTAREX
             SqliteCreateDatabaseIfNotExists<DatabaseContext> sqliteCreateDatabaseIfNotExists =
                 new SqliteCreateDatabaseIfNotExists<DatabaseContext>(modelBuilder);
 
-            Database.SetInitializer(sqliteCreateDatabaseIfNotExists);
+            System.Data.Entity.Database.SetInitializer(sqliteCreateDatabaseIfNotExists);
 
             modelBuilder.Entity<Trend>().HasRequired(trend => trend.Details).WithRequiredPrincipal();
 

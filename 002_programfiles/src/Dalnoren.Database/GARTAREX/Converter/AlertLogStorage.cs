@@ -9,7 +9,7 @@ namespace Solmera.Dalnoren.Database.GARTAREX.Converter
     public class AlertLogStorage : DataLogStorage
     {
         public AlertLogStorage()
-            : base()
+            : base(DataLogType.AlertLog, new SortedList<uint, LevelContext>())
         {
             
         }

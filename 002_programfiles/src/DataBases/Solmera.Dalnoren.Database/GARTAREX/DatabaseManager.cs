@@ -1,5 +1,9 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Entity;
+using System.IO;
+using System.Linq;
 using Solmera.Dalnoren.Framework;
-using System.Data.SQLite;
 using Solmera.Dalnoren.Database.GARTAREX.Converter;
 
 namespace Solmera.Dalnoren.Database.GARTAREX
@@ -23,5 +27,583 @@ namespace Solmera.Dalnoren.Database.GARTAREX
         Long,
         Short,
         Alert,
+    }
+
+    /// <summary>
+    /// Keeps the history database (.RMDB) of a GARTAREX: its header and the trends (data log, alert log and
+    /// live echo records with their time, level, threshold and false echo contexts).
+    /// Registered in the UIP tools as "DataManager".
+    /// </summary>
+    public class DatabaseManager : UipToolBase
+    {
+        /// <summary>
+        /// Resolution of the MCU timestamps in milliseconds.
+        /// </summary>
+        private const uint McuTimestampResolution = 200;
+
+        private readonly McuTimestampConverterTool timeConverter;
+        private readonly object databaseLock = new object();
+
+        private DatabaseContext context;
+        private DatabaseManagerState state = DatabaseManagerState.Stop;
+        private DatabaseManagerState stateBeforePause = DatabaseManagerState.Stop;
+        private List<List<Trend>> trendItems = new List<List<Trend>>();
+        private LogHeaderInfo shortLogInfo = new LogHeaderInfo();
+        private LogHeaderInfo longLogInfo = new LogHeaderInfo();
+        private bool isInitialized;
+        private bool isAlertLogSynchronized;
+        private uint synchronizationPercent;
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="DatabaseManager"/> class.
+        /// </summary>
+        /// <param name="timeConverter">The converter between MCU timestamps and real time of the device.</param>
+        public DatabaseManager(McuTimestampConverterTool timeConverter)
+        {
+            this.timeConverter = timeConverter ?? new McuTimestampConverterTool();
+        }
+
+        /// <summary>
+        /// Occurs when a database has been opened and its trends are loaded.
+        /// </summary>
+        public event EventHandler Initialized;
+
+        /// <summary>
+        /// Occurs when <see cref="SynchronizationPercent"/> changes.
+        /// </summary>
+        public event EventHandler SynchronizationChanged;
+
+        /// <summary>
+        /// Occurs when <see cref="IsAlertLogSynchronized"/> changes.
+        /// </summary>
+        public event EventHandler AlertLogSynchronizationChanged;
+
+        /// <summary>
+        /// Occurs when <see cref="TrendItems"/> has been reloaded.
+        /// </summary>
+        public event EventHandler TrendItemsChanged;
+
+        /// <summary>
+        /// Occurs when alert records have been added to the database.
+        /// </summary>
+        public event EventHandler AlertsUpdated;
+
+        /// <summary>
+        /// Gets the state of the manager.
+        /// </summary>
+        public DatabaseManagerState State
+        {
+            get { return this.state; }
+        }
+
+        /// <summary>
+        /// Gets a value indicating whether a database is open and its trends are loaded.
+        /// </summary>
+        public bool IsInitialized
+        {
+            get { return this.isInitialized; }
+        }
+
+        /// <summary>
+        /// Gets how much of the device's logs the database holds, in percent.
+        /// </summary>
+        public uint SynchronizationPercent
+        {
+            get { return this.synchronizationPercent; }
+        }
+
+        /// <summary>
+        /// Gets a value indicating whether the database holds the whole alert log of the device.
+        /// </summary>
+        public bool IsAlertLogSynchronized
+        {
+            get { return this.isAlertLogSynchronized; }
+        }
+
+        /// <summary>
+        /// Gets the record range of the short term data log in the database.
+        /// </summary>
+        public LogHeaderInfo ShortLogInfo
+        {
+            get { return this.shortLogInfo; }
+        }
+
+        /// <summary>
+        /// Gets the record range of the long term data log in the database.
+        /// </summary>
+        public LogHeaderInfo LongLogInfo
+        {
+            get { return this.longLogInfo; }
+        }
+
+        /// <summary>
+        /// Gets the trends of the database, one list per record type that has trends
+        /// (long, short, alert, live), each ordered by MCU timestamp.
+        /// Lock <see cref="DatabaseLock"/> while reading their linked contexts and details.
+        /// </summary>
+        public List<List<Trend>> TrendItems
+        {
+            get
+            {
+                lock (this.databaseLock)
+                {
+                    return this.trendItems.Select(list => new List<Trend>(list)).ToList();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets the object that guards every access to the database.
+        /// </summary>
+        public object DatabaseLock
+        {
+            get { return this.databaseLock; }
+        }
+
+        /// <summary>
+        /// Opens a volatile (in-memory) database.
+        /// </summary>
+        /// <param name="isOnline">'True' if the device is connected.</param>
+        public void Run(bool isOnline)
+        {
+            this.Run(null, isOnline);
+        }
+
+        /// <summary>
+        /// Opens the database file of a device; a file that does not exist is created with the tables of the model.
+        /// </summary>
+        /// <param name="path">The database file; null or empty for a volatile (in-memory) database.</param>
+        /// <param name="isOnline">'True' if the device is connected.</param>
+        /// <exception cref="InvalidDataException">The file exists but is not a device history database.</exception>
+        /// <exception cref="IOException">The database file cannot be created.</exception>
+        public void Run(string path, bool isOnline)
+        {
+            bool isVolatile = string.IsNullOrEmpty(path);
+            bool fileExisted = !isVolatile && File.Exists(path);
+
+            lock (this.databaseLock)
+            {
+                this.Close();
+                this.state = DatabaseManagerState.Initialize;
+
+                DatabaseContext newContext = null;
+                try
+                {
+                    newContext = isVolatile ? DatabaseContext.GetContext() : DatabaseContext.GetContext(path);
+
+                    // Reading the header checks that the file is a database with the tables of the model.
+                    newContext.GetHeader();
+                    this.context = newContext;
+                    this.LoadTrendItems();
+                }
+                catch (Exception ex)
+                {
+                    if (newContext != null)
+                    {
+                        newContext.Dispose();
+                    }
+
+                    this.context = null;
+                    this.state = DatabaseManagerState.Stop;
+                    Logger.Trace(ex, "Cannot open database '{0}'.", path);
+                    if (fileExisted)
+                    {
+                        throw new InvalidDataException(string.Format("'{0}' is not a device history database.", path), ex);
+                    }
+
+                    throw new IOException(string.Format("Cannot create the database '{0}'.", path), ex);
+                }
+
+                // The logs are not read from the device here: the database holds all there is to show.
+                this.state = DatabaseManagerState.Stop;
+                this.isInitialized = true;
+                this.synchronizationPercent = isOnline ? 0u : 100u;
+                this.isAlertLogSynchronized = !isOnline;
+            }
+
+            Logger.Trace(TraceLevel.Info, "Database '{0}' opened.", isVolatile ? ":memory:" : path);
+            this.Raise(this.Initialized);
+            this.Raise(this.SynchronizationChanged);
+            this.Raise(this.AlertLogSynchronizationChanged);
+            this.Raise(this.TrendItemsChanged);
+        }
+
+        /// <summary>
+        /// Pauses the work with the device (e.g. while its software is upgraded).
+        /// </summary>
+        public void Pause()
+        {
+            lock (this.databaseLock)
+            {
+                if (this.state != DatabaseManagerState.Pause)
+                {
+                    this.stateBeforePause = this.state;
+                    this.state = DatabaseManagerState.Pause;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Resumes the work paused by <see cref="Pause"/>.
+        /// </summary>
+        public void Unpause()
+        {
+            lock (this.databaseLock)
+            {
+                if (this.state == DatabaseManagerState.Pause)
+                {
+                    this.state = this.stateBeforePause;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets the header of the open database.
+        /// </summary>
+        /// <returns>The header, or null if no database is open or it has no header yet.</returns>
+        public DbHeader GetHeader()
+        {
+            lock (this.databaseLock)
+            {
+                return this.context != null ? this.context.GetHeader() : null;
+            }
+        }
+
+        /// <summary>
+        /// Writes the header of the open database (the first one, or replaces its values).
+        /// </summary>
+        /// <param name="header">The header.</param>
+        public void SetHeader(DbHeader header)
+        {
+            if (header == null)
+            {
+                throw new ArgumentNullException("header");
+            }
+
+            lock (this.databaseLock)
+            {
+                this.CheckOpen();
+                this.context.SetHeader(header);
+            }
+        }
+
+        /// <summary>
+        /// Gets the trends (with details, peaks and contexts) whose MCU timestamps lie in the range.
+        /// </summary>
+        /// <param name="startMcuTime">First MCU timestamp.</param>
+        /// <param name="endMcuTime">Last MCU timestamp.</param>
+        /// <returns>The trends, ordered by MCU timestamp.</returns>
+        public List<Trend> GetRawTrendData(uint startMcuTime, uint endMcuTime)
+        {
+            lock (this.databaseLock)
+            {
+                if (this.context == null)
+                {
+                    return new List<Trend>();
+                }
+
+                return WithAllLinks(this.context.Trends)
+                    .Where(trend => trend.McuTimestamp >= startMcuTime && trend.McuTimestamp <= endMcuTime)
+                    .OrderBy(trend => trend.McuTimestamp)
+                    .ToList();
+            }
+        }
+
+        /// <summary>
+        /// Adds trends with their details and contexts to the database.
+        /// Contexts shared by several trends (same object, or same id from another database) are stored once.
+        /// </summary>
+        /// <param name="trends">The new trends.</param>
+        public void SetRawTrendData(List<Trend> trends)
+        {
+            if (trends == null || trends.Count == 0)
+            {
+                return;
+            }
+
+            bool hasAlerts;
+            lock (this.databaseLock)
+            {
+                this.CheckOpen();
+
+                var timeContexts = new Dictionary<long, TimeContext>();
+                var levelContexts = new Dictionary<long, LevelContext>();
+                var thresholdContexts = new Dictionary<long, ThresholdContext>();
+                var falseEchoContexts = new Dictionary<long, FalseEchoContext>();
+                foreach (Trend trend in trends)
+                {
+                    trend.TimeContextInfo = Shared(timeContexts, trend.TimeContextInfo, trend.TimeContextInfo?.TimeContextId ?? 0);
+                    trend.LevelContextInfo = Shared(levelContexts, trend.LevelContextInfo, trend.LevelContextInfo?.LevelContextId ?? 0);
+                    trend.ThresholdContextInfo = Shared(thresholdContexts, trend.ThresholdContextInfo, trend.ThresholdContextInfo?.ThresholdContextId ?? 0);
+                    trend.FalseEchoContextInfo = Shared(falseEchoContexts, trend.FalseEchoContextInfo, trend.FalseEchoContextInfo?.FalseEchoContextId ?? 0);
+                }
+
+                this.context.AddTrends(trends);
+                this.LoadTrendItems();
+                hasAlerts = trends.Any(trend => trend.RecordType == RecordType.Alert);
+            }
+
+            this.Raise(this.TrendItemsChanged);
+            if (hasAlerts)
+            {
+                this.Raise(this.AlertsUpdated);
+            }
+        }
+
+        /// <summary>
+        /// Gets the alert records with their details, in the order they were logged.
+        /// </summary>
+        /// <returns>The alert trends, ordered by MCU timestamp.</returns>
+        public List<Trend> GetAllAlertsWithDetails()
+        {
+            lock (this.databaseLock)
+            {
+                if (this.context == null)
+                {
+                    return new List<Trend>();
+                }
+
+                return this.context.Trends
+                    .Include(trend => trend.Details)
+                    .Include(trend => trend.TimeContextInfo)
+                    .Where(trend => trend.RecordType == RecordType.Alert)
+                    .OrderBy(trend => trend.McuTimestamp)
+                    .ThenBy(trend => trend.RecordId)
+                    .ToList();
+            }
+        }
+
+        /// <summary>
+        /// Gets the time one record of the trend's log stands for.
+        /// </summary>
+        /// <param name="trend">The trend.</param>
+        /// <returns>The logging interval of the short term log, the scaled interval of the long term log,
+        /// or the live record interval for alert and live records.</returns>
+        public TimeSpan GetRealTimestampInterval(Trend trend)
+        {
+            long mcuInterval = LiveLogFrame.RecordInterval;
+            TimeContext timeContext = trend.TimeContextInfo;
+            if (timeContext != null && timeContext.DataLogInterval > 0)
+            {
+                if (trend.RecordType == RecordType.Short)
+                {
+                    mcuInterval = timeContext.DataLogInterval;
+                }
+                else if (trend.RecordType == RecordType.Long)
+                {
+                    mcuInterval = timeContext.DataLogInterval * Math.Max(1, timeContext.DataLogScaling);
+                }
+            }
+
+            return TimeSpan.FromMilliseconds(mcuInterval * (double)McuTimestampResolution);
+        }
+
+        /// <summary>
+        /// Gets the category of a GARTAREX alert.
+        /// </summary>
+        /// <param name="alertCode">The alert bit number (0..31).</param>
+        /// <returns>4 critical, 3 important, 2 information, 1 warning, 0 none.</returns>
+        public int ProvideAlertCategory(uint alertCode)
+        {
+            switch (alertCode)
+            {
+                case 0:
+                case 1:
+                case 2:
+                case 4:
+                case 6:
+                case 7:
+                case 9:
+                case 12:
+                    return 4;
+
+                case 14:
+                    return 2;
+
+                case 15:
+                case 16:
+                case 17:
+                case 18:
+                case 25:
+                case 26:
+                case 30:
+                    return 1;
+
+                case 28:
+                case 29:
+                case 31:
+                    return 3;
+
+                default:
+                    return 0;
+            }
+        }
+
+        /// <summary>
+        /// Gets the newest live echo curve record of the database, cut to the distance range.
+        /// </summary>
+        /// <param name="minDistance">Smallest distance to keep, in meters.</param>
+        /// <param name="maxDistance">Largest distance to keep, in meters.</param>
+        /// <param name="alertSummary">The alert summary to store with the record.</param>
+        /// <returns>A copy of the record, or null if the database holds no live echo record.</returns>
+        public Trend ReadLiveLogRecord(double minDistance, double maxDistance, uint alertSummary)
+        {
+            Trend live;
+            lock (this.databaseLock)
+            {
+                if (this.context == null)
+                {
+                    return null;
+                }
+
+                live = WithAllLinks(this.context.Trends)
+                    .Where(trend => trend.RecordType == RecordType.Live)
+                    .OrderByDescending(trend => trend.McuTimestamp)
+                    .FirstOrDefault();
+                if (live == null)
+                {
+                    return null;
+                }
+
+                live = new Trend(live);
+            }
+
+            var details = (LiveLogDetails)live.Details;
+            details.AlertSummary = alertSummary;
+            if (details.SignalData != null && details.BinToDist > 0)
+            {
+                int first = Math.Max(0, (int)Math.Ceiling((minDistance - details.ZeroDist) / details.BinToDist));
+                int last = Math.Min(details.SignalData.Length - 1, (int)Math.Floor((maxDistance - details.ZeroDist) / details.BinToDist));
+                byte[] signal = last >= first ? details.SignalData.Skip(first).Take(last - first + 1).ToArray() : new byte[0];
+                details.ZeroDist += first * details.BinToDist;
+                details.SignalData = signal;
+                details.SignalLength = signal.Length;
+            }
+
+            return live;
+        }
+
+        /// <summary>
+        /// Gets the MCU timestamp of the device at a real time.
+        /// </summary>
+        /// <param name="time">The real time.</param>
+        /// <returns>The MCU timestamp, 0 before the origin of the device time.</returns>
+        public uint GetMcuTime(DateTime time)
+        {
+            return this.timeConverter.GetMcuTime(time);
+        }
+
+        /// <summary>
+        /// Closes the database.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                lock (this.databaseLock)
+                {
+                    this.Close();
+                }
+            }
+
+            base.Dispose(disposing);
+        }
+
+        private static IQueryable<Trend> WithAllLinks(IQueryable<Trend> trends)
+        {
+            return trends
+                .Include(trend => trend.Details.Peaks)
+                .Include(trend => trend.TimeContextInfo)
+                .Include(trend => trend.LevelContextInfo)
+                .Include(trend => trend.ThresholdContextInfo.Points)
+                .Include(trend => trend.FalseEchoContextInfo.Points);
+        }
+
+        private static T Shared<T>(Dictionary<long, T> contexts, T item, long id)
+            where T : class
+        {
+            if (item == null || id == 0)
+            {
+                return item;
+            }
+
+            T shared;
+            if (!contexts.TryGetValue(id, out shared))
+            {
+                contexts[id] = item;
+                shared = item;
+            }
+
+            return shared;
+        }
+
+        private void CheckOpen()
+        {
+            if (this.context == null)
+            {
+                throw new InvalidOperationException("No database is open: call Run first.");
+            }
+        }
+
+        /// <summary>
+        /// Reloads the trend lists and the log ranges. Call with <see cref="databaseLock"/> held.
+        /// </summary>
+        private void LoadTrendItems()
+        {
+            List<Trend> trends = this.context.Trends.OrderBy(trend => trend.McuTimestamp).ThenBy(trend => trend.RecordId).ToList();
+            var items = new List<List<Trend>>();
+            foreach (RecordType recordType in new[] { RecordType.Long, RecordType.Short, RecordType.Alert, RecordType.Live })
+            {
+                List<Trend> list = trends.FindAll(trend => trend.RecordType == recordType);
+                if (list.Count > 0)
+                {
+                    items.Add(list);
+                }
+            }
+
+            this.trendItems = items;
+            this.shortLogInfo = GetLogInfo(trends, RecordType.Short);
+            this.longLogInfo = GetLogInfo(trends, RecordType.Long);
+        }
+
+        private static LogHeaderInfo GetLogInfo(List<Trend> trends, RecordType recordType)
+        {
+            var info = new LogHeaderInfo();
+            List<Trend> log = trends.FindAll(trend => trend.RecordType == recordType);
+            if (log.Count > 0)
+            {
+                info.RecordCount = log.Count;
+                info.FirstRecordId = log.Min(trend => trend.RecordId);
+                info.LastRecordId = log.Max(trend => trend.RecordId);
+                info.FirstMcuTimestamp = log.Min(trend => trend.McuTimestamp);
+                info.LastMcuTimestamp = log.Max(trend => trend.McuTimestamp);
+            }
+
+            info.SynchronizationPercent = 100;
+            return info;
+        }
+
+        private void Close()
+        {
+            if (this.context != null)
+            {
+                this.context.Dispose();
+                this.context = null;
+            }
+
+            this.trendItems = new List<List<Trend>>();
+            this.shortLogInfo = new LogHeaderInfo();
+            this.longLogInfo = new LogHeaderInfo();
+            this.isInitialized = false;
+            this.state = DatabaseManagerState.Stop;
+        }
+
+        private void Raise(EventHandler handler)
+        {
+            if (handler != null)
+            {
+                handler(this, EventArgs.Empty);
+            }
+        }
     }
 }

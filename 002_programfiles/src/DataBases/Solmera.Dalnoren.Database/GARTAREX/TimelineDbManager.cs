@@ -145,7 +145,7 @@ namespace Solmera.Dalnoren.Database.GARTAREX.Converter
                 var cont = (List<LevelContext>)list.Deserialize(xml);
                 foreach (var c in cont)
                 {
-                    contextList[c.McuTimestamp] = c;
+                    contextList[(uint)c.McuTimestamp] = c;
                 }
             }
 

@@ -46,7 +46,7 @@ namespace Solmera.Dalnoren.Database.GARTAREX
             {
                 uint recordAddress = startAddress + (uint)(recordIndexDelta * AlertLogRecordLength * recordIndex);
                 uint recordId = startRecordId + (uint)(recordIndexDelta * recordIndex);
-                byte[] trendDataLog = uipTools.Device.ReadRawDeviceData(recordAddress, AlertLogRecordDataLength,
+                byte[] trendDataLog = ((ISolmeraFieldDevice)uipTools.Device).ReadRawDeviceData(recordAddress, AlertLogRecordDataLength,
                     RegisterType.Holding, QueuePriority.Low);
                 Trend parsedLog = ParseTrendData(trendDataLog, recordId);
 

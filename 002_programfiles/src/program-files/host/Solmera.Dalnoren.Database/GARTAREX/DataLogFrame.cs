@@ -59,7 +59,7 @@ namespace Solmera.Dalnoren.Database.GARTAREX
             {
                 uint recordAddress = startAddress + (uint)(recordIndexDelta * DataLogRecordLength * recordIndex);
                 uint recordId = startRecordId + (uint)(recordIndexDelta * recordIndex);
-                byte[] trendDataLog = uipTools.Device.ReadRawDeviceData(recordAddress, 70, RegisterType.Holding, QueuePriority.Low);
+                byte[] trendDataLog = ((ISolmeraFieldDevice)uipTools.Device).ReadRawDeviceData(recordAddress, 70, RegisterType.Holding, QueuePriority.Low);
                 Trend parsedLog = ParseTrendData(trendDataLog);
                 if (parsedLog != null && parsedLog.RecordId == recordId)
                 {

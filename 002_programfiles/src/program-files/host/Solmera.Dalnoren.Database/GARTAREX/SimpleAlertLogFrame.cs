@@ -70,15 +70,15 @@ namespace Solmera.Dalnoren.Database.GARTAREX
         {
             uint recordId = NextRecordId;
             uint delay = 0;
-            Solmera65kCommandResult response = uipTools.Device.Send65kCommand(1202, recordId, delay, QueuePriority.Low);
-            if (response.Status != Solmera65kCommandStatus.Sent)
+            Solmera65kCommandResult response = ((ISolmeraFieldDevice)uipTools.Device).Send65kCommand(1202, recordId, delay, QueuePriority.Low);
+            if (response.Status != Solmera65kCommandStatus.Success)
             {
                 Logger.Trace(TraceLevel.Error, "Failed to send 65k cmd 1202 to request alert log frame.");
                 data = null;
                 return false;
             }
 
-            data = uipTools.Device.ReadRawDeviceData(AlertLogFrameAddress, AlertLogRecordDataLength, RegisterType.Holding, QueuePriority.Low);
+            data = ((ISolmeraFieldDevice)uipTools.Device).ReadRawDeviceData(AlertLogFrameAddress, AlertLogRecordDataLength, RegisterType.Holding, QueuePriority.Low);
             return true;
         }
 
