@@ -56,7 +56,7 @@ namespace Solmera.Dalnoren.Tests
             registers.PutUInt32(0x11223344);
             registers.PutFloat(3.25f);
             registers.PutUInt16(0x1234);
-            registers.PutAscii("HELLO", 8);
+            registers.PutAscii("HELLO", 6);
             registers.PutReverseAscii("AB", 4);
             registers.PutPackedAscii("ABCD", 4);
             registers.PutPackedAscii("TANK0001", 8);
@@ -67,7 +67,7 @@ namespace Solmera.Dalnoren.Tests
             Assert.Equal(0x11223344u, read.GetUInt32(0));
             Assert.Equal(3.25f, read.GetFloat(1));
             Assert.Equal(0x1234, read.GetUInt16(2));
-            Assert.Equal("HELLO", read.GetAscii(3, 8));
+            Assert.Equal("HELLO", read.GetAscii(3, 6));
             Assert.Equal("AB", read.GetReverseAscii(5, 4));
             Assert.Equal("ABCD", read.GetPackedAscii(6, 4));
             Assert.Equal("TANK0001", read.GetPackedAscii(7, 8));

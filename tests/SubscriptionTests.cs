@@ -82,5 +82,15 @@ namespace Solmera.Dalnoren.Tests
                 Assert.Throws<ArgumentOutOfRangeException>(() => manager.CreateSubscription(null, -1, SubscriptionMode.Monitor, null));
             }
         }
+
+        [Fact]
+        public void SubscriptionCanFollowTheDeletedLastOne()
+        {
+            using (var manager = new SubscriptionManager(new IdleDevice()))
+            {
+                manager.DeleteSubscription(Monitor(manager, "A", null));
+                Assert.NotNull(Monitor(manager, "B", null));
+            }
+        }
     }
 }

@@ -242,7 +242,7 @@ namespace Solmera.Dalnoren.Framework
     public string GetAscii(int index, int length)
     {
       CheckIndex(index);
-      int registerLength = length / 4;
+      int registerLength = (length + 3) / 4;
       CheckIndex(index + registerLength - 1);
       byte[] fixedBytes = GetReversedBytesRegisters(index, registerLength);
       return ((string)new AsciiCodec(length).FromBytes(fixedBytes, 0)).Trim(charsToTrim);

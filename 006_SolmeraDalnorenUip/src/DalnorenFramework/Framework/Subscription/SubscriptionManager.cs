@@ -106,11 +106,6 @@ namespace Solmera.Dalnoren.Framework
                 {
                     this.subscriptions.Remove(id);
                 }
-
-                if (this.subscriptions.Count == 0)
-                {
-                    this.isActive = false;
-                }
             }
         }
 
