@@ -45,5 +45,24 @@ namespace Solmera.Dalnoren.Fieldbus
 		/// 送信データ本体を取得します。
 		/// </summary>
 		public FieldbusSendCommandData CommandData { get; }
+
+		/// <summary>
+		/// Gets the information attached to the request under <paramref name="key"/>.
+		/// </summary>
+		/// <typeparam name="T">The type of the information.</typeparam>
+		/// <param name="key">The key of the information.</param>
+		/// <param name="value">The information; default if there is none of type <typeparamref name="T"/>.</param>
+		/// <returns>true if the request holds information of type <typeparamref name="T"/> under the key.</returns>
+		public bool TryGetInfo<T>(string key, out T value)
+		{
+			if (Info != null && Info.TryGetValue(key, out object item) && item is T typed)
+			{
+				value = typed;
+				return true;
+			}
+
+			value = default(T);
+			return false;
+		}
 	}
 }

@@ -88,7 +88,9 @@ namespace Solmera.Dalnoren.Fieldbus
 		protected void LoadBlockParameters(XmlReader xml, IFieldDeviceLoad device)
 		{
 			FieldbusFieldDevice fieldDevice = device as FieldbusFieldDevice;
-			if (fieldDevice != null)
+			// A device whose data service reads its model (FieldbusDeviceDataService) finds the block parameters there.
+			FieldDeviceModel model = (device as FieldDeviceBase)?.Model ?? device as FieldDeviceModel;
+			if (fieldDevice != null || model != null)
 			{
 				List<BlockParameterInfo> infos = null;
 				XDocument rootDocument = XDocument.Load(xml);
@@ -97,7 +99,13 @@ namespace Solmera.Dalnoren.Fieldbus
 					infos = (from o in rootDocument.Descendants("Entry")
 							 select new BlockParameterInfo(o.Attribute("name").Value, uint.Parse(o.Attribute("index").Value), uint.Parse(o.Attribute("subIndex").Value))).ToList();
 				}
-				fieldDevice.BlockParametersInfo.AddRange(infos);
+				fieldDevice?.BlockParametersInfo.AddRange(infos);
+				if (model != null)
+				{
+					var fieldbusModel = model.ProtocolSpecificModel as FieldbusFieldDeviceModel ?? new FieldbusFieldDeviceModel();
+					fieldbusModel.BlockParametersInfo.AddRange(infos);
+					model.ProtocolSpecificModel = fieldbusModel;
+				}
 			}
 		}
 	}

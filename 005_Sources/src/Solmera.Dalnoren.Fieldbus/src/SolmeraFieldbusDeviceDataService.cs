@@ -178,7 +178,7 @@ namespace Solmera.Dalnoren.Fieldbus
 
             if (result.Status.Result == OperationResult.Success)
             {
-                var readResult = new FieldbusMessageDataParser(dataResponses[1].CommandData.Data);
+                var readResult = new FieldbusMessageDataParser(dataResponses[1].CommandData.Data, false);
                 if (!readResult.IsError)
                 {
                     var packagesOk = dataResponses.All(

@@ -301,7 +301,7 @@ namespace Solmera.Dalnoren.Fieldbus
             if (loader.LoadDeviceInfo(deviceInformation, this, deviceFilesAssembly))
             {
                 UpdateDeviceInformation(deviceInformation);
-                SetDeviceState(FieldDeviceState.Initialized);
+                SetDeviceState(FieldDeviceState.Loaded);
             }
         }
 

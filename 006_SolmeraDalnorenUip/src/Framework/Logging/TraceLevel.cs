@@ -19,6 +19,11 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>
         /// Data exchanged with the device (same as <see cref="Debug"/>).
         /// </summary>
-        Data = Debug
+        Data = Debug,
+
+        /// <summary>Details (same as <see cref="Debug"/>).</summary>
+        Detail = Debug,
+        /// <summary>Details (same as <see cref="Debug"/>).</summary>
+        Verbose = Debug
     }
 }

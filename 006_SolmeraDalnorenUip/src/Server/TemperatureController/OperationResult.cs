@@ -11,6 +11,11 @@ namespace Solmera.Dalnoren.Framework
         Ok = Completed,
         Aborted,
         TimeoutElapsed,
-        Error
+        Error,
+
+        /// <summary>Same as <see cref="Completed"/>.</summary>
+        Good = Completed,
+        /// <summary>Same as <see cref="Completed"/>.</summary>
+        Successful = Completed
     }
 }

@@ -29,6 +29,18 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>
         /// The device's answer could not be taken as the value (same as <see cref="Unknown"/>).
         /// </summary>
-        Error_DataAcquisition = Unknown
+        Error_DataAcquisition = Unknown,
+
+        // Names of the Fieldbus device and data service (005).
+        /// <summary>The read is not finished yet (same as <see cref="None"/>).</summary>
+        Uncompleted = None,
+        /// <summary>The read failed (same as <see cref="Unknown"/>).</summary>
+        Failure = Unknown,
+        /// <summary>The device has no such parameter: nothing was read (same as <see cref="NotSupported"/>).</summary>
+        NoOperation = NotSupported,
+        /// <summary>The device has no such parameter (same as <see cref="NotSupported"/>).</summary>
+        NoSuchParameter = NotSupported,
+        /// <summary>The value was read (same as <see cref="Completed"/>).</summary>
+        Good = Completed
     }
 }

@@ -24,6 +24,18 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>
         /// The write failed (same as <see cref="Unknown"/>).
         /// </summary>
-        Error = Unknown
+        Error = Unknown,
+
+        // Names of the Fieldbus device and data service (005).
+        /// <summary>The write is not finished yet (same as <see cref="None"/>).</summary>
+        Uncompleted = None,
+        /// <summary>The write failed (same as <see cref="Unknown"/>).</summary>
+        Failure = Unknown,
+        /// <summary>The device has no such parameter: nothing was written (same as <see cref="NotSupported"/>).</summary>
+        NoOperation = NotSupported,
+        /// <summary>The device has no such parameter (same as <see cref="NotSupported"/>).</summary>
+        NoSuchParameter = NotSupported,
+        /// <summary>The value was written (same as <see cref="Completed"/>).</summary>
+        Good = Completed
     }
 }

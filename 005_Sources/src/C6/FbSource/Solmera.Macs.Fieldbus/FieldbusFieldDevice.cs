@@ -33,7 +33,7 @@ namespace Solmera.Dalnoren.Fieldbus
 
             this.SetDeviceState(FieldDeviceState.Loading);
 
-            IDeviceInformationLoader deviceInformationLoader = new DeviceInformationLoader(new FieldbusDeviceXmlFileLoader());
+            DeviceInformationLoader deviceInformationLoader = new DeviceInformationLoader(new FieldbusDeviceXmlFileLoader());
 
             if (deviceInformationLoader.LoadDeviceInfo(deviceInformation, this, deviceFilesAssembly))
             {

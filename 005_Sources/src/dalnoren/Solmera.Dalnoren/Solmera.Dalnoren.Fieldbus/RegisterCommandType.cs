@@ -25,6 +25,26 @@ namespace Solmera.Dalnoren.Fieldbus
         /// <summary>
         /// Write Holding Registers: Write data to Holding Registers
         /// </summary>
-        WriteHoldingRegisters = 0x10
+        WriteHoldingRegisters = 0x10,
+
+        /// <summary>
+        /// Same as <see cref="Undefined"/>.
+        /// </summary>
+        NONE = Undefined,
+
+        /// <summary>
+        /// Same as <see cref="Reprogram"/>.
+        /// </summary>
+        Reprogramming = Reprogram,
+
+        /// <summary>
+        /// Write Multiple Registers (0x10): same as <see cref="WriteHoldingRegisters"/>.
+        /// </summary>
+        WriteMultipleRegisters = WriteHoldingRegisters,
+
+        /// <summary>
+        /// Same as <see cref="WriteHoldingRegisters"/>.
+        /// </summary>
+        WriteMultipleHoldingRegisters = WriteHoldingRegisters
     }
 }

@@ -59,6 +59,21 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>
         /// Same as <see cref="DeviceError"/>.
         /// </summary>
-        ErrorCommand = DeviceError
+        ErrorCommand = DeviceError,
+
+        /// <summary>
+        /// The device finished processing the command (same as <see cref="Success"/>).
+        /// </summary>
+        EndOfProcess = Success,
+
+        /// <summary>
+        /// The answer to the command or its status could not be read (same as <see cref="SendingError"/>).
+        /// </summary>
+        ReadError = SendingError,
+
+        /// <summary>
+        /// The device reported an error class for the written command (same as <see cref="HardwareFailure"/>).
+        /// </summary>
+        WriteError = HardwareFailure
     }
 }

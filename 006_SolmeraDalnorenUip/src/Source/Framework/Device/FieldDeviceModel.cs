@@ -56,6 +56,13 @@ namespace Solmera.Dalnoren.Framework
 
         public SortedDictionary<ushort, IParameter> HoldingRegisters { get; } = new SortedDictionary<ushort, IParameter>();
 
+        /// <summary>
+        /// Gets or sets what only the device's protocol knows of it, filled by the protocol's device file loader
+        /// (for Foundation Fieldbus a FieldbusFieldDeviceModel: the block index and subindex of each parameter);
+        /// null if the protocol needs nothing more. <see cref="Reset"/> clears it.
+        /// </summary>
+        public object ProtocolSpecificModel { get; set; }
+
         public Dictionary<string, IParameter> GetAllParameters()
         {
             return this.Parameters;
@@ -175,6 +182,7 @@ namespace Solmera.Dalnoren.Framework
             this.Solmera65kCommands.Clear();
             this.InputRegisters.Clear();
             this.HoldingRegisters.Clear();
+            this.ProtocolSpecificModel = null;
             this.DeviceState = FieldDeviceState.Initialized;
         }
 

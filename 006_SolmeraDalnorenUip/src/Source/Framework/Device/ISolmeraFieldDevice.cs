@@ -6,7 +6,7 @@ namespace Solmera.Dalnoren.Framework
     /// A Solmera field device: besides its parameters it carries out the Solmera 65k commands and reads raw
     /// register data.
     /// </summary>
-    public interface ISolmeraFieldDevice : IFieldDevice
+    public interface ISolmeraFieldDevice : IFieldDevice, ISolmeraDeviceAdditions
     {
         /// <summary>
         /// Gets the 65k commands the device file describes, by name.
@@ -21,7 +21,7 @@ namespace Solmera.Dalnoren.Framework
         /// <param name="param2">The second parameter of the command.</param>
         /// <param name="priority">The priority of the request.</param>
         /// <returns>The result of the command.</returns>
-        Solmera65kCommandResult Send65kCommand(uint cmdNumber, uint param1 = 0, uint param2 = 0, QueuePriority priority = QueuePriority.Normal);
+        new Solmera65kCommandResult Send65kCommand(uint cmdNumber, uint param1 = 0, uint param2 = 0, QueuePriority priority = QueuePriority.Normal);
 
         /// <summary>
         /// Sends a 65k command and waits for the device to carry it out.
@@ -35,7 +35,7 @@ namespace Solmera.Dalnoren.Framework
         /// <param name="attempts">How often the command status is read; 0 takes the answer to the sending as the result.</param>
         /// <param name="attemptsTimeout">The time in milliseconds between the reads of the command status.</param>
         /// <returns>The result of the command.</returns>
-        Solmera65kCommandResult Send65kCommand(uint cmdNumber, uint param1, uint param2, QueuePriority priority, int sendTimeout, int verifyTimeout, int attempts, int attemptsTimeout);
+        new Solmera65kCommandResult Send65kCommand(uint cmdNumber, uint param1, uint param2, QueuePriority priority, int sendTimeout, int verifyTimeout, int attempts, int attemptsTimeout);
 
         /// <summary>
         /// Reads bytes of the device's registers.

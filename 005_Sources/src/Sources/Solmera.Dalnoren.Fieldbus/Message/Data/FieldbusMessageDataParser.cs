@@ -75,7 +75,7 @@ namespace Solmera.Dalnoren.Fieldbus
         /// Table 13. Message Data for Reading or Writing Holding/Input Registers).
         /// </param>
         /// <param name="storage">Registers storage to get <see cref="IRegister"/> descriptions from.</param>
-        public FieldbusMessageDataParser(byte[] request, byte[] response, IEnumerable<IRegister> storage)
+        public FieldbusMessageDataParser(byte[] request, byte[] response, IEnumerable<IRegister> storage = null)
         {
             this.request = request;
             this.response = response;

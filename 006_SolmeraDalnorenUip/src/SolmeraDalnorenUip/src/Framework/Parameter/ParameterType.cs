@@ -28,6 +28,26 @@ namespace Solmera.Dalnoren.Framework
         /// </summary>
         Byte = Bitfield,
 
-        BitEnumerated = Bitfield
+        BitEnumerated = Bitfield,
+
+        // Names of the Fieldbus device, data service and register messages (005).
+        /// <summary>Same as <see cref="UnsignedInteger"/> (device file type "Uint").</summary>
+        Uint = UnsignedInteger,
+        /// <summary>Same as <see cref="Enumerated"/> (device file type "Enum").</summary>
+        Enum = Enumerated,
+        /// <summary>Same as <see cref="Enumerated"/>: a Fieldbus block parameter holding an enumeration.</summary>
+        Integer8 = Enumerated,
+        /// <summary>Same as <see cref="UnsignedInteger"/>.</summary>
+        Unsigned = UnsignedInteger,
+        /// <summary>A register holding an enumeration (same as <see cref="Enumerated"/>, like <see cref="SByte"/>).</summary>
+        Int32 = Enumerated,
+        /// <summary>Same as <see cref="UnsignedInteger"/>.</summary>
+        uint32 = UnsignedInteger,
+        /// <summary>A register holding bits (same as <see cref="Bitfield"/>, like <see cref="Byte"/>).</summary>
+        BitField16 = Bitfield,
+        /// <summary>Same as <see cref="PackedAscii"/>.</summary>
+        PackedAsciiString = PackedAscii,
+        /// <summary>Same as <see cref="Ascii"/>.</summary>
+        AsciiString = Ascii
     }
 }

@@ -103,6 +103,30 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>
         /// Inch of water (a pressure).
         /// </summary>
-        IN_H2O = 1030
+        IN_H2O = 1030,
+
+        // Names of the Fieldbus unit converter (FieldbusUnitConverter, 005); aliases where the unit is one of the
+        // above, else numbers from 1000 on like the HART-only units.
+        Feet = Foot,
+        Meters = Meter,
+        Inches = Inch,
+        Millimeters = Millimeter,
+        Centimeters = Centimeter,
+        Liters = Liter,
+        Feet3 = CubicFoot,
+        Feet3_2 = CubicFoot,
+        Meter3 = CubicMeter,
+        Bbl = Barrel,
+        IMG = ImpGallon,
+        USG = UsGallon,
+        FeetPerSecond = FootPerSecond,
+        DegreeCelsius = Celsius,
+        DegreeFahrenheit = Fahrenheit,
+        /// <summary>Liquid barrel (31.5 US gallons); no UIP unit of its own.</summary>
+        Bbl_liq = 1025,
+        /// <summary>Millimeter per second; no UIP unit of its own.</summary>
+        MillimeterPerSecond = 1002,
+        /// <summary>Centimeter per second; no UIP unit of its own.</summary>
+        CentimeterPerSecond = 1003
     }
 }
