@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using Fdi.Host;
 using Solmera.Dalnoren.Fdi;
 using Solmera.Dalnoren.Framework;
@@ -32,24 +31,13 @@ namespace Solmera.Dalnoren.Tests
             var info = new SolmeraFieldDeviceInfo(ProtocolType.Hart, 0x26, 0x7A, 1, "1D0", "1.0");
             var unitConverter = new HartUnitConverter(new CommonTemperatureConverter());
             this.device = new SolmeraHartFieldDevice(info, this.connection, unitConverter, new HartUnitConverter(new RangeTemperatureConverter()), new Options());
-            this.device.ExternalDeviceLocation = FindDeviceFiles();
+            this.device.ExternalDeviceLocation = TestDeviceFiles.Folder("013_Devices");
             this.device.LoadDeviceInfo(info, typeof(HartDeviceChainTests).Assembly);
         }
 
         public void Dispose()
         {
             this.connection.Disconnect();
-        }
-
-        private static string FindDeviceFiles()
-        {
-            var folder = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(folder.FullName, "013_Devices")))
-            {
-                folder = folder.Parent;
-            }
-
-            return Path.Combine(folder.FullName, "013_Devices", "DeviceFiles") + Path.DirectorySeparatorChar;
         }
 
         [Fact]

@@ -62,7 +62,12 @@ namespace Fdi.Host
             return text.ToString();
         }
 
-        private static byte[] FromHex(string hex)
+        /// <summary>
+        /// Reads a hexBinary attribute value.
+        /// </summary>
+        /// <param name="hex">The hex digits (null or empty: no bytes).</param>
+        /// <returns>The bytes.</returns>
+        internal static byte[] FromHex(string hex)
         {
             hex = (hex ?? string.Empty).Trim();
             if (hex.Length % 2 != 0)
@@ -79,7 +84,12 @@ namespace Fdi.Host
             return bytes;
         }
 
-        private static string ToHex(byte[] bytes)
+        /// <summary>
+        /// Writes bytes as a hexBinary attribute value.
+        /// </summary>
+        /// <param name="bytes">The bytes.</param>
+        /// <returns>The hex digits.</returns>
+        internal static string ToHex(byte[] bytes)
         {
             var hex = new StringBuilder(bytes.Length * 2);
             foreach (byte b in bytes)

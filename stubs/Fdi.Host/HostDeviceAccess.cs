@@ -1,7 +1,7 @@
 // Stand-in FDI host for tests and the example host (not the vendor's code).
 // Implements the FDI device access the UIPs use (003_Fdi .../Source/Fdi/FdiConnectionBase.cs): lock, direct access,
-// transfer. HART transfers are answered by a SimulatedHartDevice. Fieldbus transfers (FdiFieldbusConnection,
-// FieldbusDataXml.cs) are not simulated yet: see TransferFieldbus.
+// transfer. HART transfers are answered by a SimulatedHartDevice, Foundation Fieldbus transfers (FdiFieldbusConnection,
+// FieldbusDataXml.cs) by a SimulatedFieldbusDevice.
 
 using System;
 using System.Xml;
@@ -15,8 +15,6 @@ namespace Fdi.Host
     /// </summary>
     public class HostDeviceAccess : IDeviceAccess, IAccessControl, IDirectAccess
     {
-        private const string FieldbusNamespace = "http://fieldbus.org/2012/fdi/profile/foundation";
-
         private readonly object syncRoot = new object();
         private bool isLocked;
         private bool isDirectAccessOpen;
@@ -42,9 +40,25 @@ namespace Fdi.Host
         }
 
         /// <summary>
+        /// Initializes a new instance of the <see cref="HostDeviceAccess"/> class with a Foundation Fieldbus device.
+        /// </summary>
+        /// <param name="fieldbusDevice">The device that answers Fieldbus transfers.</param>
+        /// <param name="online">False makes the device unreachable: direct access and transfers fail, so a connect fails.</param>
+        public HostDeviceAccess(SimulatedFieldbusDevice fieldbusDevice, bool online = true)
+        {
+            this.FieldbusDevice = fieldbusDevice;
+            this.OnlineAccessAvailable = online;
+        }
+
+        /// <summary>
         /// Gets the device that answers HART transfers.
         /// </summary>
         public SimulatedHartDevice HartDevice { get; }
+
+        /// <summary>
+        /// Gets the device that answers Foundation Fieldbus transfers.
+        /// </summary>
+        public SimulatedFieldbusDevice FieldbusDevice { get; }
 
         /// <summary>
         /// Gets or sets a value indicating whether the device is online. While false, direct access cannot be opened
@@ -303,9 +317,9 @@ namespace Fdi.Host
                 return this.TransferHart(document.DocumentElement);
             }
 
-            if (profile == FieldbusNamespace)
+            if (profile == FieldbusTransferXml.Namespace)
             {
-                return this.TransferFieldbus(sendData);
+                return this.TransferFieldbus(document.DocumentElement);
             }
 
             throw new NotSupportedException("Unknown transfer profile '" + profile + "'.");
@@ -334,15 +348,39 @@ namespace Fdi.Host
         }
 
         /// <summary>
-        /// Answers a Foundation Fieldbus request. Not simulated yet: a Fieldbus device and the FieldbusTransferSendData /
-        /// FieldbusReceiveData XML of FieldbusDataXml.cs (namespace http://fieldbus.org/2012/fdi/profile/foundation)
-        /// are to be added here.
+        /// Answers a Foundation Fieldbus request (sendData) from <see cref="FieldbusDevice"/> with a receiveData reply.
         /// </summary>
-        /// <param name="sendData">The request XML.</param>
+        /// <param name="sendData">The root element of the request.</param>
         /// <returns>The reply XML.</returns>
-        protected virtual string TransferFieldbus(string sendData)
+        protected virtual string TransferFieldbus(XmlElement sendData)
         {
-            throw new NotSupportedException("Fieldbus transfers are not simulated by the stand-in host yet.");
+            if (this.FieldbusDevice == null)
+            {
+                throw new InvalidOperationException("No Fieldbus device is attached to the host.");
+            }
+
+            string operation;
+            uint index;
+            uint subIndex;
+            byte[] data = FieldbusTransferXml.ReadSendData(sendData, out operation, out index, out subIndex);
+
+            ushort errorClass;
+            short additionalCode;
+            byte[] reply = new byte[0];
+            if (operation == "WRITE")
+            {
+                this.FieldbusDevice.Write(index, subIndex, data, out errorClass, out additionalCode);
+            }
+            else if (operation == "READ")
+            {
+                reply = this.FieldbusDevice.Read(index, subIndex, out errorClass, out additionalCode);
+            }
+            else
+            {
+                throw new NotSupportedException("The Fieldbus operation " + operation + " is not simulated.");
+            }
+
+            return FieldbusTransferXml.WriteReceiveData(reply, errorClass, additionalCode);
         }
     }
 }

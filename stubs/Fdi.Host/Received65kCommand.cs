@@ -1,4 +1,4 @@
-// Simulated HART device of the stand-in FDI host, for tests and the example host (not the vendor's code).
+// A 65k command received by a simulated device of the stand-in FDI host, for tests and the example host (not the vendor's code).
 
 namespace Fdi.Host
 {

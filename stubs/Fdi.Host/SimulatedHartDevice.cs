@@ -37,7 +37,7 @@ namespace Fdi.Host
     /// Registers that were never set read 0. The paid software options read 0 until <see cref="SetPurchasedOptions"/>
     /// is called.
     /// </summary>
-    public class SimulatedHartDevice
+    public class SimulatedHartDevice : SimulatedSolmeraDevice
     {
         /// <summary>
         /// HART command 0: read unique identifier.
@@ -89,15 +89,8 @@ namespace Fdi.Host
         /// </summary>
         public const byte ResponseCodeCommandNotImplemented = 64;
 
-        private readonly object syncRoot = new object();
         private readonly Dictionary<ushort, uint> inputRegisters = new Dictionary<ushort, uint>();
         private readonly Dictionary<ushort, uint> holdingRegisters = new Dictionary<ushort, uint>();
-        private readonly HashSet<ushort> readOnlyRegisters = new HashSet<ushort>();
-        private readonly List<Received65kCommand> received65kCommands = new List<Received65kCommand>();
-        private readonly bool hasOptionsRegister;
-        private readonly SimulatedRegisterType optionsRegisterType;
-        private readonly ushort optionsRegisterAddress;
-        private uint purchasedOptions;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="SimulatedHartDevice"/> class without a software options register.
@@ -117,11 +110,11 @@ namespace Fdi.Host
         /// options (0 until <see cref="SetPurchasedOptions"/>), cannot be written over HART and cannot be set with
         /// <see cref="SetRegister(SimulatedRegisterType, ushort, uint)"/>.</param>
         public SimulatedHartDevice(SimulatedRegisterType optionsRegisterType, ushort optionsRegisterAddress)
-            : this()
+            : base(optionsRegisterType, optionsRegisterAddress)
         {
-            this.hasOptionsRegister = true;
-            this.optionsRegisterType = optionsRegisterType;
-            this.optionsRegisterAddress = optionsRegisterAddress;
+            this.Identity = new HartIdentity();
+            this.InputRegisterLimit = 0x10000;
+            this.HoldingRegisterLimit = 0x10000;
         }
 
         /// <summary>
@@ -146,20 +139,6 @@ namespace Fdi.Host
         public int HoldingRegisterLimit { get; set; }
 
         /// <summary>
-        /// Gets a copy of the 65k commands received so far, oldest first.
-        /// </summary>
-        public IList<Received65kCommand> Received65kCommands
-        {
-            get
-            {
-                lock (this.syncRoot)
-                {
-                    return this.received65kCommands.ToArray();
-                }
-            }
-        }
-
-        /// <summary>
         /// Sets a 32-bit register (unsigned integer, enumeration, bit set).
         /// </summary>
         /// <param name="type">Register space.</param>
@@ -167,7 +146,7 @@ namespace Fdi.Host
         /// <param name="value">The value.</param>
         public void SetRegister(SimulatedRegisterType type, ushort address, uint value)
         {
-            lock (this.syncRoot)
+            lock (this.SyncRoot)
             {
                 this.CheckNotOptionsRegister(type, address);
                 this.Registers(type)[address] = value;
@@ -206,7 +185,7 @@ namespace Fdi.Host
                 throw new ArgumentException("The block must hold 4 + 4 x count bytes.", nameof(registersData));
             }
 
-            lock (this.syncRoot)
+            lock (this.SyncRoot)
             {
                 for (int i = 0; i < count; i++)
                 {
@@ -228,39 +207,9 @@ namespace Fdi.Host
         /// <returns>The value (0 if never set).</returns>
         public uint GetRegister(SimulatedRegisterType type, ushort address)
         {
-            lock (this.syncRoot)
+            lock (this.SyncRoot)
             {
                 return this.ReadValue(type, address);
-            }
-        }
-
-        /// <summary>
-        /// Makes a holding register read-only: HART writes to it are refused with <see cref="ResponseCodeWriteProtected"/>.
-        /// </summary>
-        /// <param name="address">Holding register address.</param>
-        public void SetReadOnly(ushort address)
-        {
-            lock (this.syncRoot)
-            {
-                this.readOnlyRegisters.Add(address);
-            }
-        }
-
-        /// <summary>
-        /// Sets the purchased software options (bits of the software options register). Only a test calls this;
-        /// until then the options read as not purchased (0).
-        /// </summary>
-        /// <param name="options">The option bits.</param>
-        public void SetPurchasedOptions(uint options)
-        {
-            lock (this.syncRoot)
-            {
-                if (!this.hasOptionsRegister)
-                {
-                    throw new InvalidOperationException("The device was created without a software options register.");
-                }
-
-                this.purchasedOptions = options;
             }
         }
 
@@ -274,7 +223,7 @@ namespace Fdi.Host
         {
             request = request ?? new byte[0];
 
-            lock (this.syncRoot)
+            lock (this.SyncRoot)
             {
                 switch (command)
                 {
@@ -428,7 +377,7 @@ namespace Fdi.Host
                     return this.ErrorReply(ResponseCodeInvalidSelection);
                 }
 
-                if (this.readOnlyRegisters.Contains((ushort)address) || this.IsOptionsRegister(SimulatedRegisterType.Holding, (ushort)address))
+                if (this.IsReadOnly(address) || this.IsOptionsRegister(SimulatedRegisterType.Holding, (ushort)address))
                 {
                     return this.ErrorReply(ResponseCodeWriteProtected);
                 }
@@ -445,7 +394,7 @@ namespace Fdi.Host
                     ReadUInt32(request, 4),
                     count > 1 ? ReadUInt32(request, 8) : 0,
                     count > 2 ? ReadUInt32(request, 12) : 0);
-                this.received65kCommands.Add(command);
+                this.Add65kCommand(command);
 
                 byte responseCode = this.On65kCommand(command);
                 if (responseCode != ResponseCodeSuccess)
@@ -477,7 +426,7 @@ namespace Fdi.Host
         {
             if (this.IsOptionsRegister(type, address))
             {
-                return this.purchasedOptions;
+                return this.PurchasedOptions;
             }
 
             uint value;
@@ -487,7 +436,7 @@ namespace Fdi.Host
 
         private bool IsOptionsRegister(SimulatedRegisterType type, ushort address)
         {
-            return this.hasOptionsRegister && this.optionsRegisterType == type && this.optionsRegisterAddress == address;
+            return this.HasOptionsRegister && this.OptionsRegisterType == type && this.OptionsRegisterAddress == address;
         }
 
         private void CheckNotOptionsRegister(SimulatedRegisterType type, ushort address)
