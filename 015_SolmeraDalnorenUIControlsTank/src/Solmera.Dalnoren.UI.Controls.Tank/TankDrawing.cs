@@ -481,7 +481,7 @@ namespace Solmera.Dalnoren.UI.Controls.Tank
                     stream.BeginFigure(this.TankMiddleRect.TopLeft, true, true);
                     stream.LineTo(this.TankMiddleRect.TopRight, true, true);
 
-                    if (data.TankEndShape == TankEndShapeType.SphericalBottom)
+                    if (data.TankEndShape == TankEndShapeType.Dome)
                     {
                         this.DrawDomeToContext(stream, this.RightShapeRect, true, true);
                         stream.LineTo(this.TankMiddleRect.BottomLeft, true, true);
@@ -502,7 +502,7 @@ namespace Solmera.Dalnoren.UI.Controls.Tank
                     // Check top shape.
                     if ((data.TankShape == TankShapeType.VerticalCylinder) && (data.TankTopShape != TankTopShapeType.Flat))
                     {
-                        if (data.TankTopShape == TankTopShapeType.SphericalTop)
+                        if (data.TankTopShape == TankTopShapeType.Dome)
                         {
                             this.DrawDomeToContext(stream, this.TopShapeRect, true, false);
                         }
@@ -527,7 +527,7 @@ namespace Solmera.Dalnoren.UI.Controls.Tank
                     {
                         this.DrawConeToContext(stream, this.BottomShapeRect, false);
                     }
-                    else if ((data.TankBottomShape == TankBottomShapeType.SphericalBottom) && (data.TankShape == TankShapeType.VerticalCylinder))
+                    else if ((data.TankBottomShape == TankBottomShapeType.Dome) && (data.TankShape == TankShapeType.VerticalCylinder))
                     {
                         this.DrawDomeToContext(stream, this.BottomShapeRect, false, false);
                     }
@@ -832,7 +832,7 @@ namespace Solmera.Dalnoren.UI.Controls.Tank
             TankMountingTypeType type = data.TankMountingType;
             TankMountingGeometries.Clear();
 
-            if (type == TankMountingTypeType.OffTank)
+            if (type == TankMountingTypeType.Nozzle)
             {
                 Geometry geometry = null;
                 if (TransmitterRect.Bottom <= TankMiddleRect.Top)

@@ -170,7 +170,7 @@ namespace Solmera.Dalnoren.UI.Controls.Tank
 
         public void Update(DateTime timestamp)
         {
-            var time = DateTime.Now;
+            var time = timestamp;
             foreach (var animatedParameter in this.animatedParameters.Values)
                 if (!animatedParameter.IsFinished)
                     animatedParameter.Update(time);
