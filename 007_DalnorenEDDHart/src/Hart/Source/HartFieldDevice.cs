@@ -188,11 +188,6 @@ namespace Solmera.Dalnoren.Hart
             base.Dispose(disposing);
         }
 
-        private void OnDataChanged(object sender, DataChangedEventArgs e)
-        {
-            this.ProcessSubscriptionDataChanges(e.Notifications);
-        }
-
         #endregion
 
         #region Nested types

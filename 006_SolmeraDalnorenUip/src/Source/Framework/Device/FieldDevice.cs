@@ -159,11 +159,6 @@ namespace Solmera.Dalnoren.Framework
             base.Dispose(disposing);
         }
 
-        private void OnDataChanged(object sender, DataChangedEventArgs e)
-        {
-            this.ProcessSubscriptionDataChanges(e.Notifications);
-        }
-
         #endregion
     }
 }

@@ -375,6 +375,16 @@ namespace Solmera.Dalnoren.Framework
         #region Non-public methods
 
         /// <summary>
+        /// Passes the changes a data service reports (its DataChanged event) on to the subscriptions.
+        /// </summary>
+        /// <param name="sender">The data service.</param>
+        /// <param name="e">The changed values.</param>
+        protected void OnDataChanged(object sender, DataChangedEventArgs e)
+        {
+            this.ProcessSubscriptionDataChanges(e.Notifications);
+        }
+
+        /// <summary>
         /// Sets the load state of the device.
         /// </summary>
         /// <param name="state">The state.</param>
