@@ -7,6 +7,16 @@ namespace Solmera.Dalnoren.Framework
     {
         UnSpecified,
         Hart,
-        Fieldbus
+        Fieldbus,
+
+        /// <summary>
+        /// No device connected (the status bar before a device is): same as <see cref="UnSpecified"/>.
+        /// </summary>
+        NotConnected = UnSpecified,
+
+        /// <summary>
+        /// Foundation Fieldbus: same as <see cref="Fieldbus"/>.
+        /// </summary>
+        FF = Fieldbus
     }
 }
