@@ -78,6 +78,24 @@ namespace Solmera.Dalnoren.Fdi.UI
                          Context context,
                          RegionInfo currentCountry,
                          CultureInfo currentCulture,
+                         string fileName)
+        {
+            this.Init(deviceAccess,
+                      frame,
+                      closeMeRequestCallback,
+                      context,
+                      currentCountry,
+                      currentCulture,
+                      fileName,
+                      null);
+        }
+
+        public void Init(IDeviceAccess deviceAccess,
+                         IFrame frame,
+                         CloseMeRequestHandler closeMeRequestCallback,
+                         Context context,
+                         RegionInfo currentCountry,
+                         CultureInfo currentCulture,
                          string fileName,
                          TranslateUipEventHandler translateCallback)
         {

@@ -24,6 +24,12 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>Details (same as <see cref="Debug"/>).</summary>
         Detail = Debug,
         /// <summary>Details (same as <see cref="Debug"/>).</summary>
-        Verbose = Debug
+        Verbose = Debug,
+
+        /// <summary>Debug messages of the user interface (same as <see cref="Debug"/>).</summary>
+        UiDebug = Debug,
+
+        /// <summary>Notable events (same as <see cref="Info"/>).</summary>
+        Notification = Info
     }
 }

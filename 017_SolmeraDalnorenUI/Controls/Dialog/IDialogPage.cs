@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+
+namespace Solmera.Dalnoren.UI.Controls.Dialog
+{
+    /// <summary>
+    /// A page shown in a modal dialog by <see cref="IUiDialogService.ShowModal" />.
+    /// </summary>
+    /// <remarks>
+    /// The dialog shows the page's view (the type named like the page with "View" for "ViewModel", in the page's assembly)
+    /// with the page as its data context, and a row of the page's buttons below it.
+    /// </remarks>
+    public interface IDialogPage
+    {
+        /// <summary>
+        /// Gets the buttons of the dialog; each closes the dialog with the <see cref="DialogResult" /> its tag names.
+        /// </summary>
+        IList<DialogButton> Buttons { get; }
+    }
+}
