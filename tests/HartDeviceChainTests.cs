@@ -4,6 +4,7 @@ using Fdi.Host;
 using Solmera.Dalnoren.Fdi;
 using Solmera.Dalnoren.Framework;
 using Solmera.Dalnoren.Hart;
+using Solmera.Dalnoren.UI;
 using Xunit;
 
 namespace Solmera.Dalnoren.Tests
@@ -115,6 +116,26 @@ namespace Solmera.Dalnoren.Tests
             Received65kCommand sent = this.simulated.Received65kCommands[0];
             Assert.Equal(11u, sent.Command);
             Assert.Equal(2u, sent.Parameter2);
+        }
+
+        [Fact]
+        public void ParameterCacheShowsTheDeviceValueAndWritesBackOnlyValidInput()
+        {
+            this.simulated.SetRegister(SimulatedRegisterType.Holding, 1302, 21.5f);
+            var cache = new ParameterCache(this.device);
+            IParameterViewModel highAlarm = cache.AddParameter("AoutCtrl-HighAlarmCurrent");
+
+            cache.Refresh();
+            Assert.Equal(21.5f, System.Convert.ToSingle(highAlarm.ValidatedDisplayValueConverted));
+
+            highAlarm.DisplayValue = "30";
+            Assert.True(cache.HasValidationError);
+            Assert.True(cache.ApplyChanges(false));
+            Assert.Equal(BitConverter.ToUInt32(BitConverter.GetBytes(21.5f), 0), this.simulated.GetRegister(SimulatedRegisterType.Holding, 1302));
+
+            highAlarm.DisplayValue = "22";
+            Assert.True(cache.ApplyChanges(false));
+            Assert.Equal(BitConverter.ToUInt32(BitConverter.GetBytes(22.0f), 0), this.simulated.GetRegister(SimulatedRegisterType.Holding, 1302));
         }
     }
 }
