@@ -4,7 +4,7 @@ using System.Linq;
 using Solmera.Dalnoren.Framework;
 using Solmera.Dalnoren.UI.Controls.Dialog;
 using Solmera.Dalnoren.UI.Pages;
-using FileAccess = Solmera.Dalnoren.Framework.FileAccess;
+using FileAccess = Solmera.Dalnoren.Framework;
 
 namespace Solmera.Dalnoren.UI.Pages
 {

@@ -1,4 +1,4 @@
-using Solmera.Dalnoren.Database.Model;
+using Solmera.Dalnoren.Database;
 
 namespace Solmera.Dalnoren.UI.Pages
 {

@@ -8,7 +8,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
-using Solmera.Dalnoren.Framework.Resources;
+using Solmera.Dalnoren.UI;
 
 namespace Solmera.Dalnoren.UI.Pages
 {

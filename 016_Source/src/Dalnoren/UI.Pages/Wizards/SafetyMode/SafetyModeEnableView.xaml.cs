@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using Solmera.Dalnoren.Framework;
-using Solmera.Dalnoren.Framework.Resources;
+using Solmera.Dalnoren.UI;
 using Solmera.Dalnoren.UI.Controls;
 
 namespace Solmera.Dalnoren.UI.Pages

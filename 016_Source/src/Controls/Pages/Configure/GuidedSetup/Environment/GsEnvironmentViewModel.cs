@@ -5,7 +5,7 @@ namespace Solmera.Dalnoren.UI.Pages {
     using System.Windows.Input;
     using System.Threading;
     using System.ComponentModel;
-    using Solmera.Dalnoren.Database.DataObjects;
+    using Solmera.Dalnoren.Database.GARTAREX;
     using Solmera.Dalnoren.Database;
     using Solmera.Dalnoren.Framework;
     using Solmera.Dalnoren.Hart;

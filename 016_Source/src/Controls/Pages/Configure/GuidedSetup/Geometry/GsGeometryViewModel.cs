@@ -4,9 +4,9 @@ namespace Solmera.Dalnoren.UI.Pages {
     using System.ComponentModel;
     using Solmera.Dalnoren.Database;
     using Solmera.Dalnoren.Framework;
-    using Solmera.Dalnoren.Database.DataObjects.Conversion;
+    using Solmera.Dalnoren.Database.GARTAREX.Converter;
     using Solmera.Dalnoren.Hart;
-    using Solmera.Dalnoren.Hart.Events;
+    using Solmera.Dalnoren.Communication.Hart;
     using Solmera.Dalnoren.UI;
     using Solmera.Dalnoren.UI.Controls;
     using Solmera.Dalnoren.UI.Controls.Tank;

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using Solmera.Dalnoren.Framework;
 
 namespace Solmera.Dalnoren.UI.Pages
 {
