@@ -284,7 +284,7 @@ public class SmartMeterVerificationChangesViewModel : PageBase
                 floatParam.Unit.DeviceUnit = register.Unit.DeviceUnit;
                 floatParam.Unit.ConstantUnit = register.Unit.ConstantUnit;
 
-                IUnit presentationUnit = this.UipTools.Device.GetPresentationUnit(register.Unit.DeviceUnit);
+                IParameter presentationUnit = this.UipTools.Device.GetPresentationUnit(register.Unit.DeviceUnit);
                 IUnitConverter converter =
                     this.UipTools.Device.Model.RangeUnitParameters.Contains(register.Info.Name)
                         ? this.UipTools.Device.Model.RangeUnitConverter

@@ -12,6 +12,7 @@ namespace Solmera.Dalnoren.UI.Controls
         private readonly string labelReference;
         private string label;
         private bool isSelected;
+        private System.Windows.Size size = new System.Windows.Size(double.NaN, double.NaN);
 
         /// <summary>
         /// Initializes a new instance of the <see cref="SelectableButtonEntry" /> class.
@@ -69,6 +70,16 @@ namespace Solmera.Dalnoren.UI.Controls
         /// Gets the icon (image source string), or null.
         /// </summary>
         public string Icon { get; }
+
+        /// <summary>
+        /// Gets or sets the size the view gives the icon of the button; width and height are NaN (the icon's
+        /// own size) until a page sets them.
+        /// </summary>
+        public System.Windows.Size Size
+        {
+            get { return this.size; }
+            set { this.Set(nameof(this.Size), ref this.size, value); }
+        }
 
         /// <summary>
         /// Gets the parameters the page shows only when this button is selected.

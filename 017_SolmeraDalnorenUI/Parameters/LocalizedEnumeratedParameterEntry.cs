@@ -19,6 +19,19 @@ namespace Solmera.Dalnoren.UI
         }
 
         /// <summary>
+        /// Initializes a new instance of the <see cref="LocalizedEnumeratedParameterEntry"/> class whose text
+        /// is given apart from its name.
+        /// </summary>
+        /// <param name="value">The value of the entry.</param>
+        /// <param name="name">The name of the entry.</param>
+        /// <param name="label">The text of the entry.</param>
+        public LocalizedEnumeratedParameterEntry(uint value, string name, LocalizedString label)
+            : base(value, name)
+        {
+            this.Label = label ?? new LocalizedString(name);
+        }
+
+        /// <summary>
         /// Gets the text of the entry.
         /// </summary>
         public LocalizedString Label { get; }

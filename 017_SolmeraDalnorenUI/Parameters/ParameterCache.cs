@@ -77,16 +77,16 @@ namespace Solmera.Dalnoren.UI
         /// <summary>
         /// Gets the view model of a parameter, or null if the cache does not hold it.
         /// </summary>
-        /// <param name="name">The name of the parameter.</param>
+        /// <param name="paramName">The name of the parameter.</param>
         /// <returns>The view model.</returns>
-        public IParameterViewModel this[string name]
+        public IParameterViewModel this[string paramName]
         {
             get
             {
                 IParameterViewModel parameter = null;
-                if (name != null)
+                if (paramName != null)
                 {
-                    this.Parameters.TryGetValue(name, out parameter);
+                    this.Parameters.TryGetValue(paramName, out parameter);
                 }
 
                 return parameter;

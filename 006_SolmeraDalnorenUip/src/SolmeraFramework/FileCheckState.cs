@@ -10,6 +10,61 @@ namespace Solmera.Dalnoren.Framework
         PathTooLong,
         InvalidPath,
         FolderNotFound,
-        FileNotFound
+        FileNotFound,
+
+        /// <summary>
+        /// The file exists but may not be written (it is read-only, or the user lacks the rights).
+        /// </summary>
+        FileNoAccess = 6,
+
+        /// <summary>
+        /// The file is in use by another program and may not be written now.
+        /// </summary>
+        Locked = 7,
+
+        /// <summary>
+        /// The path exists and may be written (same as <see cref="Ok"/>).
+        /// </summary>
+        OK = Ok,
+
+        /// <summary>
+        /// The path exists and may be written (same as <see cref="Ok"/>).
+        /// </summary>
+        Accessible = Ok,
+
+        /// <summary>
+        /// The path exists and may be written (same as <see cref="Ok"/>).
+        /// </summary>
+        Exists = Ok,
+
+        /// <summary>
+        /// The folder may not be written (same as <see cref="NoAccess"/>).
+        /// </summary>
+        PathNoAccess = NoAccess,
+
+        /// <summary>
+        /// The folder may not be written (same as <see cref="NoAccess"/>).
+        /// </summary>
+        AccessViolation = NoAccess,
+
+        /// <summary>
+        /// The folder may not be written (same as <see cref="NoAccess"/>).
+        /// </summary>
+        NoAccessRights = NoAccess,
+
+        /// <summary>
+        /// The file is read-only (same as <see cref="FileNoAccess"/>).
+        /// </summary>
+        Readonly = FileNoAccess,
+
+        /// <summary>
+        /// Same as <see cref="FolderNotFound"/>.
+        /// </summary>
+        PathNotFound = FolderNotFound,
+
+        /// <summary>
+        /// Same as <see cref="PathTooLong"/>.
+        /// </summary>
+        TooLongPath = PathTooLong
     }
 }

@@ -30,8 +30,8 @@ namespace Solmera.Dalnoren.UI.Pages
 
 			var entries = new List<SelectableButtonEntry>
 			{
-				new SelectableButtonEntry("STR_ControlMonitoring", ModeControlMonitoring, iconBlankImg),
-				new SelectableButtonEntry("STR_SafetySIS", ModeSisDisabled, sisShieldImg)
+				new SelectableButtonEntry("STR_ControlMonitoring", (int)ModeControlMonitoring, iconBlankImg),
+				new SelectableButtonEntry("STR_SafetySIS", (int)ModeSisDisabled, sisShieldImg)
 			};
 
 			Buttons = new SelectableButtonsGroup(entries);

@@ -16,6 +16,11 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>Same as <see cref="Completed"/>.</summary>
         Good = Completed,
         /// <summary>Same as <see cref="Completed"/>.</summary>
-        Successful = Completed
+        Successful = Completed,
+
+        /// <summary>
+        /// The device was busy and did not carry out the operation; it may be tried again later.
+        /// </summary>
+        Busy = 5
     }
 }

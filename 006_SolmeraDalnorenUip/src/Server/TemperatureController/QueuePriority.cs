@@ -9,6 +9,41 @@ namespace Solmera.Dalnoren.Framework
         High = 1,
         Normal = 2,
         Low = 3,
-        Background = Low
+        Background = Low,
+
+        /// <summary>
+        /// Served before all others (same as <see cref="RealTime"/>).
+        /// </summary>
+        Immediate = RealTime,
+
+        /// <summary>
+        /// A request the caller waits for (same as <see cref="High"/>).
+        /// </summary>
+        Sync = High,
+
+        /// <summary>
+        /// A request the caller waits for (same as <see cref="High"/>).
+        /// </summary>
+        Blocking = High,
+
+        /// <summary>
+        /// A command or read whose outcome the user waits for (same as <see cref="High"/>).
+        /// </summary>
+        Checksum = High,
+
+        /// <summary>
+        /// A command or read whose outcome the user waits for (same as <see cref="High"/>).
+        /// </summary>
+        PriorityEnlisted = High,
+
+        /// <summary>
+        /// Same as <see cref="Normal"/>.
+        /// </summary>
+        Medium = Normal,
+
+        /// <summary>
+        /// A read of raw data from the device's registers (same as <see cref="Normal"/>).
+        /// </summary>
+        SerialCommunicationInterfaceRead = Normal
     }
 }

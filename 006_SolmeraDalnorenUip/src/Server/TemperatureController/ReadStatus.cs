@@ -41,6 +41,31 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>The device has no such parameter (same as <see cref="NotSupported"/>).</summary>
         NoSuchParameter = NotSupported,
         /// <summary>The value was read (same as <see cref="Completed"/>).</summary>
-        Good = Completed
+        Good = Completed,
+
+        /// <summary>
+        /// The value was read (same as <see cref="Completed"/>).
+        /// </summary>
+        OK = Completed,
+
+        /// <summary>
+        /// The value was read (same as <see cref="Completed"/>).
+        /// </summary>
+        Successful = Completed,
+
+        /// <summary>
+        /// The device's answer could not be taken as the value (same as <see cref="Unknown"/>).
+        /// </summary>
+        InvalidReading = Unknown,
+
+        /// <summary>
+        /// The device did not answer the read (same as <see cref="Unknown"/>).
+        /// </summary>
+        NoResponse = Unknown,
+
+        /// <summary>
+        /// The read failed (same as <see cref="Unknown"/>).
+        /// </summary>
+        FailedBitError = Unknown
     }
 }

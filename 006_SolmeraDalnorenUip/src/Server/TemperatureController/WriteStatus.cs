@@ -36,6 +36,16 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>The device has no such parameter (same as <see cref="NotSupported"/>).</summary>
         NoSuchParameter = NotSupported,
         /// <summary>The value was written (same as <see cref="Completed"/>).</summary>
-        Good = Completed
+        Good = Completed,
+
+        /// <summary>
+        /// The value was written (same as <see cref="Completed"/>).
+        /// </summary>
+        Successful = Completed,
+
+        /// <summary>
+        /// The value could not be written (same as <see cref="Unknown"/>).
+        /// </summary>
+        InvalidWriteValue = Unknown
     }
 }

@@ -12,5 +12,15 @@ namespace Solmera.Dalnoren.UI.Controls.Tank
         StillPipe = 1,
         Chamber = 2,
         Bracket = 3,
+
+        /// <summary>
+        /// Mounted on a nozzle, measuring in the tank's free space (same as <see cref="Nozzle"/>).
+        /// </summary>
+        FreeSpace = Nozzle,
+
+        /// <summary>
+        /// Same as <see cref="StillPipe"/>.
+        /// </summary>
+        Pipe = StillPipe
     }
 }

@@ -13,5 +13,45 @@ namespace Solmera.Dalnoren.UI.Controls.Tank
         SphericalTank = 2,
         CubicalTank = 3,
         Other = 4,
+
+        /// <summary>
+        /// No tank shape known (the tank shape parameter holds no number).
+        /// </summary>
+        None = -1,
+
+        /// <summary>
+        /// Same as <see cref="VerticalCylinder"/>.
+        /// </summary>
+        VerticalCylindric = VerticalCylinder,
+
+        /// <summary>
+        /// Same as <see cref="HorizontalCylinder"/>.
+        /// </summary>
+        HorizontalCylindric = HorizontalCylinder,
+
+        /// <summary>
+        /// A horizontal cylinder, the shape with end shapes (same as <see cref="HorizontalCylinder"/>).
+        /// </summary>
+        Horizontal = HorizontalCylinder,
+
+        /// <summary>
+        /// Same as <see cref="SphericalTank"/>.
+        /// </summary>
+        Spherical = SphericalTank,
+
+        /// <summary>
+        /// Same as <see cref="CubicalTank"/>.
+        /// </summary>
+        Cubical = CubicalTank,
+
+        /// <summary>
+        /// An upright tank of constant cross-section with top and bottom shapes: a vertical cylinder (same as <see cref="VerticalCylinder"/>).
+        /// </summary>
+        Constant = VerticalCylinder,
+
+        /// <summary>
+        /// A cubical tank, whose bottom may be pyramidal (same as <see cref="CubicalTank"/>).
+        /// </summary>
+        Pyramidal = CubicalTank
     }
 }

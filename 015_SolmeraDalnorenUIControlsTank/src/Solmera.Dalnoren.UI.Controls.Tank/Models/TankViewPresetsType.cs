@@ -18,5 +18,25 @@ namespace Solmera.Dalnoren.UI.Controls.Tank
         SmartEchoLevel = 7,
         SmartEchoLevelTest = 8,
         PercRangeLevel = 9,
+
+        /// <summary>
+        /// The geometry page's first view, before "more options" (same as <see cref="ConfigureFewer"/>).
+        /// </summary>
+        PipeWidthDepthHeight = ConfigureFewer,
+
+        /// <summary>
+        /// The geometry page's view with more options (same as <see cref="ConfigureMore"/>).
+        /// </summary>
+        Height = ConfigureMore,
+
+        /// <summary>
+        /// The verify level page (same as <see cref="VerifyLevel"/>).
+        /// </summary>
+        ValidateLevelInStillpipe = VerifyLevel,
+
+        /// <summary>
+        /// The verify level page at its level offset step (same as <see cref="VerifyLevel"/>).
+        /// </summary>
+        ValidateLevelOffsetInStillpipe = VerifyLevel
     }
 }

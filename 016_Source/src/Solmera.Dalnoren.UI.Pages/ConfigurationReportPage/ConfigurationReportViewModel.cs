@@ -8,6 +8,7 @@ namespace Solmera.Dalnoren.UI.Pages
     using System.Windows.Input;
     using Controls.Dialog;
     using Converters;
+    using Solmera.Dalnoren.UI.Converters;
     using Framework;
 
     /// <summary>

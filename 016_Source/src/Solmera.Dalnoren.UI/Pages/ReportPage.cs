@@ -12,6 +12,7 @@ using TextAlignment = System.Windows.TextAlignment;
 using Color = System.Windows.Media.Color;
 using Point = System.Windows.Point;
 using FontStyle = System.Drawing.FontStyle;
+using XFontStyle = PdfSharp.Drawing.XFontStyleEx;
 
 namespace Solmera.Dalnoren.UI.Pages {
     /// <summary>
@@ -65,7 +66,7 @@ namespace Solmera.Dalnoren.UI.Pages {
         public string Tag => this.page.Tag.ToString();
 
         public void DrawString(string text, Rect position) {
-            var rect = new XRect(position);
+            var rect = new XRect(position.X, position.Y, position.Width, position.Height);
             this.textFormatter.DrawString(text, this.textFont, this.textBrush, rect, XStringFormats.TopLeft);
         }
 
@@ -78,7 +79,7 @@ namespace Solmera.Dalnoren.UI.Pages {
         }
 
         public void SetTextColor(Color textColor) {
-            this.textBrush = new XSolidBrush(XColor.FromArgb(textColor));
+            this.textBrush = new XSolidBrush(XColor.FromArgb(textColor.A, textColor.R, textColor.G, textColor.B));
         }
 
         public Size MeasureString(string text) {
@@ -87,33 +88,45 @@ namespace Solmera.Dalnoren.UI.Pages {
         }
 
         public void DrawRectangle(Rect coordinates) {
-            this.graphics.DrawRectangle(this.rectangleBrush, new XRect(coordinates));
+            this.graphics.DrawRectangle(this.rectangleBrush, new XRect(coordinates.X, coordinates.Y, coordinates.Width, coordinates.Height));
         }
 
         public void SetRectangleColor(Color rectangleFillColor) {
-            this.rectangleBrush = new XSolidBrush(XColor.FromArgb(rectangleFillColor));
+            this.rectangleBrush = new XSolidBrush(XColor.FromArgb(rectangleFillColor.A, rectangleFillColor.R, rectangleFillColor.G, rectangleFillColor.B));
         }
         
         public void DrawLine(Point point1, Point point2) {
-            this.graphics.DrawLine(this.linePen, point1, point2);
+            this.graphics.DrawLine(this.linePen, point1.X, point1.Y, point2.X, point2.Y);
         }
 
         public void DrawBlackLine(Point point1, Point point2) {
-            this.graphics.DrawLine(this.blackLinePen, point1, point2);
+            this.graphics.DrawLine(this.blackLinePen, point1.X, point1.Y, point2.X, point2.Y);
         }
 
         public void SetLineStyle(Color lineColor, double lineWidth) {
-            this.linePen = new XPen(XColor.FromArgb(lineColor), lineWidth);
+            this.linePen = new XPen(XColor.FromArgb(lineColor.A, lineColor.R, lineColor.G, lineColor.B), lineWidth);
         }
 
         public void DrawImage(BitmapSource image, Rect position) {
-            var xImage = XImage.FromBitmapSource(image);
-            this.graphics.DrawImage(xImage, new XRect(position));
+            var xImage = FromBitmapSource(image);
+            this.graphics.DrawImage(xImage, new XRect(position.X, position.Y, position.Width, position.Height));
         }
 
         public void DrawImage(BitmapSource image, double xPosition, double yPosition) {
-            var xImage = XImage.FromBitmapSource(image);
+            var xImage = FromBitmapSource(image);
             this.graphics.DrawImage(xImage, xPosition, yPosition);
+        }
+
+        /// <summary>
+        /// Makes a PDF image of a WPF bitmap (PDFsharp 6 reads images from PNG or JPEG streams).
+        /// </summary>
+        private static XImage FromBitmapSource(BitmapSource image) {
+            var encoder = new PngBitmapEncoder();
+            encoder.Frames.Add(BitmapFrame.Create(image));
+            var stream = new System.IO.MemoryStream();
+            encoder.Save(stream);
+            stream.Position = 0;
+            return XImage.FromStream(stream);
         }
     }
 }

@@ -27,6 +27,26 @@ namespace Solmera.Dalnoren.Database.GARTAREX
         Long,
         Short,
         Alert,
+
+        /// <summary>
+        /// A record of the short-term data log, logged at the fast cycle (same as <see cref="Short"/>).
+        /// </summary>
+        FastCycle = Short,
+
+        /// <summary>
+        /// A record of the short-term data log, whose intervals show the gaps of the log (same as <see cref="Short"/>).
+        /// </summary>
+        Gap = Short,
+
+        /// <summary>
+        /// A record of the long-term data log, logged at the slow cycle (same as <see cref="Long"/>).
+        /// </summary>
+        SlowCycle = Long,
+
+        /// <summary>
+        /// A record of the long-term data log, of low time resolution (same as <see cref="Long"/>).
+        /// </summary>
+        LowResCycle = Long
     }
 
     /// <summary>

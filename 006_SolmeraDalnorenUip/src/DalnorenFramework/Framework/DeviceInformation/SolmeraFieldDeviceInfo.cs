@@ -25,6 +25,6 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>
         /// Gets the GSW revision.
         /// </summary>
-        public string GswRevision { get; }
+        public override string GswRevision { get; }
     }
 }

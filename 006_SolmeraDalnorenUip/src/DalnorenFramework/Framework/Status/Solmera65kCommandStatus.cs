@@ -74,6 +74,161 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>
         /// The device reported an error class for the written command (same as <see cref="HardwareFailure"/>).
         /// </summary>
-        WriteError = HardwareFailure
+        WriteError = HardwareFailure,
+
+        /// <summary>
+        /// The command completed (same as <see cref="Success"/>).
+        /// </summary>
+        OK = Success,
+
+        /// <summary>
+        /// The command completed (same as <see cref="Success"/>).
+        /// </summary>
+        NoError = Success,
+
+        /// <summary>
+        /// The command completed (same as <see cref="Success"/>).
+        /// </summary>
+        Complete = Success,
+
+        /// <summary>
+        /// The device reports the command failed, e.g. a wrong password or start code, a rejected value, a failed check; the reason is in the detailed status (same as <see cref="Failed"/>).
+        /// </summary>
+        Failure = Failed,
+
+        /// <summary>
+        /// The device reports the command failed, e.g. a wrong password or start code, a rejected value, a failed check; the reason is in the detailed status (same as <see cref="Failed"/>).
+        /// </summary>
+        Rejected = Failed,
+
+        /// <summary>
+        /// The device reports the command failed, e.g. a wrong password or start code, a rejected value, a failed check; the reason is in the detailed status (same as <see cref="Failed"/>).
+        /// </summary>
+        Reject = Failed,
+
+        /// <summary>
+        /// The device reports the command failed, e.g. a wrong password or start code, a rejected value, a failed check; the reason is in the detailed status (same as <see cref="Failed"/>).
+        /// </summary>
+        DeviceRejected = Failed,
+
+        /// <summary>
+        /// The device reports the command failed, e.g. a wrong password or start code, a rejected value, a failed check; the reason is in the detailed status (same as <see cref="Failed"/>).
+        /// </summary>
+        IncorrectPassword = Failed,
+
+        /// <summary>
+        /// The device reports the command failed, e.g. a wrong password or start code, a rejected value, a failed check; the reason is in the detailed status (same as <see cref="Failed"/>).
+        /// </summary>
+        OperationFailed = Failed,
+
+        /// <summary>
+        /// The device reports the command failed, e.g. a wrong password or start code, a rejected value, a failed check; the reason is in the detailed status (same as <see cref="Failed"/>).
+        /// </summary>
+        CommandFail = Failed,
+
+        /// <summary>
+        /// The device reports the command failed, e.g. a wrong password or start code, a rejected value, a failed check; the reason is in the detailed status (same as <see cref="Failed"/>).
+        /// </summary>
+        TransmitterError = Failed,
+
+        /// <summary>
+        /// The device reports the command failed, e.g. a wrong password or start code, a rejected value, a failed check; the reason is in the detailed status (same as <see cref="Failed"/>).
+        /// </summary>
+        Nack_PermanentFailure = Failed,
+
+        /// <summary>
+        /// The device reports the command failed, e.g. a wrong password or start code, a rejected value, a failed check; the reason is in the detailed status (same as <see cref="Failed"/>).
+        /// </summary>
+        CheckSumMismatch = Failed,
+
+        /// <summary>
+        /// The device reports the command failed, e.g. a wrong password or start code, a rejected value, a failed check; the reason is in the detailed status (same as <see cref="Failed"/>).
+        /// </summary>
+        CommitFailureInvalidMessageParameter = Failed,
+
+        /// <summary>
+        /// The device reports the command failed, e.g. a wrong password or start code, a rejected value, a failed check; the reason is in the detailed status (same as <see cref="Failed"/>).
+        /// </summary>
+        DeviceIdle = Failed,
+
+        /// <summary>
+        /// The device reports the command failed, e.g. a wrong password or start code, a rejected value, a failed check; the reason is in the detailed status (same as <see cref="Failed"/>).
+        /// </summary>
+        NoSession = Failed,
+
+        /// <summary>
+        /// The device refused the command with a response code, e.g. busy, write protected, command not implemented or not allowed (same as <see cref="DeviceError"/>).
+        /// </summary>
+        UnspecifiedError = DeviceError,
+
+        /// <summary>
+        /// The device refused the command with a response code, e.g. busy, write protected, command not implemented or not allowed (same as <see cref="DeviceError"/>).
+        /// </summary>
+        Busy = DeviceError,
+
+        /// <summary>
+        /// The device refused the command with a response code, e.g. busy, write protected, command not implemented or not allowed (same as <see cref="DeviceError"/>).
+        /// </summary>
+        DeviceBusy = DeviceError,
+
+        /// <summary>
+        /// The device refused the command with a response code, e.g. busy, write protected, command not implemented or not allowed (same as <see cref="DeviceError"/>).
+        /// </summary>
+        WriteProtected = DeviceError,
+
+        /// <summary>
+        /// The device refused the command with a response code, e.g. busy, write protected, command not implemented or not allowed (same as <see cref="DeviceError"/>).
+        /// </summary>
+        CommitFailureWriteProtected = DeviceError,
+
+        /// <summary>
+        /// The device refused the command with a response code, e.g. busy, write protected, command not implemented or not allowed (same as <see cref="DeviceError"/>).
+        /// </summary>
+        NoAccessRight = DeviceError,
+
+        /// <summary>
+        /// The device refused the command with a response code, e.g. busy, write protected, command not implemented or not allowed (same as <see cref="DeviceError"/>).
+        /// </summary>
+        UnsupportedCommand = DeviceError,
+
+        /// <summary>
+        /// The device refused the command with a response code, e.g. busy, write protected, command not implemented or not allowed (same as <see cref="DeviceError"/>).
+        /// </summary>
+        CommandNotImplemented = DeviceError,
+
+        /// <summary>
+        /// The device refused the command with a response code, e.g. busy, write protected, command not implemented or not allowed (same as <see cref="DeviceError"/>).
+        /// </summary>
+        ExceptionResponse = DeviceError,
+
+        /// <summary>
+        /// The device refused the command with a response code, e.g. busy, write protected, command not implemented or not allowed (same as <see cref="DeviceError"/>).
+        /// </summary>
+        AccessApproachingTimeout = DeviceError,
+
+        /// <summary>
+        /// The device refused the command with a response code, e.g. busy, write protected, command not implemented or not allowed (same as <see cref="DeviceError"/>).
+        /// </summary>
+        ConfigurationPasswordLimit = DeviceError,
+
+        /// <summary>
+        /// The device refused the command with a response code, e.g. busy, write protected, command not implemented or not allowed (same as <see cref="DeviceError"/>).
+        /// </summary>
+        CommandResponseCodeNotOk = DeviceError,
+
+        /// <summary>
+        /// The command could not be sent, or its answer or status could not be read or was too short (same as <see cref="SendingError"/>).
+        /// </summary>
+        CommandResponseTooShort = SendingError,
+
+        /// <summary>
+        /// The command could not be sent, or its answer or status could not be read or was too short (same as <see cref="SendingError"/>).
+        /// </summary>
+        ReadingDataFailed = SendingError,
+
+        /// <summary>
+        /// The command did not finish in time (same as <see cref="Timeout"/>).
+        /// </summary>
+        TimeExceeded = Timeout
     }
 }

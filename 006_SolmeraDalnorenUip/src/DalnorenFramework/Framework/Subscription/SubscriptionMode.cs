@@ -13,6 +13,16 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>
         /// The items are only reported when they are read by others.
         /// </summary>
-        Monitor
+        Monitor,
+
+        /// <summary>
+        /// The subscription manager reads the items at the update rate (same as <see cref="Poll"/>).
+        /// </summary>
+        Normal = Poll,
+
+        /// <summary>
+        /// The subscription manager reads all items at the update rate (same as <see cref="Poll"/>).
+        /// </summary>
+        AllImmediate = Poll
     }
 }

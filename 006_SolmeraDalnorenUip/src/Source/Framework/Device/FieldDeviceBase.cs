@@ -169,6 +169,33 @@ namespace Solmera.Dalnoren.Framework
             return this.Model.GetAllParameters();
         }
 
+        /// <summary>
+        /// Gets the presentation unit that belongs to a device unit: the parameter of the presentation unit
+        /// relation that holds the device unit.
+        /// </summary>
+        /// <param name="deviceUnit">The device unit parameter (a parameter's <see cref="IParameterUnit.DeviceUnit"/>).</param>
+        /// <returns>The presentation unit parameter, or null if the device unit has none.</returns>
+        public IParameter GetPresentationUnit(IParameter deviceUnit)
+        {
+            if (deviceUnit == null)
+            {
+                return null;
+            }
+
+            foreach (PresentationUnitRelation relation in this.Model.PresentationUnitRelations.Values)
+            {
+                foreach (UnitRelation unitRelation in relation.Relations)
+                {
+                    if (unitRelation.Parent == deviceUnit)
+                    {
+                        return relation.PresentationUnit;
+                    }
+                }
+            }
+
+            return null;
+        }
+
         /// <seealso cref="IFieldDeviceLoad.AddParameter"/>
         public void AddParameter(IParameterInfo info, IParameterValidation validation)
         {
@@ -244,7 +271,18 @@ namespace Solmera.Dalnoren.Framework
         }
 
         /// <summary>
-        /// Waits for a read started by <see cref="BeginReadParameters"/> and returns one result per parameter.
+        /// Starts reading parameters without a callback; the values arrive in the parameters when the read is done.
+        /// </summary>
+        /// <param name="parameters">The names of the parameters to read.</param>
+        /// <param name="priority">The priority of the read.</param>
+        /// <returns>The operation; <see cref="EndReadParameters"/> gives its results.</returns>
+        public IAsyncResult BeginReadParameters(List<string> parameters, QueuePriority priority = QueuePriority.Normal)
+        {
+            return this.BeginReadParameters(parameters, priority, null, null);
+        }
+
+        /// <summary>
+        /// Waits for a read started by <see cref="BeginReadParameters(List{string}, QueuePriority, AsyncCallback, object)"/> and returns one result per parameter.
         /// </summary>
         /// <param name="asyncResult">The operation returned by <see cref="BeginReadParameters"/>.</param>
         /// <returns>The read results.</returns>

@@ -27,6 +27,15 @@ namespace Solmera.Dalnoren.Framework
         /// </summary>
         public string UipVersion { get; }
 
+        /// <summary>
+        /// Gets the general software (GSW) revision of the device, whose device files the UIP loads; a
+        /// <see cref="SolmeraFieldDeviceInfo"/> carries it, this base knows none (empty).
+        /// </summary>
+        public virtual string GswRevision
+        {
+            get { return string.Empty; }
+        }
+
         public override string ToString()
         {
             return string.Format("{0} {1:X2}{2:X2}_{3:X2}", this.Protocol, this.ManufacturerId, this.DeviceType, this.DeviceRevision);

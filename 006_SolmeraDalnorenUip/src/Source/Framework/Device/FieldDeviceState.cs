@@ -22,6 +22,16 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>
         /// The device information is loaded (same as <see cref="Ready"/>).
         /// </summary>
-        Available = Ready
+        Available = Ready,
+
+        /// <summary>
+        /// The device information is loaded and the device waits for requests (same as <see cref="Ready"/>).
+        /// </summary>
+        Idle = Ready,
+
+        /// <summary>
+        /// The device information of the device's firmware is loaded (same as <see cref="Ready"/>).
+        /// </summary>
+        FirmwareIdentified = Ready
     }
 }

@@ -15,6 +15,11 @@ namespace Solmera.Dalnoren.Framework
         NotConnected = UnSpecified,
 
         /// <summary>
+        /// No protocol known yet (the status bar's start value): same as <see cref="UnSpecified"/>.
+        /// </summary>
+        Invalid = UnSpecified,
+
+        /// <summary>
         /// Foundation Fieldbus: same as <see cref="Fieldbus"/>.
         /// </summary>
         FF = Fieldbus

@@ -1,3 +1,5 @@
+using Solmera.Dalnoren.Framework;
+
 namespace Solmera.Dalnoren.UI.Pages
 {
     /// <summary>

@@ -30,7 +30,7 @@ namespace Solmera.Dalnoren.UI.Pages
 
         protected override void RefreshValuesSync(Action operationCallback)
         {
-            var rootPage = base.UipTools.Navigation.RootPage;
+            var rootPage = (IRootPage)base.UipTools.Navigation.RootPage;
             rootPage.StatusBar = new ConfigStatusBarViewModel(base.UipTools, rootPage, this.statusBarInitInfo);
             rootPage.StatusBar.Init();
 

@@ -129,7 +129,7 @@ namespace Solmera.Dalnoren.UI.Pages
             if (!gswRevision.Equals(uipDevInfo.GswRevision))
             {
                 // Load device info using data from backup file
-                FieldDeviceInfo fileDevInfo = new FieldDeviceInfo(
+                FieldDeviceInfo fileDevInfo = new SolmeraFieldDeviceInfo(
                         uipDevInfo.Protocol,
                         uipDevInfo.ManufacturerId,
                         uipDevInfo.DeviceType,

@@ -630,7 +630,7 @@ namespace Solmera.Dalnoren.UI.Pages
                 this.Subscriptions.Add(subscription);
             }
 
-            ThreadPool.QueueUserWorkItem(this.RefreshValuesCallback);
+            ThreadPool.QueueUserWorkItem(state => this.RefreshValuesCallback());
             this.ActualLevelParameter.DeviceParameter.Value.SetDeviceValue(0.0);
             this.echoesTimer.Start();
             this.command65KDone = false;

@@ -6,6 +6,16 @@ namespace Solmera.Dalnoren.Framework
     public enum ParameterClass
     {
         Device,
-        Local
+        Local,
+
+        /// <summary>
+        /// A setting the page keeps itself, not read from the device (same as <see cref="Local"/>).
+        /// </summary>
+        Configuration = Local,
+
+        /// <summary>
+        /// A value the page keeps itself within its own limits, not read from the device (same as <see cref="Local"/>).
+        /// </summary>
+        Limited = Local
     }
 }

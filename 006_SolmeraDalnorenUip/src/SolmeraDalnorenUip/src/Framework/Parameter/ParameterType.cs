@@ -48,6 +48,66 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>Same as <see cref="PackedAscii"/>.</summary>
         PackedAsciiString = PackedAscii,
         /// <summary>Same as <see cref="Ascii"/>.</summary>
-        AsciiString = Ascii
+        AsciiString = Ascii,
+
+        /// <summary>
+        /// A signed integer register. The device files of these devices declare their integers as <see cref="UnsignedInteger"/>.
+        /// </summary>
+        SignedInteger = 9,
+
+        /// <summary>
+        /// Same as <see cref="Float"/>.
+        /// </summary>
+        FloatParameter = Float,
+
+        /// <summary>
+        /// Same as <see cref="UnsignedInteger"/>.
+        /// </summary>
+        UnsignedIntegerParameter = UnsignedInteger,
+
+        /// <summary>
+        /// An integer register: the integers of these devices are unsigned (same as <see cref="UnsignedInteger"/>).
+        /// </summary>
+        Integer = UnsignedInteger,
+
+        /// <summary>
+        /// Same as <see cref="SignedInteger"/>.
+        /// </summary>
+        IntegerParameter = SignedInteger,
+
+        /// <summary>
+        /// Same as <see cref="Ascii"/>.
+        /// </summary>
+        String = Ascii,
+
+        /// <summary>
+        /// Same as <see cref="Ascii"/>.
+        /// </summary>
+        StringParameter = Ascii,
+
+        /// <summary>
+        /// Same as <see cref="PackedAscii"/>.
+        /// </summary>
+        PackedStringParameter = PackedAscii,
+
+        /// <summary>
+        /// Same as <see cref="ReverseAscii"/>.
+        /// </summary>
+        ReverseStringParameter = ReverseAscii,
+
+        /// <summary>
+        /// Same as <see cref="ReverseAscii"/>.
+        /// </summary>
+        ReverseAsciiFormat = ReverseAscii,
+
+        /// <summary>
+        /// Same as <see cref="Date"/>.
+        /// </summary>
+        DateParameter = Date,
+
+        /// <summary>
+        /// Same as <see cref="Enumerated"/>.
+        /// </summary>
+        EnumeratedParameter = Enumerated
     }
 }

@@ -7,6 +7,11 @@ namespace Solmera.Dalnoren.Framework
     {
         Constant,
         Value,
-        Enumerated
+        Enumerated,
+
+        /// <summary>
+        /// The unit follows a pair of unit parameters (device unit and presentation unit) chosen by the unit type of the value.
+        /// </summary>
+        UnitPair = 3
     }
 }

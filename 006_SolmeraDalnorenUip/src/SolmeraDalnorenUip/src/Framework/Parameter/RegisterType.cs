@@ -8,6 +8,16 @@ namespace Solmera.Dalnoren.Framework
         Input,
         Holding,
         InputRegisters = Input,
-        HoldingRegisters = Holding
+        HoldingRegisters = Holding,
+
+        /// <summary>
+        /// A holding register (same as <see cref="Holding"/>).
+        /// </summary>
+        HoldingRegister = Holding,
+
+        /// <summary>
+        /// A register that can be read and written: a holding register (same as <see cref="Holding"/>).
+        /// </summary>
+        Rw = Holding
     }
 }

@@ -157,7 +157,7 @@ namespace Solmera.Dalnoren.UI.Pages
             else if (!this.header.DeviceRevision.Equals(deviceInfo.GswRevision))
             {
                 // Database holds data from different device firmware version.
-                FieldDeviceInfo newDeviceInfo = new FieldDeviceInfo(deviceInfo.Protocol, deviceInfo.ManufacturerId, deviceInfo.DeviceType, deviceInfo.DeviceRevision, this.header.DeviceRevision, deviceInfo.UipVersion);
+                FieldDeviceInfo newDeviceInfo = new SolmeraFieldDeviceInfo(deviceInfo.Protocol, deviceInfo.ManufacturerId, deviceInfo.DeviceType, deviceInfo.DeviceRevision, this.header.DeviceRevision, deviceInfo.UipVersion);
                 this.UipTools.Device.LoadDeviceInfo(newDeviceInfo, this.UipTools.DeviceAssembly);
                 if (this.UipTools.Device.Model.DeviceState != FieldDeviceState.FirmwareIdentified)
                 {

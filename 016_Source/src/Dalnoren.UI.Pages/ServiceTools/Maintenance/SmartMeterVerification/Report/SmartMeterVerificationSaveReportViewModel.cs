@@ -328,7 +328,7 @@ namespace Solmera.Dalnoren.UI.Pages
 		private void BrowseCommandExecute(string str)
 		{
 			var settings = this.UipTools.Settings;
-			var dialog = this.UipTools.FileAccess;
+			var dialog = (IUiFileAccessService)this.UipTools.FileAccess;
 
 			MessageResult result;
 			do

@@ -9,7 +9,7 @@ namespace Solmera.Dalnoren.UI.Pages
         {
             this.InitializeComponent();
 
-            this.ResourceManager.CheckResources(this);
+            ResourceManager.CheckResources(this);
         }
     }
 }

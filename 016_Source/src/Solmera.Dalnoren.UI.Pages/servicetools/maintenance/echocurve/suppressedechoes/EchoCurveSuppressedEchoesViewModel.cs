@@ -294,8 +294,8 @@ namespace Solmera.Dalnoren.UI.Pages
         {
             this.unitParameters["PresentationLengthUnit"].RefreshValue();
 
-            DistanceHeader = this.ResourceManager.FindString("STR_Distance") + " [" + this.unitParameters["PresentationLengthUnit"].DisplayValueText + "]";
-            WidthHeader = this.ResourceManager.FindString("STR_Width") + " [" + this.unitParameters["PresentationLengthUnit"].DisplayValueText + "]";
+            DistanceHeader = ResourceManager.FindString("STR_Distance") + " [" + this.unitParameters["PresentationLengthUnit"].DisplayValueText + "]";
+            WidthHeader = ResourceManager.FindString("STR_Width") + " [" + this.unitParameters["PresentationLengthUnit"].DisplayValueText + "]";
         }
 
         /// <summary>
@@ -326,13 +326,13 @@ namespace Solmera.Dalnoren.UI.Pages
             {
                 if (errorStatus == ParameterErrorStatus.Read)
                 {
-                    header = this.ResourceManager.FindString("STR_ValidationStatusTableReadErrorHeader");
-                    text = string.Format(this.ResourceManager.FindString("STR_ValidationStatusTableReadErrorText"), count);
+                    header = ResourceManager.FindString("STR_ValidationStatusTableReadErrorHeader");
+                    text = string.Format(ResourceManager.FindString("STR_ValidationStatusTableReadErrorText"), count);
                 }
                 else if (errorStatus == ParameterErrorStatus.Write)
                 {
-                    header = this.ResourceManager.FindString("STR_ValidationStatusTableWriteErrorHeader");
-                    text = string.Format(this.ResourceManager.FindString("STR_ValidationStatusTableWriteErrorText"), count);
+                    header = ResourceManager.FindString("STR_ValidationStatusTableWriteErrorHeader");
+                    text = string.Format(ResourceManager.FindString("STR_ValidationStatusTableWriteErrorText"), count);
                 }
 
                 this.SuppressedEchoesTableStatusParameter.ErrorStatus.Quality.SetPrimaryInfo(header, text, ErrorDetailsQualityState.Error);

@@ -581,14 +581,14 @@ namespace Solmera.Dalnoren.UI.Pages
         private void UpdateWriteProtection()
         {
             this.WriteProtectionSW = this.UipTools.Device.Options.GetBoolOption(this.WriteProtectionSWOption)
-                            ? this.ResourceManager.FindString("STR_Enabled")
-                            : this.ResourceManager.FindString("STR_Disabled");
+                            ? ResourceManager.FindString("STR_Enabled")
+                            : ResourceManager.FindString("STR_Disabled");
 
             if (this.IsConfigEnabledWriteProtectionHardware)
             {
                 this.WriteProtectionHW = this.UipTools.Device.Options.GetBoolOption(this.WriteProtectionHWOption)
-                                         ? this.ResourceManager.FindString("STR_Enabled") :
-                                           this.ResourceManager.FindString("STR_Disabled");
+                                         ? ResourceManager.FindString("STR_Enabled") :
+                                           ResourceManager.FindString("STR_Disabled");
             }
         }
 
@@ -708,37 +708,37 @@ namespace Solmera.Dalnoren.UI.Pages
 
                     if (lastChangedAt.TotalSeconds < 0)
                     {
-                        ago = this.ResourceManager.FindString("STR_Unknown") + ")";
+                        ago = ResourceManager.FindString("STR_Unknown") + ")";
                     }
                     else if (lastChangedAt.TotalSeconds < 60)
                     {
                         // Less than 60 seconds...
-                        ago = this.ResourceManager.FindString("STR_aFewSecondsAgo") + ")";
+                        ago = ResourceManager.FindString("STR_aFewSecondsAgo") + ")";
                     }
                     else if (lastChangedAt.TotalMinutes < 15)
                     {
                         // Less than 15 minutes...
                         if (lastChangedAt.Minutes == 1)
                         {
-                            ago = lastChangedAt.Minutes.ToString() + " " + this.ResourceManager.FindString("STR_MinuteAgo") + ")";
+                            ago = lastChangedAt.Minutes.ToString() + " " + ResourceManager.FindString("STR_MinuteAgo") + ")";
                         }
                         else
                         {
-                            ago = lastChangedAt.Minutes.ToString() + " " + this.ResourceManager.FindString("STR_MinutesAgo") + ")";
+                            ago = lastChangedAt.Minutes.ToString() + " " + ResourceManager.FindString("STR_MinutesAgo") + ")";
                         }
                     }
                     else
                     {
                         if (DateTime.Today == timestampDate.Date)
                         {
-                            ago = this.ResourceManager.FindString("STR_TodayAt") + " " + timestampDate.ToShortTimeString() + ")";
+                            ago = ResourceManager.FindString("STR_TodayAt") + " " + timestampDate.ToShortTimeString() + ")";
                         }
                         else
                         {
                             ago = timestampDate.ToShortDateString() + ")";
                         }
                     }
-                    this.CounterAndTimestamp = counter.ToString() + "   (" + this.ResourceManager.FindString("STR_LastChanged") + " " + ago;
+                    this.CounterAndTimestamp = counter.ToString() + "   (" + ResourceManager.FindString("STR_LastChanged") + " " + ago;
                 }
                 else
                 {

@@ -13,7 +13,7 @@ namespace Solmera.Dalnoren.UI.Pages
         public GsAlarmSaturationView()
         {
             this.InitializeComponent();
-            this.ResourceManager.CheckResources(this);
+            ResourceManager.CheckResources(this);
         }
     }
 }

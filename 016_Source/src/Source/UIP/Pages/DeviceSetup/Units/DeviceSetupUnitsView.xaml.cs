@@ -13,7 +13,7 @@ namespace Solmera.Dalnoren.UI.Pages
         public DeviceSetupUnitsView()
         {
             this.InitializeComponent();
-            this.ResourceManager.CheckResources(this);
+            ResourceManager.CheckResources(this);
         }
     }
 }

@@ -28,7 +28,7 @@ namespace Solmera.Dalnoren.UI.Pages
 
             IsPassed = verificationResults.HasFlag(SmartMeterVerificationResult.Passed);
             IsConfigurationChanged = verificationResults.HasFlag(SmartMeterVerificationResult.ConfigurationChanged);
-            VerificationType = verificationResults.HasFlag(SmartMeterVerificationResult.ScheduledRun) ? SmartMeterVerificationType.ScheduledCallIn : SmartMeterVerificationType.OnDemand;
+            VerificationType = verificationResults.HasFlag(SmartMeterVerificationResult.ScheduledRun) ? SmartMeterVerificationType.Scheduled : SmartMeterVerificationType.Manual;
         }
 
         #region PROPERTIES

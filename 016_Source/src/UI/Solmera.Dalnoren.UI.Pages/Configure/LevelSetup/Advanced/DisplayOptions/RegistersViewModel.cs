@@ -497,7 +497,7 @@ namespace Solmera.Dalnoren.UI.Pages
                     string original = bitfieldParameter.DisplayValue;
 
                     IDialogPage dlg = new BitfieldDetailsViewModel(UipTools, this, bitfieldParameter, !IsEditable);
-                    if ((UipTools.Dialog.ShowModal(dlg) != MessageResult.OK) && IsEditable)
+                    if ((UipTools.Dialog.ShowModal(dlg) != DialogResult.Ok) && IsEditable)
                     {
                         bitfieldParameter.DisplayValue = original;
                     }

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Threading;
 using System.Windows.Input;
 using Solmera.Dalnoren.Framework;
+using Solmera.Dalnoren.UI.Controls.Dialog;
 
 namespace Solmera.Dalnoren.UI.Pages
 {

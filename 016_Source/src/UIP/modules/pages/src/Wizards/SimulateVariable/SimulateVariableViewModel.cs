@@ -3,6 +3,7 @@ namespace Solmera.Dalnoren.UI.Pages
     using System.Collections.Generic;
     using System.Windows.Input;
     using Solmera.Dalnoren.Framework;
+    using Solmera.Dalnoren.UI.Controls.Dialog;
 
     public class SimulateVariableViewModel : DevicePageBase
     {

@@ -86,7 +86,7 @@ namespace Solmera.Dalnoren.UI.Pages
         #region Event Handlers
         private void OnDeviceOptionsChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName.Equals(nameof(Solmera.Dalnoren.Framework.GlobalOptions.IsWriteProtected)))
+            if (e.PropertyName.Equals(nameof(Solmera.Dalnoren.Framework.IFieldDeviceOptions.IsWriteProtected)))
             {
                 if (Points != null && Points.Any())
                 {

@@ -12,7 +12,7 @@ namespace Solmera.Dalnoren.UI.Pages
         public GsVolumeView()
         {
             this.InitializeComponent();
-            this.ResourceManager.CheckResources(this);
+            ResourceManager.CheckResources(this);
         }
     }
 }

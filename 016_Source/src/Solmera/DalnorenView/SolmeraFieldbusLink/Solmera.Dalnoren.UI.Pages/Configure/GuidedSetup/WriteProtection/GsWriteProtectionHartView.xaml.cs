@@ -10,7 +10,7 @@ namespace Solmera.Dalnoren.UI.Pages
         public GsWriteProtectionHartView()
         {
             this.InitializeComponent();
-            this.ResourceManager.CheckResources(this);
+            ResourceManager.CheckResources(this);
         }
     }
 }

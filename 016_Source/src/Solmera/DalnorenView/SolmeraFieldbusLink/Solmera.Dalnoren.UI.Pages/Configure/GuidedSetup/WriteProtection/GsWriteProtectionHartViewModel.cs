@@ -45,7 +45,7 @@ namespace Solmera.Dalnoren.UI.Pages
 
 
         #region Properties
-        public override string Name => nameof(Solmera.Dalnoren.Framework.Pages.WriteProtection);
+        public override string Name => "WriteProtection";
 
         public string WriteProtectStatus { get; internal set; }
 
