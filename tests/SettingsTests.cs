@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Globalization;
 using System.Threading;
 using Solmera.Dalnoren.Framework;
@@ -6,22 +8,16 @@ using Xunit;
 
 namespace Solmera.Dalnoren.Tests
 {
-    public class SettingsTests
+    public class SettingsTests : IDisposable
     {
-        // A settings source whose "file" is a dictionary in memory.
-        private sealed class MemorySettingsSource : SettingsSourceBase
+        // The settings file of a test, deleted afterwards.
+        private readonly string file = Path.Combine(Path.GetTempPath(), "SettingsTests_" + Guid.NewGuid().ToString("N"), "Settings.xml");
+
+        public void Dispose()
         {
-            private Dictionary<string, string> file = new Dictionary<string, string>();
-            public override FileCheckState ReadSettingsCheckFile()
+            if (Directory.Exists(Path.GetDirectoryName(this.file)))
             {
-                Settings.Clear();
-                foreach (var pair in file) Settings[pair.Key] = pair.Value;
-                return FileCheckState.Ok;
-            }
-            public override FileCheckState SaveSettingsCheckFile()
-            {
-                file = new Dictionary<string, string>(Settings);
-                return FileCheckState.Ok;
+                Directory.Delete(Path.GetDirectoryName(this.file), true);
             }
         }
 
@@ -30,7 +26,7 @@ namespace Solmera.Dalnoren.Tests
         [Fact]
         public void EmptySourceGivesTheDefaults()
         {
-            var settings = new HartUipSettings(new MemorySettingsSource());
+            var settings = new HartUipSettings(new XmlFileSettingsSource(this.file));
             Assert.Equal(FileCheckState.Ok, settings.ReadSettingsCheckFile());
             Assert.Equal((41u, 10u, 72u), (settings.LengthUnit, settings.TemperatureUnit, settings.MaxHartQueryLength));
             Assert.Equal(("en", 0.25, false), (settings.LanguageCode, settings.PlaybackSpeed, settings.ShowAllVariables));
@@ -45,7 +41,7 @@ namespace Solmera.Dalnoren.Tests
             Thread.CurrentThread.CurrentCulture = new CultureInfo(culture);
             try
             {
-                var source = new MemorySettingsSource();
+                var source = new XmlFileSettingsSource(this.file);
                 var saved = new HartUipSettings(source) { LanguageCode = "de", LengthUnit = 44, PlaybackSpeed = 1.5, ShowAllVariables = true, MaxHartQueryLength = 100 };
                 Assert.Equal(FileCheckState.Ok, saved.SaveSettingsCheckFile());
                 var read = new HartUipSettings(source);
@@ -62,7 +58,7 @@ namespace Solmera.Dalnoren.Tests
         [Fact]
         public void EnumSettingFallsBackToTheDefault()
         {
-            var source = new MemorySettingsSource();
+            var source = new XmlFileSettingsSource(this.file);
             Assert.Equal(UnitType.Length, source.GetEnum("Kind", typeof(UnitType), UnitType.Length));
             source.Set("Kind", "Nonsense");
             Assert.Equal(UnitType.Length, source.GetEnum("Kind", typeof(UnitType), UnitType.Length));
@@ -73,13 +69,24 @@ namespace Solmera.Dalnoren.Tests
         [Fact]
         public void CustomSettingRoundTripsThroughXml()
         {
-            var source = new MemorySettingsSource();
+            var source = new XmlFileSettingsSource(this.file);
             source.SetCustom("Sample", new SampleSetting { Name = "Tank 1", Value = 2.75 });
             source.SaveSettings();
             source.ReadSettings();
             var read = Assert.IsType<SampleSetting>(source.GetCustom("Sample", typeof(SampleSetting)));
             Assert.Equal("Tank 1", read.Name);
             Assert.Equal(2.75, read.Value);
+        }
+
+        [Fact]
+        public void BrokenSettingsFileReadsAsTheDefaults()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(this.file));
+            File.WriteAllText(this.file, "<Settings><Setting Name=\"LengthUnit\" Value=\"44\"");
+            var settings = new HartUipSettings(new XmlFileSettingsSource(this.file));
+
+            Assert.NotEqual(FileCheckState.Ok, settings.ReadSettingsCheckFile());
+            Assert.Equal(41u, settings.LengthUnit);
         }
     }
 }
