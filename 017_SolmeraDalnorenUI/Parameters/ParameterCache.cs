@@ -128,6 +128,18 @@ namespace Solmera.Dalnoren.UI
         }
 
         /// <summary>
+        /// Adds the device parameter of that name with its handling given as the bits of
+        /// <see cref="ParameterHandling"/> (1 is <see cref="ParameterHandling.Read"/>).
+        /// </summary>
+        /// <param name="name">The name of the parameter.</param>
+        /// <param name="handling">How the page treats it, as the bits of <see cref="ParameterHandling"/>.</param>
+        /// <returns>Its view model.</returns>
+        public IParameterViewModel AddParameter(string name, int handling)
+        {
+            return this.AddParameter(name, (ParameterHandling)handling);
+        }
+
+        /// <summary>
         /// Adds a parameter (a device parameter or a local one) with the view model of its type.
         /// </summary>
         /// <param name="parameter">The parameter.</param>

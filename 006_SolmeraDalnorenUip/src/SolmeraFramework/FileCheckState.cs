@@ -65,6 +65,43 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>
         /// Same as <see cref="PathTooLong"/>.
         /// </summary>
-        TooLongPath = PathTooLong
+        TooLongPath = PathTooLong,
+
+        // Names of the GARTAREX pages (011).
+
+        /// <summary>
+        /// Same as <see cref="FolderNotFound"/>.
+        /// </summary>
+        DirectoryOrDriveNotFound = FolderNotFound,
+
+        /// <summary>
+        /// Same as <see cref="FileNotFound"/>.
+        /// </summary>
+        NotFound = FileNotFound,
+
+        /// <summary>
+        /// Same as <see cref="NoAccess"/>.
+        /// </summary>
+        UnauthorizedAccess = NoAccess,
+
+        /// <summary>
+        /// The file cannot be written: Same as <see cref="FileNoAccess"/>.
+        /// </summary>
+        LackPermissions = FileNoAccess,
+
+        /// <summary>
+        /// Same as <see cref="PathTooLong"/>.
+        /// </summary>
+        PathTooLongError = PathTooLong,
+
+        /// <summary>
+        /// Same as <see cref="PathTooLong"/>.
+        /// </summary>
+        TooManyCharacters = PathTooLong,
+
+        /// <summary>
+        /// No file name given: Same as <see cref="InvalidPath"/>.
+        /// </summary>
+        TargetFileNameEmpty = InvalidPath
     }
 }

@@ -21,6 +21,23 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>
         /// The device was busy and did not carry out the operation; it may be tried again later.
         /// </summary>
-        Busy = 5
+        Busy = 5,
+
+        // Names of the GARTAREX pages (011).
+
+        /// <summary>
+        /// Same as <see cref="Completed"/>.
+        /// </summary>
+        Succeeded = Completed,
+
+        /// <summary>
+        /// Same as <see cref="Aborted"/>.
+        /// </summary>
+        Cancelled = Aborted,
+
+        /// <summary>
+        /// Same as <see cref="Error"/>.
+        /// </summary>
+        Failed = Error
     }
 }

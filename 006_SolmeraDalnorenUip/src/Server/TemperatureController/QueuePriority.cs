@@ -44,6 +44,33 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>
         /// A read of raw data from the device's registers (same as <see cref="Normal"/>).
         /// </summary>
-        SerialCommunicationInterfaceRead = Normal
+        SerialCommunicationInterfaceRead = Normal,
+
+        // Names of the GARTAREX pages (011).
+
+        /// <summary>
+        /// Same as <see cref="RealTime"/>.
+        /// </summary>
+        Critical = RealTime,
+
+        /// <summary>
+        /// Ahead of all others: Same as <see cref="RealTime"/>.
+        /// </summary>
+        InsertFirst = RealTime,
+
+        /// <summary>
+        /// A request the user waits for: Same as <see cref="High"/>.
+        /// </summary>
+        UiHigh = High,
+
+        /// <summary>
+        /// A request the user waits for: Same as <see cref="High"/>.
+        /// </summary>
+        UserAndWait = High,
+
+        /// <summary>
+        /// A page's refresh: Same as <see cref="Normal"/>.
+        /// </summary>
+        View = Normal
     }
 }

@@ -66,6 +66,23 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>
         /// The read failed (same as <see cref="Unknown"/>).
         /// </summary>
-        FailedBitError = Unknown
+        FailedBitError = Unknown,
+
+        // Names of the GARTAREX pages (011).
+
+        /// <summary>
+        /// Same as <see cref="Completed"/>.
+        /// </summary>
+        Succeeded = Completed,
+
+        /// <summary>
+        /// Same as <see cref="NotSupported"/>.
+        /// </summary>
+        NA_NotSupported = NotSupported,
+
+        /// <summary>
+        /// Not read: the user disconnected (Same as <see cref="None"/>).
+        /// </summary>
+        UserDisconnect = None
     }
 }

@@ -46,6 +46,13 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>
         /// The value could not be written (same as <see cref="Unknown"/>).
         /// </summary>
-        InvalidWriteValue = Unknown
+        InvalidWriteValue = Unknown,
+
+        // Names of the GARTAREX pages (011).
+
+        /// <summary>
+        /// The device did not take the value: Same as <see cref="Unknown"/>.
+        /// </summary>
+        InvalidData = Unknown
     }
 }

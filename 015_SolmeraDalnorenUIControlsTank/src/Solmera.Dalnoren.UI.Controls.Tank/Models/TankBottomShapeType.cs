@@ -12,5 +12,10 @@ namespace Solmera.Dalnoren.UI.Controls.Tank
         Flat = 1,
         Conical = 2,
         FlatInclined = 3,
+
+        /// <summary>
+        /// A dished bottom: same as <see cref="Dome"/>.
+        /// </summary>
+        Dish = Dome,
     }
 }

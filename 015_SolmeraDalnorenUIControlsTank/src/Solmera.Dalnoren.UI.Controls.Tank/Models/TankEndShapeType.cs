@@ -9,6 +9,11 @@ namespace Solmera.Dalnoren.UI.Controls.Tank
     public enum TankEndShapeType
     {
         Dome = 0,
-        Flat = 1
+        Flat = 1,
+
+        /// <summary>
+        /// Dished ends: same as <see cref="Dome"/>.
+        /// </summary>
+        Dish = Dome
     }
 }

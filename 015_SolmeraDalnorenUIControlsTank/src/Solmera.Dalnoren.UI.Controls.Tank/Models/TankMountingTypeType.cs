@@ -21,6 +21,21 @@ namespace Solmera.Dalnoren.UI.Controls.Tank
         /// <summary>
         /// Same as <see cref="StillPipe"/>.
         /// </summary>
-        Pipe = StillPipe
+        Pipe = StillPipe,
+
+        /// <summary>
+        /// Same as <see cref="StillPipe"/>.
+        /// </summary>
+        Stilling = StillPipe,
+
+        /// <summary>
+        /// A bridle (chamber): same as <see cref="Chamber"/>.
+        /// </summary>
+        Bridal = Chamber,
+
+        /// <summary>
+        /// Mounted on the tank (nozzle), neither in a pipe nor in a chamber: same as <see cref="Nozzle"/>.
+        /// </summary>
+        Pressurized = Nozzle
     }
 }

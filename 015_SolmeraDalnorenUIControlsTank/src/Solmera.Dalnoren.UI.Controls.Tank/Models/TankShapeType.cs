@@ -52,6 +52,28 @@ namespace Solmera.Dalnoren.UI.Controls.Tank
         /// <summary>
         /// A cubical tank, whose bottom may be pyramidal (same as <see cref="CubicalTank"/>).
         /// </summary>
-        Pyramidal = CubicalTank
+        Pyramidal = CubicalTank,
+
+        // Names of the GARTAREX converters (011).
+
+        /// <summary>
+        /// A vertical cylinder, the shape with a top and a bottom shape (same as <see cref="VerticalCylinder"/>).
+        /// </summary>
+        Cylindrical = VerticalCylinder,
+
+        /// <summary>
+        /// A horizontal cylinder, the shape with end shapes (same as <see cref="HorizontalCylinder"/>).
+        /// </summary>
+        Pipe = HorizontalCylinder,
+
+        /// <summary>
+        /// A cubical tank, the shape with a bottom shape of its own (same as <see cref="CubicalTank"/>).
+        /// </summary>
+        Converging = CubicalTank,
+
+        /// <summary>
+        /// A shape without top, bottom or end shapes (same as <see cref="Other"/>).
+        /// </summary>
+        Cone = Other
     }
 }

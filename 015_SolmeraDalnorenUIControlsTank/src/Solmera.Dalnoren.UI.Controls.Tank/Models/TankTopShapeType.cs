@@ -10,6 +10,11 @@ namespace Solmera.Dalnoren.UI.Controls.Tank
     {
         Dome = 0,
         Flat = 1,
-        Conical = 2
+        Conical = 2,
+
+        /// <summary>
+        /// A dished top: same as <see cref="Dome"/>.
+        /// </summary>
+        Dish = Dome
     }
 }

@@ -37,6 +37,63 @@ namespace Solmera.Dalnoren.UI.Controls.Tank
         /// <summary>
         /// The verify level page at its level offset step (same as <see cref="VerifyLevel"/>).
         /// </summary>
-        ValidateLevelOffsetInStillpipe = VerifyLevel
+        ValidateLevelOffsetInStillpipe = VerifyLevel,
+
+        // Names of the GARTAREX pages and configuration report (011).
+
+        /// <summary>
+        /// The geometry page's first view (same as <see cref="ConfigureFewer"/>).
+        /// </summary>
+        Default = ConfigureFewer,
+
+        /// <summary>
+        /// The geometry page's view with all dimensions (same as <see cref="ConfigureMore"/>).
+        /// </summary>
+        Full = ConfigureMore,
+
+        /// <summary>
+        /// The tank with its dimensions, as the configuration report draws it (same as <see cref="ConfigureMore"/>).
+        /// </summary>
+        Geometry = ConfigureMore,
+
+        /// <summary>
+        /// The tank with its variables, as the configuration report draws it (same as <see cref="ShowTankWithVariables"/>).
+        /// </summary>
+        Overview = ShowTankWithVariables,
+
+        /// <summary>
+        /// The tank alone, a proof test step's view before the step chooses one (same as <see cref="ShowOnlyTank"/>).
+        /// </summary>
+        Tank1 = ShowOnlyTank,
+
+        /// <summary>
+        /// The verify level page at the actual level (same as <see cref="VerifyLevel"/>).
+        /// </summary>
+        VerifyLevelActualLevel = VerifyLevel,
+
+        /// <summary>
+        /// A proof test step that compares the device's level with an independent measurement (same as <see cref="VerifyLevel"/>).
+        /// </summary>
+        LevelCalibrationMeasuredValue = VerifyLevel,
+
+        /// <summary>
+        /// The first independent level measurement of a proof test (same as <see cref="VerifyLevel"/>).
+        /// </summary>
+        ProofTestIndependentOne = VerifyLevel,
+
+        /// <summary>
+        /// The second independent level measurement of a proof test (same as <see cref="VerifyLevel"/>).
+        /// </summary>
+        ProofTestIndependentTwo = VerifyLevel,
+
+        /// <summary>
+        /// The measured value steps of the proof tests C and D (same as <see cref="VerifyLevel"/>).
+        /// </summary>
+        MeasurementVerificationFeatureC_Case5 = VerifyLevel,
+
+        /// <summary>
+        /// The Smart Echo level test steps of a proof test (same as <see cref="SmartEchoLevelTest"/>).
+        /// </summary>
+        SmartEctrl = SmartEchoLevelTest
     }
 }

@@ -13,6 +13,43 @@ namespace Solmera.Dalnoren.UI.Controls.Tank
         Inside = 2,
         Transmitter = 3,
         AdjustLevel = 4,
+
+        /// <summary>
+        /// A level, distance or level-related variable, shown at the surface: same as <see cref="Surface"/>.
+        /// </summary>
+        LevelDistance = Surface,
+
+        /// <summary>
+        /// A volume, shown inside the tank: same as <see cref="Inside"/>.
+        /// </summary>
+        Volume = Inside,
+
+        /// <summary>
+        /// A signal quality or electronics variable, shown beside the transmitter: same as <see cref="Transmitter"/>.
+        /// </summary>
+        SignalQuality = Transmitter,
+
+        // Names of the GARTAREX variable mapping provider (011).
+
+        /// <summary>
+        /// A level, distance or level-related variable, shown at the surface: same as <see cref="Surface"/>.
+        /// </summary>
+        VolumeDisplay = Surface,
+
+        /// <summary>
+        /// A volume, shown inside the tank: same as <see cref="Inside"/>.
+        /// </summary>
+        Default = Inside,
+
+        /// <summary>
+        /// A signal quality or temperature variable, shown beside the transmitter: same as <see cref="Transmitter"/>.
+        /// </summary>
+        TemperatureDisplay = Transmitter,
+
+        /// <summary>
+        /// A variable without a place of its own, shown at the bottom: same as <see cref="Bottom"/>.
+        /// </summary>
+        Undefined = Bottom,
     }
 
     public class VariableMapping : ObservableObject

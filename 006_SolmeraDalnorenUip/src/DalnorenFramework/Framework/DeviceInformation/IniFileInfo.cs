@@ -24,9 +24,40 @@ namespace Solmera.Dalnoren.Framework
             this.Parse(separator >= 0 ? name.Substring(separator + 1) : name);
         }
 
+        /// <summary>
+        /// Initializes a new instance of the <see cref="IniFileInfo"/> class from the name of an INI file and
+        /// where it is read from.
+        /// </summary>
+        /// <param name="fileName">The file name.</param>
+        /// <param name="location">Where the file is read from.</param>
+        public IniFileInfo(string fileName, DeviceFileLocationType location)
+            : this(fileName)
+        {
+            this.Location = location;
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="IniFileInfo"/> class from the three characters of a
+        /// revision as the file names write it: (1, 'D', 0) is "1D0", revision 1.D0.
+        /// </summary>
+        /// <param name="major">The major revision.</param>
+        /// <param name="minorHigh">The first (hexadecimal) digit of the minor revision.</param>
+        /// <param name="minorLow">The second digit of the minor revision.</param>
+        /// <param name="location">Where the file is read from.</param>
+        public IniFileInfo(uint major, char minorHigh, uint minorLow, DeviceFileLocationType location)
+        {
+            this.Parse(string.Format(CultureInfo.InvariantCulture, "{0:X}{1}{2:X}", major, minorHigh, minorLow));
+            this.Location = location;
+        }
+
         private IniFileInfo()
         {
         }
+
+        /// <summary>
+        /// Gets where the file is read from.
+        /// </summary>
+        public DeviceFileLocationType Location { get; private set; }
 
         /// <summary>
         /// Gets the major revision.

@@ -229,6 +229,103 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>
         /// The command did not finish in time (same as <see cref="Timeout"/>).
         /// </summary>
-        TimeExceeded = Timeout
+        TimeExceeded = Timeout,
+
+        // Names of the GARTAREX pages (011).
+
+        /// <summary>
+        /// Same as <see cref="Success"/>.
+        /// </summary>
+        Completed = Success,
+
+        /// <summary>
+        /// Same as <see cref="Timeout"/>.
+        /// </summary>
+        TimedOut = Timeout,
+
+        /// <summary>
+        /// The device did not answer: Same as <see cref="CommFailure"/>.
+        /// </summary>
+        NoBackFromDevice = CommFailure,
+
+        /// <summary>
+        /// The answer could not be read: Same as <see cref="SendingError"/>.
+        /// </summary>
+        CorruptData = SendingError,
+
+        /// <summary>
+        /// Same as <see cref="Failed"/>.
+        /// </summary>
+        CannotComplete = Failed,
+
+        /// <summary>
+        /// Same as <see cref="Failed"/>.
+        /// </summary>
+        CommandFailed = Failed,
+
+        /// <summary>
+        /// Same as <see cref="Failed"/>.
+        /// </summary>
+        ExecutionFailed = Failed,
+
+        /// <summary>
+        /// Same as <see cref="Failed"/>.
+        /// </summary>
+        ExceptionWhileExecuting = Failed,
+
+        /// <summary>
+        /// The device did not store the data: Same as <see cref="Failed"/>.
+        /// </summary>
+        NotSaved = Failed,
+
+        /// <summary>
+        /// The device did not take the update (checksum): Same as <see cref="Failed"/>.
+        /// </summary>
+        NoUpdateChecksum = Failed,
+
+        /// <summary>
+        /// Same as <see cref="DeviceError"/>.
+        /// </summary>
+        CommandNotAllowed = DeviceError,
+
+        /// <summary>
+        /// Same as <see cref="DeviceError"/>.
+        /// </summary>
+        CommandSpecificError = DeviceError,
+
+        /// <summary>
+        /// Same as <see cref="DeviceError"/>.
+        /// </summary>
+        DeviceSpecificCommandError = DeviceError,
+
+        /// <summary>
+        /// The device rejected the command's data: Same as <see cref="DeviceError"/>.
+        /// </summary>
+        InvalidData = DeviceError,
+
+        /// <summary>
+        /// Same as <see cref="InvalidData"/>.
+        /// </summary>
+        IncorrectData = DeviceError,
+
+        /// <summary>
+        /// The device cannot run the command in its state: Same as <see cref="DeviceError"/>.
+        /// </summary>
+        InvalidDeviceState = DeviceError,
+
+        /// <summary>
+        /// Same as <see cref="InvalidDeviceState"/>.
+        /// </summary>
+        RequestedTransitionNotPossible = DeviceError,
+
+        /// <summary>
+        /// The device refuses the command (access): Same as <see cref="DeviceError"/>.
+        /// </summary>
+        Restricted = DeviceError,
+
+        /// <summary>
+        /// Same as <see cref="UnsupportedCommand"/>.
+        /// </summary>
+        UnrecognizedCommand = DeviceError
     }
 }

@@ -23,6 +23,23 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>
         /// The subscription manager reads all items at the update rate (same as <see cref="Poll"/>).
         /// </summary>
-        AllImmediate = Poll
+        AllImmediate = Poll,
+
+        // Names of the GARTAREX pages (011).
+
+        /// <summary>
+        /// Same as <see cref="Poll"/>.
+        /// </summary>
+        Cyclic = Poll,
+
+        /// <summary>
+        /// Same as <see cref="Poll"/>.
+        /// </summary>
+        Periodic = Poll,
+
+        /// <summary>
+        /// Same as <see cref="Poll"/>.
+        /// </summary>
+        Polled = Poll
     }
 }

@@ -6,6 +6,23 @@ namespace Solmera.Dalnoren.Framework
     public enum DeviceFileLocationType
     {
         Internal,
-        External
+        External,
+
+        /// <summary>
+        /// The files that come with the application (the UIP assembly's resources): same as <see cref="Internal"/>.
+        /// </summary>
+        Application = Internal,
+
+        // Names of the GARTAREX pages (011).
+
+        /// <summary>
+        /// The files that come with the application: Same as <see cref="Internal"/>.
+        /// </summary>
+        BuiltIn = Internal,
+
+        /// <summary>
+        /// The file of the connected device's revision: Same as <see cref="External"/>.
+        /// </summary>
+        PhysicalDevice = External
     }
 }

@@ -16,6 +16,28 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>
         /// A value the page keeps itself within its own limits, not read from the device (same as <see cref="Local"/>).
         /// </summary>
-        Limited = Local
+        Limited = Local,
+
+        // Names of the GARTAREX pages (011).
+
+        /// <summary>
+        /// Same as <see cref="Device"/>.
+        /// </summary>
+        DeviceClass = Device,
+
+        /// <summary>
+        /// The class of the values a proof test page computes beside the device's: Same as <see cref="Device"/>.
+        /// </summary>
+        Class3 = Device,
+
+        /// <summary>
+        /// A value the user enters on the page: Same as <see cref="Local"/>.
+        /// </summary>
+        ReadWrite = Local,
+
+        /// <summary>
+        /// A setting of the page's run (such as the registers to read): Same as <see cref="Local"/>.
+        /// </summary>
+        Run = Local
     }
 }

@@ -38,6 +38,53 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>
         /// The device refused the written value as invalid (same as <see cref="Write"/>).
         /// </summary>
-        Validation = DeviceError
+        Validation = DeviceError,
+
+        // Names of the GARTAREX pages (011).
+
+        /// <summary>
+        /// The value could not be read: Same as <see cref="CommunicationError"/>.
+        /// </summary>
+        ReadError = CommunicationError,
+
+        /// <summary>
+        /// Same as <see cref="ReadError"/>.
+        /// </summary>
+        DeviceReadError = CommunicationError,
+
+        /// <summary>
+        /// Same as <see cref="ReadError"/>.
+        /// </summary>
+        ReadStatus = CommunicationError,
+
+        /// <summary>
+        /// The value is not the device's current one (its last read failed): Same as <see cref="CommunicationError"/>.
+        /// </summary>
+        Old = CommunicationError,
+
+        /// <summary>
+        /// The device did not take the value: Same as <see cref="DeviceError"/>.
+        /// </summary>
+        WriteError = DeviceError,
+
+        /// <summary>
+        /// Same as <see cref="WriteError"/>.
+        /// </summary>
+        DeviceWriteError = DeviceError,
+
+        /// <summary>
+        /// Same as <see cref="WriteError"/>.
+        /// </summary>
+        WriteStatus = DeviceError,
+
+        /// <summary>
+        /// The device reports the value bad: Same as <see cref="DeviceError"/>.
+        /// </summary>
+        Bad = DeviceError,
+
+        /// <summary>
+        /// The device has no such parameter: Same as <see cref="InvalidName"/>.
+        /// </summary>
+        Missing = InvalidName
     }
 }

@@ -108,6 +108,28 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>
         /// Same as <see cref="Enumerated"/>.
         /// </summary>
-        EnumeratedParameter = Enumerated
+        EnumeratedParameter = Enumerated,
+
+        // Names of the GARTAREX pages (011).
+
+        /// <summary>
+        /// A float value: Same as <see cref="Float"/>.
+        /// </summary>
+        ValueParameter = Float,
+
+        /// <summary>
+        /// The float values a proof test page computes and shows: Same as <see cref="Float"/>.
+        /// </summary>
+        ReadOnly = Float,
+
+        /// <summary>
+        /// A float value shown with its unit: Same as <see cref="Float"/>.
+        /// </summary>
+        CNPFloat = Float,
+
+        /// <summary>
+        /// A value of the register's own width (an address or a count): Same as <see cref="UnsignedInteger"/>.
+        /// </summary>
+        Native = UnsignedInteger
     }
 }

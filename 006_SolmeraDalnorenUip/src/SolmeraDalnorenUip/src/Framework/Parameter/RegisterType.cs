@@ -18,6 +18,38 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>
         /// A register that can be read and written: a holding register (same as <see cref="Holding"/>).
         /// </summary>
-        Rw = Holding
+        Rw = Holding,
+
+        /// <summary>
+        /// A register that can only be read: an input register (same as <see cref="Input"/>).
+        /// </summary>
+        ReadOnly = Input,
+
+        /// <summary>
+        /// A register that can be read and written: a holding register (same as <see cref="Holding"/>).
+        /// </summary>
+        ReadWrite = Holding,
+
+        // Names of the GARTAREX pages (011).
+
+        /// <summary>
+        /// Same as <see cref="Input"/>.
+        /// </summary>
+        InputRegister = Input,
+
+        /// <summary>
+        /// Same as <see cref="Input"/>.
+        /// </summary>
+        RegisterInput = Input,
+
+        /// <summary>
+        /// Same as <see cref="Holding"/>.
+        /// </summary>
+        Holding_Register = Holding,
+
+        /// <summary>
+        /// A configuration parameter: a holding register (Same as <see cref="Holding"/>).
+        /// </summary>
+        Parameter = Holding
     }
 }

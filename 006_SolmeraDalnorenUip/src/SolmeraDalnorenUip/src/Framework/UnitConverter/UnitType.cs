@@ -20,6 +20,11 @@ namespace Solmera.Dalnoren.Framework
         /// A totalized volume (HART total units). Not an alias of <see cref="Volume"/>: the names of the
         /// known unit parameters are made of the type's name ("VolumeUnit_m3").
         /// </summary>
-        Total
+        Total,
+
+        /// <summary>
+        /// No unit type (a value without a convertible unit): same as <see cref="Unknown"/>.
+        /// </summary>
+        None = Unknown
     }
 }
