@@ -141,6 +141,52 @@ namespace Solmera.Dalnoren.UI
             return results;
         }
 
+        /// <summary>
+        /// Writes parameters of a device known by its interface only and waits for the results.
+        /// </summary>
+        /// <param name="device">The device.</param>
+        /// <param name="parameters">The names and values of the parameters to write.</param>
+        /// <param name="priority">The queue priority.</param>
+        /// <returns>One result per parameter.</returns>
+        public static List<WriteResult> WriteParameters(this IFieldDevice device, List<WriteSpecifier> parameters, QueuePriority priority = QueuePriority.Normal)
+        {
+            FieldDeviceBase known = device as FieldDeviceBase;
+            if (known != null)
+            {
+                return known.WriteParameters(parameters, priority);
+            }
+
+            IAsyncResult write = device.BeginWriteParameters(parameters, priority, null, null);
+            if (write != null && !write.IsCompleted)
+            {
+                write.AsyncWaitHandle.WaitOne();
+            }
+
+            // The interface has no end of the write: a parameter the write left without an error was written.
+            var results = new List<WriteResult>();
+            foreach (WriteSpecifier specifier in parameters)
+            {
+                var result = new WriteResult(specifier.Name, specifier.Value);
+                IParameter parameter = device.GetParameter(specifier.Name);
+                if (parameter == null)
+                {
+                    result.SetResult(null, WriteStatus.InvalidName, DateTime.Now);
+                }
+                else if (parameter.Value.ErrorStatus == ParameterErrorStatus.NoError)
+                {
+                    result.SetResult(specifier.Value, WriteStatus.Completed, DateTime.Now);
+                }
+                else
+                {
+                    result.SetResult(null, WriteStatus.Unknown, DateTime.Now);
+                }
+
+                results.Add(result);
+            }
+
+            return results;
+        }
+
         private static Solmera65kCommandResult NotSupported(IFieldDevice device, uint cmdNumber)
         {
             Logger.Trace(TraceLevel.Error, "65k command {0} sent to a device without 65k commands ({1}).", cmdNumber, device == null ? "none" : device.GetType().Name);

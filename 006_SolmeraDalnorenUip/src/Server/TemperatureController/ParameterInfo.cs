@@ -18,6 +18,18 @@ namespace Solmera.Dalnoren.Framework
             Size = size;
         }
 
+        /// <summary>
+        /// Initializes a new instance of the <see cref="ParameterInfo"/> class for a parameter without a register
+        /// of its own (a value a page keeps): its size is 0.
+        /// </summary>
+        /// <param name="name">The name of the parameter.</param>
+        /// <param name="parameterClass">The class of the parameter.</param>
+        /// <param name="parameterType">The type of its value.</param>
+        public ParameterInfo(string name, ParameterClass parameterClass, ParameterType parameterType)
+            : this(name, parameterClass, parameterType, 0)
+        {
+        }
+
         public ParameterInfo(IParameterInfo info)
         {
             if (info == null)

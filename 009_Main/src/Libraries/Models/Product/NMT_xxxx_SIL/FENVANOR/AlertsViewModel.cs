@@ -1,6 +1,7 @@
 using Solmera.Dalnoren.UI;
 using Solmera.Dalnoren.Framework;
 using Solmera.Dalnoren.UI.Controls.Chart;
+using HistoryTimeline = Solmera.Dalnoren.UI.Controls.Chart.HistoryTimeline;
 using Solmera.Dalnoren.UI.Pages;
 
 namespace Solmera.Dalnoren.FENVANOR
