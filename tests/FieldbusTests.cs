@@ -154,6 +154,24 @@ namespace Solmera.Dalnoren.Tests
         }
 
         [Fact]
+        public void DataServiceOfTheUipReadsRegistersAndBlockParameters()
+        {
+            var values = new RegistersData16();
+            values.PutFloat(21.5f);
+            this.simulated.SetRegisters(SimulatedRegisterType.Holding, 1302, values.Data);
+            this.simulated.SetBlockParameter(1120, 0, new byte[] { 0x03, 0xFA });
+            var info = new SolmeraFieldDeviceInfo(ProtocolType.Fieldbus, 0x1151, 0x5408, 1, "1D0", "1.0");
+            var fieldDevice = new FieldDevice(this.connection, new Options()) { DataService = new SolmeraFieldbusDeviceDataService() };
+            fieldDevice.ExternalDeviceLocation = TestDeviceFiles.Folder("012_SolmeraDalnorenGARTAREX");
+            fieldDevice.LoadDeviceInfo(info, typeof(FieldbusTests).Assembly);
+
+            List<ReadResult> results = fieldDevice.ReadParameters(new List<string> { "AoutCtrl-HighAlarmCurrent", "MTB.LENGTH_UNITS" });
+
+            Assert.Equal(21.5f, results[0].Value);
+            Assert.Equal((ushort)1018, results[1].Value);
+        }
+
+        [Fact]
         public void FieldbusUnitCodesConvertThroughTheUipUnits()
         {
             var converter = new FieldbusUnitConverter(new CommonTemperatureConverter());

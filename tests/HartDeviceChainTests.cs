@@ -137,5 +137,17 @@ namespace Solmera.Dalnoren.Tests
             Assert.True(cache.ApplyChanges(false));
             Assert.Equal(BitConverter.ToUInt32(BitConverter.GetBytes(22.0f), 0), this.simulated.GetRegister(SimulatedRegisterType.Holding, 1302));
         }
+
+        [Fact]
+        public void DataServiceOfTheUipReadsThroughTheHostToo()
+        {
+            this.simulated.SetRegister(SimulatedRegisterType.Holding, 1302, 21.5f);
+            var info = new SolmeraFieldDeviceInfo(ProtocolType.Hart, 0x26, 0x7A, 1, "1D0", "1.0");
+            var fieldDevice = new FieldDevice(this.connection, new Options()) { DataService = new SolmeraHartDeviceDataService() };
+            fieldDevice.ExternalDeviceLocation = TestDeviceFiles.Folder("013_Devices");
+            fieldDevice.LoadDeviceInfo(info, typeof(HartDeviceChainTests).Assembly);
+
+            Assert.Equal(21.5f, fieldDevice.ReadParameters(new List<string> { "AoutCtrl-HighAlarmCurrent" })[0].Value);
+        }
     }
 }

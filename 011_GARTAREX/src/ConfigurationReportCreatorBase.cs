@@ -656,7 +656,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
                 Data = data,
 
                 LevelControl = CreateLevelCloud(),
-                TransmitterPicture = new DeviceControl
+                TransmitterPicture = new Solmera.Dalnoren.UI.Controls.DeviceControl
                 {
                     Width = 40,
                     Height = 40,
@@ -1005,7 +1005,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
                 DeviceControlInformationProvider helper = new DeviceControlInformationProvider();
                 var antennaType = helper.ProvideAntennaType(Parameters["PM_Tank-AntennaType"].DisplayValue, Parameters["PM_Tank-AntennaExtensionLength"].ValidatedDisplayValueConverted);
                 var sealType = helper.ProvideSealType(Parameters["PM_Tank-AntennaType"].DisplayValue, Parameters["PM_Tank-AntennaExtensionLength"].ValidatedDisplayValueConverted);
-                tankControl.TransmitterPicture = new DeviceControl
+                tankControl.TransmitterPicture = new Solmera.Dalnoren.UI.Controls.DeviceControl
                 {
                     Width = 40,
                     Height = 40,

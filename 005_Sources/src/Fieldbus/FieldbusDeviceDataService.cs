@@ -8,6 +8,11 @@ namespace Solmera.Dalnoren.Fieldbus
 {
     public class FieldbusDeviceDataService : DeviceDataService
     {
+        public override IDeviceFileLoader CreateDeviceFileLoader()
+        {
+            return new FieldbusDeviceXmlFileLoader();
+        }
+
         public override IAsyncResult BeginReadParameters(FieldDeviceModel model, List<string> parameters, QueuePriority priority, AsyncCallback callback, object asyncState)
         {
             if (parameters == null)

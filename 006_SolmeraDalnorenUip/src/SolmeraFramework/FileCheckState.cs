@@ -70,29 +70,14 @@ namespace Solmera.Dalnoren.Framework
         // Names of the GARTAREX pages (011).
 
         /// <summary>
-        /// Same as <see cref="FolderNotFound"/>.
-        /// </summary>
-        DirectoryOrDriveNotFound = FolderNotFound,
-
-        /// <summary>
         /// Same as <see cref="FileNotFound"/>.
         /// </summary>
         NotFound = FileNotFound,
 
         /// <summary>
-        /// Same as <see cref="NoAccess"/>.
-        /// </summary>
-        UnauthorizedAccess = NoAccess,
-
-        /// <summary>
-        /// The file cannot be written: Same as <see cref="FileNoAccess"/>.
+        /// The file cannot be written: same as <see cref="FileNoAccess"/>.
         /// </summary>
         LackPermissions = FileNoAccess,
-
-        /// <summary>
-        /// Same as <see cref="PathTooLong"/>.
-        /// </summary>
-        PathTooLongError = PathTooLong,
 
         /// <summary>
         /// Same as <see cref="PathTooLong"/>.
@@ -100,8 +85,20 @@ namespace Solmera.Dalnoren.Framework
         TooManyCharacters = PathTooLong,
 
         /// <summary>
-        /// No file name given: Same as <see cref="InvalidPath"/>.
+        /// No file name given: same as <see cref="InvalidPath"/>.
         /// </summary>
-        TargetFileNameEmpty = InvalidPath
+        TargetFileNameEmpty = InvalidPath,
+
+        // Names of the FENVANOR HART UIP (010).
+
+        /// <summary>
+        /// The folder checked does not exist (same as <see cref="FolderNotFound"/>).
+        /// </summary>
+        NotExist = FolderNotFound,
+
+        /// <summary>
+        /// The folder may not be written (same as <see cref="NoAccess"/>).
+        /// </summary>
+        AccessDenied = NoAccess
     }
 }

@@ -1,6 +1,12 @@
+using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
+using Solmera.Dalnoren.Framework;
 
 namespace Solmera.Dalnoren.UI.Pages.ServiceTools
 {
@@ -15,6 +21,64 @@ namespace Solmera.Dalnoren.UI.Pages.ServiceTools
         /// The prefix of the string table keys.
         /// </summary>
         private const string KeyPrefix = "STR_";
+
+        /// <summary>
+        /// Reads a configuration report template from a file: one template line a line, blank lines left out.
+        /// </summary>
+        /// <param name="filePath">The template file.</param>
+        /// <returns>The template lines; null if the file could not be read.</returns>
+        public static List<string> GetConfigTemplateFromFile(string filePath)
+        {
+            try
+            {
+                return File.ReadAllLines(filePath).Where(line => !string.IsNullOrWhiteSpace(line)).ToList();
+            }
+            catch (Exception exception)
+            {
+                Logger.Trace(exception, "The report template file '{0}' could not be read.", filePath);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Reads the default configuration report template, a resource of the UIP assembly (the calling assembly,
+        /// else the loaded assembly holding a resource of that name), and writes it to <paramref name="filePath"/>
+        /// for the user to change, if a file path is given.
+        /// </summary>
+        /// <param name="resourceName">The full name of the template resource.</param>
+        /// <param name="filePath">The file to write the template to, or null.</param>
+        /// <returns>The template lines, blank lines left out; null if there is no such resource.</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static List<string> GetConfigTemplateFromRes(string resourceName, string filePath)
+        {
+            Assembly assembly = FindResourceAssembly(Assembly.GetCallingAssembly(), resourceName);
+            if (assembly == null)
+            {
+                Logger.Trace(TraceLevel.Error, "There is no report template resource '{0}'.", resourceName);
+                return null;
+            }
+
+            string text;
+            using (Stream stream = assembly.GetManifestResourceStream(resourceName))
+            using (var reader = new StreamReader(stream))
+            {
+                text = reader.ReadToEnd();
+            }
+
+            if (!string.IsNullOrEmpty(filePath))
+            {
+                try
+                {
+                    File.WriteAllText(filePath, text);
+                }
+                catch (Exception exception)
+                {
+                    Logger.Trace(exception, "The report template file '{0}' could not be written.", filePath);
+                }
+            }
+
+            return text.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None).Where(line => !string.IsNullOrWhiteSpace(line)).ToList();
+        }
 
         /// <summary>
         /// Gives the text of a template in the current language.
@@ -37,6 +101,21 @@ namespace Solmera.Dalnoren.UI.Pages.ServiceTools
             string key = ToKey(trimmed);
             string localized = ResourceManager.FindString(key);
             return localized == key ? trimmed : localized;
+        }
+
+        /// <summary>
+        /// Finds the assembly holding a resource: the given one, else a loaded one.
+        /// </summary>
+        private static Assembly FindResourceAssembly(Assembly callingAssembly, string resourceName)
+        {
+            if (callingAssembly != null && callingAssembly.GetManifestResourceNames().Contains(resourceName))
+            {
+                return callingAssembly;
+            }
+
+            return AppDomain.CurrentDomain.GetAssemblies()
+                .Where(assembly => !assembly.IsDynamic)
+                .FirstOrDefault(assembly => assembly.GetManifestResourceNames().Contains(resourceName));
         }
 
         /// <summary>

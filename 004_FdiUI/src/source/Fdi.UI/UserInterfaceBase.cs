@@ -153,6 +153,53 @@ namespace Solmera.Dalnoren.Fdi.UI
         {
         }
 
+        protected static UipMode GetUipMode(string fileName)
+        {
+            // A backup file (.RMBAK) or a history database (.RMDB) opens the UIP in its diagnostics modes
+
+            if (!string.IsNullOrEmpty(fileName) && fileName.EndsWith(".RMBAK", StringComparison.OrdinalIgnoreCase))
+            {
+                return UipMode.Diagnostics;
+            }
+
+            if (!string.IsNullOrEmpty(fileName) && fileName.EndsWith(".RMDB", StringComparison.OrdinalIgnoreCase))
+            {
+                return UipMode.ParticularDiagnostics;
+            }
+
+            return UipMode.Standard;
+        }
+
+        protected void Start(UipUiTools uipTools, FieldDeviceInfo deviceInformation, UipMode uipMode, IPage rootPage, FrameworkElement rootView, string fileName)
+        {
+            this.UipTools = uipTools;
+
+            // A device is connected and loaded; a file is read by the startup pages of its mode
+
+            if (uipMode == UipMode.Standard && this.DeviceAccess != null)
+            {
+                uipTools.Connection.Connect();
+            }
+
+            uipTools.Device.LoadDeviceInfo(deviceInformation, uipTools.DeviceAssembly);
+
+            this.MainPage.Handle = rootPage;
+            rootView.DataContext = rootPage;
+            this.Content = rootView;
+
+            string navigationPath = "StartupRefreshSettings";
+            if (uipMode == UipMode.Diagnostics)
+            {
+                navigationPath = "DiagBackupStartupDeviceCheck\\" + fileName;
+            }
+            else if (uipMode == UipMode.ParticularDiagnostics)
+            {
+                navigationPath = "DiagEchoCurveStartupDeviceCheck\\" + fileName;
+            }
+
+            this.Loaded += (sender, e) => this.OnLoaded(navigationPath);
+        }
+
         protected void OnLoaded(string navigationPath)
         {
             if (this.isLoaded)

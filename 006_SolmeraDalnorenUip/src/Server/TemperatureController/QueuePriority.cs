@@ -54,22 +54,22 @@ namespace Solmera.Dalnoren.Framework
         Critical = RealTime,
 
         /// <summary>
-        /// Ahead of all others: Same as <see cref="RealTime"/>.
+        /// Ahead of all others: same as <see cref="RealTime"/>.
         /// </summary>
         InsertFirst = RealTime,
 
         /// <summary>
-        /// A request the user waits for: Same as <see cref="High"/>.
+        /// A request the user waits for: same as <see cref="High"/>.
         /// </summary>
         UiHigh = High,
 
         /// <summary>
-        /// A request the user waits for: Same as <see cref="High"/>.
+        /// A request the user waits for: same as <see cref="High"/>.
         /// </summary>
         UserAndWait = High,
 
         /// <summary>
-        /// A page's refresh: Same as <see cref="Normal"/>.
+        /// A page's refresh: same as <see cref="Normal"/>.
         /// </summary>
         View = Normal
     }

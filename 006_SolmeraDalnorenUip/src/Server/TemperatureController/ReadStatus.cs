@@ -76,13 +76,15 @@ namespace Solmera.Dalnoren.Framework
         Succeeded = Completed,
 
         /// <summary>
-        /// Same as <see cref="NotSupported"/>.
+        /// Not read: the user disconnected (same as <see cref="None"/>).
         /// </summary>
-        NA_NotSupported = NotSupported,
+        UserDisconnect = None,
+
+        // Names of the FENVANOR HART UIP (010).
 
         /// <summary>
-        /// Not read: the user disconnected (Same as <see cref="None"/>).
+        /// The device refused the read or its answer was no value (same as <see cref="Unknown"/>).
         /// </summary>
-        UserDisconnect = None
+        Unallowed = Unknown
     }
 }

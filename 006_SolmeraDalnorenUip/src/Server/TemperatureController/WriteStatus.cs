@@ -51,7 +51,7 @@ namespace Solmera.Dalnoren.Framework
         // Names of the GARTAREX pages (011).
 
         /// <summary>
-        /// The device did not take the value: Same as <see cref="Unknown"/>.
+        /// The device did not take the value: same as <see cref="Unknown"/>.
         /// </summary>
         InvalidData = Unknown
     }

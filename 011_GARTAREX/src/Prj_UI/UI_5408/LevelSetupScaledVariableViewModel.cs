@@ -11,6 +11,7 @@ namespace Solmera.Dalnoren.GARTAREX
     using System.Windows;
     using System.Windows.Data;
     using System.Windows.Input;
+    using Solmera.Dalnoren.Framework;
     using Solmera.Dalnoren.UI;
     using Solmera.Dalnoren.UI.Controls;
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using Solmera.Dalnoren.Framework.ResourceInterfaces;
-using Solmera.Dalnoren.Framework.ResourceService;
+using Solmera.Dalnoren.Framework;
+using Solmera.Dalnoren.UI;
 
 namespace Solmera.Dalnoren.GARTAREX
 {

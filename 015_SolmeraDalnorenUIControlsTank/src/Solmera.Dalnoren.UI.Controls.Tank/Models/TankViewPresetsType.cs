@@ -94,6 +94,23 @@ namespace Solmera.Dalnoren.UI.Controls.Tank
         /// <summary>
         /// The Smart Echo level test steps of a proof test (same as <see cref="SmartEchoLevelTest"/>).
         /// </summary>
-        SmartEctrl = SmartEchoLevelTest
+        SmartEctrl = SmartEchoLevelTest,
+
+        // Names of the FENVANOR configuration report (010).
+
+        /// <summary>
+        /// The tank with its variables, as the configuration report draws it (same as <see cref="ShowTankWithVariables"/>).
+        /// </summary>
+        OverView = ShowTankWithVariables,
+
+        /// <summary>
+        /// The tank with its dimensions, as the configuration report draws it (same as <see cref="ConfigureMore"/>).
+        /// </summary>
+        EditView = ConfigureMore,
+
+        /// <summary>
+        /// The geometry page's first view (same as <see cref="ConfigureFewer"/>).
+        /// </summary>
+        Empty = ConfigureFewer
     }
 }

@@ -244,12 +244,12 @@ namespace Solmera.Dalnoren.Framework
         TimedOut = Timeout,
 
         /// <summary>
-        /// The device did not answer: Same as <see cref="CommFailure"/>.
+        /// The device did not answer: same as <see cref="CommFailure"/>.
         /// </summary>
         NoBackFromDevice = CommFailure,
 
         /// <summary>
-        /// The answer could not be read: Same as <see cref="SendingError"/>.
+        /// The answer could not be read: same as <see cref="SendingError"/>.
         /// </summary>
         CorruptData = SendingError,
 
@@ -274,12 +274,12 @@ namespace Solmera.Dalnoren.Framework
         ExceptionWhileExecuting = Failed,
 
         /// <summary>
-        /// The device did not store the data: Same as <see cref="Failed"/>.
+        /// The device did not store the data: same as <see cref="Failed"/>.
         /// </summary>
         NotSaved = Failed,
 
         /// <summary>
-        /// The device did not take the update (checksum): Same as <see cref="Failed"/>.
+        /// The device did not take the update (checksum): same as <see cref="Failed"/>.
         /// </summary>
         NoUpdateChecksum = Failed,
 
@@ -299,7 +299,7 @@ namespace Solmera.Dalnoren.Framework
         DeviceSpecificCommandError = DeviceError,
 
         /// <summary>
-        /// The device rejected the command's data: Same as <see cref="DeviceError"/>.
+        /// The device rejected the command's data: same as <see cref="DeviceError"/>.
         /// </summary>
         InvalidData = DeviceError,
 
@@ -309,7 +309,7 @@ namespace Solmera.Dalnoren.Framework
         IncorrectData = DeviceError,
 
         /// <summary>
-        /// The device cannot run the command in its state: Same as <see cref="DeviceError"/>.
+        /// The device cannot run the command in its state: same as <see cref="DeviceError"/>.
         /// </summary>
         InvalidDeviceState = DeviceError,
 
@@ -319,7 +319,7 @@ namespace Solmera.Dalnoren.Framework
         RequestedTransitionNotPossible = DeviceError,
 
         /// <summary>
-        /// The device refuses the command (access): Same as <see cref="DeviceError"/>.
+        /// The device refuses the command (access): same as <see cref="DeviceError"/>.
         /// </summary>
         Restricted = DeviceError,
 

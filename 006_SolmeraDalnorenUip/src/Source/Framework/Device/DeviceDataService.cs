@@ -36,6 +36,15 @@ namespace Solmera.Dalnoren.Framework
         #region Parameters
 
         /// <summary>
+        /// Creates the loader of the device description (XML) files of the service's protocol.
+        /// </summary>
+        /// <returns>The loader of the generic device description files.</returns>
+        public virtual IDeviceFileLoader CreateDeviceFileLoader()
+        {
+            return new GenericXmlFileLoader();
+        }
+
+        /// <summary>
         /// Starts reading parameters of the model. This base completes at once with the values the model holds.
         /// </summary>
         /// <param name="model">The model holding the parameters.</param>

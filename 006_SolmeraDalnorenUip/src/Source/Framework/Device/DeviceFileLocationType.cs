@@ -16,12 +16,12 @@ namespace Solmera.Dalnoren.Framework
         // Names of the GARTAREX pages (011).
 
         /// <summary>
-        /// The files that come with the application: Same as <see cref="Internal"/>.
+        /// The files that come with the application: same as <see cref="Internal"/>.
         /// </summary>
         BuiltIn = Internal,
 
         /// <summary>
-        /// The file of the connected device's revision: Same as <see cref="External"/>.
+        /// The file of the connected device's revision: same as <see cref="External"/>.
         /// </summary>
         PhysicalDevice = External
     }

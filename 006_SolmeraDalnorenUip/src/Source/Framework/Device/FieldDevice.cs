@@ -85,8 +85,8 @@ namespace Solmera.Dalnoren.Framework
         #region Methods
 
         /// <summary>
-        /// Loads the parameters, registers and 65k commands of the device from its device files (the XML file
-        /// and the Solmera INI file) into the model.
+        /// Loads the parameters, registers and 65k commands of the device from its device files (the XML file,
+        /// read by the data service's loader, and the Solmera INI file) into the model.
         /// </summary>
         /// <param name="deviceInformation">The type and revision of the device; a <see cref="SolmeraFieldDeviceInfo"/>.</param>
         /// <param name="deviceFilesAssembly">The assembly holding the device files as resources.</param>
@@ -95,7 +95,7 @@ namespace Solmera.Dalnoren.Framework
             this.UnloadDeviceInfo();
             this.SetDeviceState(FieldDeviceState.Loading);
 
-            var loader = new SolmeraDeviceInformationLoader(new GenericXmlFileLoader(), new DeviceIniFileLoader());
+            var loader = new SolmeraDeviceInformationLoader(this.DataService.CreateDeviceFileLoader(), new DeviceIniFileLoader());
             if (loader.LoadDeviceInfo(deviceInformation, this.Model, deviceFilesAssembly))
             {
                 this.UpdateDeviceInformation(deviceInformation);

@@ -39,47 +39,22 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>
         /// Same as <see cref="UnSpecified"/>.
         /// </summary>
-        Unknown = UnSpecified,
-
-        /// <summary>
-        /// Same as <see cref="UnSpecified"/>.
-        /// </summary>
         Unspecified = UnSpecified,
 
         /// <summary>
-        /// HART (HART Communication Foundation): Same as <see cref="Hart"/>.
-        /// </summary>
-        HCF_HART = Hart,
-
-        /// <summary>
-        /// Foundation Fieldbus: Same as <see cref="Fieldbus"/>.
+        /// Foundation Fieldbus: same as <see cref="Fieldbus"/>.
         /// </summary>
         Foundation = Fieldbus,
 
         /// <summary>
-        /// Foundation Fieldbus (the GARTAREX Fieldbus device, whose unit parameters sit in its transducer block): Same as <see cref="Fieldbus"/>.
+        /// Foundation Fieldbus (the GARTAREX Fieldbus device, whose unit parameters sit in its transducer block): same as <see cref="Fieldbus"/>.
         /// </summary>
         HartFoundationFieldbus = Fieldbus,
-
-        /// <summary>
-        /// The GARTAREX alert pages' name of the Fieldbus device: Same as <see cref="Fieldbus"/>.
-        /// </summary>
-        Intranet = Fieldbus,
 
         /// <summary>
         /// PROFIBUS, a protocol of other products: no UIP here speaks it, so the branches of the pages for it never run.
         /// </summary>
         Profibus = 100,
-
-        /// <summary>
-        /// Same as <see cref="Profibus"/>.
-        /// </summary>
-        ProfiBus = Profibus,
-
-        /// <summary>
-        /// Same as <see cref="Profibus"/>.
-        /// </summary>
-        PROFIBUS_DPV1 = Profibus,
 
         /// <summary>
         /// The RNIM interface of other products: no UIP here speaks it, so the branches of the pages for it never run.

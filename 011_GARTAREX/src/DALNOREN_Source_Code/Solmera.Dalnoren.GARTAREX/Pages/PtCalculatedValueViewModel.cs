@@ -40,7 +40,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
 
 		public event ProofTestStepFinishedHandler ProofTestStepFinished;
 
-		public PtCalculatedValueViewModel(UipUiTools uipTools, IPage parentPage, bool isOptional)
+		public PtCalculatedValueViewModel(UipUiTools uipTools, IPage parentPage, bool isOptional = false)
 			: base(uipTools, parentPage, isOptional)
 		{
 			List<SelectableButtonEntry> list = new List<SelectableButtonEntry>

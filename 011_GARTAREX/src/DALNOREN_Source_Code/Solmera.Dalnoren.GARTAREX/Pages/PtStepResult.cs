@@ -14,7 +14,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
 
 		public IParameterViewModel CalculatedDeviation { get; set; }
 
-		public PtStepResult(LocalizedString stepTitle, bool isPassed)
+		public PtStepResult(LocalizedString stepTitle, bool isPassed = false)
 		{
 			StepTitle = stepTitle;
 			IsPassed = isPassed;

@@ -11,10 +11,9 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using Solmera.Dalnoren.Framework;
-using Solmera.Dalnoren.Framework.TransmissionLine;
-using Solmera.Dalnoren.GARTAREX.Controls;
+using Solmera.Dalnoren.GARTAREX;
 using Solmera.Dalnoren.UI;
-using Solmera.Dalnoren.UI.Controls.Tank.Model;
+using Solmera.Dalnoren.UI.Controls.Tank;
 using Solmera.Dalnoren.UI.Pages;
 using Solmera.Dalnoren.UI.Pages.ServiceTools;
 
@@ -126,6 +125,17 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
         internal IEnumerable<SummaryEntryItem> TestResults { get; set; }
 
         private PtType type;
+
+        /// <summary>
+        /// Starts creating the proof test report: reads the page's parameters, then writes the report file.
+        /// </summary>
+        /// <param name="reportFileName">The path of the report file to write.</param>
+        public void StartReport(string reportFileName)
+        {
+            this.cancelReport = new CancellationTokenSource();
+            this.fileName = reportFileName;
+            this.RefreshValues(this.RefreshValuesCallback);
+        }
 
         public void CancelReport()
         {

@@ -10,7 +10,19 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
         Awaiting = 0x00000002,
         Expecting = 0x00000003,
         LockedOn = 0x00000004,
-        Stopping = 0x00000005
+        Stopping = 0x00000005,
+
+        // Names of the Smart Echo mode switcher: the phases of a running test.
+
+        /// <summary>
+        /// The first phase of a running Smart Echo test: same as <see cref="Awaiting"/>.
+        /// </summary>
+        LevelTestingStepping = Awaiting,
+
+        /// <summary>
+        /// The last phase of a running Smart Echo test: same as <see cref="LockedOn"/>.
+        /// </summary>
+        VelocityTestingRetry = LockedOn
     }
 
     public enum HLAStatus : uint

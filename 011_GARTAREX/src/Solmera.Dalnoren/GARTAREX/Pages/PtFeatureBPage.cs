@@ -1,5 +1,6 @@
 namespace Solmera.Dalnoren.GARTAREX.Pages
 {
+    using System;
     using Solmera.Dalnoren.UI.Controls;
     using Solmera.Dalnoren.UI.Controls.Tank;
     using Solmera.Dalnoren.UI.Pages;
@@ -376,7 +377,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
             float localLevelMax = 1000f;
             var deviceDisplayUnit = ((Solmera.Dalnoren.Framework.UipTools)UipTools).Device.GetParameter("LengthUnit_m");
             var uiParameter = ((Solmera.Dalnoren.Framework.UipTools)UipTools).Device.GetParameter("PresentationLengthUnit");
-            var unitConversion = ((Solmera.Dalnoren.Framework.UipTools)UipTools).Device.Model.UnitConverter;
+            var unitConversion = UipTools.Device.Model.UnitConverter;
 
             var update = ParameterFactory.Create(
                 new ParameterInfo(CalculatedDeviationLevelParameterName1, ParameterClass.Class3, ParameterType.Float, 4),

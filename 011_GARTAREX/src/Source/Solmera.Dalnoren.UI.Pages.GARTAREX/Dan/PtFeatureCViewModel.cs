@@ -159,13 +159,13 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
                     CalculatedDeviationLevelParameterName1,
                     Framework.ParameterClass.Local,
                     Framework.ParameterType.Float,
-                    ParameterHandling.Handling.ReadWriteInMenu),
+                    4),
                 new ValueParameterValidation<float>(float.MinValue, float.MaxValue, 0f));
             calculatedDeviationParameter.Unit.DeviceUnit = lengthUnit;
             LocalParameters.AddParameter(new FloatParameterViewModel(
                 calculatedDeviationParameter,
                 presentationLength,
-                ParameterHandling.Handling.ReadOnly,
+                ParameterHandling.ReadOnly,
                 unitConverter));
 
             var independentMeasuredValueParameter = ParameterFactory.Create(
@@ -173,13 +173,13 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
                     IndependentLevelMeasuredParameterName1,
                     Framework.ParameterClass.Local,
                     Framework.ParameterType.Float,
-                    ParameterHandling.Handling.ReadWriteInMenu),
+                    4),
                 new ValueParameterValidation<float>(minValueParameter, maxValueParameter, 0f));
             independentMeasuredValueParameter.Unit.DeviceUnit = lengthUnit;
             LocalParameters.AddParameter(new FloatParameterViewModel(
                 independentMeasuredValueParameter,
                 presentationLength,
-                ParameterHandling.Handling.ReadOnly,
+                ParameterHandling.ReadOnly,
                 unitConverter));
 
             var derivationOutParameter = ParameterFactory.Create(
@@ -187,14 +187,14 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
                     LocalLevel1Parameter,
                     Framework.ParameterClass.Local,
                     Framework.ParameterType.Float,
-                    ParameterHandling.Handling.ReadWriteInMenu),
+                    4),
                 new ValueParameterValidation<float>(minValueParameter, maxValueParameter, 0f));
             derivationOutParameter.Unit.DeviceUnit = lengthUnit;
 
             LocalParameters.AddParameter(new FloatParameterViewModel(
                 derivationOutParameter,
                 presentationLength,
-                ParameterHandling.Handling.ReadOnly,
+                ParameterHandling.ReadOnly,
                 unitConverter));
 
             base.InitLocalParameters();

@@ -122,7 +122,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
                     TargetOutput4mAParameterName,
                     Framework.ParameterClass.Local,
                     Framework.ParameterType.Float,
-                    ParameterHandling.Handling.ReadWriteInMenu),
+                    4),
                 new ValueParameterValidation<float>(minCurrentValue, maxCurrentValue, minCurrentValue)));
             LocalParameters[TargetOutput4mAParameterName].DeviceParameter.Unit.ConstantUnit = "mA";
 
@@ -131,7 +131,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
                     MeasuredOutput4mAParameterName,
                     Framework.ParameterClass.Local,
                     Framework.ParameterType.Float,
-                    ParameterHandling.Handling.ReadWriteInMenu),
+                    4),
                 new ValueParameterValidation<float>(minCurrentValue, maxCurrentValue, minCurrentValue)));
             LocalParameters[MeasuredOutput4mAParameterName].DeviceParameter.Unit.ConstantUnit = "mA";
 
@@ -140,7 +140,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
                     CalculatedDeviation4mAParameterName,
                     Framework.ParameterClass.Local,
                     Framework.ParameterType.Float,
-                    ParameterHandling.Handling.ReadWriteInMenu),
+                    4),
                 new ValueParameterValidation<float>(float.MinValue, float.MaxValue, minCurrentValue)));
             LocalParameters[CalculatedDeviation4mAParameterName].DeviceParameter.Unit.ConstantUnit = "mA";
 

@@ -141,7 +141,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
                     TargetOutput4mAParameterName,
                     Framework.ParameterClass.Local,
                     Framework.ParameterType.Float,
-                    ParameterHandling.Handling.ReadWriteInMenu),
+                    4),
                     new ValueParameterValidation<float>(minCurrentValue, maxCurrentValue, minCurrentValue)));
             LocalParameters[TargetOutput4mAParameterName].DeviceParameter.Unit.ConstantUnit = "mA";
 
@@ -150,7 +150,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
                     MeasuredOutput4mAParameterName,
                     Framework.ParameterClass.Local,
                     Framework.ParameterType.Float,
-                    ParameterHandling.Handling.ReadWriteInMenu),
+                    4),
                     new ValueParameterValidation<float>(minCurrentValue, maxCurrentValue, minCurrentValue)));
             LocalParameters[MeasuredOutput4mAParameterName].DeviceParameter.Unit.ConstantUnit = "mA";
 
@@ -159,7 +159,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
                     CalculatedDeviation4mAParameterName,
                     Framework.ParameterClass.Local,
                     Framework.ParameterType.Float,
-                    ParameterHandling.Handling.ReadWriteInMenu),
+                    4),
                     new ValueParameterValidation<float>(float.MinValue, float.MaxValue, minCurrentValue)));
             LocalParameters[CalculatedDeviation4mAParameterName].DeviceParameter.Unit.ConstantUnit = "mA";
 

@@ -7,6 +7,16 @@ namespace Solmera.Dalnoren.UI.Pages
     public static class NameProvider
     {
         /// <summary>
+        /// The startup page that reads and applies the UIP settings.
+        /// </summary>
+        public const string StartupRefreshSettings = "StartupRefreshSettings";
+
+        /// <summary>
+        /// The startup page that checks the connected device against the UIP and loads the device files of its revision.
+        /// </summary>
+        public const string StartupDeviceCheck = "StartupDeviceCheck";
+
+        /// <summary>
         /// The startup page that reads the parameters the UIP cannot work without.
         /// </summary>
         public const string StartupReadCriticalParameters = "StartupReadCriticalParameters";

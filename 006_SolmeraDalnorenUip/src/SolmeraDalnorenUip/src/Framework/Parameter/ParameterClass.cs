@@ -26,17 +26,17 @@ namespace Solmera.Dalnoren.Framework
         DeviceClass = Device,
 
         /// <summary>
-        /// The class of the values a proof test page computes beside the device's: Same as <see cref="Device"/>.
+        /// The class of the values a proof test page computes beside the device's: same as <see cref="Device"/>.
         /// </summary>
         Class3 = Device,
 
         /// <summary>
-        /// A value the user enters on the page: Same as <see cref="Local"/>.
+        /// A value the user enters on the page: same as <see cref="Local"/>.
         /// </summary>
         ReadWrite = Local,
 
         /// <summary>
-        /// A setting of the page's run (such as the registers to read): Same as <see cref="Local"/>.
+        /// A setting of the page's run (such as the registers to read): same as <see cref="Local"/>.
         /// </summary>
         Run = Local
     }

@@ -43,7 +43,7 @@ namespace Solmera.Dalnoren.Framework
         // Names of the GARTAREX pages (011).
 
         /// <summary>
-        /// The value could not be read: Same as <see cref="CommunicationError"/>.
+        /// The value could not be read: same as <see cref="CommunicationError"/>.
         /// </summary>
         ReadError = CommunicationError,
 
@@ -58,12 +58,12 @@ namespace Solmera.Dalnoren.Framework
         ReadStatus = CommunicationError,
 
         /// <summary>
-        /// The value is not the device's current one (its last read failed): Same as <see cref="CommunicationError"/>.
+        /// The value is not the device's current one (its last read failed): same as <see cref="CommunicationError"/>.
         /// </summary>
         Old = CommunicationError,
 
         /// <summary>
-        /// The device did not take the value: Same as <see cref="DeviceError"/>.
+        /// The device did not take the value: same as <see cref="DeviceError"/>.
         /// </summary>
         WriteError = DeviceError,
 
@@ -78,12 +78,12 @@ namespace Solmera.Dalnoren.Framework
         WriteStatus = DeviceError,
 
         /// <summary>
-        /// The device reports the value bad: Same as <see cref="DeviceError"/>.
+        /// The device reports the value bad: same as <see cref="DeviceError"/>.
         /// </summary>
         Bad = DeviceError,
 
         /// <summary>
-        /// The device has no such parameter: Same as <see cref="InvalidName"/>.
+        /// The device has no such parameter: same as <see cref="InvalidName"/>.
         /// </summary>
         Missing = InvalidName
     }

@@ -113,22 +113,22 @@ namespace Solmera.Dalnoren.Framework
         // Names of the GARTAREX pages (011).
 
         /// <summary>
-        /// A float value: Same as <see cref="Float"/>.
+        /// A float value: same as <see cref="Float"/>.
         /// </summary>
         ValueParameter = Float,
 
         /// <summary>
-        /// The float values a proof test page computes and shows: Same as <see cref="Float"/>.
+        /// The float values a proof test page computes and shows: same as <see cref="Float"/>.
         /// </summary>
         ReadOnly = Float,
 
         /// <summary>
-        /// A float value shown with its unit: Same as <see cref="Float"/>.
+        /// A float value shown with its unit: same as <see cref="Float"/>.
         /// </summary>
         CNPFloat = Float,
 
         /// <summary>
-        /// A value of the register's own width (an address or a count): Same as <see cref="UnsignedInteger"/>.
+        /// A value of the register's own width (an address or a count): same as <see cref="UnsignedInteger"/>.
         /// </summary>
         Native = UnsignedInteger
     }

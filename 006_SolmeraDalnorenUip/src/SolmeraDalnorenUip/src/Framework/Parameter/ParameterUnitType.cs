@@ -32,17 +32,17 @@ namespace Solmera.Dalnoren.Framework
         // Names of the GARTAREX pages (011).
 
         /// <summary>
-        /// A unit given by a device unit and a presentation unit parameter: Same as <see cref="UnitPair"/>.
+        /// A unit given by a device unit and a presentation unit parameter: same as <see cref="UnitPair"/>.
         /// </summary>
         DynamicIndexedUnit = UnitPair,
 
         /// <summary>
-        /// A fixed unit text: Same as <see cref="Constant"/>.
+        /// A fixed unit text: same as <see cref="Constant"/>.
         /// </summary>
         EmbeddedString = Constant,
 
         /// <summary>
-        /// A unit given by the text of a parameter: Same as <see cref="Value"/>.
+        /// A unit given by the text of a parameter: same as <see cref="Value"/>.
         /// </summary>
         StaticIndexedUnit = Value
     }

@@ -48,7 +48,7 @@ namespace Solmera.Dalnoren.Framework
         Holding_Register = Holding,
 
         /// <summary>
-        /// A configuration parameter: a holding register (Same as <see cref="Holding"/>).
+        /// A configuration parameter: a holding register (same as <see cref="Holding"/>).
         /// </summary>
         Parameter = Holding
     }

@@ -4,6 +4,7 @@ using Solmera.Dalnoren.Framework;
 using Solmera.Dalnoren.UI;
 using Solmera.Dalnoren.UI.Controls;
 using Solmera.Dalnoren.UI.Controls.Tank;
+using Solmera.Dalnoren.UI.Pages;
 
 namespace Solmera.Dalnoren.GARTAREX.Pages
 {

@@ -7,6 +7,7 @@ using Solmera.Dalnoren.Framework;
 using Solmera.Dalnoren.UI;
 using Solmera.Dalnoren.UI.Controls.Dialog;
 using Solmera.Dalnoren.Database.GARTAREX;
+using Solmera.Dalnoren.Fieldbus;
 
 namespace Solmera.Dalnoren.GARTAREX
 {

@@ -7,6 +7,7 @@ namespace Solmera.Dalnoren.GARTAREX
 
 	using Solmera.Dalnoren.UI;
 	using Solmera.Dalnoren.UI.Controls;
+	using EnvironmentProduct = Solmera.Dalnoren.UI.Controls.Tank.TankProductTypeType;
 
 	public class GsEnvironmentViewModel : WizardPageBase
 	{

@@ -136,7 +136,7 @@ namespace Solmera.Dalnoren.GARTAREX
 		/// <param name="str">String parameter.</param>
 		private void WriteProtectCommandExecute(string str)
 		{
-			this.UipTools.Commands.ChangeWriteProtectionCommand.Execute(string.Empty);
+			((IUiDeviceCommands)this.UipTools.Commands).ChangeWriteProtectionCommand.Execute(string.Empty);
 		}
 
 		/// <summary>

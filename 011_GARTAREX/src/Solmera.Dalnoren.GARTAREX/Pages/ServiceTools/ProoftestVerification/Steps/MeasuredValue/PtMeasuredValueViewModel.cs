@@ -27,7 +27,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
 
         public bool CanMoveBack { get; set; } = true;
 
-        public PtMeasuredValueViewModel(UipUiTools uipTools, IPage parentPage, bool isOptional) : base(uipTools, parentPage, isOptional)
+        public PtMeasuredValueViewModel(UipUiTools uipTools, IPage parentPage, bool isOptional = false) : base(uipTools, parentPage, isOptional)
         {
         }
 

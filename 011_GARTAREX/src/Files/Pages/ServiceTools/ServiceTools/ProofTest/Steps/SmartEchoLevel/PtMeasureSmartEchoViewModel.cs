@@ -1,7 +1,7 @@
 using Solmera.Dalnoren.Framework;
 using Solmera.Dalnoren.UI;
 using Solmera.Dalnoren.UI.Controls.Dialog;
-using Solmera.Dalnoren.UI.Pages.DigitalPanel.Ancillaries;
+using Solmera.Dalnoren.UI.Pages;
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -19,7 +19,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
         private bool isSmartEchoModeActive = false;
         private bool isConfigureSmartEchoLinkHide = false;
 
-        public PtMeasureSmartEchoViewModel(UipUiTools uipTools, IPage parentPage, bool isOptional)
+        public PtMeasureSmartEchoViewModel(UipUiTools uipTools, IPage parentPage, bool isOptional = false)
             : base(uipTools, parentPage, isOptional)
         {
             PVAssignmentParameter = AddParameter("AoutCtrl-PVAssignment");

@@ -1,4 +1,4 @@
-using Solmera.Dalnoren.UI.Pages.DigitalPanel.Ancillaries;
+using Solmera.Dalnoren.UI.Pages;
 using System.Diagnostics.CodeAnalysis;
 
 namespace Solmera.Dalnoren.GARTAREX.Pages

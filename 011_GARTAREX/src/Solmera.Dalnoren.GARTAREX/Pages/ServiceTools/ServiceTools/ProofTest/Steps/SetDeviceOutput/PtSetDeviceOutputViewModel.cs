@@ -17,7 +17,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
         private string buttonCaption;
         private bool isFixedCurrentModeActive;
 
-        public PtSetDeviceOutputViewModel(UipUiTools uipTools, IPage parentPage, bool isOptional)
+        public PtSetDeviceOutputViewModel(UipUiTools uipTools, IPage parentPage, bool isOptional = false)
             : base(uipTools, parentPage, isOptional)
         {
             this.SetDeviceOutputCommand = new RelayCommand<string>(this.SetDeviceOutputExecute);

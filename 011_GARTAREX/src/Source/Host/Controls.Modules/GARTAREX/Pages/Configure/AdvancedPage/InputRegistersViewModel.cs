@@ -9,7 +9,7 @@ namespace Solmera.Dalnoren.GARTAREX
 	using System.Windows.Data;
 	using System.Windows.Input;
 	using Framework;
-	using Properties;
+	using UI.Pages;
 	using UI;
 	using UI.Controls.Dialog;
 

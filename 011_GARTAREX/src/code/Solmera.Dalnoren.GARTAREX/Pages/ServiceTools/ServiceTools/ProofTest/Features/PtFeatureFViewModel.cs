@@ -41,7 +41,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
           .SetShapeAndWidthParameters("PM_Tank-TankShape", "PM_Tank-TankShapeWidth")
           .SetTopEndParameters("PM_Tank-TankTopShape", "PM_Tank-TankEndShape", "PM_Tank-EndShapeLength")
           .SetTypeParameters("PM_Tank-MountingType", "PM_Tank-ProductType")
-          .SetMappingParameters(variableMapping, "AoutCtrl-PVAssignment")
+          .SetMappingParameters(variableMapping, new[] { "AoutCtrl-PVAssignment" })
           .AnalogOutputInformation("CM_DvValues-Current_Value", "CM_DvValues-Current_Status", "AoutInfo-AoutStatus")
           .AlertInformation(AlertMap, AlertsCountMask, "AlertBitTree-AlertSummary")
           .SetBottomParameters("PM_Tank-BottomOffset", "PM_Tank-TankBottomShape", "PM_Tank-BottomShapeHeight")

@@ -3,6 +3,7 @@ namespace Solmera.Dalnoren.GARTAREX
     using Solmera.Dalnoren.Framework;
     using Solmera.Dalnoren.UI;
     using Solmera.Dalnoren.UI.Controls.Dialog;
+    using Solmera.Dalnoren.UI.Pages;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
