@@ -35,6 +35,16 @@ namespace Solmera.Dalnoren.UI
         }
 
         /// <summary>
+        /// Initializes a new instance of the <see cref="ParameterCache"/> class for a device known by its interface
+        /// (the device of the framework's UIP tools): the devices of the UIPs are <see cref="FieldDeviceBase"/>s.
+        /// </summary>
+        /// <param name="device">The device whose parameters the cache holds.</param>
+        public ParameterCache(IFieldDevice device)
+            : this(device as FieldDeviceBase)
+        {
+        }
+
+        /// <summary>
         /// Gets the parameter view models by parameter name.
         /// </summary>
         public Dictionary<string, IParameterViewModel> Parameters { get; }

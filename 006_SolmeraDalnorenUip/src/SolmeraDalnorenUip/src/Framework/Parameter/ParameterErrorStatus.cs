@@ -40,6 +40,11 @@ namespace Solmera.Dalnoren.Framework
         /// </summary>
         Validation = DeviceError,
 
+        /// <summary>
+        /// The value is above the highest value allowed (a validation error: same as <see cref="Validation"/>).
+        /// </summary>
+        OutOfRangeHigh = Validation,
+
         // Names of the GARTAREX pages (011).
 
         /// <summary>
