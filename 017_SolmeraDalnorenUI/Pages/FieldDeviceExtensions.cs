@@ -187,6 +187,28 @@ namespace Solmera.Dalnoren.UI
             return results;
         }
 
+        /// <summary>
+        /// Creates a subscription of parameters on a device known by its interface only (see
+        /// <see cref="FieldDeviceBase.CreateSubscription"/>).
+        /// </summary>
+        /// <param name="device">The device.</param>
+        /// <param name="parameters">The names of the parameters to read.</param>
+        /// <param name="updateRate">The update rate (ms).</param>
+        /// <param name="mode">The subscription mode.</param>
+        /// <param name="callback">Called when values change, or null.</param>
+        /// <returns>The id of the subscription; null if the device keeps no subscriptions.</returns>
+        public static SubscriptionId CreateSubscription(this IFieldDevice device, List<string> parameters, int updateRate = 5000, SubscriptionMode mode = SubscriptionMode.Poll, DataChangeCallback callback = null)
+        {
+            FieldDeviceBase known = device as FieldDeviceBase;
+            if (known == null)
+            {
+                Logger.Trace(TraceLevel.Error, "Subscription requested from a device that keeps none ({0}).", device == null ? "none" : device.GetType().Name);
+                return null;
+            }
+
+            return known.CreateSubscription(parameters, updateRate, mode, callback);
+        }
+
         private static Solmera65kCommandResult NotSupported(IFieldDevice device, uint cmdNumber)
         {
             Logger.Trace(TraceLevel.Error, "65k command {0} sent to a device without 65k commands ({1}).", cmdNumber, device == null ? "none" : device.GetType().Name);

@@ -36,9 +36,9 @@ namespace Solmera.Dalnoren.UI
         public event EventHandler Navigated;
 
         /// <summary>
-        /// Gets the root page.
+        /// Gets the root page (with its status bar).
         /// </summary>
-        public IPage RootPage { get; private set; }
+        public IRootPage RootPage { get; private set; }
 
         /// <summary>
         /// Gets the navigation menu.
@@ -232,6 +232,16 @@ namespace Solmera.Dalnoren.UI
             }
 
             this.History.Clear();
+        }
+
+        /// <summary>
+        /// Creates the page a page name of the UIP stands for (for a page that shows another page inside it).
+        /// </summary>
+        /// <param name="path">The page name.</param>
+        /// <returns>The new page.</returns>
+        public IPage CreatePage(string path)
+        {
+            return this.GetPage(path, null);
         }
 
         /// <summary>

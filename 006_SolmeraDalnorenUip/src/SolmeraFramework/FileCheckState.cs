@@ -99,6 +99,72 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>
         /// The folder may not be written (same as <see cref="NoAccess"/>).
         /// </summary>
-        AccessDenied = NoAccess
+        AccessDenied = NoAccess,
+
+        // Names of the GARTAREX Fieldbus UIP (012).
+
+        /// <summary>
+        /// The path exists and may be written (same as <see cref="Ok"/>).
+        /// </summary>
+        Avaliable = Ok,
+
+        /// <summary>
+        /// The path does not exist yet; its folder may be written, so it may be created (same as <see cref="FileNotFound"/>).
+        /// </summary>
+        AvaliableForCreate = FileNotFound,
+
+        /// <summary>
+        /// Same as <see cref="Ok"/>.
+        /// </summary>
+        Success = Ok,
+
+        /// <summary>
+        /// Same as <see cref="FileNotFound"/>.
+        /// </summary>
+        FileDoesNotExist = FileNotFound,
+
+        /// <summary>
+        /// The file or folder may be read but not written (same as <see cref="FileNoAccess"/>).
+        /// </summary>
+        FileReadOnly = FileNoAccess,
+
+        // Names of the GARTAREX HART UIP (013).
+
+        /// <summary>
+        /// The file or its folder was not found (same as <see cref="FileNotFound"/>).
+        /// </summary>
+        ItemNotFound = FileNotFound,
+        /// <summary>
+        /// The file is used by another program (same as <see cref="Locked"/>).
+        /// </summary>
+        FileBusy = Locked,
+        /// <summary>
+        /// Same as <see cref="PathTooLong"/>.
+        /// </summary>
+        TooLong = PathTooLong,
+        /// <summary>
+        /// The path may be written (same as <see cref="Ok"/>).
+        /// </summary>
+        Writable = Ok,
+        /// <summary>
+        /// The path may be read and written (same as <see cref="Ok"/>).
+        /// </summary>
+        ReadWriteAllowed = Ok,
+        /// <summary>
+        /// The path may be read but not written (same as <see cref="FileNoAccess"/>).
+        /// </summary>
+        ReadOnlyAccessAllowed = FileNoAccess,
+        /// <summary>
+        /// The data file or folder may be read and written (same as <see cref="Ok"/>).
+        /// </summary>
+        ReadWriteData = Ok,
+        /// <summary>
+        /// The data file or folder may be read but not written (same as <see cref="FileNoAccess"/>).
+        /// </summary>
+        ReadOnlyData = FileNoAccess,
+        /// <summary>
+        /// The file does not exist yet (same as <see cref="FileNotFound"/>).
+        /// </summary>
+        Unavailable = FileNotFound
     }
 }

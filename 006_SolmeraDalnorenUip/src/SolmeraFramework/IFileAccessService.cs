@@ -11,10 +11,31 @@ namespace Solmera.Dalnoren.Framework
         string DeviceFolderPath { get; }
 
         /// <summary>
+        /// Gets the folder of the device data (the history databases of the devices), ending with a directory separator.
+        /// </summary>
+        string DeviceDataFolderPath { get; }
+
+        /// <summary>
         /// Checks that the path exists and may be written.
         /// </summary>
         /// <param name="path">The file or folder path.</param>
         /// <param name="isFolder">'True' if the path names a folder, 'False' for a file.</param>
         FileCheckState CheckPathForAccessByACL(string path, bool isFolder);
+
+        /// <summary>
+        /// Checks that the path may be written: a folder must exist and take a new file, a file must be writable if it
+        /// exists (else <see cref="FileCheckState.FileNotFound"/>, when its folder is writable).
+        /// </summary>
+        /// <param name="path">The file or folder path.</param>
+        /// <param name="isFolder">'True' if the path names a folder, 'False' for a file.</param>
+        /// <param name="createIfMissing">'True' to create a missing folder first (a missing file is never created).</param>
+        FileCheckState CheckPathForAccess(string path, bool isFolder, bool createIfMissing);
+
+        /// <summary>
+        /// Creates the folder if it does not exist, then checks it.
+        /// </summary>
+        /// <param name="path">The folder path.</param>
+        /// <param name="checkWriteAccess">'True' to check that the folder may be written, 'False' only that it exists.</param>
+        FileCheckState CreateAndCheckDirectory(string path, bool checkWriteAccess);
     }
 }

@@ -10,6 +10,16 @@ namespace Solmera.Dalnoren.UI.Pages
         where T : AllVariablesHartViewModel
             
     {
+        /// <summary>
+        /// Initializes a new instance of the builder for the page of its own name ("PrimaryVariables" or "AllVariables").
+        /// </summary>
+        /// <param name="uipTools">The UIP tools.</param>
+        /// <param name="parentPage">The parent page.</param>
+        public VariablesHartViewModelBuilder(UipUiTools uipTools, IPage parentPage)
+            : this(uipTools, parentPage, typeof(T) == typeof(PrimaryVariablesHartViewModel) ? "PrimaryVariables" : "AllVariables")
+        {
+        }
+
         public VariablesHartViewModelBuilder(UipUiTools uipTools, IPage parentPage, string pageName)
             : base()
         {

@@ -33,6 +33,14 @@ namespace Solmera.Dalnoren.UI
         public string RootDataFolderPath { get; private set; }
 
         /// <summary>
+        /// Gets the folder of the device data (the history databases of the devices): the folder of the UIP's data.
+        /// </summary>
+        public string DeviceDataFolderPath
+        {
+            get { return this.RootDataFolderPath; }
+        }
+
+        /// <summary>
         /// Sets the folder of the UIP's data.
         /// </summary>
         /// <param name="rootDataFolderPath">The folder.</param>
@@ -114,6 +122,67 @@ namespace Solmera.Dalnoren.UI
             {
                 return FileCheckState.Locked;
             }
+        }
+
+        /// <summary>
+        /// Checks whether a folder or file can be written (as <see cref="CheckPathForAccessByACL"/>), creating a
+        /// missing folder first if asked to.
+        /// </summary>
+        /// <param name="path">The folder or file.</param>
+        /// <param name="isFolder">True if <paramref name="path"/> is a folder.</param>
+        /// <param name="createIfMissing">True to create a missing folder (a missing file is never created).</param>
+        /// <returns>The result of the check.</returns>
+        public FileCheckState CheckPathForAccess(string path, bool isFolder, bool createIfMissing)
+        {
+            return isFolder && createIfMissing
+                ? this.CreateAndCheckDirectory(path, true)
+                : this.CheckPathForAccessByACL(path, isFolder);
+        }
+
+        /// <summary>
+        /// Creates the folder if it does not exist, then checks it.
+        /// </summary>
+        /// <param name="path">The folder.</param>
+        /// <param name="checkWriteAccess">True to check that the folder can be written, false only that it exists.</param>
+        /// <returns>The result of the check.</returns>
+        public FileCheckState CreateAndCheckDirectory(string path, bool checkWriteAccess)
+        {
+            try
+            {
+                if (string.IsNullOrWhiteSpace(path) || path.IndexOfAny(Path.GetInvalidPathChars()) >= 0)
+                {
+                    return FileCheckState.InvalidPath;
+                }
+
+                Directory.CreateDirectory(path);
+            }
+            catch (PathTooLongException)
+            {
+                return FileCheckState.PathTooLong;
+            }
+            catch (UnauthorizedAccessException)
+            {
+                return FileCheckState.NoAccess;
+            }
+            catch (ArgumentException)
+            {
+                return FileCheckState.InvalidPath;
+            }
+            catch (NotSupportedException)
+            {
+                return FileCheckState.InvalidPath;
+            }
+            catch (IOException)
+            {
+                return FileCheckState.NoAccess;
+            }
+
+            if (checkWriteAccess)
+            {
+                return this.CheckPathForAccessByACL(path, true);
+            }
+
+            return Directory.Exists(path) ? FileCheckState.Ok : FileCheckState.FolderNotFound;
         }
 
         /// <summary>

@@ -32,7 +32,7 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>
         /// Raises <see cref="PropertyChanged"/> for the property.
         /// </summary>
-        protected void RaisePropertyChanged(string propertyName)
+        public void RaisePropertyChanged(string propertyName)
         {
             this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }

@@ -71,6 +71,13 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>
         /// A page's refresh: same as <see cref="Normal"/>.
         /// </summary>
-        View = Normal
+        View = Normal,
+
+        // Names of the GARTAREX HART UIP (013).
+
+        /// <summary>
+        /// Same as <see cref="Normal"/>.
+        /// </summary>
+        Output = Normal
     }
 }

@@ -85,6 +85,32 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>
         /// The device refused the read or its answer was no value (same as <see cref="Unknown"/>).
         /// </summary>
-        Unallowed = Unknown
+        Unallowed = Unknown,
+
+        // Names of the GARTAREX Fieldbus UIP (012).
+
+        /// <summary>
+        /// The device has no such parameter (same as <see cref="NotSupported"/>).
+        /// </summary>
+        NotSupportedByDevice = NotSupported,
+
+        // Names of the GARTAREX HART UIP (013).
+
+        /// <summary>
+        /// The value was read (same as <see cref="Completed"/>).
+        /// </summary>
+        ResultOk = Completed,
+        /// <summary>
+        /// The result holds the value read (same as <see cref="Completed"/>).
+        /// </summary>
+        Value = Completed,
+        /// <summary>
+        /// The device did not answer the read (same as <see cref="Unknown"/>).
+        /// </summary>
+        CommFailure = Unknown,
+        /// <summary>
+        /// The value could not be read (same as <see cref="Unknown"/>).
+        /// </summary>
+        Failed = Unknown
     }
 }

@@ -53,6 +53,13 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>
         /// The device did not take the value: same as <see cref="Unknown"/>.
         /// </summary>
-        InvalidData = Unknown
+        InvalidData = Unknown,
+
+        // Names of the GARTAREX HART UIP (013).
+
+        /// <summary>
+        /// The value could not be written (same as <see cref="Unknown"/>).
+        /// </summary>
+        Failed = Unknown
     }
 }

@@ -1,10 +1,23 @@
 using Solmera.Dalnoren.Database;
+using Solmera.Dalnoren.Framework;
 using Solmera.Dalnoren.UI;
+using Solmera.Dalnoren.UI.Pages;
 
 namespace Solmera.Dalnoren.GARTAREX
 {
-	public static class PaidParameterHelper
+	public class PaidParameterHelper : IPaidParameterHelper
 	{
+		/// <summary>
+		/// Marks the variable a parameter selects as not supported when its paid option is not purchased (the pages
+		/// that take an <see cref="IPaidParameterHelper"/>).
+		/// </summary>
+		/// <param name="parameter">The parameter that selects a device variable.</param>
+		/// <param name="deviceOptions">The device options (<see cref="R5408DeviceOptions"/>).</param>
+		public void CheckVariableAssignment(IParameterViewModel parameter, IFieldDeviceOptions deviceOptions)
+		{
+			CheckVariableAssignment(parameter, (R5408DeviceOptions)deviceOptions);
+		}
+
 		public static void CheckVariableAssignment(
 			IParameterViewModel parameter,
 			R5408DeviceOptions deviceOptions)

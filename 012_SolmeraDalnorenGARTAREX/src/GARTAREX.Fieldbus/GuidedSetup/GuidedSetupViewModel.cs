@@ -41,7 +41,7 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
 			tankParams.AddParameter("PM_Tank-AntennaType", ParameterHandling.ReadOnly);
 			tankParams.AddParameter("PM_Tank-AntennaExtensionLength", ParameterHandling.ReadOnly);
 
-			this.Pages.Add(new GsWriteProtectionFieldbusViewModel(this.UipTools, this, isGuidedSetup: true));
+			this.Pages.Add(new GsWriteProtectionFieldbusViewModel(this.UipTools, this, true));
 			this.Pages.Add(new GsDeviceModeDisableViewModel(UipTools, this, true));
 
 			IdentificationFieldbusViewModelBuilder viewModelBuilder =
@@ -113,7 +113,7 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
 				new LocalizedEnumeratedParameterEntry(1049u, "STR_ImperialGallonsImpGal"),
 				new LocalizedEnumeratedParameterEntry(1044u, "STR_CubicYardsYd3"),
 			};
-			Pages.Add(new GsVariablesFieldbusViewModelBuilder(this.UipTools, this, isGuidedSetup: false)
+			Pages.Add(new GsVariablesFieldbusViewModelBuilder(this.UipTools, this, false)
 					  .SetHostDataScratchParameter("CM_HostData-Scratch_49")
 					  .SetLengthUnits("MTB.LENGTH_UNITS", "CM_Unit-LengthUnit", lengthUnitPVList)
 					  .SetLevelDistanceVolumeMasks("0x00000001",
@@ -135,10 +135,10 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
 					  .Build());
 
 			// Antenna page
-			Pages.Add(new GsAntennaViewModel(this.UipTools, this, isGuidedSetup: false));
+			Pages.Add(new GsAntennaViewModel(this.UipTools, this, false));
 
 			// Mounting Type page
-			Pages.Add(new GsMountingTypeViewModel(this.UipTools, this, isGuidedSetup: false));
+			Pages.Add(new GsMountingTypeViewModel(this.UipTools, this, false));
 
 			// Tank Shape Page
 			Pages.Add(new GsTankShapeViewModelBuilder(this.UipTools, this, false)
@@ -221,7 +221,7 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
 										 tankParams["PM_Tank-MountingType"])
 					  .Build());
 
-			this.Pages.Add(new GsGeometryViewModelBuilder(this.UipTools, this, isGuidedSetup: false)
+			this.Pages.Add(new GsGeometryViewModelBuilder(this.UipTools, this, false)
 						   .SetAntennaParameters("PM_Tank-AntennaType",
 												 "PM_Tank-AntennaExtensionLength",
 												 "PM_Tank-MountingType")
@@ -243,7 +243,7 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
 				strapPoints[i - 1] = new StringPair($"PM_Volume-StrapPointLevel{i}", $"PM_Volume-StrapPointVolume{i}");
 			}
 
-			GsVolumeFieldbusViewModel volumeGsViewModel = new GsVolumeFieldbusViewModelBuilder(this.UipTools, this)
+			var volumeGsViewModel = new GsVolumeFieldbusViewModelBuilder(this.UipTools, this)
 					  .SetAntennaParameters("PM_Tank-AntennaType", "PM_Tank-AntennaExtensionLength", "PM_Tank-MountingType")
 					  .SetDeviceControlInformation(DeviceControlTransmitterHeadType.TransmitterHead, new DeviceControlInformationProvider())
 					  .SetHeightParameters("PM_Tank-ReferenceHeight", "PM_Tank-TankShapeHeight", "PM_Tank-BottomShapeHeight")
@@ -343,8 +343,8 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
 					  .SetTypeParameters("PM_Tank-MountingType", "PM_Tank-ProductType")
 					  .Build());
 
-			this.Pages.Add(new GsDeviceModeEnableViewModel(this.UipTools, this, isGuidedSetup: true));
-			this.Pages.Add(new GsSummaryFieldbusViewModel(this.UipTools, this, isGuidedSetup: false));
+			this.Pages.Add(new GsDeviceModeEnableViewModel(this.UipTools, this, true));
+			this.Pages.Add(new GsSummaryFieldbusViewModel(this.UipTools, this, false));
 
 			StepCount = 7;
 			StepIndex = 1;

@@ -55,5 +55,22 @@ namespace Solmera.Dalnoren.UI.Controls.Tank
         }
 
         public abstract void UpdateVariableData(ParameterCache parameters);
+
+        /// <summary>
+        /// The Foundation Fieldbus block objects that are out of service (OOS), which the variables of a Fieldbus
+        /// device's tank picture depend on.
+        /// </summary>
+        public enum BlockMode
+        {
+            /// <summary>
+            /// No block object is out of service.
+            /// </summary>
+            NoFunctionBlockObjects = 0,
+
+            /// <summary>
+            /// The resource, measurement and transducer block objects are out of service.
+            /// </summary>
+            MeasurementTransducerFunctionBlockObjectsOutOfService = 1,
+        }
     }
 }

@@ -326,6 +326,33 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>
         /// Same as <see cref="UnsupportedCommand"/>.
         /// </summary>
-        UnrecognizedCommand = DeviceError
+        UnrecognizedCommand = DeviceError,
+
+        // Names of the GARTAREX HART UIP (013).
+
+        /// <summary>
+        /// The device did not answer (same as <see cref="CommFailure"/>).
+        /// </summary>
+        NoResponse = CommFailure,
+        /// <summary>
+        /// The command could not be sent (same as <see cref="SendingError"/>).
+        /// </summary>
+        UnableToSend = SendingError,
+        /// <summary>
+        /// Same as <see cref="Timeout"/>.
+        /// </summary>
+        OperationTimeout = Timeout,
+        /// <summary>
+        /// The device could not carry out the command in its present configuration (same as <see cref="Failed"/>).
+        /// </summary>
+        FailureFromProperties = Failed,
+        /// <summary>
+        /// The device's state does not allow the command (same as <see cref="DeviceError"/>).
+        /// </summary>
+        InternalStateFailure = DeviceError,
+        /// <summary>
+        /// The command conflicts with the device's state (same as <see cref="DeviceError"/>).
+        /// </summary>
+        Conflict1 = DeviceError
     }
 }

@@ -40,6 +40,38 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>
         /// Same as <see cref="Poll"/>.
         /// </summary>
-        Polled = Poll
+        Polled = Poll,
+
+        // Names of the GARTAREX Fieldbus UIP (012).
+
+        /// <summary>
+        /// The items are read at the fixed update rate (same as <see cref="Poll"/>).
+        /// </summary>
+        FixedRate = Poll,
+
+        /// <summary>
+        /// The items are read at the update rate for as long as the subscription lives (same as <see cref="Poll"/>).
+        /// </summary>
+        Always = Poll,
+
+        /// <summary>
+        /// The items are read at the update rate in the background (same as <see cref="Poll"/>).
+        /// </summary>
+        Background = Poll,
+
+        // Names of the GARTAREX HART UIP (013).
+
+        /// <summary>
+        /// The values and their statuses are read at the update rate (same as <see cref="Poll"/>).
+        /// </summary>
+        ValueStatus = Poll,
+        /// <summary>
+        /// Same as <see cref="Poll"/>.
+        /// </summary>
+        Enabled = Poll,
+        /// <summary>
+        /// The items are read again and again at the update rate (same as <see cref="Poll"/>).
+        /// </summary>
+        Recurring = Poll
     }
 }

@@ -23,6 +23,21 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>
         /// The file of the connected device's revision: same as <see cref="External"/>.
         /// </summary>
-        PhysicalDevice = External
+        PhysicalDevice = External,
+
+        // Names of the GARTAREX HART UIP (013).
+
+        /// <summary>
+        /// The file of the connected device type's revision: same as <see cref="External"/>.
+        /// </summary>
+        DeviceTypeFile = External,
+        /// <summary>
+        /// The files that come with the application: same as <see cref="Internal"/>.
+        /// </summary>
+        MemorySystemAndFileSystem = Internal,
+        /// <summary>
+        /// The files that come with the application: same as <see cref="Internal"/>.
+        /// </summary>
+        SpecialCharDefined = Internal
     }
 }

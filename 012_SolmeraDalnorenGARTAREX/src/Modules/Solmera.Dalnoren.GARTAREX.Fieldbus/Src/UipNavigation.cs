@@ -5,6 +5,7 @@ using Solmera.Dalnoren.GARTAREX.Converters;
 using Solmera.Dalnoren.UI;
 using Solmera.Dalnoren.UI.Controls;
 using Solmera.Dalnoren.UI.Pages;
+using Solmera.Dalnoren.UI.Pages.Settings;
 
 namespace Solmera.Dalnoren.GARTAREX.Fieldbus
 {
@@ -221,7 +222,7 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
                     .SetUserDefiniteVariableParameters("CM_DvValues-UserDefVariable_Value", "CM_DvValues-UserDefVariable_Status")
                     .SetVolumeParameters("CM_DvValues-Volume_Value", "CM_DvValues-Volume_Status", "PM_Volume-VolCalcMethod")
                     .Build());
-                this.pageMap.Add("DiagAllParameters", () => new DiagAllParametersViewModel(this.UipTools, this.RootPage, new R5408DisplayMaskHandler(), DynamicUnitParameterProvider.CreateDynamicUnitHandler(this.UipTools.Device)));
+                this.pageMap.Add("DiagAllParameters", () => new Solmera.Dalnoren.UI.Pages.DiagAllParametersViewModel(this.UipTools, this.RootPage, new R5408DisplayMaskHandler(), DynamicUnitParameterProvider.CreateDynamicUnitHandler(this.UipTools.Device)));
                 this.pageMap.Add("DiagActiveAlerts", () => new DiagActiveAlertsEagleViewModelBuilder(this.UipTools, this.RootPage)
                     .AlertInformation(this.alertInformationProvider)
                     .AlertParameters("AlertBitTree-AlertSummary")
@@ -325,7 +326,7 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
                 Model = "STR_Pelvato5408",
             };
 
-            return new UpgradeDeviceViewModel(this.UipTools, this.RootPage, initInfo);
+            return new Solmera.Dalnoren.UI.Pages.UpgradeDeviceViewModel(this.UipTools, this.RootPage, initInfo);
         }
 
         private IPage CreateStartupRefreshSettingsPage()

@@ -13,7 +13,7 @@ using Solmera.Dalnoren.UI.Controls.Tank;
 using Solmera.Dalnoren.UI.Pages;
 using Solmera.Dalnoren.UI.Pages.Converters;
 using Solmera.Dalnoren.UI.Pages.ServiceTools;
-using Solmera.Dalnoren.UI.Pages.ServiceTools.Routine;
+using Solmera.Dalnoren.UI.Pages.ServiceTools;
 
 namespace Solmera.Dalnoren.GARTAREX.Fieldbus
 {
@@ -154,7 +154,7 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
         "Solmera.Dalnoren.GARTAREX.Fieldbus.Pages.ServiceTools.Maintenance.Backup.ConfigurationReport.11515408cfgrpt.txt");
       if (ReportStructure == null)
         return false;
-      new R5408DisplayMaskHandler().AdjustDisplayMask((IEnumerable<IParameterViewModel>) Parameters.Parameters.Values);
+      R5408DisplayMaskHandler.AdjustDisplayMask((IEnumerable<IParameterViewModel>) Parameters.Parameters.Values);
       UpdateLocalParameters();
       Timestamp = DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToShortTimeString();
       Doc = new ReportDocument("Configuration Report for 5408");

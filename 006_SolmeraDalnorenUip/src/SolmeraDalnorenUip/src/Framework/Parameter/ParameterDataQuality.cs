@@ -6,6 +6,13 @@ namespace Solmera.Dalnoren.Framework
     public enum ParameterDataQuality
     {
         Uncertain,
-        Good
+        Good,
+
+        // Names of the GARTAREX HART UIP (013).
+
+        /// <summary>
+        /// The parameter holds a valid value read from the device (same as <see cref="Good"/>).
+        /// </summary>
+        Value = Good
     }
 }

@@ -90,6 +90,13 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>
         /// The device has no such parameter: same as <see cref="InvalidName"/>.
         /// </summary>
-        Missing = InvalidName
+        Missing = InvalidName,
+
+        // Names of the GARTAREX HART UIP (013).
+
+        /// <summary>
+        /// The value is out of the allowed range (same as <see cref="Validation"/>).
+        /// </summary>
+        IsOutOfRange = Validation
     }
 }

@@ -50,6 +50,13 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>
         /// A configuration parameter: a holding register (same as <see cref="Holding"/>).
         /// </summary>
-        Parameter = Holding
+        Parameter = Holding,
+
+        // Names of the GARTAREX HART UIP (013).
+
+        /// <summary>
+        /// A register the device only reports (written to the "[IREG]" section): same as <see cref="Input"/>.
+        /// </summary>
+        Slave = Input
     }
 }

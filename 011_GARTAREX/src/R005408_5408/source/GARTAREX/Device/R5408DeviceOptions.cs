@@ -194,6 +194,46 @@ namespace Solmera.Dalnoren.GARTAREX
             }
         }
 
+        private bool isOptionPowerAdvisoryEnabled;
+
+        /// <summary>
+        /// Gets or sets a value indicating whether the paid option power advisory (supply voltage alert) is enabled.
+        /// </summary>
+        /// <value>
+        /// <c>true</c> if the option power advisory is enabled; otherwise, <c>false</c>.
+        /// </value>
+        public bool IsOptionPowerAdvisoryEnabled
+        {
+            get
+            {
+                return isOptionPowerAdvisoryEnabled;
+            }
+            set
+            {
+                Set("IsOptionPowerAdvisoryEnabled", ref isOptionPowerAdvisoryEnabled, value);
+            }
+        }
+
+        private bool isOptionSmartMeterVerificationProfessionalEnabled;
+
+        /// <summary>
+        /// Gets or sets a value indicating whether the paid option Smart Meter Verification professional is enabled.
+        /// </summary>
+        /// <value>
+        /// <c>true</c> if the option Smart Meter Verification professional is enabled; otherwise, <c>false</c>.
+        /// </value>
+        public bool IsOptionSmartMeterVerificationProfessionalEnabled
+        {
+            get
+            {
+                return isOptionSmartMeterVerificationProfessionalEnabled;
+            }
+            set
+            {
+                Set("IsOptionSmartMeterVerificationProfessionalEnabled", ref isOptionSmartMeterVerificationProfessionalEnabled, value);
+            }
+        }
+
         private bool isOptionHighLevelVerificationEnabled = true;
         /// <summary>
         /// Gets or sets a value indicating whether this instance is option high level verification enabled.

@@ -1,13 +1,23 @@
 using System.Collections.Generic;
 using Solmera.Dalnoren.UI;
+using Solmera.Dalnoren.UI.Pages;
 
 namespace Solmera.Dalnoren.GARTAREX
 {
     /// <summary>
     /// The display mask handler for the GARTAREX
     /// </summary>
-    public class R5408DisplayMaskHandler
+    public class R5408DisplayMaskHandler : IAdjustDisplayMask
     {
+        /// <summary>
+        /// Adjust display masks for parameters (the pages that take an <see cref="IAdjustDisplayMask"/>, e.g. all parameters)
+        /// </summary>
+        /// <param name="parameters">Device parameters</param>
+        void IAdjustDisplayMask.AdjustDisplayMask(IEnumerable<IParameterViewModel> parameters)
+        {
+            AdjustDisplayMask(parameters);
+        }
+
         /// <summary>
         /// Adjust display masks for parameters
         /// </summary>

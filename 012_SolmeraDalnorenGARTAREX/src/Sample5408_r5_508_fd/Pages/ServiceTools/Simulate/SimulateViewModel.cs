@@ -146,7 +146,7 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
                     "CM_DvValues-UserDefVariable_Status"
                 };
 
-                SubscriptionId id = ((Solmera.Dalnoren.Framework.UipTools)UipTools).Device.CreateSubscription(parameters, 5000, SubscriptionMode.Background, null);
+                SubscriptionId id = UipTools.Device.CreateSubscription(parameters, 5000, SubscriptionMode.Background, null);
                 Subscriptions.Add(id);
             }
 

@@ -1,0 +1,48 @@
+namespace Solmera.Dalnoren.GARTAREX.Fieldbus
+{
+    using System.Linq;
+    using Solmera.Dalnoren.UI;
+    using Solmera.Dalnoren.UI.Pages;
+
+    /// <summary>
+    /// Implements StartupDeviceSpecificViewModel for device GARTAREX, build-up on Foundation Fieldbus
+    /// </summary>
+    public class ConfigStartupDeviceSpecificViewModel : StartupViewModelBase
+    {
+        /// <summary>
+        /// Initializes a new instance of the ConfigStartupDeviceSpecificViewModel class
+        /// </summary>
+        /// <param name="uipTools">A reference to a UIP toolset</param>
+        /// <param name="parentPage">parent of this page</param>
+        /// <param name="initInfo">Startup page initialization info</param>
+        public ConfigStartupDeviceSpecificViewModel(UipUiTools uipTools, IPage parentPage, StartupInitInfo initInfo)
+            : base(uipTools, parentPage, initInfo)
+        {
+            this.Parameters.AddParameter("DeviceInfo-ApplSWVerNum");
+        }
+
+        /// <summary>
+        /// Gets the unique page identifier
+        /// </summary>
+        public override string Name
+        {
+            get { return "StartupDeviceSpecific"; }
+        }
+
+        /// <summary>
+        /// Refreshes the parameters
+        /// </summary>
+        protected override void RefreshValuesCallback()
+        {
+            MenuEntryBase smartMeterVerificationMenuEntry = this.UipTools.Navigation.Menu.MenuItems.FirstOrDefault<MenuEntryBase>(i => i.Name == "SmartMeterVerification");
+
+            // Smart Meter Verification support starting with GSW 1D0
+            if (GswRevisionHelper.IsGswRevisionActual(this.UipTools, "1D0") && smartMeterVerificationMenuEntry != null)
+            {
+                smartMeterVerificationMenuEntry.IsVisible = true;
+            }
+
+            base.RefreshValuesCallback();
+        }
+    }
+}
