@@ -6,6 +6,7 @@ using Fdi;
 using Fdi.DeviceAccess;
 using Fdi.Dtm.Ui;
 using Fdi.Frame;
+using Solmera.Dalnoren.Database.GARTAREX;
 using Solmera.Dalnoren.Framework;
 using Solmera.Dalnoren.UI;
 
@@ -173,6 +174,16 @@ namespace Solmera.Dalnoren.Fdi.UI
         protected void Start(UipUiTools uipTools, FieldDeviceInfo deviceInformation, UipMode uipMode, IPage rootPage, FrameworkElement rootView, string fileName)
         {
             this.UipTools = uipTools;
+
+            // The tools the pages share: the device's time base and the history database
+
+            var timeConverter = new McuTimestampConverterTool();
+            uipTools.CustomTools["McuTimestampConverter"] = timeConverter;
+            uipTools.CustomTools["DataManager"] = new DatabaseManager(timeConverter);
+            foreach (var tool in uipTools.CustomTools.Values)
+            {
+                tool.Init(uipTools);
+            }
 
             // A device is connected and loaded; a file is read by the startup pages of its mode
 

@@ -1,8 +1,13 @@
 using Fdi.Dtm.Ui;
+using Solmera.Dalnoren.Fdi;
 using Solmera.Dalnoren.Fdi.UI;
+using Solmera.Dalnoren.Hart;
 using Solmera.Dalnoren.UI;
+using Solmera.Dalnoren.UI.Controls.Dialog;
 using Solmera.Dalnoren.UI.Pages;
+using System;
 using System.Diagnostics.CodeAnalysis;
+using System.IO;
 using System.Windows;
 using Solmera.Dalnoren.Framework;
 
@@ -22,6 +27,30 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
             InitializeComponent();
 
             ResourceManager.CheckResources(this);
+        }
+
+        /// <summary>
+        /// Starts the UIP: the FDI HART connection over the host's device access, the FENVANOR device with its
+        /// data service and device files, the UIP tools, the navigation and the root page of the mode that
+        /// <paramref name="fileName"/> gives (none: the device; a backup file; a history database).
+        /// </summary>
+        /// <param name="fileName">The file to open, or empty for the device.</param>
+        /// <param name="translateCallback">The host's translation callback (not used).</param>
+        protected override void Init(string fileName, TranslateUipEventHandler translateCallback)
+        {
+            UipMode uipMode = GetUipMode(fileName);
+            var assembly = typeof(UserInterface).Assembly;
+            var deviceInformation = new SolmeraFieldDeviceInfo(ProtocolType.Hart, 0x26, 0x93, 1, "1B0", assembly.GetName().Version.ToString());
+            string dataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Solmera", "Dalnoren", "FENVANOR.Hart");
+
+            var connection = new FdiHartConnection(this.DeviceAccess);
+            var device = new R3408HartDevice(connection, new R3408DeviceOptions()) { DataService = new SolmeraHartDeviceDataService() };
+            var settings = new HartUipSettings(new XmlFileSettingsSource(Path.Combine(dataFolder, "Settings.xml")));
+            settings.ReadSettings();
+
+            var uipTools = new UipUiTools(connection, device, assembly, new UiFileAccessService(dataFolder, dataFolder), settings,
+                this.CurrentCulture, this.CloseUip, new UipNavigation(), new UiDialogService(this), new UiCommands());
+            this.Start(uipTools, deviceInformation, uipMode, new UserInterfaceViewModel(uipTools, uipMode), new UserInterfaceView(), fileName);
         }
     }
 }

@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Input;
 
 using Solmera.Dalnoren.Framework;
-using Solmera.Dalnoren.Framework.DeviceRepresentation.DeviceDescription;
 using Solmera.Dalnoren.UI;
 using Solmera.Dalnoren.UI.Controls.Dialog;
 using Solmera.Dalnoren.UI.Converters;
@@ -375,7 +374,7 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
 				{
 					var register = parameter as IRegister;
 					if (parameter != null && register != null
-						&& (register.RegisterInfo.Access & Solmera.Dalnoren.Framework.DeviceRepresentation.DeviceDescription.RegisterAccess.RunOnly) != Solmera.Dalnoren.Framework.DeviceRepresentation.DeviceDescription.RegisterAccess.RunOnly)
+						&& (register.RegisterInfo.Access & RegisterAccess.TransparentReadOnly) != RegisterAccess.TransparentReadOnly)
 					{
 						currentParameters.Add(parameterId);
 					}

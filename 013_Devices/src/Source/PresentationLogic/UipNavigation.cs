@@ -184,8 +184,8 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
                     .AlertInformation(alertMap, alertsCountMask, "AlertBitTree-AlertSummary")
                     .Build());
 
-                this.pageMap.Add("WriteProtectionEnable", () => new WriteProtectionEnableViewModel(this.UipTools, this.RootPage, "Status-WriteProtectStatus"));
-                this.pageMap.Add("WriteProtectionDisable", () => new WriteProtectionDisableViewModel(this.UipTools, this.RootPage, "Status-WriteProtectStatus"));
+                this.pageMap.Add("WriteProtectionEnable", () => new Solmera.Dalnoren.UI.Pages.WriteProtectionEnableViewModel(this.UipTools, this.RootPage, "Status-WriteProtectStatus"));
+                this.pageMap.Add("WriteProtectionDisable", () => new Solmera.Dalnoren.UI.Pages.WriteProtectionDisableViewModel(this.UipTools, this.RootPage, "Status-WriteProtectStatus"));
                 this.pageMap.Add(
                     "SimulateVariable", 
                     () => new SimulateVariableViewModel(
@@ -258,7 +258,7 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
                     .SetTopEndParameters("PM_Tank-TankTopShape", "PM_Tank-TankEndShape", "PM_Tank-EndShapeLength")
                     .SetTypeParameters("PM_Tank-MountingType", "PM_Tank-ProductType")
                     .SetUserDefinedVariableParameters("CM_Display-UserVarName", "CM_DvValues-UserDefVariable_Value", "CM_DvValues-UserDefVariable_Status")
-                    .SetVariableAssignmentParameters(new string[] { "AoutCtrl-PVAssignment", "CM_VarMap-V1", "CM_VarMap-V2", "CM_VarMap-V3" }, new R5408HartVariableMappingProvider(), pvVariableMapSelection: 1)
+                    .SetVariableAssignmentParameters(new string[] { "AoutCtrl-PVAssignment", "CM_VarMap-V1", "CM_VarMap-V2", "CM_VarMap-V3" }, new R5408HartVariableMappingProvider(), distanceAssignmentConstant: 1)
                     .SetVolumeParameters("CM_DvValues-Volume_Value", "CM_DvValues-Volume_Status")
                     .Build());
                 this.pageMap.Add("SmartEchoLevelTest", () => new SmartEchoLevelTestViewModelBuilder(this.UipTools, this.RootPage)
@@ -345,11 +345,11 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
                     .SetAlertParameters("AlertBitTree-AlertSummary", alertMap, alertsCountMask)
                     .SetAntennaParameters("PM_Tank-AntennaType", "PM_Tank-AntennaExtensionLength")
                     .SetAuxiliaryParameters("PM_MeasVars-POR_SourceDV", "CM_DvValues-AuxPercOfRange_Value", "CM_DvValues-AuxPercOfRange_Status")
-                    .SetDeviceControlInformation(Controls.DeviceControlTransmitterHeadType.GWRTransmitter, new DeviceControlInformationProvider())
+                    .SetDeviceControlInformation(DeviceControlTransmitterHeadType.GWRTransmitter, new DeviceControlInformationProvider())
                     .SetLevelParameters("CM_DvValues-Level_Value", "CM_DvValues-Level_Status")
                     .SetLevelRateParameters("CM_DvValues-LevelRate_Value", "CM_DvValues-LevelRate_Status")
                     .SetMappingParameters("AoutCtrl-PVAssignment", new R5408HartVariableMappingProvider())
-                    .SetPercentAuxiliaryConverter(new Converters.LabelPercentAuxiliaryConverter())
+                    .SetPercentAuxiliaryConverter(new GARTAREX.Converters.LabelPercentAuxiliaryConverter())
                     .SetReferenceHeightParameter("PM_Tank-ReferenceHeight")
                     .SetScaledVariableParameters("CM_DvValues-ScaledVariable_Value", "CM_DvValues-ScaledVariable_Status", "PM_ScaledVar-CalcMethod")
                     .SetSignalQualityParameters("CM_DvValues-SignalQuality_Value", "CM_DvValues-SignalQuality_Status")
@@ -366,7 +366,7 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
                     .SetUserDefiniteVariableParameters("CM_DvValues-UserDefVariable_Value", "CM_DvValues-UserDefVariable_Status")
                     .SetVolumeParameters("CM_DvValues-Volume_Value", "CM_DvValues-Volume_Status", "PM_Volume-VolCalcMethod")
                     .Build());
-                this.pageMap.Add("DiagAllParameters", () => new DiagAllParametersViewModel(this.UipTools, this.RootPage, new R5408DisplayMaskHandler(), DynamicUnitParameterProvider.CreateDynamicUnitHandler(this.UipTools.Device)));
+                this.pageMap.Add("DiagAllParameters", () => new Solmera.Dalnoren.UI.Pages.DiagAllParametersViewModel(this.UipTools, this.RootPage, new R5408DisplayMaskHandler(), DynamicUnitParameterProvider.CreateDynamicUnitHandler(this.UipTools.Device)));
                 this.pageMap.Add("DiagActiveAlerts", () => new DiagActiveAlertsEagleViewModelBuilder(this.UipTools, this.RootPage)
                     .AlertInformation(this.alertInformationProvider)
                     .AlertParameters("AlertBitTree-AlertSummary")
@@ -438,7 +438,7 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
                 SerialNumberParameter = "CM_Factory-FinalAssemblySerialNo_0",
                 Model = "STR_Pelvato5408"
             };
-            return new UpgradeDeviceViewModel(this.UipTools, this.RootPage, initInfo);
+            return new Solmera.Dalnoren.UI.Pages.UpgradeDeviceViewModel(this.UipTools, this.RootPage, initInfo);
         }
 
         private IPage CreateStartupRefreshSettingsPage()

@@ -5,6 +5,7 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
     using System.ComponentModel;
     using System.Reflection;
 
+    using Solmera.Dalnoren.Database;
     using Solmera.Dalnoren.Database.GARTAREX;
     using Solmera.Dalnoren.Framework;
     using Solmera.Dalnoren.UI;

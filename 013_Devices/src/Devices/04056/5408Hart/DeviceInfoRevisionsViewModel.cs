@@ -162,7 +162,7 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
                 this.UipTools.Dialog.Progress.Show();
 
                 List<HartDataResponse> response = new List<HartDataResponse>();
-                response = ((HartFieldDevice)this.UipTools.Device).SendHartData(request, QueuePriority.Output, 60000);
+                response = ((HartDeviceDataService)((FieldDevice)this.UipTools.Device).DataService).SendHartData(request, QueuePriority.Output, 60000);
 
                 //If the response from command 17 is the size of 26bytes, the device response is positive and the communications is single drop (26bytes is the expected response)
                 if (response[0].CommandData.CommandNumber == ChangeHartRevisionCommandNumber &&

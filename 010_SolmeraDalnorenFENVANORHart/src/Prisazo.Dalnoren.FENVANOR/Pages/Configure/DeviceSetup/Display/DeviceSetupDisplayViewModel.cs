@@ -1,7 +1,6 @@
 using Solmera.Dalnoren.Database;
 using Solmera.Dalnoren.Fdi;
 using Solmera.Dalnoren.Fdi.UI;
-using Solmera.Dalnoren.FDI;
 using Solmera.Dalnoren.Framework;
 using Solmera.Dalnoren.UI;
 using System.Windows.Controls;

@@ -1,4 +1,5 @@
 using Solmera.Dalnoren.UI;
+using Solmera.Dalnoren.UI.Controls;
 using Solmera.Dalnoren.UI.Pages;
 using System.Windows;
 // ReSharper disable UnusedMember.Global

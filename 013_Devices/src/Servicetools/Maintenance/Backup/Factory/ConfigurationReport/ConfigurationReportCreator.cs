@@ -253,7 +253,7 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
 
             // Adjust DisplayMask on local parameters before reading them.
             var deviceDisplayMaskHandler = new R5408DisplayMaskHandler();
-            deviceDisplayMaskHandler.AdjustDisplayMask(Parameters.Parameters.Values);
+            ((IAdjustDisplayMask)deviceDisplayMaskHandler).AdjustDisplayMask(Parameters.Parameters.Values);
 
             UpdateLocalParameters();
 

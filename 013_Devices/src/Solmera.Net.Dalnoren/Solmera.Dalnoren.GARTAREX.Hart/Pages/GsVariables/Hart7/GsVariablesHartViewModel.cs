@@ -434,7 +434,7 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
                 requests.Add(new HartDataRequest(commandData));
 
                 List<HartDataResponse> responses =
-                    ((HartFieldDevice)this.UipTools.Device).SendHartData(requests, QueuePriority.Low, int.MaxValue);
+                    ((HartDeviceDataService)((FieldDevice)this.UipTools.Device).DataService).SendHartData(requests, QueuePriority.Low, int.MaxValue);
 
                 ReadResult addressResult = new ReadResult("AddressLocal");
                 ReadResult modeResult = new ReadResult("LoopCurrentMode");
@@ -519,7 +519,7 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
             requests.Add(new HartDataRequest(commandData));
 
             List<HartDataResponse> responses =
-                ((HartFieldDevice)this.UipTools.Device).SendHartData(requests, QueuePriority.Low, int.MaxValue);
+                ((HartDeviceDataService)((FieldDevice)this.UipTools.Device).DataService).SendHartData(requests, QueuePriority.Low, int.MaxValue);
 
             DateTime resultTimestamp = DateTime.Now;
 

@@ -18,9 +18,9 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
         public R5408HartUipUiCommands()
             : base()
         {
-            this.restartDeviceCommand = new RestartDeviceCommandHart(11, "AlertBitTree-AlertSummary");
-            this.changeWriteProtectionCommand = new ChangeWriteProtectionCommandHart("IsSafetyModeEnabled");
-            this.disableWriteProtectionCommand = new DisableWriteProtectionCommandHart("IsSafetyModeEnabled");
+            this.restartDeviceCommand = new Solmera.Dalnoren.UI.Pages.RestartDeviceCommandHart(11, "AlertBitTree-AlertSummary");
+            this.changeWriteProtectionCommand = new Solmera.Dalnoren.UI.Pages.ChangeWriteProtectionCommandHart("IsSafetyModeEnabled");
+            this.disableWriteProtectionCommand = new Solmera.Dalnoren.UI.Pages.DisableWriteProtectionCommandHart("IsSafetyModeEnabled");
             this.stopSimulationFixedCurrentCommand = new R5408StopSimulationFixedCurrentCommand();
 
             this.loopTestCommand = new LoopTestCommandBuilder()
@@ -34,8 +34,8 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
                                                    .AnalogOutputStatus(8)
                                                    .LoopCurrentRegisters("CM_DvValues-Current_Value", "CM_DvValues-Current_Status", "AoutInfo-AoutStatus")
                                                    .Build();
-            this.changeOperationalModeCommand = new ChangeOperationalModeCommand("IsSafetyModeEnabled");
-            this.changeSafetyModeCommand = new ChangeSafetyModeCommand("OperationalMode", "IsSafetyModeEnabled");
+            this.changeOperationalModeCommand = new Solmera.Dalnoren.UI.Pages.ChangeOperationalModeCommand("IsSafetyModeEnabled");
+            this.changeSafetyModeCommand = new Solmera.Dalnoren.UI.Pages.ChangeSafetyModeCommand("OperationalMode", "IsSafetyModeEnabled");
         }
 
         public ICommand RestartDeviceCommand
