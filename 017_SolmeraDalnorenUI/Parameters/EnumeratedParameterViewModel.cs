@@ -19,6 +19,15 @@ namespace Solmera.Dalnoren.UI
         public EnumeratedParameterViewModel(IParameter parameter, ParameterHandling handling = ParameterHandling.Normal)
             : base(parameter, handling)
         {
+            // The pages take the entries as localized ones (their labels from the string table)
+            var items = this.ValidationInfo as ValueWithItemsParameterValidation<uint>;
+            if (items?.Items != null && items.Items.Any(entry => entry != null && !(entry is LocalizedEnumeratedParameterEntry)))
+            {
+                items.Items = items.Items
+                    .Select(entry => entry == null || entry is LocalizedEnumeratedParameterEntry ? entry : new LocalizedEnumeratedParameterEntry(entry.Value, entry.Name))
+                    .ToList();
+            }
+
             this.RefreshDisplay(true);
         }
 
