@@ -6,7 +6,6 @@ using Fdi;
 using Fdi.DeviceAccess;
 using Fdi.Dtm.Ui;
 using Fdi.Frame;
-using Solmera.Dalnoren.Database.GARTAREX;
 using Solmera.Dalnoren.Framework;
 using Solmera.Dalnoren.UI;
 
@@ -175,38 +174,11 @@ namespace Solmera.Dalnoren.Fdi.UI
         {
             this.UipTools = uipTools;
 
-            // The tools the pages share: the device's time base and the history database
-
-            var timeConverter = new McuTimestampConverterTool();
-            uipTools.CustomTools["McuTimestampConverter"] = timeConverter;
-            uipTools.CustomTools["DataManager"] = new DatabaseManager(timeConverter);
-            foreach (var tool in uipTools.CustomTools.Values)
-            {
-                tool.Init(uipTools);
-            }
-
-            // A device is connected and loaded; a file is read by the startup pages of its mode
-
-            if (uipMode == UipMode.Standard && this.DeviceAccess != null)
-            {
-                uipTools.Connection.Connect();
-            }
-
-            uipTools.Device.LoadDeviceInfo(deviceInformation, uipTools.DeviceAssembly);
+            string navigationPath = UipStartup.Start(uipTools, deviceInformation, uipMode, this.DeviceAccess != null, fileName);
 
             this.MainPage.Handle = rootPage;
             rootView.DataContext = rootPage;
             this.Content = rootView;
-
-            string navigationPath = "StartupRefreshSettings";
-            if (uipMode == UipMode.Diagnostics)
-            {
-                navigationPath = "DiagBackupStartupDeviceCheck\\" + fileName;
-            }
-            else if (uipMode == UipMode.ParticularDiagnostics)
-            {
-                navigationPath = "DiagEchoCurveStartupDeviceCheck\\" + fileName;
-            }
 
             this.Loaded += (sender, e) => this.OnLoaded(navigationPath);
         }

@@ -39,18 +39,8 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
         protected override void Init(string fileName, TranslateUipEventHandler translateCallback)
         {
             UipMode uipMode = GetUipMode(fileName);
-            var assembly = typeof(UserInterface).Assembly;
-            var deviceInformation = new SolmeraFieldDeviceInfo(ProtocolType.Hart, 0x26, 0x93, 1, "1B0", assembly.GetName().Version.ToString());
-            string dataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Solmera", "Dalnoren", "FENVANOR.Hart");
-
-            var connection = new FdiHartConnection(this.DeviceAccess);
-            var device = new R3408HartDevice(connection, new R3408DeviceOptions()) { DataService = new SolmeraHartDeviceDataService() };
-            var settings = new HartUipSettings(new XmlFileSettingsSource(Path.Combine(dataFolder, "Settings.xml")));
-            settings.ReadSettings();
-
-            var uipTools = new UipUiTools(connection, device, assembly, new UiFileAccessService(dataFolder, dataFolder), settings,
-                this.CurrentCulture, this.CloseUip, new UipNavigation(), new UiDialogService(this), new UiCommands());
-            this.Start(uipTools, deviceInformation, uipMode, new UserInterfaceViewModel(uipTools, uipMode), new UserInterfaceView(), fileName);
+            var rootPage = UipStart.CreateRootPage(this.DeviceAccess, this.CurrentCulture, this.CloseUip, new UiDialogService(this), uipMode);
+            this.Start(rootPage.UipTools, UipStart.DeviceInformation, uipMode, rootPage, new UserInterfaceView(), fileName);
         }
     }
 }

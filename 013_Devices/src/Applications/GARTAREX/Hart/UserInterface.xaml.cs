@@ -40,18 +40,8 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
         protected override void Init(string fileName, global::Fdi.Dtm.Ui.TranslateUipEventHandler translateCallback)
         {
             UipMode uipMode = GetUipMode(fileName);
-            var assembly = typeof(UserInterface).Assembly;
-            var deviceInformation = new SolmeraFieldDeviceInfo(ProtocolType.Hart, 0x26, 0x7A, 1, "1D0", assembly.GetName().Version.ToString());
-            string dataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Solmera", "Dalnoren", "GARTAREX.Hart");
-
-            var connection = new FdiHartConnection(this.DeviceAccess);
-            var device = new FieldDevice(connection, new R5408DeviceOptions()) { DataService = new SolmeraHartDeviceDataService() };
-            var settings = new R5408UipSettings(new XmlFileSettingsSource(Path.Combine(dataFolder, "Settings.xml")));
-            settings.ReadSettings();
-
-            var uipTools = new UipUiTools(connection, device, assembly, new UiFileAccessService(dataFolder, dataFolder), settings,
-                this.CurrentCulture, this.CloseUip, new UipNavigation(), new UiDialogService(this), new UiCommands());
-            this.Start(uipTools, deviceInformation, uipMode, new UserInterfaceViewModel(uipTools, uipMode), new UserInterfaceView(), fileName);
+            var rootPage = UipStart.CreateRootPage(this.DeviceAccess, this.CurrentCulture, this.CloseUip, new UiDialogService(this), uipMode);
+            this.Start(rootPage.UipTools, UipStart.DeviceInformation, uipMode, rootPage, new UserInterfaceView(), fileName);
         }
     }
 }
