@@ -1,38 +1,29 @@
 using System;
-using System.Globalization;
 using System.IO;
 using Fdi.DeviceAccess;
 using Fdi.Host;
-using Solmera.Dalnoren.Fdi.UI;
 using Solmera.Dalnoren.Framework;
-using Solmera.Dalnoren.UI;
 using Xunit;
 
 namespace Solmera.Dalnoren.Tests
 {
     /// <summary>
-    /// Each UIP started as its UserInterface.Init starts it (UipStart, then UipStartup), on the stand-in host.
+    /// Each UIP started as its UserInterface.Init starts it, on the stand-in host.
     /// </summary>
     public class UipStartTests
     {
-        private static IDeviceAccess Host(string uip) => uip == "GARTAREX.Fieldbus"
-            ? new HostDeviceAccess(new SimulatedFieldbusDevice())
-            : new HostDeviceAccess(new SimulatedHartDevice());
-
-        private static UipUiTools CreateRootPage(string uip, IDeviceAccess host, out FieldDeviceInfo deviceInformation)
+        private static IDeviceAccess Host(string uip)
         {
-            var culture = CultureInfo.GetCultureInfo("en-US");
             switch (uip)
             {
                 case "GARTAREX.Hart":
-                    deviceInformation = GARTAREX.Hart.UipStart.DeviceInformation;
-                    return GARTAREX.Hart.UipStart.CreateRootPage(host, culture, null, null, UipMode.Standard).UipTools;
-                case "GARTAREX.Fieldbus":
-                    deviceInformation = GARTAREX.Fieldbus.UipStart.DeviceInformation;
-                    return GARTAREX.Fieldbus.UipStart.CreateRootPage(host, culture, null, null, UipMode.Standard).UipTools;
+                    return UipHarness.HartHost(0x7A, 0x1D0);
+                case "FENVANOR.Hart":
+                    return UipHarness.HartHost(0x93, 0x1B0);
                 default:
-                    deviceInformation = FENVANOR.Hart.UipStart.DeviceInformation;
-                    return FENVANOR.Hart.UipStart.CreateRootPage(host, culture, null, null, UipMode.Standard).UipTools;
+                    var device = new SimulatedFieldbusDevice();
+                    device.SetRegisters(SimulatedRegisterType.Input, 1200, new byte[] { 0, 0, 0x01, 0xD0 });
+                    return new HostDeviceAccess(device);
             }
         }
 
@@ -42,36 +33,61 @@ namespace Solmera.Dalnoren.Tests
         [InlineData("FENVANOR.Hart")]
         public void StartLoadsTheDeviceFilesFromTheUipAssemblyAndAnExternalFileWins(string uip)
         {
-            UipUiTools uipTools = CreateRootPage(uip, Host(uip), out FieldDeviceInfo deviceInformation);
-
-            Assert.Equal("StartupRefreshSettings", UipStartup.Start(uipTools, deviceInformation, UipMode.Standard, true, string.Empty));
-            FieldDeviceBase device = uipTools.Device;
-            Assert.Equal(uipTools.DeviceAssembly.GetName().Name + ".DeviceFiles.", device.InternalDeviceLocation);
-            foreach (string name in new[] { "PM_SystemInfo-OperationalMode", "Status-WriteProtectStatus", "DeviceInfo-SwFuncActive" })
+            using (var harness = new UipHarness(uip, Host(uip)))
             {
-                Assert.True(device.GetAllParameters().ContainsKey(name), name);
-            }
-
-            // A device file in the device folder is taken before the one in the assembly
-            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            Directory.CreateDirectory(folder);
-            try
-            {
-                var solmeraInformation = (SolmeraFieldDeviceInfo)deviceInformation;
-                string iniName = solmeraInformation.ManufacturerId.ToString("X2") + solmeraInformation.DeviceType.ToString("X2") + "_" + solmeraInformation.GswRevision + ".ini";
-                using (var embedded = new StreamReader(uipTools.DeviceAssembly.GetManifestResourceStream(device.InternalDeviceLocation + iniName)))
+                FieldDeviceBase device = harness.Tools.Device;
+                Assert.Equal(harness.Tools.DeviceAssembly.GetName().Name + ".DeviceFiles.", device.InternalDeviceLocation);
+                foreach (string name in new[] { "PM_SystemInfo-OperationalMode", "Status-WriteProtectStatus", "DeviceInfo-SwFuncActive" })
                 {
-                    File.WriteAllText(Path.Combine(folder, iniName), embedded.ReadToEnd().Replace("[HREG]", "[HREG]\nHREG_Entry=0,PM_ExternalFile,64000,DWORD,0,0,1,"));
+                    Assert.True(device.GetAllParameters().ContainsKey(name), name);
                 }
 
-                device.ExternalDeviceLocation = folder + Path.DirectorySeparatorChar;
-                device.LoadDeviceInfo(deviceInformation, uipTools.DeviceAssembly);
-                Assert.True(device.GetAllParameters().ContainsKey("PM_ExternalFile"));
+                // A device file in the device folder is taken before the one in the assembly
+                string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+                Directory.CreateDirectory(folder);
+                try
+                {
+                    var information = (SolmeraFieldDeviceInfo)harness.DeviceInformation;
+                    string iniName = information.ManufacturerId.ToString("X2") + information.DeviceType.ToString("X2") + "_" + information.GswRevision + ".ini";
+                    using (var embedded = new StreamReader(harness.Tools.DeviceAssembly.GetManifestResourceStream(device.InternalDeviceLocation + iniName)))
+                    {
+                        File.WriteAllText(Path.Combine(folder, iniName), embedded.ReadToEnd().Replace("[HREG]", "[HREG]\nHREG_Entry=0,PM_ExternalFile,64000,DWORD,0,0,1,"));
+                    }
+
+                    device.ExternalDeviceLocation = folder + Path.DirectorySeparatorChar;
+                    device.LoadDeviceInfo(information, harness.Tools.DeviceAssembly);
+                    Assert.True(device.GetAllParameters().ContainsKey("PM_ExternalFile"));
+                }
+                finally
+                {
+                    Directory.Delete(folder, true);
+                }
             }
-            finally
+        }
+
+        [Theory]
+        [InlineData("GARTAREX.Hart")]
+        [InlineData("GARTAREX.Fieldbus")]
+        [InlineData("FENVANOR.Hart")]
+        public void StartupPagesReadTheDeviceAndPassTheDeviceCheck(string uip)
+        {
+            using (var harness = new UipHarness(uip, Host(uip)))
             {
-                uipTools.Connection.Disconnect();
-                Directory.Delete(folder, true);
+                Assert.Equal("StartupReadCriticalParameters", harness.Navigate(harness.StartPath, "StartupReadCriticalParameters"));
+                Assert.Empty(harness.Messages);
+            }
+        }
+
+        [Fact]
+        public void DeviceOfASoftwareRevisionWithoutDeviceFilesIsRefused()
+        {
+            // Revision 2A0 needs device files of 2A0 or newer: the UIP has 1D0 only
+            HostDeviceAccess host = UipHarness.HartHost(0x7A, 0x2A0);
+            host.HartDevice.SetRegister(SimulatedRegisterType.Input, 1204, 0x2A0u);
+            using (var harness = new UipHarness("GARTAREX.Hart", host))
+            {
+                Assert.Equal("StartupDeviceCheck", harness.Navigate(harness.StartPath, "StartupReadCriticalParameters"));
+                Assert.Contains("2A0", Assert.Single(harness.Messages));
             }
         }
     }

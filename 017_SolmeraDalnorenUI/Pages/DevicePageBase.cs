@@ -560,7 +560,7 @@ namespace Solmera.Dalnoren.UI
             }
             else
             {
-                this.dispatcher.BeginInvoke(action);
+                this.dispatcher.BeginInvoke(DispatcherPriority.Normal, action);
             }
         }
 

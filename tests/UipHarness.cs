@@ -1,0 +1,152 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Threading;
+using System.Windows.Threading;
+using Fdi.DeviceAccess;
+using Fdi.Host;
+using Solmera.Dalnoren.Fdi.UI;
+using Solmera.Dalnoren.Framework;
+using Solmera.Dalnoren.UI;
+using Solmera.Dalnoren.UI.Controls.Dialog;
+
+namespace Solmera.Dalnoren.Tests
+{
+    /// <summary>
+    /// A UIP started as its UserInterface.Init starts it (UipStart, then UipStartup), less the view: the pages run on
+    /// this thread's dispatcher, which <see cref="Navigate"/> pumps until the navigation is done.
+    /// </summary>
+    internal sealed class UipHarness : IUiDialogService, IUiMessageDialog, IUiProgressDialog, IDisposable
+    {
+        private DispatcherFrame frame;
+
+        public UipHarness(string uip, IDeviceAccess host, UipMode uipMode = UipMode.Standard, string fileName = "")
+        {
+            var culture = CultureInfo.GetCultureInfo("en-US");
+            FieldDeviceInfo deviceInformation;
+            RootPageBase rootPage;
+            switch (uip)
+            {
+                case "GARTAREX.Hart":
+                    deviceInformation = GARTAREX.Hart.UipStart.DeviceInformation;
+                    rootPage = GARTAREX.Hart.UipStart.CreateRootPage(host, culture, null, this, uipMode);
+                    break;
+                case "GARTAREX.Fieldbus":
+                    deviceInformation = GARTAREX.Fieldbus.UipStart.DeviceInformation;
+                    rootPage = GARTAREX.Fieldbus.UipStart.CreateRootPage(host, culture, null, this, uipMode);
+                    break;
+                default:
+                    deviceInformation = FENVANOR.Hart.UipStart.DeviceInformation;
+                    rootPage = FENVANOR.Hart.UipStart.CreateRootPage(host, culture, null, this, uipMode);
+                    break;
+            }
+
+            this.Tools = rootPage.UipTools;
+            this.DeviceInformation = deviceInformation;
+            this.StartPath = UipStartup.Start(this.Tools, deviceInformation, uipMode, host != null, fileName);
+        }
+
+        public UipUiTools Tools { get; }
+
+        public FieldDeviceInfo DeviceInformation { get; }
+
+        public string StartPath { get; }
+
+        public List<string> Messages { get; } = new List<string>();
+
+        public IUiMessageDialog Message => this;
+
+        public IUiProgressDialog Progress => this;
+
+        /// <summary>
+        /// A HART host whose device is the UIP's, with the given software revision.
+        /// </summary>
+        public static HostDeviceAccess HartHost(ushort deviceType, uint softwareRevision)
+        {
+            var device = new SimulatedHartDevice();
+            device.Identity.ManufacturerId = 0x26;
+            device.Identity.DeviceType = deviceType;
+            device.Identity.UniversalRevision = 5;
+            device.Identity.DeviceRevision = 1;
+            device.SetRegister(SimulatedRegisterType.Input, 1200, softwareRevision);
+            return new HostDeviceAccess(device);
+        }
+
+        /// <summary>
+        /// Navigates to a path and runs the pages' work until the path shown is <paramref name="until"/>, a message is
+        /// shown, or a minute has passed.
+        /// </summary>
+        public string Navigate(string path, string until)
+        {
+            this.frame = new DispatcherFrame();
+            Dispatcher dispatcher = Dispatcher.CurrentDispatcher;
+            EventHandler navigated = (sender, e) =>
+            {
+                if (this.Tools.Navigation.CurrentPath == until)
+                {
+                    this.frame.Continue = false;
+                }
+            };
+            this.Tools.Navigation.Navigated += navigated;
+            using (new Timer(state => dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() => this.frame.Continue = false)), null, 60000, Timeout.Infinite))
+            {
+                dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() => this.Tools.Navigation.ExecuteNavigate(path)));
+                Dispatcher.PushFrame(this.frame);
+            }
+
+            this.Tools.Navigation.Navigated -= navigated;
+            return this.Tools.Navigation.CurrentPath;
+        }
+
+        public void Dispose()
+        {
+            this.Tools.Navigation.CloseAll();
+            this.Tools.Connection.Disconnect();
+        }
+
+        public DialogResult ShowModal(IDialogPage page) => DialogResult.None;
+
+        public void Hide()
+        {
+        }
+
+        public MessageResult ShowModal(string title, string message) => this.ShowModal(title, message, null, MessageButtonPreset.Ok, MessageIcon.Info);
+
+        public MessageResult ShowModal(string title, string message, string details, MessageButtonPreset buttons) => this.ShowModal(title, message, details, buttons, MessageIcon.Info);
+
+        public MessageResult ShowModal(string title, string message, string details, MessageButtonPreset buttons, MessageIcon icon)
+        {
+            this.Messages.Add(message + " " + details);
+            this.frame.Continue = false;
+            return MessageResult.Ok;
+        }
+
+        void IUiProgressDialog.Show()
+        {
+        }
+
+        void IUiProgressDialog.Show(string text)
+        {
+        }
+
+        void IUiProgressDialog.Show(string text, CancelProgressCallback cancelCallback)
+        {
+        }
+
+        void IUiProgressDialog.UpdateText(string text)
+        {
+        }
+
+        void IUiProgressDialog.Hide()
+        {
+        }
+
+        void IUiProgressDialog.Hide(int waitTime)
+        {
+        }
+
+        void IUiProgressDialog.Hide(bool closeOnlyIfCancelPressed, int hideTimerMSec)
+        {
+        }
+    }
+}
