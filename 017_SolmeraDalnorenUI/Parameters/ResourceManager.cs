@@ -32,6 +32,14 @@ namespace Solmera.Dalnoren.UI
             new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>
+        /// Gets the "STR_..." keys of the UIP's own (English) string table.
+        /// </summary>
+        internal static IEnumerable<string> StringKeys
+        {
+            get { return GetTable(string.Empty).Keys.Where(key => key.StartsWith(StringKeyPrefix, StringComparison.Ordinal)); }
+        }
+
+        /// <summary>
         /// Gives the text of a key in the current UI language, or the image URI of an "IMG_" key.
         /// </summary>
         /// <param name="key">The key.</param>

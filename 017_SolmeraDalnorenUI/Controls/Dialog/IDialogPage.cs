@@ -6,7 +6,7 @@ namespace Solmera.Dalnoren.UI.Controls.Dialog
     /// A page shown in a modal dialog by <see cref="IUiDialogService.ShowModal" />.
     /// </summary>
     /// <remarks>
-    /// The dialog shows the page's view (the type named like the page with "View" for "ViewModel", in the page's assembly)
+    /// The dialog loads and translates the page as the root view does and shows the page's view (<see cref="PageViews" />)
     /// with the page as its data context, and a row of the page's buttons below it.
     /// </remarks>
     public interface IDialogPage

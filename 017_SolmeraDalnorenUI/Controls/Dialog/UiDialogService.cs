@@ -167,23 +167,6 @@ namespace Solmera.Dalnoren.UI.Controls.Dialog
             }
         }
 
-        private static FrameworkElement CreatePageView(IDialogPage page)
-        {
-            var pageType = page.GetType();
-            var viewName = pageType.FullName.EndsWith("ViewModel", StringComparison.Ordinal)
-                ? pageType.FullName.Substring(0, pageType.FullName.Length - "Model".Length)
-                : pageType.FullName + "View";
-            var viewType = pageType.Assembly.GetType(viewName, false);
-            if (viewType != null && typeof(FrameworkElement).IsAssignableFrom(viewType) && viewType.GetConstructor(Type.EmptyTypes) != null)
-            {
-                var view = (FrameworkElement)Activator.CreateInstance(viewType);
-                view.DataContext = page;
-                return view;
-            }
-
-            return new ContentControl { Content = page, DataContext = page };
-        }
-
         private DialogResult ShowPageWindow(IDialogPage page)
         {
             var result = DialogResult.None;
@@ -219,10 +202,20 @@ namespace Solmera.Dalnoren.UI.Controls.Dialog
             }
 
             panel.Children.Add(buttonPanel);
-            panel.Children.Add(CreatePageView(page));
+            panel.Children.Add(new ContentControl { Content = page, ContentTemplateSelector = PageViewSelector.Instance });
             window.Content = panel;
 
+            // The page is loaded and translated as a page shown in the root view is.
+            var shownPage = page as IPage;
+            if (shownPage != null)
+            {
+                shownPage.Load();
+                shownPage.Translate();
+                shownPage.RefreshValues(null);
+            }
+
             this.ShowModalWindow(window);
+            shownPage?.Unload();
             return result;
         }
     }

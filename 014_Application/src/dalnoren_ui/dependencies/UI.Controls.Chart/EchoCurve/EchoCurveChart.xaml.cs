@@ -26,6 +26,7 @@ namespace Solmera.Dalnoren.UI.Controls.Chart.EchoCurve
         public EchoCurveChart()
         {
             InitializeComponent();
+            Resources.MergedDictionaries.Add(new StringResourceDictionary());
             var axisAmplitude = new VisualAxis(-50, 1000, 8, AxisStartPosition.BottomLeft, Orientation.Horizontal, true)
             {
                 Label = ResourceManager.FindString("STR_mV")
