@@ -1,12 +1,14 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 
 namespace Solmera.Dalnoren.UI
 {
     /// <summary>
     /// Shows a page (the content of a content control) in its view, found by <see cref="PageViews.FindViewType"/>;
-    /// the view's DataContext is the page. A page without a view shows nothing.
+    /// the view's DataContext is the page. A page without a view shows its current sub page (a wizard page wrapper
+    /// shows the page it wraps), else nothing.
     /// </summary>
     public class PageViewSelector : DataTemplateSelector
     {
@@ -20,7 +22,7 @@ namespace Solmera.Dalnoren.UI
         /// </summary>
         /// <param name="item">The page.</param>
         /// <param name="container">The element that shows it.</param>
-        /// <returns>The template of the page's view; an empty one for a page without a view.</returns>
+        /// <returns>The template of the page's view, or of its current sub page.</returns>
         public override DataTemplate SelectTemplate(object item, DependencyObject container)
         {
             if (item == null)
@@ -30,7 +32,15 @@ namespace Solmera.Dalnoren.UI
 
             PageBase page = item as PageBase;
             Type viewType = PageViews.FindViewType(item.GetType(), page?.UipTools?.DeviceAssembly);
-            return new DataTemplate { VisualTree = new FrameworkElementFactory(viewType ?? typeof(Grid)) };
+            if (viewType != null)
+            {
+                return new DataTemplate { VisualTree = new FrameworkElementFactory(viewType) };
+            }
+
+            var subPage = new FrameworkElementFactory(typeof(ContentControl));
+            subPage.SetBinding(ContentControl.ContentProperty, new Binding("CurrentPage"));
+            subPage.SetValue(ContentControl.ContentTemplateSelectorProperty, this);
+            return new DataTemplate { VisualTree = subPage };
         }
     }
 }

@@ -11,7 +11,7 @@ namespace Solmera.Dalnoren.UI
     /// FooPageBase and the pages derived from these; the proof test wizards (PtFeatureAViewModel, ...) are shown by
     /// PtFeatureView. The view is looked for in the namespace and assembly of the page type, of its base types, then of
     /// the UIP (its assembly, whose name is its namespace); the page bases of this assembly have no views. A page
-    /// without a view shows nothing.
+    /// may have none (startup pages).
     /// </summary>
     public static class PageViews
     {

@@ -211,7 +211,6 @@ namespace Solmera.Dalnoren.UI.Controls.Dialog
             {
                 shownPage.Load();
                 shownPage.Translate();
-                shownPage.RefreshValues(null);
             }
 
             this.ShowModalWindow(window);
