@@ -38,7 +38,7 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
 
             ParameterCache cache = new ParameterCache(this.UipTools.Device);
             cache.AddParameter("LoopCurrentMode");
-            this.Pages.Add(new DeviceSetupHartViewModel(this.UipTools, this, new List<IParameterViewModel>(analogOutputParameterCache.Parameters.Values), new List<IParameterViewModel>(cache.Parameters.Values)));
+            this.Pages.Add(new DeviceSetupHartViewModel(this.UipTools, this, new List<IParameterViewModel>(analogOutputParameterCache.Parameters.Values), new List<IParameterViewModel>(cache.Parameters.Values), new PaidParameterHelper(), o => ((R3408DeviceOptions)o).IsOptionCalculateResponseTimeEnabled, "PM_Sip-DampingValue"));
 
             this.Pages.Add(
                 new DeviceSetupUnitsViewModelBuilder(this.UipTools, this)

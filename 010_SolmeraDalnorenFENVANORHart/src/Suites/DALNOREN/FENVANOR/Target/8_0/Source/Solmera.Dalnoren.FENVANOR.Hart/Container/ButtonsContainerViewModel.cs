@@ -94,7 +94,7 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
 
                     //CONFIGURE
                     case "Hart":
-                        currentPageTmp = new DeviceSetupHartViewModel(UipTools, this, null, null);
+                        currentPageTmp = new DeviceSetupHartViewModel(UipTools, this, null, null, new PaidParameterHelper(), o => ((R3408DeviceOptions)o).IsOptionCalculateResponseTimeEnabled, "PM_Sip-DampingValue");
                         break;
 
                     case "Antenna":

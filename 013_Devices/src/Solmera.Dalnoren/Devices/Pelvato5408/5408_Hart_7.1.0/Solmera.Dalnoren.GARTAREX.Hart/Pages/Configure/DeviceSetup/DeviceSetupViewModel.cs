@@ -32,7 +32,7 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
             var communicationParameterCache = new ParameterCache(UipTools.Device);
             communicationParameterCache.AddParameter("LoopCurrentMode");
 
-            Pages.Add(new DeviceSetupHartViewModel(UipTools, this, new List<IParameterViewModel>(analogOutputParameterCache.Parameters.Values), new List<IParameterViewModel>(communicationParameterCache.Parameters.Values)));
+            Pages.Add(new DeviceSetupHartViewModel(UipTools, this, new List<IParameterViewModel>(analogOutputParameterCache.Parameters.Values), new List<IParameterViewModel>(communicationParameterCache.Parameters.Values), new PaidParameterHelper(), o => ((R5408DeviceOptions)o).IsOptionCalculateResponseTimeEnabled));
 
             Pages.Add(new DeviceSetupUnitsViewModelBuilder(UipTools, this)
                 .SetLengthUnits("CM_Unit-LengthUnit", new List<ParameterValidationEntry<uint>>

@@ -1,4 +1,4 @@
-namespace Solmera.Dalnoren.FENVANOR.Hart
+namespace Solmera.Dalnoren.UI.Pages
 {
     using System;
     using System.Collections.Generic;
@@ -6,10 +6,9 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
     using Solmera.Dalnoren.Framework;
     using Solmera.Dalnoren.Hart;
     using Solmera.Dalnoren.UI;
-    using Solmera.Dalnoren.UI.Pages;
 
     /// <summary>
-    /// FENVANOR hart device setup view model.
+    /// HART device setup view model.
     /// </summary>
     public class DeviceSetupHartViewModel : DevicePageBase
     {
@@ -21,7 +20,12 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
         /// <summary>
         /// The paid parameter helper
         /// </summary>
-        private readonly IPaidParameterHelper paidParameterHelper = new PaidParameterHelper();
+        private readonly IPaidParameterHelper paidParameterHelper;
+
+        /// <summary>
+        /// Gives whether the device options enable the calculated response time.
+        /// </summary>
+        private readonly Func<IFieldDeviceOptions, bool> isResponseTimeOption;
 
         /// <summary>
         /// Flag used to check if the LoopCurrentMode parameter has been read for the first time.
@@ -98,9 +102,20 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
         /// <param name="localParameters">
         /// The local parameters.
         /// </param>
-        public DeviceSetupHartViewModel(UipUiTools uipTools, IPage parentPage, List<IParameterViewModel> parameters, List<IParameterViewModel> localParameters)
+        /// <param name="paidParameterHelper">
+        /// The device's paid parameter helper.
+        /// </param>
+        /// <param name="isResponseTimeOption">
+        /// Gives whether the device options enable the calculated response time.
+        /// </param>
+        /// <param name="deviceParameters">
+        /// The device's own parameters of the page.
+        /// </param>
+        public DeviceSetupHartViewModel(UipUiTools uipTools, IPage parentPage, List<IParameterViewModel> parameters, List<IParameterViewModel> localParameters, IPaidParameterHelper paidParameterHelper, Func<IFieldDeviceOptions, bool> isResponseTimeOption, params string[] deviceParameters)
             : base(uipTools, parentPage)
         {
+            this.paidParameterHelper = paidParameterHelper;
+            this.isResponseTimeOption = isResponseTimeOption;
             this.Label.Reference = "STR_HART";
             this.localParameters = new ParameterCache(this.UipTools.Device);
             if (parameters != null && parameters.Count > 0)
@@ -142,7 +157,11 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
             this.Parameters.AddParameter("PM_MeasVars-POR_SourceDV");
             this.Parameters.AddParameter("PM_MeasVars-POR_ValueAt_0_percent");
             this.Parameters.AddParameter("PM_MeasVars-POR_ValueAt_100_percent");
-            this.Parameters.AddParameter("PM_Sip-DampingValue");
+            foreach (string deviceParameter in deviceParameters)
+            {
+                this.Parameters.AddParameter(deviceParameter);
+            }
+
             this.Parameters.AddParameter("DeviceInfo-SwFuncActive");
             this.Parameters.AddParameter("DevicePvRangeUnit", ParameterHandling.Ignore);
             this.Parameters.AddParameter("PresentationPvRangeUnit", ParameterHandling.Ignore);
@@ -1207,7 +1226,7 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
         /// </summary>
         private void UpdateSoftwareOptions()
         {
-            this.IsResponseTimeEnabled = ((R3408DeviceOptions)this.UipTools.Device.Options).IsOptionCalculateResponseTimeEnabled;
+            this.IsResponseTimeEnabled = this.isResponseTimeOption(this.UipTools.Device.Options);
         }
     }
 }

@@ -1,6 +1,6 @@
 using Solmera.Dalnoren.UI;
 
-namespace Solmera.Dalnoren.FENVANOR.Hart {
+namespace Solmera.Dalnoren.UI.Pages {
 
 
     /// <summary>
