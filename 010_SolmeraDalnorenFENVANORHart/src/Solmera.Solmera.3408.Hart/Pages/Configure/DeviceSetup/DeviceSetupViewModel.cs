@@ -84,7 +84,7 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
                         })
                     .Build());
 
-            this.Pages.Add(new DeviceSetupAnalogOutputViewModel(this.UipTools, this, new List<IParameterViewModel>(analogOutputParameterCache.Parameters.Values), new List<IParameterViewModel>(cache.Parameters.Values)));
+            this.Pages.Add(new DeviceSetupAnalogOutputViewModel(this.UipTools, this, new List<IParameterViewModel>(analogOutputParameterCache.Parameters.Values), new List<IParameterViewModel>(cache.Parameters.Values), new PaidParameterHelper()));
             this.Pages.Add(new DeviceSetupDisplayViewModel(this.UipTools, this));
 
             this.Pages.Add(

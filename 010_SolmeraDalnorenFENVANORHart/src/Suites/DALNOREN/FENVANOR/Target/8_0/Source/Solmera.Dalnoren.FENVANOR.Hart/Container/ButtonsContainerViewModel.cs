@@ -138,7 +138,7 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
                         break;
 
                     case "AnalogOutput":
-                        currentPageTmp = new DeviceSetupAnalogOutputViewModel(UipTools, this, null, null);
+                        currentPageTmp = new DeviceSetupAnalogOutputViewModel(UipTools, this, null, null, new PaidParameterHelper());
                         break;
 
                     case "Display":

@@ -69,7 +69,7 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
                 })
                 .Build());
 
-            Pages.Add(new DeviceSetupAnalogOutputViewModel(UipTools, this, new List<IParameterViewModel>(analogOutputParameterCache.Parameters.Values), new List<IParameterViewModel>(communicationParameterCache.Parameters.Values)));
+            Pages.Add(new DeviceSetupAnalogOutputViewModel(UipTools, this, new List<IParameterViewModel>(analogOutputParameterCache.Parameters.Values), new List<IParameterViewModel>(communicationParameterCache.Parameters.Values), new PaidParameterHelper()));
             Pages.Add(new DeviceSetupDisplayViewModel(UipTools, this));
 
             Pages.Add(new DeviceSetupSecurityViewModelBuilder(UipTools, this)

@@ -1,15 +1,14 @@
 using Solmera.Dalnoren.Framework;
 using Solmera.Dalnoren.UI;
-using Solmera.Dalnoren.UI.Pages;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 
-namespace Solmera.Dalnoren.FENVANOR.Hart
+namespace Solmera.Dalnoren.UI.Pages
 {
     public class DeviceSetupAnalogOutputViewModel : DevicePageBase
     {
-        private readonly IPaidParameterHelper paidParameterHelper = new PaidParameterHelper();
+        private readonly IPaidParameterHelper paidParameterHelper;
 
         private ParameterCache localParameters;
         private IParameterViewModel lowerSensorLimit;
@@ -30,8 +29,10 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
             UipUiTools uipTools,
             IPage parentPage,
             List<IParameterViewModel> parameters,
-            List<IParameterViewModel> localParameters) : base(uipTools, parentPage)
+            List<IParameterViewModel> localParameters,
+            IPaidParameterHelper paidParameterHelper) : base(uipTools, parentPage)
         {
+            this.paidParameterHelper = paidParameterHelper;
             Label.Reference = "STR_AnalogOutput";
 
             this.localParameters = new ParameterCache(((UipTools)this.UipTools).Device);
@@ -240,7 +241,7 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
 
             paidParameterHelper.CheckVariableAssignment(
                 Parameters["AoutCtrl-PVAssignment"],
-                (R3408DeviceOptions)((UipTools)this.UipTools).Device.Options);
+                ((UipTools)this.UipTools).Device.Options);
 
             this.CheckRange(this.Parameters["AoutCtrl-UpperRangeValue"]);
             this.CheckRange(this.Parameters["AoutCtrl-LowerRangeValue"]);
@@ -424,7 +425,7 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
             {
                 this.paidParameterHelper.CheckVariableAssignment(
                     parameter,
-                    (R3408DeviceOptions)((UipTools)this.UipTools).Device.Options);
+                    ((UipTools)this.UipTools).Device.Options);
             }
 
             this.RaisePropertyChanged("UpperRangeValueLabels");

@@ -1,4 +1,4 @@
-namespace Solmera.Dalnoren.FENVANOR.Hart
+namespace Solmera.Dalnoren.UI.Pages
 {
     public partial class DeviceSetupAnalogOutputView : Solmera.Dalnoren.UI.LocalizableView
     {
