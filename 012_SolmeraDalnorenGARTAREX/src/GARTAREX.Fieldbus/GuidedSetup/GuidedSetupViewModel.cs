@@ -266,7 +266,7 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
 			this.Pages.Add(wrapperViewModel);
 
 
-			var scaledVariablGsVM = new GsScaledVariableViewModel(this.UipTools, this);
+			var scaledVariablGsVM = new Pages.GsScaledVariableViewModel(this.UipTools, this, GsScaledVariableFieldbusViewModel.IsScaledVariableShown, "CM_HostData-Scratch_49");
 			wrapperViewModel = new WizardPageWrapperViewModel(this.UipTools, this, true, scaledVariablGsVM, () => true, scaledVariablGsVM.CheckValidity)
 			{
 				CanMoveToNextPageFunction = scaledVariablGsVM.CanMoveToNextPage

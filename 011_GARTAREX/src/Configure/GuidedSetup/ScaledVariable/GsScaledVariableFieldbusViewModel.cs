@@ -21,18 +21,30 @@ namespace Solmera.Dalnoren.GARTAREX
     }
 
     /// <summary>
+    ///   Checks if the host shows the scaled variable (mask 128 of the host data).
+    /// </summary>
+    /// <param name="parameters">The page's parameters, holding CM_HostData-Scratch_49.</param>
+    /// <returns>True if the scaled variable is shown.</returns>
+    public static bool IsScaledVariableShown(ParameterCache parameters)
+    {
+      bool isValid = false;
+
+      uint result;
+      if (uint.TryParse(parameters["CM_HostData-Scratch_49"].DisplayValue, out result))
+      {
+        isValid = (result & (uint)128) == 128;
+      }
+
+      return isValid;
+    }
+
+    /// <summary>
     ///   Checks if the page is valid.
     /// </summary>
     /// <returns>True if the page is valid.</returns>
     protected override bool CheckValidity()
     {
-      bool isValid = false;
-
-      uint result;
-      if (uint.TryParse(this.Parameters["CM_HostData-Scratch_49"].DisplayValue, out result))
-      {
-        isValid = (result & (uint)128) == 128;
-      }
+      bool isValid = IsScaledVariableShown(this.Parameters);
 
       bool isScaledVariableEnabled =
         !(this.UipTools.Device.Options as R5408DeviceOptions).IsOptionScaledVariableEnabled;

@@ -1,7 +1,9 @@
 namespace Solmera.Dalnoren.GARTAREX.Hart
 {
     using System.Collections.Generic;
+    using System.Linq;
     using Solmera.Dalnoren.Framework;
+    using Solmera.Dalnoren.GARTAREX.Pages;
     using Solmera.Dalnoren.UI;
     using Solmera.Dalnoren.UI.Controls;
     using Solmera.Dalnoren.UI.Pages;
@@ -264,7 +266,7 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
             });
 
             // Scaled variable
-            var scaledVariableViewModel = new GsScaledVariableViewModel(this.UipTools, this);
+            var scaledVariableViewModel = new GsScaledVariableViewModel(this.UipTools, this, p => variables.Any(v => p[v].DisplayValue.Equals("6")), variables);
             this.Pages.Add(new WizardPageWrapperViewModel(this.UipTools, this, true, scaledVariableViewModel, () => true, scaledVariableViewModel.CheckValidity)
             {
                 CanMoveToNextPageFunction = scaledVariableViewModel.CanMoveToNextPage

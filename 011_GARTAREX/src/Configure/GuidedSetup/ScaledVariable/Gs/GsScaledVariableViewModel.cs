@@ -1,5 +1,6 @@
-namespace Solmera.Dalnoren.GARTAREX.Fieldbus
+namespace Solmera.Dalnoren.GARTAREX.Pages
 {
+    using System;
     using System.Collections.Generic;
     using System.ComponentModel;
     using Solmera.Dalnoren.Framework;
@@ -7,10 +8,12 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
     using Solmera.Dalnoren.UI.Pages;
 
     /// <summary>
-    /// Scaled Variable Page of the guided setup of the Fieldbus device
+    /// Scaled Variable Page
     /// </summary>
     public class GsScaledVariableViewModel : LevelSetupScaledVariableViewModelBase
     {
+        private readonly Func<ParameterCache, bool> isGswPage;
+
         private bool disposed;
 
         /// <summary>
@@ -18,10 +21,17 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
         /// </summary>
         /// <param name="uipTools">A reference to a UIP toolset</param>
         /// <param name="parentPage">Parent Page Instance.</param>
-        public GsScaledVariableViewModel(UipUiTools uipTools, IPage parentPage)
+        /// <param name="isGswPage">Checks, on the page's parameters, if the scaled variable is shown.</param>
+        /// <param name="gswParameters">The parameters the check reads.</param>
+        public GsScaledVariableViewModel(UipUiTools uipTools, IPage parentPage, Func<ParameterCache, bool> isGswPage, params string[] gswParameters)
             : base(uipTools, parentPage)
         {
-            base.Parameters.AddParameter("CM_HostData-Scratch_49", ParameterHandling.Read);
+            this.isGswPage = isGswPage;
+            foreach (string gswParameter in gswParameters)
+            {
+                base.Parameters.AddParameter(gswParameter, ParameterHandling.Read);
+            }
+
             base.Parameters.AddParameter("DeviceInfo-SwFuncActive", ParameterHandling.Read);
             base.Parameters.AddParameter("PM_ScaledVar-CalcMethod");
             base.Parameters.AddParameter("CM_Display-ScaledVarName");
@@ -61,9 +71,7 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
         /// <returns>True, if the page is visible.</returns>
         public bool CheckValidity()
         {
-            // The page is shown if the scaled variable is among the variables the host shows (mask 0x80 of the host data)
-            bool isGswPage = uint.TryParse(base.Parameters["CM_HostData-Scratch_49"].DisplayValue, out uint variables)
-                && (variables & 0x80u) == 0x80u;
+            bool isGswPage = this.isGswPage(base.Parameters);
 
             bool isScaledVariablesPossible = ((R5408DeviceOptions)this.UipTools.Device.Options).IsOptionScaledVariableEnabled;
 
