@@ -136,7 +136,7 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
 			pageMap.Add("AlertSetup", () => new AlertSetupViewModel(UipTools, RootPage));
 			pageMap.Add("ServiceTools", () => new EmptyViewModel(UipTools, RootPage));
 			pageMap.Add("Alerts", () => new AlertsViewModel(UipTools, RootPage));
-			pageMap.Add("AlertDetails", () => new AlertDetailsViewModel(UipTools, RootPage));
+			pageMap.Add("AlertDetails", () => new AlertDetailsViewModel(UipTools, RootPage, page => new AlertsViewModel(UipTools, page)));
 			pageMap.Add("EchoCurve", () =>
 				new EchoCurveEagleViewModelBuilder(UipTools, RootPage)
 					.AlertInformation(alertInformationProvider)

@@ -127,7 +127,7 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
                 this.pageMap.Add("ExpertOptions", () => new ExpertOptionsViewModel(this.UipTools, this.RootPage));
                 this.pageMap.Add("AlertSetup", () => new AlertSetupViewModel(this.UipTools, this.RootPage));
                 this.pageMap.Add("Alerts", () => new AlertsViewModel(this.UipTools, this.RootPage));
-                this.pageMap.Add("AlertDetails", () => new AlertDetailsViewModel(this.UipTools, this.RootPage));
+                this.pageMap.Add("AlertDetails", () => new AlertDetailsViewModel(this.UipTools, this.RootPage, page => new AlertsViewModel(this.UipTools, page)));
                 this.pageMap.Add("EchoCurve", () => new EchoCurveEagleViewModelBuilder(this.UipTools, this.RootPage)
                     .AlertInformation(this.alertInformationProvider)
                     .Antenna("PM_Tank-AntennaType", "PM_Tank-AntennaExtensionLength")

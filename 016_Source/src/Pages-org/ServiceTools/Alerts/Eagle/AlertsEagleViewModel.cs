@@ -326,7 +326,7 @@ namespace Solmera.Dalnoren.UI.Pages
         /// </summary>
         /// <param name="record">The alert (active, of the alert log, or a special record of <see cref="AlertCategories"/>).</param>
         /// <returns>The alert page.</returns>
-        protected abstract AlertPageBase GetAlertViewModel(AlertRecord record);
+        protected internal abstract AlertPageBase GetAlertViewModel(AlertRecord record);
 
         /// <summary>
         /// Gets the category of an alert (4 critical .. 0 none).

@@ -4,15 +4,14 @@ using System.Linq;
 using Solmera.Dalnoren.Database.GARTAREX;
 using Solmera.Dalnoren.Framework;
 using Solmera.Dalnoren.UI;
-using Solmera.Dalnoren.UI.Pages;
 using HistoryTimeline = Solmera.Dalnoren.UI.Controls.Chart.HistoryTimeline;
 
-namespace Solmera.Dalnoren.GARTAREX
+namespace Solmera.Dalnoren.UI.Pages
 {
     /// <summary>
-    /// The alert details page of the GARTAREX (R5408): the occurrences of one alert, the active one first, then those of the
-    /// alert log of the history database ("DataManager"), newest first. Each is shown by the alert page the alerts
-    /// page (<see cref="AlertsViewModel"/>) shows it with.
+    /// The alert details page: the occurrences of one alert, the active one first, then those of the
+    /// alert log of the history database ("DataManager"), newest first. Each is shown by the alert page the device's
+    /// alerts page (an <see cref="AlertsEagleViewModel"/>) shows it with.
     /// </summary>
     public class AlertDetailsViewModel : AlertDetailsEagleViewModel
     {
@@ -22,7 +21,8 @@ namespace Solmera.Dalnoren.GARTAREX
         private const uint McuResolution = 200;
 
         private readonly DatabaseManager databaseManager;
-        private AlertPageFactory alertPageFactory;
+        private readonly Func<IPage, AlertsEagleViewModel> createAlertsPage;
+        private AlertsEagleViewModel alertPageFactory;
         private bool disposed;
 
         /// <summary>
@@ -30,9 +30,11 @@ namespace Solmera.Dalnoren.GARTAREX
         /// </summary>
         /// <param name="uipTools">The UIP tools.</param>
         /// <param name="parentPage">The parent page.</param>
-        public AlertDetailsViewModel(UipUiTools uipTools, IPage parentPage)
+        /// <param name="createAlertsPage">Makes the device's alerts page (its parent given), whose alert pages show the alerts.</param>
+        public AlertDetailsViewModel(UipUiTools uipTools, IPage parentPage, Func<IPage, AlertsEagleViewModel> createAlertsPage)
             : base(uipTools, parentPage)
         {
+            this.createAlertsPage = createAlertsPage;
             IUipTool tool;
             if (this.UipTools.CustomTools.TryGetValue("DataManager", out tool))
             {
@@ -50,10 +52,10 @@ namespace Solmera.Dalnoren.GARTAREX
         {
             if (this.alertPageFactory == null)
             {
-                this.alertPageFactory = new AlertPageFactory(this.UipTools, this);
+                this.alertPageFactory = this.createAlertsPage(this);
             }
 
-            return this.GetAlertRecords(alertCode, alertDetails).Select(record => this.alertPageFactory.Create(record)).ToList();
+            return this.GetAlertRecords(alertCode, alertDetails).Select(record => this.alertPageFactory.GetAlertViewModel(record)).ToList();
         }
 
         /// <summary>
@@ -133,22 +135,6 @@ namespace Solmera.Dalnoren.GARTAREX
             }
 
             return records;
-        }
-
-        /// <summary>
-        /// Makes the alert page of an alert as the GARTAREX alerts page does.
-        /// </summary>
-        private sealed class AlertPageFactory : AlertsViewModel
-        {
-            public AlertPageFactory(UipUiTools uipTools, IPage parentPage)
-                : base(uipTools, parentPage)
-            {
-            }
-
-            public AlertPageBase Create(HistoryTimeline.AlertRecord record)
-            {
-                return this.GetAlertViewModel(record);
-            }
         }
     }
 }
