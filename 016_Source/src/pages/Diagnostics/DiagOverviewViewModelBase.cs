@@ -1,11 +1,7 @@
 namespace Solmera.Dalnoren.UI.Pages
 {
-    using System;
     using System.Collections.Generic;
-    using System.ComponentModel;
-    using System.Linq;
     using System.Windows;
-    using System.Windows.Data;
 
     using Solmera.Dalnoren.Framework;
     using Solmera.Dalnoren.UI.Controls;
@@ -16,43 +12,15 @@ namespace Solmera.Dalnoren.UI.Pages
     /// the tank with its measured variables, the primary variable range and the alerts of the device.
     /// The builder (<see cref="DiagOverviewViewModelBuilderBase{T}"/>) sets the parameters.
     /// </summary>
-    public abstract class DiagOverviewViewModelBase : DevicePageBase
+    public abstract class DiagOverviewViewModelBase : VariablesPageBase
     {
         #region Private Fields
 
-        /// <summary>
-        /// Value of the auxiliary variable source parameter that means "not used".
-        /// </summary>
-        private const string AuxiliarySourceNotUsed = "11";
-
-        /// <summary>
-        /// Indicates whether this instance has already been disposed.
-        /// </summary>
-        private bool disposed;
-
-        private IParameterViewModel tagParameter;
-        private IParameterViewModel alertSummaryParameter;
-        private IParameterViewModel antennaTypeParameter;
-        private IParameterViewModel antennaExtensionLengthParameter;
-        private VariableMappingProvider mappingProvider;
         private List<VariableMapping> variables;
-        private string tag;
         private ParameterStatusState analogOutputStatus;
         private ParameterStatusState percentOfRangeStatus;
         private Visibility analogOutputVisibility;
-        private DeviceControlAntennaType antennaType;
-        private DeviceControlSealType sealType;
-        private int alertStatus;
-        private int alertsCount;
         private bool isPvDistance;
-        private double range0;
-        private double range100;
-        private bool isScaledEnabled;
-        private bool isUserDefinedEnabled;
-        private bool isVolumeEnabled;
-        private bool isSignalQualityEnabled;
-        private bool isAuxiliaryEnabled;
-        private bool tankControlRenderEnabled;
 
         #endregion
 
@@ -67,7 +35,6 @@ namespace Solmera.Dalnoren.UI.Pages
             : base(uipTools, parentPage)
         {
             this.Label.Reference = "STR_Overview";
-            this.AlertStatusMask = new SortedDictionary<int, uint>(new ReverseComparer<int>());
         }
 
         #endregion
@@ -86,23 +53,6 @@ namespace Solmera.Dalnoren.UI.Pages
         }
 
         /// <summary>
-        /// Gets the variable mapping provider: which variables the tank shows and where.
-        /// </summary>
-        /// <value>The mapping provider.</value>
-        public virtual VariableMappingProvider MappingProvider
-        {
-            get
-            {
-                return this.mappingProvider;
-            }
-
-            internal set
-            {
-                this.mappingProvider = value;
-            }
-        }
-
-        /// <summary>
         /// Gets the variables the tank shows.
         /// </summary>
         public List<VariableMapping> Variables
@@ -115,22 +65,6 @@ namespace Solmera.Dalnoren.UI.Pages
             protected set
             {
                 this.Set(nameof(this.Variables), ref this.variables, value);
-            }
-        }
-
-        /// <summary>
-        /// Gets the tag of the device.
-        /// </summary>
-        public string Tag
-        {
-            get
-            {
-                return this.tag;
-            }
-
-            protected set
-            {
-                this.Set(nameof(this.Tag), ref this.tag, value);
             }
         }
 
@@ -183,80 +117,6 @@ namespace Solmera.Dalnoren.UI.Pages
         }
 
         /// <summary>
-        /// Gets the antenna the device picture draws.
-        /// </summary>
-        public DeviceControlAntennaType AntennaType
-        {
-            get
-            {
-                return this.antennaType;
-            }
-
-            private set
-            {
-                this.Set(nameof(this.AntennaType), ref this.antennaType, value);
-            }
-        }
-
-        /// <summary>
-        /// Gets the process seal the device picture draws.
-        /// </summary>
-        public DeviceControlSealType SealType
-        {
-            get
-            {
-                return this.sealType;
-            }
-
-            private set
-            {
-                this.Set(nameof(this.SealType), ref this.sealType, value);
-            }
-        }
-
-        /// <summary>
-        /// Gets the transmitter head the device picture draws.
-        /// </summary>
-        public DeviceControlTransmitterHeadType TransmitterHeadType { get; internal set; }
-
-        /// <summary>
-        /// Gets the provider of the antenna and seal of the device picture.
-        /// </summary>
-        public IDeviceControlInformationProvider DeviceControlInformationProvider { get; internal set; }
-
-        /// <summary>
-        /// Gets the category of the most severe active alert (0 if none).
-        /// </summary>
-        public int AlertStatus
-        {
-            get
-            {
-                return this.alertStatus;
-            }
-
-            private set
-            {
-                this.Set(nameof(this.AlertStatus), ref this.alertStatus, value);
-            }
-        }
-
-        /// <summary>
-        /// Gets the number of active alerts.
-        /// </summary>
-        public int AlertsCount
-        {
-            get
-            {
-                return this.alertsCount;
-            }
-
-            private set
-            {
-                this.Set(nameof(this.AlertsCount), ref this.alertsCount, value);
-            }
-        }
-
-        /// <summary>
         /// Gets a value indicating whether the primary variable is the distance (ullage) instead of the level.
         /// </summary>
         public bool IsPvDistance
@@ -269,251 +129,6 @@ namespace Solmera.Dalnoren.UI.Pages
             protected set
             {
                 this.Set(nameof(this.IsPvDistance), ref this.isPvDistance, value);
-            }
-        }
-
-        /// <summary>
-        /// Gets the value at 0 % of the range.
-        /// </summary>
-        public double Range0
-        {
-            get
-            {
-                return this.range0;
-            }
-
-            protected set
-            {
-                this.Set(nameof(this.Range0), ref this.range0, value);
-            }
-        }
-
-        /// <summary>
-        /// Gets the value at 100 % of the range.
-        /// </summary>
-        public double Range100
-        {
-            get
-            {
-                return this.range100;
-            }
-
-            protected set
-            {
-                this.Set(nameof(this.Range100), ref this.range100, value);
-            }
-        }
-
-        /// <summary>
-        /// Gets a value indicating whether the scaled variable is shown (option purchased and calculation method set).
-        /// </summary>
-        public bool IsScaledEnabled
-        {
-            get
-            {
-                return this.isScaledEnabled;
-            }
-
-            private set
-            {
-                this.Set(nameof(this.IsScaledEnabled), ref this.isScaledEnabled, value);
-            }
-        }
-
-        /// <summary>
-        /// Gets a value indicating whether the user defined variable is shown (option purchased).
-        /// </summary>
-        public bool IsUserDefinedEnabled
-        {
-            get
-            {
-                return this.isUserDefinedEnabled;
-            }
-
-            private set
-            {
-                this.Set(nameof(this.IsUserDefinedEnabled), ref this.isUserDefinedEnabled, value);
-            }
-        }
-
-        /// <summary>
-        /// Gets a value indicating whether the volume is shown (calculation method set).
-        /// </summary>
-        public bool IsVolumeEnabled
-        {
-            get
-            {
-                return this.isVolumeEnabled;
-            }
-
-            private set
-            {
-                this.Set(nameof(this.IsVolumeEnabled), ref this.isVolumeEnabled, value);
-            }
-        }
-
-        /// <summary>
-        /// Gets a value indicating whether the signal quality is shown (option purchased).
-        /// </summary>
-        public bool IsSignalQualityEnabled
-        {
-            get
-            {
-                return this.isSignalQualityEnabled;
-            }
-
-            private set
-            {
-                this.Set(nameof(this.IsSignalQualityEnabled), ref this.isSignalQualityEnabled, value);
-            }
-        }
-
-        /// <summary>
-        /// Gets a value indicating whether the auxiliary variable is shown (its source is not "not used").
-        /// </summary>
-        public bool IsAuxiliaryEnabled
-        {
-            get
-            {
-                return this.isAuxiliaryEnabled;
-            }
-
-            private set
-            {
-                this.Set(nameof(this.IsAuxiliaryEnabled), ref this.isAuxiliaryEnabled, value);
-            }
-        }
-
-        /// <summary>
-        /// Gets a value indicating whether the tank is drawn; it is drawn once the values are read.
-        /// </summary>
-        public bool TankControlRenderEnabled
-        {
-            get
-            {
-                return this.tankControlRenderEnabled;
-            }
-
-            private set
-            {
-                this.Set(nameof(this.TankControlRenderEnabled), ref this.tankControlRenderEnabled, value);
-            }
-        }
-
-        /// <summary>
-        /// Gets the converter of the label of the auxiliary percent of range.
-        /// </summary>
-        public IValueConverter LabelPercentAuxiliaryConverter { get; internal set; }
-
-        /// <summary>
-        /// Gets or sets the 'Tag' parameter.
-        /// </summary>
-        public IParameterViewModel TagParameter
-        {
-            get
-            {
-                return this.tagParameter;
-            }
-
-            internal set
-            {
-                if (this.tagParameter != value)
-                {
-                    if (this.tagParameter != null)
-                    {
-                        this.tagParameter.PropertyChanged -= this.OnTagParameterChanged;
-                    }
-
-                    this.tagParameter = value;
-                    if (this.tagParameter != null)
-                    {
-                        this.tagParameter.PropertyChanged += this.OnTagParameterChanged;
-                    }
-                }
-            }
-        }
-
-        /// <summary>
-        /// Gets the 'Antenna Type' parameter.
-        /// </summary>
-        public IParameterViewModel AntennaTypeParameter
-        {
-            get
-            {
-                return this.antennaTypeParameter;
-            }
-
-            internal set
-            {
-                if (this.antennaTypeParameter != value)
-                {
-                    if (this.antennaTypeParameter != null)
-                    {
-                        this.antennaTypeParameter.PropertyChanged -= this.OnAntennaChanged;
-                    }
-
-                    this.antennaTypeParameter = value;
-                    if (this.antennaTypeParameter != null)
-                    {
-                        this.antennaTypeParameter.PropertyChanged += this.OnAntennaChanged;
-                    }
-                }
-            }
-        }
-
-        /// <summary>
-        /// Gets the 'Antenna Extension Length' parameter.
-        /// </summary>
-        public IParameterViewModel AntennaExtensionLengthParameter
-        {
-            get
-            {
-                return this.antennaExtensionLengthParameter;
-            }
-
-            internal set
-            {
-                if (this.antennaExtensionLengthParameter != value)
-                {
-                    if (this.antennaExtensionLengthParameter != null)
-                    {
-                        this.antennaExtensionLengthParameter.PropertyChanged -= this.OnAntennaChanged;
-                    }
-
-                    this.antennaExtensionLengthParameter = value;
-                    if (this.antennaExtensionLengthParameter != null)
-                    {
-                        this.antennaExtensionLengthParameter.PropertyChanged += this.OnAntennaChanged;
-                    }
-                }
-            }
-        }
-
-        /// <summary>
-        /// Gets the 'Alert Summary' parameter.
-        /// </summary>
-        public IParameterViewModel AlertSummaryParameter
-        {
-            get
-            {
-                return this.alertSummaryParameter;
-            }
-
-            internal set
-            {
-                if (this.alertSummaryParameter != value)
-                {
-                    if (this.alertSummaryParameter != null)
-                    {
-                        this.alertSummaryParameter.PropertyChanged -= this.OnAlertSummaryChanged;
-                    }
-
-                    this.alertSummaryParameter = value;
-                    if (this.alertSummaryParameter != null)
-                    {
-                        this.alertSummaryParameter.PropertyChanged += this.OnAlertSummaryChanged;
-                    }
-                }
             }
         }
 
@@ -533,64 +148,14 @@ namespace Solmera.Dalnoren.UI.Pages
         public IParameterViewModel PercentOfRangeParameter { get; internal set; }
 
         /// <summary>
-        /// Gets the 'Level' value parameter.
-        /// </summary>
-        public IParameterViewModel LevelValueParameter { get; internal set; }
-
-        /// <summary>
-        /// Gets the 'Level' status parameter.
-        /// </summary>
-        public IParameterViewModel LevelStatusParameter { get; internal set; }
-
-        /// <summary>
         /// Gets the 'Level Rate' value parameter.
         /// </summary>
         public IParameterViewModel LevelRateValueParameter { get; internal set; }
 
         /// <summary>
-        /// Gets the 'Level Rate' status parameter.
-        /// </summary>
-        public IParameterViewModel LevelRateStatusParameter { get; internal set; }
-
-        /// <summary>
-        /// Gets the 'Ullage' value parameter.
-        /// </summary>
-        public IParameterViewModel UllageValueParameter { get; internal set; }
-
-        /// <summary>
-        /// Gets the 'Ullage' status parameter.
-        /// </summary>
-        public IParameterViewModel UllageStatusParameter { get; internal set; }
-
-        /// <summary>
-        /// Gets the 'Volume' value parameter.
-        /// </summary>
-        public IParameterViewModel VolumeValueParameter { get; internal set; }
-
-        /// <summary>
-        /// Gets the 'Volume' status parameter.
-        /// </summary>
-        public IParameterViewModel VolumeStatusParameter { get; internal set; }
-
-        /// <summary>
-        /// Gets the 'Volume Calculation Method' parameter.
-        /// </summary>
-        public IParameterViewModel VolumeCalculationMethodParameter { get; internal set; }
-
-        /// <summary>
         /// Gets the 'Scaled Variable' value parameter.
         /// </summary>
         public IParameterViewModel ScaledVariableValueParameter { get; internal set; }
-
-        /// <summary>
-        /// Gets the 'Scaled Variable' status parameter.
-        /// </summary>
-        public IParameterViewModel ScaledVariableStatusParameter { get; internal set; }
-
-        /// <summary>
-        /// Gets the 'Scaled Variable Calculation Method' parameter.
-        /// </summary>
-        public IParameterViewModel ScaledVariableCalcMethodParameter { get; internal set; }
 
         /// <summary>
         /// Gets the 'Electronics Temperature' value parameter.
@@ -608,24 +173,9 @@ namespace Solmera.Dalnoren.UI.Pages
         public IParameterViewModel SignalQualityValueParameter { get; internal set; }
 
         /// <summary>
-        /// Gets the 'Signal Quality' status parameter.
-        /// </summary>
-        public IParameterViewModel SignalQualityStatusParameter { get; internal set; }
-
-        /// <summary>
         /// Gets the 'Signal Strength' value parameter.
         /// </summary>
         public IParameterViewModel SignalStrengthValueParameter { get; internal set; }
-
-        /// <summary>
-        /// Gets the 'Signal Strength' status parameter.
-        /// </summary>
-        public IParameterViewModel SignalStrengthStatusParameter { get; internal set; }
-
-        /// <summary>
-        /// Gets the 'Auxiliary Variable Source' parameter.
-        /// </summary>
-        public ParameterViewModelBase AuxiliaryParameter { get; internal set; }
 
         /// <summary>
         /// Gets the 'Auxiliary Percent of Range' value parameter.
@@ -648,343 +198,52 @@ namespace Solmera.Dalnoren.UI.Pages
         public IParameterViewModel UserDefVariableStatusParameter { get; internal set; }
 
         /// <summary>
-        /// Gets the 'Surface Signal to Noise Ratio' parameter.
-        /// </summary>
-        public IParameterViewModel SurfaceParameter { get; internal set; }
-
-        /// <summary>
         /// Gets the 'Active Software Functions' parameter.
         /// </summary>
         public IParameterViewModel SwFuncActiveParameter { get; internal set; }
-
-        /// <summary>
-        /// Gets the 'Product Type' parameter.
-        /// </summary>
-        public IParameterViewModel ProductTypeParameter { get; internal set; }
-
-        /// <summary>
-        /// Gets the 'Mounting Type' parameter.
-        /// </summary>
-        public IParameterViewModel MountingTypeParameter { get; internal set; }
-
-        /// <summary>
-        /// Gets the 'Tank End Shape' parameter.
-        /// </summary>
-        public IParameterViewModel TankEndShapeParameter { get; internal set; }
-
-        /// <summary>
-        /// Gets the 'End Shape Length' parameter.
-        /// </summary>
-        public IParameterViewModel EndShapeLengthParameter { get; internal set; }
-
-        /// <summary>
-        /// Gets the 'Tank Top Shape' parameter.
-        /// </summary>
-        public IParameterViewModel TankTopShapeParameter { get; internal set; }
-
-        /// <summary>
-        /// Gets the 'Top Shape Height' parameter.
-        /// </summary>
-        public IParameterViewModel TopShapeHeightParameter { get; internal set; }
-
-        /// <summary>
-        /// Gets the 'Tank Bottom Shape' parameter.
-        /// </summary>
-        public IParameterViewModel TankBottomShapeParameter { get; internal set; }
 
         /// <summary>
         /// Gets the 'Bottom Offset' parameter.
         /// </summary>
         public IParameterViewModel BottomOffsetParameter { get; internal set; }
 
-        /// <summary>
-        /// Gets the 'Bottom Shape Height' parameter.
-        /// </summary>
-        public IParameterViewModel BottomShapeHeightParameter { get; internal set; }
-
-        /// <summary>
-        /// Gets the 'Tank Shape' parameter.
-        /// </summary>
-        public IParameterViewModel TankShapeParameter { get; internal set; }
-
-        /// <summary>
-        /// Gets the 'Tank Shape Height' parameter.
-        /// </summary>
-        public IParameterViewModel TankShapeHeightParameter { get; internal set; }
-
-        /// <summary>
-        /// Gets the 'Tank Shape Width' parameter.
-        /// </summary>
-        public IParameterViewModel TankShapeWidthParameter { get; internal set; }
-
-        /// <summary>
-        /// Gets the 'Reference Height' parameter.
-        /// </summary>
-        public IParameterViewModel ReferenceHeightParameter { get; internal set; }
-
-        /// <summary>
-        /// Gets or sets the mask of the alert summary bits that are counted as active alerts.
-        /// </summary>
-        internal uint AlertsCountMask { get; set; }
-
-        /// <summary>
-        /// Gets the alert summary masks per alert category, the most severe category first.
-        /// </summary>
-        internal IDictionary<int, uint> AlertStatusMask { get; }
-
         #endregion
 
         #region Methods
 
         /// <summary>
-        /// Loads the page: subscribes the measured variables and the alert summary.
+        /// Gives the parameters the page subscribes: the measured variables and the alert summary.
         /// </summary>
-        public override void Load()
+        /// <returns>The parameters; null entries are skipped.</returns>
+        protected override IEnumerable<IParameterViewModel> GetSubscribedParameters()
         {
-            if (this.Subscriptions.Count == 0)
+            return new IParameterViewModel[]
             {
-                List<string> parameterList = new IParameterViewModel[]
-                {
-                    this.CurrentValueParameter,
-                    this.PercentOfRangeParameter,
-                    this.LevelValueParameter,
-                    this.LevelStatusParameter,
-                    this.LevelRateValueParameter,
-                    this.LevelRateStatusParameter,
-                    this.UllageValueParameter,
-                    this.UllageStatusParameter,
-                    this.VolumeValueParameter,
-                    this.VolumeStatusParameter,
-                    this.ScaledVariableValueParameter,
-                    this.ScaledVariableStatusParameter,
-                    this.ElecTemperatureValueParameter,
-                    this.ElecTemperatureStatusParameter,
-                    this.SignalQualityValueParameter,
-                    this.SignalQualityStatusParameter,
-                    this.SignalStrengthValueParameter,
-                    this.SignalStrengthStatusParameter,
-                    this.AuxPercOfRangeValueParameter,
-                    this.AuxPercOfRangeStatusParameter,
-                    this.UserDefVariableValueParameter,
-                    this.UserDefVariableStatusParameter,
-                    this.SurfaceParameter,
-                    this.AlertSummaryParameter
-                }
-                .Where(parameter => parameter?.DeviceParameter?.Info != null)
-                .Select(parameter => parameter.DeviceParameter.Info.Name)
-                .Distinct()
-                .ToList();
-
-                if (parameterList.Count > 0 && this.UipTools?.Device != null)
-                {
-                    SubscriptionId id = this.UipTools.Device.CreateSubscription(parameterList);
-                    this.Subscriptions.Add(id);
-                }
-            }
-
-            base.Load();
-        }
-
-        /// <summary>
-        /// Translates the page; the texts of the enumerated parameters shown are refreshed.
-        /// </summary>
-        public override void Translate()
-        {
-            this.AuxiliaryParameter?.RaisePropertyChanged(nameof(IParameterViewModel.DisplayValue));
-            this.TagParameter?.RaisePropertyChanged(nameof(IParameterViewModel.DisplayValue));
-
-            base.Translate();
-        }
-
-        /// <summary>
-        /// Updates the PV Range information (<see cref="Range0"/>, <see cref="Range100"/>).
-        /// </summary>
-        protected abstract void UpdatePvRangeInfo();
-
-        /// <summary>
-        /// Called when the Tag parameter has changed.
-        /// </summary>
-        /// <param name="sender">The sender of the event.</param>
-        /// <param name="e">The <see cref="PropertyChangedEventArgs"/> instance containing the event data.</param>
-        protected virtual void OnTagParameterChanged(object sender, PropertyChangedEventArgs e)
-        {
-        }
-
-        /// <summary>
-        /// Called on the UI thread after the values were read.
-        /// </summary>
-        protected override void RefreshValuesCallback()
-        {
-            this.UpdateValues();
-            base.RefreshValuesCallback();
-        }
-
-        /// <summary>
-        /// Called on the UI thread after the values were read from the device.
-        /// </summary>
-        protected override void ForceRefreshValuesCallback()
-        {
-            this.UpdateValues();
-            base.ForceRefreshValuesCallback();
-        }
-
-        /// <summary>
-        /// Releases unmanaged and - optionally - managed resources.
-        /// </summary>
-        /// <param name="disposing">
-        /// <c>true</c> to release both managed and unmanaged resources; <c>false</c> to release only unmanaged resources.
-        /// </param>
-        protected override void Dispose(bool disposing)
-        {
-            if (!this.disposed && disposing)
-            {
-                this.TagParameter = null;
-                this.AntennaTypeParameter = null;
-                this.AntennaExtensionLengthParameter = null;
-                this.AlertSummaryParameter = null;
-            }
-
-            this.disposed = true;
-            base.Dispose(disposing);
-        }
-
-        /// <summary>
-        /// Updates everything derived from the values read.
-        /// </summary>
-        private void UpdateValues()
-        {
-            if (this.disposed)
-            {
-                return;
-            }
-
-            this.CheckOptions();
-            this.UpdatePvRangeInfo();
-            this.UpdateVariables();
-            this.UpdateAntennaType();
-            this.UpdateAlerts();
-
-            // The tank is drawn once the values are read; this speeds up the loading of the UIP.
-            this.TankControlRenderEnabled = true;
-        }
-
-        /// <summary>
-        /// Checks which variables are shown: purchased options and configured calculations.
-        /// </summary>
-        private void CheckOptions()
-        {
-            this.IsSignalQualityEnabled = this.GetOption("IsOptionSignalQualityEnabled");
-            this.IsUserDefinedEnabled = this.GetOption("IsOptionUserDefinedVariableEnabled");
-
-            // The scaled variable is only shown if its calculation method is not "none".
-            this.IsScaledEnabled = this.GetOption("IsOptionScaledVariableEnabled")
-                && this.ScaledVariableCalcMethodParameter?.DisplayValue != "0";
-
-            this.IsVolumeEnabled = this.VolumeCalculationMethodParameter != null
-                && this.VolumeCalculationMethodParameter.DisplayValue != "0";
-
-            // The auxiliary variable is only shown if its source is not "not used".
-            this.IsAuxiliaryEnabled = this.AuxiliaryParameter != null
-                && this.AuxiliaryParameter.DisplayValue != AuxiliarySourceNotUsed;
-        }
-
-        /// <summary>
-        /// Gets a software option of the device; an option the device does not report counts as not purchased.
-        /// </summary>
-        /// <param name="optionName">Name of the option.</param>
-        /// <returns>'True' if the option is purchased.</returns>
-        private bool GetOption(string optionName)
-        {
-            IFieldDeviceOptions options = this.UipTools?.Device?.Options;
-            return options != null && options.TryGetBoolOption(optionName, out bool value) && value;
-        }
-
-        /// <summary>
-        /// Passes the values read to the variable mapping provider, which computes the variables the tank shows.
-        /// </summary>
-        private void UpdateVariables()
-        {
-            this.MappingProvider?.UpdateVariableData(this.Parameters);
-        }
-
-        /// <summary>
-        /// Updates the antenna and seal of the device picture.
-        /// </summary>
-        private void UpdateAntennaType()
-        {
-            if (this.disposed || this.DeviceControlInformationProvider == null || this.AntennaTypeParameter == null)
-            {
-                return;
-            }
-
-            this.AntennaType = this.DeviceControlInformationProvider.ProvideAntennaType(
-                this.AntennaTypeParameter.DisplayValue, this.AntennaExtensionLengthParameter?.ValidatedDisplayValueConverted);
-            this.SealType = this.DeviceControlInformationProvider.ProvideSealType(
-                this.AntennaTypeParameter.DisplayValue, this.AntennaExtensionLengthParameter?.ValidatedDisplayValueConverted);
-        }
-
-        /// <summary>
-        /// Updates the alert state and count from the alert summary.
-        /// </summary>
-        private void UpdateAlerts()
-        {
-            if (this.disposed || this.AlertSummaryParameter == null)
-            {
-                return;
-            }
-
-            if (!uint.TryParse(this.AlertSummaryParameter.DisplayValue, out uint status))
-            {
-                return;
-            }
-
-            int newAlertStatus = 0;
-            foreach (KeyValuePair<int, uint> item in this.AlertStatusMask)
-            {
-                if ((status & item.Value) != 0)
-                {
-                    newAlertStatus = item.Key;
-                    break;
-                }
-            }
-
-            this.AlertStatus = newAlertStatus;
-
-            status &= this.AlertsCountMask;
-            int count = 0;
-            while (status > 0)
-            {
-                status &= status - 1;
-                count++;
-            }
-
-            this.AlertsCount = count;
-        }
-
-        /// <summary>
-        /// Called when the antenna type or its extension length has changed.
-        /// </summary>
-        /// <param name="sender">The sender of the event.</param>
-        /// <param name="e">The <see cref="PropertyChangedEventArgs"/> instance containing the event data.</param>
-        private void OnAntennaChanged(object sender, PropertyChangedEventArgs e)
-        {
-            if (e.PropertyName == nameof(IParameterViewModel.DisplayValue))
-            {
-                this.UpdateAntennaType();
-            }
-        }
-
-        /// <summary>
-        /// Called when the alert summary has changed.
-        /// </summary>
-        /// <param name="sender">The sender of the event.</param>
-        /// <param name="e">The <see cref="PropertyChangedEventArgs"/> instance containing the event data.</param>
-        private void OnAlertSummaryChanged(object sender, PropertyChangedEventArgs e)
-        {
-            if (e.PropertyName == nameof(IParameterViewModel.DisplayValue))
-            {
-                this.UpdateAlerts();
-            }
+                this.CurrentValueParameter,
+                this.PercentOfRangeParameter,
+                this.LevelValueParameter,
+                this.LevelStatusParameter,
+                this.LevelRateValueParameter,
+                this.LevelRateStatusParameter,
+                this.UllageValueParameter,
+                this.UllageStatusParameter,
+                this.VolumeValueParameter,
+                this.VolumeStatusParameter,
+                this.ScaledVariableValueParameter,
+                this.ScaledVariableStatusParameter,
+                this.ElecTemperatureValueParameter,
+                this.ElecTemperatureStatusParameter,
+                this.SignalQualityValueParameter,
+                this.SignalQualityStatusParameter,
+                this.SignalStrengthValueParameter,
+                this.SignalStrengthStatusParameter,
+                this.AuxPercOfRangeValueParameter,
+                this.AuxPercOfRangeStatusParameter,
+                this.UserDefVariableValueParameter,
+                this.UserDefVariableStatusParameter,
+                this.SurfaceParameter,
+                this.AlertSummaryParameter
+            };
         }
 
         #endregion
