@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Solmera.Dalnoren.GARTAREX.Converters;
+using TankBottomShapeConverter = Solmera.Dalnoren.UI.Pages.Converters.TankBottomShapeConverter;
 using Solmera.Dalnoren.UI;
 using Solmera.Dalnoren.UI.Controls;
 using Solmera.Dalnoren.UI.Controls.Tank;

@@ -120,7 +120,7 @@ namespace Solmera.Dalnoren.GARTAREX
 
 		private void RefreshButtonSelection()
 		{
-			var productTypeConverter = new Converters.TankProductTypeConverter();
+			var productTypeConverter = new UI.Pages.Converters.TankProductTypeConverter();
 			this.ExecuteSelectButton((int)productTypeConverter.Convert(this.Parameters["PM_Tank-ProductType"].DisplayValue, null, null, null));
 		}
 

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using Solmera.Dalnoren.Framework;
 using Solmera.Dalnoren.GARTAREX.Converters;
+using TankBottomShapeConverter = Solmera.Dalnoren.UI.Pages.Converters.TankBottomShapeConverter;
+using TankTopShapeConverter = Solmera.Dalnoren.UI.Pages.Converters.TankTopShapeConverter;
 using Solmera.Dalnoren.UI;
 using Solmera.Dalnoren.UI.Controls;
 using Solmera.Dalnoren.UI.Controls.Tank;

@@ -4,6 +4,7 @@ using Solmera.Dalnoren.UI;
 using Solmera.Dalnoren.UI.Controls;
 using Solmera.Dalnoren.UI.Controls.Tank;
 using Solmera.Dalnoren.GARTAREX.Converters;
+using TankTopShapeConverter = Solmera.Dalnoren.UI.Pages.Converters.TankTopShapeConverter;
 
 
 namespace Solmera.Dalnoren.GARTAREX
