@@ -5,6 +5,7 @@ using Solmera.Dalnoren.FENVANOR.Converters;
 using Solmera.Dalnoren.UI;
 using Solmera.Dalnoren.UI.Controls;
 using Solmera.Dalnoren.UI.Pages;
+using Solmera.Dalnoren.UI.Pages.Settings;
 
 namespace Solmera.Dalnoren.FENVANOR.Hart
 {

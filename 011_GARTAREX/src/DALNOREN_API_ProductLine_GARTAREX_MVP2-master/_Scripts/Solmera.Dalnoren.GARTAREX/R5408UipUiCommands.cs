@@ -1,6 +1,7 @@
 using System.Windows.Input;
 using Solmera.Dalnoren.Framework;
 using Solmera.Dalnoren.UI;
+using Solmera.Dalnoren.UI.Pages;
 
 namespace Solmera.Dalnoren.GARTAREX
 {

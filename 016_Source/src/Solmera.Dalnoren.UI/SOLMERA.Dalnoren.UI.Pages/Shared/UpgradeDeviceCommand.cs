@@ -1,24 +1,21 @@
 using Solmera.Dalnoren.Framework;
+using Solmera.Dalnoren.UI;
 
 namespace Solmera.Dalnoren.UI.Pages
 {
-    /// <summary>
-    /// Upgrade device: opens the page that enables the device's paid software options ("UpgradeDevice").
-    /// </summary>
     public class UpgradeDeviceCommand : UiCommand
     {
         /// <summary>
-        /// Initialize a new instance of the upgrade device command.
+        /// Initializes a new instance of the UpgradeDeviceCommand class.
         /// </summary>
-        public UpgradeDeviceCommand()
+        public UpgradeDeviceCommand() : base()
         {
-            this.Command = new RelayCommand<string>(UpgradeDeviceCommandExecute, UpgradeDeviceCommandCanExecute);
+            Command = new RelayCommand<string>(UpgradeDeviceCommandExecute, UpgradeDeviceCommandCanExecute);
         }
 
         /// <summary>
-        /// Executes the UpgradeDeviceCommand: navigates to the upgrade device page.
+        /// Executes when the command is invoked.
         /// </summary>
-        /// <param name="str">Parameter</param>
         private void UpgradeDeviceCommandExecute(string str)
         {
             UipTools.Navigation.ExecuteNavigate("UpgradeDevice", true);
@@ -27,8 +24,8 @@ namespace Solmera.Dalnoren.UI.Pages
         /// <summary>
         /// Determines if the command can execute.
         /// </summary>
-        /// <param name="param">Parameter</param>
-        /// <returns>True if the command can execute</returns>
+        /// <param name="param">The command parameter.</param>
+        /// <returns>True to allow execution; otherwise false.</returns>
         private bool UpgradeDeviceCommandCanExecute(object param)
         {
             return !UipTools.Device.Options.IsWriteProtected;

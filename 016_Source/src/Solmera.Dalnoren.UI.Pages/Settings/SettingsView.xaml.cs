@@ -1,6 +1,6 @@
 using Solmera.Dalnoren.UI;
 
-namespace Solmera.Dalnoren.FENVANOR
+namespace Solmera.Dalnoren.UI.Pages.Settings
 {
     /// <summary>
     /// Interaction logic for SettingsView.xaml
