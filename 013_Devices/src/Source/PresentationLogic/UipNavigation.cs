@@ -617,7 +617,7 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
         private IPage CreateStartupDeviceSpecific()
         {
             StartupInitInfo initInfo = new StartupInitInfo { IsLast = true, NavigateAfter = "Overview\\PrimaryVariables" };
-            return new ConfigStartupDeviceSpecificViewModel(this.UipTools, this.RootPage, initInfo);
+            return new ConfigStartupDeviceSpecificViewModel(this.UipTools, this.RootPage, initInfo, "CM_HART-HartVersion");
         }
     }
 }

@@ -119,6 +119,17 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
                     .SensorModuleBootRevision("BoardInfo-McuP_BootVersion")
                     .FieldbusOutputBoardApplicationRevision("BoardInfo-McuH_FirmwareVersion")
                     .Build());
+
+                // The pages the container ("Container\<page>") shows
+                this.pageMap.Add("General", () => new DeviceSetupGeneralViewModel(this.UipTools, this.RootPage));
+                this.pageMap.Add("Antenna", () => new GsAntennaViewModel(this.UipTools, this.RootPage, false));
+                this.pageMap.Add("Security", () => new DeviceSetupSecurityViewModelBuilder(this.UipTools, this.RootPage)
+                    .DeviceOptions("DeviceInfo-SwFuncActive")
+                    .WriteProtection("Status-WriteProtectStatus", "IsWriteProtectedSoftware", "IsWriteProtectedHardware")
+                    .Build());
+                this.pageMap.Add("Revisions", () => new DeviceInfoRevisionsViewModel(this.UipTools, this.RootPage));
+                this.pageMap.Add("Upgrade", () => new DeviceInfoUpgradeViewModel(this.UipTools, this.RootPage));
+
                 this.pageMap.Add("GuidedSetup", () => new GuidedSetupViewModel(this.UipTools, this.RootPage));
                 this.pageMap.Add("VerifyLevel", () => new VerifyLevelViewModel(this.UipTools, this.RootPage));
                 this.pageMap.Add("DeviceSetup", () => new DeviceSetupViewModel(this.UipTools, this.RootPage));
@@ -492,7 +503,7 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
                 NavigateAfter = "Overview\\PrimaryVariables",
             };
 
-            return new ConfigStartupDeviceSpecificViewModel(this.UipTools, this.RootPage, initInfo);
+            return new ConfigStartupDeviceSpecificViewModel(this.UipTools, this.RootPage, initInfo, "DeviceInfo-ApplSWVerNum");
         }
 
         #endregion Methods

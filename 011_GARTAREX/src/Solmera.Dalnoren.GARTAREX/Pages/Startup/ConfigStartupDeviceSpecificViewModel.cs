@@ -1,11 +1,11 @@
-namespace Solmera.Dalnoren.GARTAREX.Fieldbus
+namespace Solmera.Dalnoren.GARTAREX
 {
     using System.Linq;
     using Solmera.Dalnoren.UI;
     using Solmera.Dalnoren.UI.Pages;
 
     /// <summary>
-    /// Implements StartupDeviceSpecificViewModel for device GARTAREX, build-up on Foundation Fieldbus
+    /// Implements StartupDeviceSpecificViewModel for device GARTAREX (HART and Foundation Fieldbus)
     /// </summary>
     public class ConfigStartupDeviceSpecificViewModel : StartupViewModelBase
     {
@@ -15,10 +15,11 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
         /// <param name="uipTools">A reference to a UIP toolset</param>
         /// <param name="parentPage">parent of this page</param>
         /// <param name="initInfo">Startup page initialization info</param>
-        public ConfigStartupDeviceSpecificViewModel(UipUiTools uipTools, IPage parentPage, StartupInitInfo initInfo)
+        /// <param name="versionParameter">The version parameter of the protocol the page reads</param>
+        public ConfigStartupDeviceSpecificViewModel(UipUiTools uipTools, IPage parentPage, StartupInitInfo initInfo, string versionParameter)
             : base(uipTools, parentPage, initInfo)
         {
-            this.Parameters.AddParameter("DeviceInfo-ApplSWVerNum");
+            this.Parameters.AddParameter(versionParameter);
         }
 
         /// <summary>
@@ -35,11 +36,18 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
         protected override void RefreshValuesCallback()
         {
             MenuEntryBase smartMeterVerificationMenuEntry = this.UipTools.Navigation.Menu.MenuItems.FirstOrDefault<MenuEntryBase>(i => i.Name == "SmartMeterVerification");
+            MenuEntryBase proofTestMenuEntry = this.UipTools.Navigation.Menu.MenuItems.FirstOrDefault<MenuEntryBase>(i => i.Name == "ProofTest");
 
             // Smart Meter Verification support starting with GSW 1D0
             if (GswRevisionHelper.IsGswRevisionActual(this.UipTools, "1D0") && smartMeterVerificationMenuEntry != null)
             {
                 smartMeterVerificationMenuEntry.IsVisible = true;
+            }
+
+            // Proof Test support starting with GSW 1C0
+            if (GswRevisionHelper.IsGswRevisionActual(this.UipTools, "1C0") && proofTestMenuEntry != null)
+            {
+                proofTestMenuEntry.IsVisible = true;
             }
 
             base.RefreshValuesCallback();

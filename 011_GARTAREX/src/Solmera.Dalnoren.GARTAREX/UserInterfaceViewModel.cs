@@ -1,4 +1,4 @@
-namespace Solmera.Dalnoren.GARTAREX.Hart
+namespace Solmera.Dalnoren.GARTAREX
 {
     using System.Collections.Generic;
     using System.ComponentModel;
@@ -15,7 +15,8 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
         /// </summary>
         /// <param name="uipTools">Toolset for UIP development including objects for common, device and uip specific functions</param>
         /// <param name="uipMode">UIP Mode</param>
-        public UserInterfaceViewModel(UipUiTools uipTools, UipMode uipMode)
+        /// <param name="hasProofTest">True if the UIP has the proof test (menu entry "ProofTest")</param>
+        public UserInterfaceViewModel(UipUiTools uipTools, UipMode uipMode, bool hasProofTest = true)
             : base(uipTools)
         {
             List<MenuEntryBase> menu = new List<MenuEntryBase>();
@@ -53,7 +54,11 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
                     menu.Add(new GeneralMenuEntry("Alerts", "STR_Alerts", "ServiceTools\\Alerts"));
                     menu.Add(new GeneralMenuEntry("EchoCurve", "STR_EchoCurve", "ServiceTools\\EchoCurve"));
                     menu.Add(new GeneralMenuEntry("SmartMeterVerification", "STR_Verification", "ServiceTools\\SmartMeterVerification", false) { IsVisible = false });
-                    menu.Add(new GeneralMenuEntry("ProofTest", "STR_ProofTest", "ServiceTools\\ProofTest", false) { IsVisible = false });
+                    if (hasProofTest)
+                    {
+                        menu.Add(new GeneralMenuEntry("ProofTest", "STR_ProofTest", "ServiceTools\\ProofTest", false) { IsVisible = false });
+                    }
+
                     menu.Add(new SeparatorMenuEntry(5d, true));
                     menu.Add(new GeneralMenuEntry("Maintenance", "STR_Maintenance", "ServiceTools\\Maintenance", isOptional: true));
                     menu.Add(new GeneralMenuEntry("Simulate", "STR_Simulate", "ServiceTools\\Simulate", isOptional: true));
