@@ -60,7 +60,7 @@ namespace Solmera.Dalnoren.Tests
             falseEcho.Points.Add(new FalseEchoPoint { Distance = 2.5 });
             var echo = new LiveLogDetails { Level = 6.5, SignalData = new byte[] { 1, 2, 3, 4 }, SignalLength = 4, BinToDist = 0.5, ZeroDist = 1 };
 
-            using (var manager = new DatabaseManager(new McuTimestampConverterTool()))
+            using (var manager = new DatabaseManager(new McuTimestampConverterTool(), GARTAREX.AlertCategoryProvider.ProvideAlertCategory))
             {
                 manager.Run(path, false);
                 manager.SetHeader(Header());
@@ -86,7 +86,7 @@ namespace Solmera.Dalnoren.Tests
                 }
             }
 
-            using (var manager = new DatabaseManager(new McuTimestampConverterTool()))
+            using (var manager = new DatabaseManager(new McuTimestampConverterTool(), GARTAREX.AlertCategoryProvider.ProvideAlertCategory))
             {
                 manager.Run(path, false);
                 Assert.True(manager.IsInitialized);
@@ -155,7 +155,7 @@ namespace Solmera.Dalnoren.Tests
                 "<LiveEchoLogStorage><Tag>LiveEcho</Tag><ArrayOfDataLogRecord><DataLogRecord RecordID=\"9\" RecordType=\"0\" TimeStamp=\"01/02/2024 10:01:00\" TimeStampMcu=\"1300\" AlertSummary=\"0\" Level=\"2.5\" IntTemperature=\"25\" LoopVoltage=\"12\">"
                 + "<UserDefined Source1=\"0\" Value1=\"0\" Source2=\"0\" Value2=\"0\" /><ArrayOfTrackedEchoInfo /><EchoCurve Length=\"3\" Start=\"0.5\" Step=\"0.25\" Amplitudes=\"003264\" /></DataLogRecord></ArrayOfDataLogRecord></LiveEchoLogStorage>");
 
-            using (var manager = new DatabaseManager(new McuTimestampConverterTool()))
+            using (var manager = new DatabaseManager(new McuTimestampConverterTool(), GARTAREX.AlertCategoryProvider.ProvideAlertCategory))
             {
                 manager.Run(Path.Combine(this.folder, "SN1.rmdb"), false);
                 var converter = new XmlFileConverter { FolderPath = this.folder };
@@ -191,7 +191,7 @@ namespace Solmera.Dalnoren.Tests
             string path = Path.Combine(this.folder, "notes.rmdb");
             File.WriteAllText(path, "These are no history records, just a long enough text file to not be a database at all.");
 
-            using (var manager = new DatabaseManager(new McuTimestampConverterTool()))
+            using (var manager = new DatabaseManager(new McuTimestampConverterTool(), GARTAREX.AlertCategoryProvider.ProvideAlertCategory))
             {
                 Assert.Throws<InvalidDataException>(() => manager.Run(path, false));
                 Assert.False(manager.IsInitialized);
@@ -209,8 +209,8 @@ namespace Solmera.Dalnoren.Tests
             var level = new LevelContext();
             var threshold = new ThresholdContext();
             var falseEcho = new FalseEchoContext();
-            using (var source = new DatabaseManager(new McuTimestampConverterTool()))
-            using (var export = new DatabaseManager(new McuTimestampConverterTool()))
+            using (var source = new DatabaseManager(new McuTimestampConverterTool(), GARTAREX.AlertCategoryProvider.ProvideAlertCategory))
+            using (var export = new DatabaseManager(new McuTimestampConverterTool(), GARTAREX.AlertCategoryProvider.ProvideAlertCategory))
             {
                 source.Run(false);
                 source.SetRawTrendData(Enumerable.Range(1, 3).Select(i => NewTrend(RecordType.Short, i, i, new ShortLogDetails(), time, level, threshold, falseEcho)).ToList());

@@ -36,7 +36,7 @@ namespace Solmera.Dalnoren.Tests
             string backup = Path.Combine(this.folder, "tank.rmbak");
             File.WriteAllLines(backup, new[] { "[INFO]", "Protocol=HART", "DeviceType=3408", "[HREG]" });
             string database = Path.Combine(this.folder, "tank.RMDB");
-            using (var manager = new DatabaseManager(new McuTimestampConverterTool()))
+            using (var manager = new DatabaseManager(new McuTimestampConverterTool(), GARTAREX.AlertCategoryProvider.ProvideAlertCategory))
             {
                 manager.Run(database, false);
                 manager.SetHeader(new DbHeader { ProtocolType = ProtocolType.Fieldbus, Manufacturer = 0x1151, DeviceType = 0x5408, SerialNumber = "SN1", DbFormat = 1 });

@@ -171,7 +171,7 @@ namespace Solmera.Dalnoren.Fdi.UI
             return UipMode.Standard;
         }
 
-        protected void Start(UipUiTools uipTools, FieldDeviceInfo deviceInformation, UipMode uipMode, IPage rootPage, FrameworkElement rootView, string fileName)
+        protected void Start(UipUiTools uipTools, FieldDeviceInfo deviceInformation, UipMode uipMode, IPage rootPage, FrameworkElement rootView, string fileName, Func<uint, int> provideAlertCategory)
         {
             this.UipTools = uipTools;
 
@@ -179,7 +179,7 @@ namespace Solmera.Dalnoren.Fdi.UI
 
             var timeConverter = new McuTimestampConverterTool();
             uipTools.CustomTools["McuTimestampConverter"] = timeConverter;
-            uipTools.CustomTools["DataManager"] = new DatabaseManager(timeConverter);
+            uipTools.CustomTools["DataManager"] = new DatabaseManager(timeConverter, provideAlertCategory);
             foreach (var tool in uipTools.CustomTools.Values)
             {
                 tool.Init(uipTools);

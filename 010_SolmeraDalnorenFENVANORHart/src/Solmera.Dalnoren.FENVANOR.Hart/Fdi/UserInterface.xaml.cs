@@ -50,7 +50,7 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
 
             var uipTools = new UipUiTools(connection, device, assembly, new UiFileAccessService(dataFolder, dataFolder), settings,
                 this.CurrentCulture, this.CloseUip, new UipNavigation(), new UiDialogService(this), new UiCommands());
-            this.Start(uipTools, deviceInformation, uipMode, new UserInterfaceViewModel(uipTools, uipMode), new UserInterfaceView(), fileName);
+            this.Start(uipTools, deviceInformation, uipMode, new UserInterfaceViewModel(uipTools, uipMode), new UserInterfaceView(), fileName, new AlertInformationProvider().ProvideAlertCategory);
         }
     }
 }

@@ -51,7 +51,7 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
 
             var uipTools = new UipUiTools(connection, device, assembly, new UiFileAccessService(dataFolder, dataFolder), settings,
                 this.CurrentCulture, this.CloseUip, new UipNavigation(), new UiDialogService(this), new UiCommands());
-            this.Start(uipTools, deviceInformation, uipMode, new UserInterfaceViewModel(uipTools, uipMode, false), new UserInterfaceView(), fileName);
+            this.Start(uipTools, deviceInformation, uipMode, new UserInterfaceViewModel(uipTools, uipMode, false), new UserInterfaceView(), fileName, AlertCategoryProvider.ProvideAlertCategory);
         }
     }
 }

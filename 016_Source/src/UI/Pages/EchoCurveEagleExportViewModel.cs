@@ -406,7 +406,7 @@ namespace Solmera.Dalnoren.UI.Pages
 
                 McuTimestampConverterTool mcuTsConverter = new McuTimestampConverterTool((McuTimestampConverterTool)UipTools.CustomTools["McuTimestampConverter"]);
 
-                exportDatabaseManager = new DbManager(mcuTsConverter);
+                exportDatabaseManager = new DbManager(mcuTsConverter, databaseManager.ProvideAlertCategory);
 
                 exportDatabaseManager.Init(UipTools);
 

@@ -62,6 +62,7 @@ namespace Solmera.Dalnoren.Database.GARTAREX
         private const uint McuTimestampResolution = 200;
 
         private readonly McuTimestampConverterTool timeConverter;
+        private readonly Func<uint, int> alertCategoryProvider;
         private readonly object databaseLock = new object();
 
         private DatabaseContext context;
@@ -78,9 +79,11 @@ namespace Solmera.Dalnoren.Database.GARTAREX
         /// Initializes a new instance of the <see cref="DatabaseManager"/> class.
         /// </summary>
         /// <param name="timeConverter">The converter between MCU timestamps and real time of the device.</param>
-        public DatabaseManager(McuTimestampConverterTool timeConverter)
+        /// <param name="alertCategoryProvider">Gives the category of an alert of the device (its alert bit number).</param>
+        public DatabaseManager(McuTimestampConverterTool timeConverter, Func<uint, int> alertCategoryProvider)
         {
             this.timeConverter = timeConverter ?? new McuTimestampConverterTool();
+            this.alertCategoryProvider = alertCategoryProvider;
         }
 
         /// <summary>
@@ -419,44 +422,13 @@ namespace Solmera.Dalnoren.Database.GARTAREX
         }
 
         /// <summary>
-        /// Gets the category of a GARTAREX alert.
+        /// Gets the category of an alert, as the device's alert category provider gives it.
         /// </summary>
         /// <param name="alertCode">The alert bit number (0..31).</param>
         /// <returns>4 critical, 3 important, 2 information, 1 warning, 0 none.</returns>
         public int ProvideAlertCategory(uint alertCode)
         {
-            switch (alertCode)
-            {
-                case 0:
-                case 1:
-                case 2:
-                case 4:
-                case 6:
-                case 7:
-                case 9:
-                case 12:
-                    return 4;
-
-                case 14:
-                    return 2;
-
-                case 15:
-                case 16:
-                case 17:
-                case 18:
-                case 25:
-                case 26:
-                case 30:
-                    return 1;
-
-                case 28:
-                case 29:
-                case 31:
-                    return 3;
-
-                default:
-                    return 0;
-            }
+            return this.alertCategoryProvider(alertCode);
         }
 
         /// <summary>
