@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Solmera.Dalnoren.Database.GARTAREX;
 using Solmera.Dalnoren.Framework;
@@ -20,14 +21,15 @@ namespace Solmera.Dalnoren.Fdi.UI
         /// <param name="uipMode">The mode: the device, a backup file or a history database.</param>
         /// <param name="connect">Whether there is a device to connect to.</param>
         /// <param name="fileName">The file to open, or empty for the device.</param>
+        /// <param name="provideAlertCategory">The category of each alert of the UIP's device, for the history database.</param>
         /// <returns>The path of the first page to navigate to.</returns>
-        public static string Start(UipUiTools uipTools, FieldDeviceInfo deviceInformation, UipMode uipMode, bool connect, string fileName)
+        public static string Start(UipUiTools uipTools, FieldDeviceInfo deviceInformation, UipMode uipMode, bool connect, string fileName, Func<uint, int> provideAlertCategory)
         {
             // The tools the pages share: the device's time base and the history database
 
             var timeConverter = new McuTimestampConverterTool();
             uipTools.CustomTools["McuTimestampConverter"] = timeConverter;
-            uipTools.CustomTools["DataManager"] = new DatabaseManager(timeConverter);
+            uipTools.CustomTools["DataManager"] = new DatabaseManager(timeConverter, provideAlertCategory);
             foreach (var tool in uipTools.CustomTools.Values)
             {
                 tool.Init(uipTools);

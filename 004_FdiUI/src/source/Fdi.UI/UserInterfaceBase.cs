@@ -170,11 +170,11 @@ namespace Solmera.Dalnoren.Fdi.UI
             return UipMode.Standard;
         }
 
-        protected void Start(UipUiTools uipTools, FieldDeviceInfo deviceInformation, UipMode uipMode, IPage rootPage, FrameworkElement rootView, string fileName)
+        protected void Start(UipUiTools uipTools, FieldDeviceInfo deviceInformation, UipMode uipMode, IPage rootPage, FrameworkElement rootView, string fileName, Func<uint, int> provideAlertCategory)
         {
             this.UipTools = uipTools;
 
-            string navigationPath = UipStartup.Start(uipTools, deviceInformation, uipMode, this.DeviceAccess != null, fileName);
+            string navigationPath = UipStartup.Start(uipTools, deviceInformation, uipMode, this.DeviceAccess != null, fileName, provideAlertCategory);
 
             this.MainPage.Handle = rootPage;
             rootView.DataContext = rootPage;

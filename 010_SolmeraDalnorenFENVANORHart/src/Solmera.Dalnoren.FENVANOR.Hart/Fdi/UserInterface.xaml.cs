@@ -40,7 +40,7 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
         {
             UipMode uipMode = GetUipMode(fileName);
             var rootPage = UipStart.CreateRootPage(this.DeviceAccess, this.CurrentCulture, this.CloseUip, new UiDialogService(this), uipMode);
-            this.Start(rootPage.UipTools, UipStart.DeviceInformation, uipMode, rootPage, new UserInterfaceView(), fileName);
+            this.Start(rootPage.UipTools, UipStart.DeviceInformation, uipMode, rootPage, new UserInterfaceView(), fileName, new AlertInformationProvider().ProvideAlertCategory);
         }
     }
 }

@@ -5,6 +5,7 @@ using Solmera.Dalnoren.FENVANOR.Converters;
 using Solmera.Dalnoren.UI;
 using Solmera.Dalnoren.UI.Controls;
 using Solmera.Dalnoren.UI.Pages;
+using Solmera.Dalnoren.UI.Pages.Settings;
 
 namespace Solmera.Dalnoren.FENVANOR.Hart
 {
@@ -136,7 +137,7 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
 			pageMap.Add("AlertSetup", () => new AlertSetupViewModel(UipTools, RootPage));
 			pageMap.Add("ServiceTools", () => new EmptyViewModel(UipTools, RootPage));
 			pageMap.Add("Alerts", () => new AlertsViewModel(UipTools, RootPage));
-			pageMap.Add("AlertDetails", () => new AlertDetailsViewModel(UipTools, RootPage));
+			pageMap.Add("AlertDetails", () => new AlertDetailsViewModel(UipTools, RootPage, page => new AlertsViewModel(UipTools, page)));
 			pageMap.Add("EchoCurve", () =>
 				new EchoCurveEagleViewModelBuilder(UipTools, RootPage)
 					.AlertInformation(alertInformationProvider)

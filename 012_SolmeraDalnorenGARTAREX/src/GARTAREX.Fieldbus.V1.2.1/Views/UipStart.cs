@@ -47,7 +47,7 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
 
             var uipTools = new UipUiTools(connection, device, assembly, new UiFileAccessService(dataFolder, dataFolder), settings,
                 currentCulture, closeUip, new UipNavigation(), dialog, new UiCommands());
-            return new UserInterfaceViewModel(uipTools, uipMode);
+            return new UserInterfaceViewModel(uipTools, uipMode, false);
         }
     }
 }

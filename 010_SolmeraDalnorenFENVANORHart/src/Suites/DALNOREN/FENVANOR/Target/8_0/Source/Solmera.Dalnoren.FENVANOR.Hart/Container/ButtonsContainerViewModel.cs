@@ -94,7 +94,7 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
 
                     //CONFIGURE
                     case "Hart":
-                        currentPageTmp = new DeviceSetupHartViewModel(UipTools, this, null, null);
+                        currentPageTmp = new DeviceSetupHartViewModel(UipTools, this, null, null, new PaidParameterHelper(), o => ((R3408DeviceOptions)o).IsOptionCalculateResponseTimeEnabled, "PM_Sip-DampingValue");
                         break;
 
                     case "Antenna":
@@ -138,7 +138,7 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
                         break;
 
                     case "AnalogOutput":
-                        currentPageTmp = new DeviceSetupAnalogOutputViewModel(UipTools, this, null, null);
+                        currentPageTmp = new DeviceSetupAnalogOutputViewModel(UipTools, this, null, null, new PaidParameterHelper());
                         break;
 
                     case "Display":
