@@ -25,6 +25,7 @@ namespace Solmera.Dalnoren.Tests
             var culture = CultureInfo.GetCultureInfo("en-US");
             FieldDeviceInfo deviceInformation;
             RootPageBase rootPage;
+            Func<uint, int> provideAlertCategory = GARTAREX.AlertCategoryProvider.ProvideAlertCategory;
             switch (uip)
             {
                 case "GARTAREX.Hart":
@@ -38,12 +39,13 @@ namespace Solmera.Dalnoren.Tests
                 default:
                     deviceInformation = FENVANOR.Hart.UipStart.DeviceInformation;
                     rootPage = FENVANOR.Hart.UipStart.CreateRootPage(host, culture, null, this, uipMode);
+                    provideAlertCategory = new FENVANOR.AlertInformationProvider().ProvideAlertCategory;
                     break;
             }
 
             this.Tools = rootPage.UipTools;
             this.DeviceInformation = deviceInformation;
-            this.StartPath = UipStartup.Start(this.Tools, deviceInformation, uipMode, host != null, fileName);
+            this.StartPath = UipStartup.Start(this.Tools, deviceInformation, uipMode, host != null, fileName, provideAlertCategory);
         }
 
         public UipUiTools Tools { get; }
