@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Globalization;
 using System.Threading;
 using System.Windows.Threading;
@@ -20,7 +21,7 @@ namespace Solmera.Dalnoren.Tests
     {
         private DispatcherFrame frame;
 
-        public UipHarness(string uip, IDeviceAccess host, UipMode uipMode = UipMode.Standard, string fileName = "")
+        private UipHarness(string uip, IDeviceAccess host, UipMode uipMode, string fileName)
         {
             var culture = CultureInfo.GetCultureInfo("en-US");
             FieldDeviceInfo deviceInformation;
@@ -61,6 +62,35 @@ namespace Solmera.Dalnoren.Tests
         public IUiProgressDialog Progress => this;
 
         /// <summary>
+        /// Starts a UIP and runs a test of it on a thread of its own, whose dispatcher ends with it (and with it the
+        /// page callbacks still queued).
+        /// </summary>
+        public static void Run(string uip, IDeviceAccess host, Action<UipHarness> test, UipMode uipMode = UipMode.Standard, string fileName = "")
+        {
+            Exception failure = null;
+            var thread = new Thread(() =>
+            {
+                try
+                {
+                    using (var harness = new UipHarness(uip, host, uipMode, fileName))
+                    {
+                        test(harness);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    failure = ex;
+                }
+            });
+            thread.Start();
+            thread.Join();
+            if (failure != null)
+            {
+                throw new AggregateException(failure);
+            }
+        }
+
+        /// <summary>
         /// A HART host whose device is the UIP's, with the given software revision.
         /// </summary>
         public static HostDeviceAccess HartHost(ushort deviceType, uint softwareRevision)
@@ -75,18 +105,28 @@ namespace Solmera.Dalnoren.Tests
         }
 
         /// <summary>
-        /// Navigates to a path and runs the pages' work until the path shown is <paramref name="until"/>, a message is
-        /// shown, or a minute has passed.
+        /// Navigates to a path and runs the pages' work until the page of <paramref name="until"/> is shown and has read
+        /// its values, a message is shown, or a minute has passed.
         /// </summary>
         public string Navigate(string path, string until)
         {
             this.frame = new DispatcherFrame();
             Dispatcher dispatcher = Dispatcher.CurrentDispatcher;
+            PropertyChangedEventHandler idle = (sender, e) =>
+            {
+                // Stops before the page's callback, which the page queues after its reads
+                if (!((DevicePageBase)sender).IsCommunicationBusy)
+                {
+                    dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() => this.frame.Continue = false));
+                }
+            };
             EventHandler navigated = (sender, e) =>
             {
-                if (this.Tools.Navigation.CurrentPath == until)
+                var page = ((IRootPage)this.Tools.Navigation.RootPage).CurrentPage as DevicePageBase;
+                if (this.Tools.Navigation.CurrentPath == until && page != null)
                 {
-                    this.frame.Continue = false;
+                    page.PropertyChanged += idle;
+                    idle(page, null);
                 }
             };
             this.Tools.Navigation.Navigated += navigated;

@@ -33,7 +33,7 @@ namespace Solmera.Dalnoren.Tests
         [InlineData("FENVANOR.Hart")]
         public void StartLoadsTheDeviceFilesFromTheUipAssemblyAndAnExternalFileWins(string uip)
         {
-            using (var harness = new UipHarness(uip, Host(uip)))
+            UipHarness.Run(uip, Host(uip), harness =>
             {
                 FieldDeviceBase device = harness.Tools.Device;
                 Assert.Equal(harness.Tools.DeviceAssembly.GetName().Name + ".DeviceFiles.", device.InternalDeviceLocation);
@@ -62,7 +62,7 @@ namespace Solmera.Dalnoren.Tests
                 {
                     Directory.Delete(folder, true);
                 }
-            }
+            });
         }
 
         [Theory]
@@ -71,11 +71,11 @@ namespace Solmera.Dalnoren.Tests
         [InlineData("FENVANOR.Hart")]
         public void StartupPagesReadTheDeviceAndPassTheDeviceCheck(string uip)
         {
-            using (var harness = new UipHarness(uip, Host(uip)))
+            UipHarness.Run(uip, Host(uip), harness =>
             {
                 Assert.Equal("StartupReadCriticalParameters", harness.Navigate(harness.StartPath, "StartupReadCriticalParameters"));
                 Assert.Empty(harness.Messages);
-            }
+            });
         }
 
         [Fact]
@@ -84,11 +84,11 @@ namespace Solmera.Dalnoren.Tests
             // Revision 2A0 needs device files of 2A0 or newer: the UIP has 1D0 only
             HostDeviceAccess host = UipHarness.HartHost(0x7A, 0x2A0);
             host.HartDevice.SetRegister(SimulatedRegisterType.Input, 1204, 0x2A0u);
-            using (var harness = new UipHarness("GARTAREX.Hart", host))
+            UipHarness.Run("GARTAREX.Hart", host, harness =>
             {
                 Assert.Equal("StartupDeviceCheck", harness.Navigate(harness.StartPath, "StartupReadCriticalParameters"));
                 Assert.Contains("2A0", Assert.Single(harness.Messages));
-            }
+            });
         }
     }
 }

@@ -84,9 +84,19 @@ namespace Solmera.Dalnoren.UI
 
                 if (this.IsLoaded && value != null)
                 {
+                    // A page translates what it has read (DiagAllParameters makes its parameters when it reads them)
                     value.Load();
-                    value.Translate();
-                    value.RefreshValues(null);
+                    PageBase page = value as PageBase;
+                    if (!value.RefreshValues(() =>
+                    {
+                        if (page == null || !page.IsDisposed)
+                        {
+                            value.Translate();
+                        }
+                    }))
+                    {
+                        value.Translate();
+                    }
                 }
             }
         }

@@ -394,6 +394,7 @@ namespace Solmera.Dalnoren.UI
             object deviceValue = this.DeviceValue;
             string text = string.Empty;
             object shown = null;
+            bool wasInitialized = this.isInitialized;
             if (deviceValue != null)
             {
                 try
@@ -421,16 +422,24 @@ namespace Solmera.Dalnoren.UI
                 }
             }
 
+            // A change notice only on a change: pages refresh themselves when a value they show changes.
+            object converted = shown == null ? null : deviceValue;
+            bool changed = this.displayValueUpdated || wasInitialized != this.isInitialized || this.displayValue != text
+                || !Equals(this.validatedDisplayValue, shown) || !Equals(this.validatedDisplayValueConverted, converted);
+
             this.displayValue = text;
             this.validatedDisplayValue = shown;
-            this.validatedDisplayValueConverted = shown == null ? null : deviceValue;
+            this.validatedDisplayValueConverted = converted;
             this.displayValueUpdated = false;
             if (this.ErrorStatus.Validation.IsSet)
             {
                 this.ErrorStatus.Validation.ClearInfo();
             }
 
-            this.RaiseValueChanged();
+            if (changed)
+            {
+                this.RaiseValueChanged();
+            }
         }
 
         /// <summary>

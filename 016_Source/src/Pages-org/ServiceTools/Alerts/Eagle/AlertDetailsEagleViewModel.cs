@@ -14,7 +14,7 @@ namespace Solmera.Dalnoren.UI.Pages
         private uint alertDetails;
 
         private bool isNoActiveAlertsVisible;
-        private IList<AlertPageBase> alertList;
+        private IList<AlertPageBase> alertList = new List<AlertPageBase>();
 
         /// <summary>
         /// Initializes a new instance of the <see cref="AlertDetailsEagleViewModel"/> class.
