@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using Solmera.Dalnoren.Database;
+using Solmera.Dalnoren.Database.GARTAREX;
+using Solmera.Dalnoren.Framework;
+using Solmera.Dalnoren.UI;
+using Solmera.Dalnoren.UI.Pages;
+using Xunit;
+
+namespace Solmera.Dalnoren.Tests
+{
+    /// <summary>
+    /// The GARTAREX HART UIP started on a file, as the plug-ins start it: a backup (.rmbak) or a history database (.rmdb).
+    /// </summary>
+    public class UipFileStartTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "UipFileStartTests_" + Guid.NewGuid().ToString("N"));
+
+        public UipFileStartTests()
+        {
+            Directory.CreateDirectory(this.folder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(this.folder, true);
+        }
+
+        [Fact]
+        public void BackupFileStartReadsTheFileIntoTheDevice()
+        {
+            // As ConfigurationReportViewModel.Backup writes it (it reads the whole device, so it is written here)
+            string path = Path.Combine(this.folder, "TANK1.rmbak");
+            File.WriteAllLines(path, new[]
+            {
+                "[INFO]", "Protocol=HART", "Address=0", "DeviceTag=TANK1", "DeviceType=5408", "Version=1D0", "IniVersion=1D0",
+                "SensorBusConnection=0", "UnitID=SN1", "Time_Stamp=01/02/2024 10:00:00", string.Empty,
+                "[HREG]", "CM_HART-Tag=TANK1", "AoutCtrl-UpperRangeValue=12.5", "CM_Factory-ModelCode_0=5408-A", string.Empty,
+                "[IREG]", "DeviceInfo-ApplSWVerNum=464"
+            });
+
+            UipHarness.Run("GARTAREX.Hart", null, harness =>
+            {
+                Assert.Equal("DiagBackupStartupDeviceLoad\\" + path, harness.Navigate(harness.StartPath, "DiagBackupStartupDeviceLoad\\" + path));
+                Assert.Empty(harness.Messages);
+                Assert.Equal("TANK1", harness.Tools.Device.GetAllParameters()["CM_HART-Tag"].Value.DeviceValue);
+                Assert.Equal(12.5f, harness.Tools.Device.GetAllParameters()["AoutCtrl-UpperRangeValue"].Value.DeviceValue);
+            }, UipMode.Diagnostics, path);
+        }
+
+        [Fact]
+        public void HistoryDatabaseStartShowsTheDatabaseHeaderAndTheEchoCurve()
+        {
+            string path = Path.Combine(this.folder, "SN1.rmdb");
+            using (var manager = new DatabaseManager(new McuTimestampConverterTool(), GARTAREX.AlertCategoryProvider.ProvideAlertCategory))
+            {
+                manager.Run(path, false);
+                manager.SetHeader(new DbHeader
+                {
+                    ProtocolType = ProtocolType.Hart, Manufacturer = 0x26, DeviceType = 0x7A, SerialNumber = "SN1",
+                    ModelCode = "5408-A", Tag = "TANK1", DeviceRevision = "1D0", DbFormat = 1
+                });
+            }
+
+            UipHarness.Run("GARTAREX.Hart", null, harness =>
+            {
+                Assert.Equal("DiagEchoCurve", harness.Navigate(harness.StartPath, "DiagEchoCurve"));
+                Assert.Empty(harness.Messages);
+                var statusBar = (StatusBarViewModel)((IRootPage)harness.Tools.Navigation.RootPage).StatusBar;
+                Assert.Equal(new[] { "TANK1", "SN1", "5408-A", "1.D0", "GARTAREX R5408" }, new[] { statusBar.Tag, statusBar.SerialNumber, statusBar.ModelCode, statusBar.SoftwareRevision, statusBar.DeviceType });
+            }, UipMode.ParticularDiagnostics, path);
+        }
+    }
+}
