@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Solmera.Dalnoren.Database;
 using Solmera.Dalnoren.Database.GARTAREX;
 using Solmera.Dalnoren.Framework;
@@ -35,22 +36,25 @@ namespace Solmera.Dalnoren.Tests
             {
                 "[INFO]", "Protocol=HART", "Address=0", "DeviceTag=TANK1", "DeviceType=5408", "Version=1D0", "IniVersion=1D0",
                 "SensorBusConnection=0", "UnitID=SN1", "Time_Stamp=01/02/2024 10:00:00", string.Empty,
-                "[HREG]", "CM_HART-Tag=TANK1", "AoutCtrl-UpperRangeValue=12.5", "CM_Factory-ModelCode_0=5408-A", string.Empty,
+                "[HREG]", "CM_HART-Date=02/01/2024", "CM_HART-Tag=TANK1", "CM_Unit-LengthUnit=44", "AoutCtrl-UpperRangeValue=12.5", "CM_Factory-ModelCode_0=5408-A", string.Empty,
                 "[IREG]", "DeviceInfo-ApplSWVerNum=464"
             });
 
+            // Until the load page has read the file: DiagOverview, which it goes on to, needs WPF (Visibility, converters)
             UipHarness.Run("GARTAREX.Hart", null, harness =>
             {
                 Assert.Equal("DiagBackupStartupDeviceLoad\\" + path, harness.Navigate(harness.StartPath, "DiagBackupStartupDeviceLoad\\" + path));
                 Assert.Empty(harness.Messages);
-                Assert.Equal("TANK1", harness.Tools.Device.GetAllParameters()["CM_HART-Tag"].Value.DeviceValue);
-                Assert.Equal(12.5f, harness.Tools.Device.GetAllParameters()["AoutCtrl-UpperRangeValue"].Value.DeviceValue);
+                var parameters = harness.Tools.Device.GetAllParameters();
+                Assert.Equal(new object[] { new DateTime(2024, 1, 2), "TANK1", 44u, 12.5f }, new[] { "CM_HART-Date", "CM_HART-Tag", "CM_Unit-LengthUnit", "AoutCtrl-UpperRangeValue" }.Select(name => parameters[name].Value.DeviceValue));
+                Assert.Null(parameters["CM_HART-Descriptor"].Value.DeviceValue);
             }, UipMode.Diagnostics, path);
         }
 
         [Fact]
         public void HistoryDatabaseStartShowsTheDatabaseHeaderAndTheEchoCurve()
         {
+            // As ConfigStartupHistoryDatabaseEagleViewModel makes it for the device
             string path = Path.Combine(this.folder, "SN1.rmdb");
             using (var manager = new DatabaseManager(new McuTimestampConverterTool(), GARTAREX.AlertCategoryProvider.ProvideAlertCategory))
             {
