@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
+using System.Text;
 using System.Threading;
 using System.Windows.Threading;
 using Fdi.DeviceAccess;
@@ -57,6 +58,8 @@ namespace Solmera.Dalnoren.Tests
 
         public List<string> Messages { get; } = new List<string>();
 
+        public List<string> Visited { get; } = new List<string>();
+
         public IUiMessageDialog Message => this;
 
         public IUiProgressDialog Progress => this;
@@ -81,9 +84,13 @@ namespace Solmera.Dalnoren.Tests
                 {
                     failure = ex;
                 }
-            });
+            }) { IsBackground = true };
             thread.Start();
-            thread.Join();
+            if (!thread.Join(TimeSpan.FromMinutes(2)))
+            {
+                throw new TimeoutException("The UIP did not finish.");
+            }
+
             if (failure != null)
             {
                 throw new AggregateException(failure);
@@ -105,23 +112,65 @@ namespace Solmera.Dalnoren.Tests
         }
 
         /// <summary>
-        /// Navigates to a path and runs the pages' work until the page of <paramref name="until"/> is shown and has read
-        /// its values, a message is shown, or a minute has passed.
+        /// A Foundation Fieldbus host whose device is the GARTAREX of software revision 1D0, with the block parameters
+        /// the startup reads (units m, m3, m/s, degC; blocks in auto mode; not write locked).
         /// </summary>
-        public string Navigate(string path, string until)
+        public static HostDeviceAccess FieldbusHost()
+        {
+            var device = new SimulatedFieldbusDevice();
+            device.SetRegisters(SimulatedRegisterType.Input, 1200, new byte[] { 0, 0, 0x01, 0xD0 });
+            device.SetBlockParameter(1120, 0, new byte[] { 0x03, 0xF2 });
+            device.SetBlockParameter(1121, 0, new byte[] { 0x04, 0x0A });
+            device.SetBlockParameter(1122, 0, new byte[] { 0x04, 0x25 });
+            device.SetBlockParameter(1123, 0, new byte[] { 0x03, 0xE9 });
+            device.SetBlockParameter(1018, 0, new byte[] { 0, 0 });
+            device.SetBlockParameter(1034, 0, new byte[] { 1 });
+            device.SetBlockParameter(1060, 0, Encoding.ASCII.GetBytes("GARTAREX".PadRight(32)));
+            foreach (uint modeBlock in new uint[] { 1005, 1105, 1145 })
+            {
+                device.AddModeBlock(modeBlock, 8);
+            }
+
+            return new HostDeviceAccess(device);
+        }
+
+        /// <summary>
+        /// Navigates to a path and runs the pages' work until the page of <paramref name="until"/> is shown and has read
+        /// its values (and, if <paramref name="afterCallback"/>, has shown them), a message is shown, or a minute has passed.
+        /// </summary>
+        public string Navigate(string path, string until, bool afterCallback = false)
         {
             this.frame = new DispatcherFrame();
             Dispatcher dispatcher = Dispatcher.CurrentDispatcher;
+            bool read = false;
             PropertyChangedEventHandler idle = (sender, e) =>
             {
-                // Stops before the page's callback, which the page queues after its reads
-                if (!((DevicePageBase)sender).IsCommunicationBusy)
+                if (((DevicePageBase)sender).IsCommunicationBusy)
                 {
+                    return;
+                }
+
+                if (dispatcher.CheckAccess())
+                {
+                    // Shown: the page had nothing to read, or its callback shows what it read
+                    if (e == null || read)
+                    {
+                        this.frame.Continue = false;
+                    }
+                }
+                else if (afterCallback)
+                {
+                    read = true;
+                }
+                else
+                {
+                    // Read: stops before the page's callback, which the page queues next
                     dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() => this.frame.Continue = false));
                 }
             };
             EventHandler navigated = (sender, e) =>
             {
+                this.Visited.Add(this.Tools.Navigation.CurrentPath);
                 var page = ((IRootPage)this.Tools.Navigation.RootPage).CurrentPage as DevicePageBase;
                 if (this.Tools.Navigation.CurrentPath == until && page != null)
                 {

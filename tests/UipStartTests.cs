@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Fdi.DeviceAccess;
 using Fdi.Host;
 using Solmera.Dalnoren.Framework;
@@ -21,9 +22,7 @@ namespace Solmera.Dalnoren.Tests
                 case "FENVANOR.Hart":
                     return UipHarness.HartHost(0x93, 0x1B0);
                 default:
-                    var device = new SimulatedFieldbusDevice();
-                    device.SetRegisters(SimulatedRegisterType.Input, 1200, new byte[] { 0, 0, 0x01, 0xD0 });
-                    return new HostDeviceAccess(device);
+                    return UipHarness.FieldbusHost();
             }
         }
 
@@ -73,7 +72,8 @@ namespace Solmera.Dalnoren.Tests
         {
             UipHarness.Run(uip, Host(uip), harness =>
             {
-                Assert.Equal("StartupReadCriticalParameters", harness.Navigate(harness.StartPath, "StartupReadCriticalParameters"));
+                harness.Navigate(harness.StartPath, "StartupReadCriticalParameters");
+                Assert.Equal(new[] { "StartupRefreshSettings", "StartupDeviceCheck", "StartupReadCriticalParameters" }, harness.Visited.Take(3));
                 Assert.Empty(harness.Messages);
             });
         }

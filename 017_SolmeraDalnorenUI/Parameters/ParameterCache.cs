@@ -367,8 +367,8 @@ namespace Solmera.Dalnoren.UI
                     parameter.Dispose();
                 }
 
+                // The view models stay readable: a page may read its values after it navigated away (and was closed)
                 this.owned.Clear();
-                this.Parameters.Clear();
             }
 
             this.disposed = true;
