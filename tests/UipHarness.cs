@@ -118,7 +118,9 @@ namespace Solmera.Dalnoren.Tests
         public static HostDeviceAccess FieldbusHost()
         {
             var device = new SimulatedFieldbusDevice();
-            device.SetRegisters(SimulatedRegisterType.Input, 1200, new byte[] { 0, 0, 0x01, 0xD0 });
+            var revision = new RegistersData16();
+            revision.PutUInt32(0x1D0);
+            device.SetRegisters(SimulatedRegisterType.Input, 1200, revision.Data);
             device.SetBlockParameter(1120, 0, new byte[] { 0x03, 0xF2 });
             device.SetBlockParameter(1121, 0, new byte[] { 0x04, 0x0A });
             device.SetBlockParameter(1122, 0, new byte[] { 0x04, 0x25 });
