@@ -30,19 +30,19 @@ namespace Solmera.Dalnoren.Tests
         {
             yield return new object[]
             {
-                typeof(GARTAREX.Hart.ConfigurationReportCreator), "013_Devices", new SolmeraHartDeviceDataService(),
+                typeof(GARTAREX.Hart.ConfigurationReportCreator), new SolmeraHartDeviceDataService(),
                 new SolmeraFieldDeviceInfo(ProtocolType.Hart, 0x26, 0x7A, 1, "1D0", "1.0"),
                 "Solmera.Dalnoren.GARTAREX.Hart.Pages.ServiceTools.Maintenance.Backup.ConfigurationReport.267Acfgrpt.txt",
             };
             yield return new object[]
             {
-                typeof(GARTAREX.Fieldbus.ConfigurationReportCreator), "012_SolmeraDalnorenGARTAREX", new SolmeraFieldbusDeviceDataService(),
+                typeof(GARTAREX.Fieldbus.ConfigurationReportCreator), new SolmeraFieldbusDeviceDataService(),
                 new SolmeraFieldDeviceInfo(ProtocolType.Fieldbus, 0x1151, 0x5408, 1, "1D0", "1.0"),
                 "Solmera.Dalnoren.GARTAREX.Fieldbus.Pages.ServiceTools.Maintenance.Backup.ConfigurationReport.11515408cfgrpt.txt",
             };
             yield return new object[]
             {
-                typeof(FENVANOR.Hart.ConfigurationReportCreator), "010_SolmeraDalnorenFENVANORHart", new SolmeraHartDeviceDataService(),
+                typeof(FENVANOR.Hart.ConfigurationReportCreator), new SolmeraHartDeviceDataService(),
                 new SolmeraFieldDeviceInfo(ProtocolType.Hart, 0x26, 0x93, 1, "1B0", "1.0"),
                 "Solmera.Dalnoren.FENVANOR.Hart.Pages.ServiceTools.Maintenance.Backup.ConfigurationReport.2693cfgrpt.txt",
             };
@@ -50,12 +50,12 @@ namespace Solmera.Dalnoren.Tests
 
         [Theory]
         [MemberData(nameof(Templates))]
-        public void ShippedTemplateNamesOnlyParametersOfTheDeviceFiles(Type creator, string part, DeviceDataService dataService, SolmeraFieldDeviceInfo info, string resourceName)
+        public void ShippedTemplateNamesOnlyParametersOfTheDeviceFiles(Type creator, DeviceDataService dataService, SolmeraFieldDeviceInfo info, string resourceName)
         {
             using (var device = new FieldDevice(null, new Options()) { DataService = dataService })
             {
-                device.ExternalDeviceLocation = TestDeviceFiles.Folder(part);
-                device.LoadDeviceInfo(info, typeof(ConfigurationReportTests).Assembly);
+                device.InternalDeviceLocation = creator.Assembly.GetName().Name + ".DeviceFiles.";
+                device.LoadDeviceInfo(info, creator.Assembly);
                 Dictionary<string, IParameter> parameters = device.GetAllParameters();
 
                 Assert.Contains(resourceName, creator.Assembly.GetManifestResourceNames());
