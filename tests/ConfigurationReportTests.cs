@@ -22,6 +22,11 @@ namespace Solmera.Dalnoren.Tests
         /// </summary>
         private static readonly string[] NoParameterPrefixes = { "HEADER1_", "HEADER2_", "HEADER3_", "TEXT_", "TEXTBOLD_", "PAGEBREAK_", "CTL_", "LOCAL_" };
 
+        /// <summary>
+        /// The items the report creators label with a string of their own instead of the item's parameter or bit name.
+        /// </summary>
+        private static readonly string[] OwnLabelItems = { "DeviceInfo-ApplSWVerNum", "CM_Display-LCDDisplayItems:UserDefined", "DeviceInfo-SwFuncActive:HLA_Support", "CM_HostData-Scratch_49" };
+
         private sealed class Options : FieldDeviceOptionsBase
         {
         }
@@ -63,10 +68,21 @@ namespace Solmera.Dalnoren.Tests
 
                 // An item is "<parameter>" or "<bit field>:<bit>", optionally followed by "|<value>|<sign>|<parameter[:bit]>".
                 var unknown = new List<string>();
+                var unlabelled = new List<string>();
                 foreach (string line in template.Where(line => !line.StartsWith(";", StringComparison.Ordinal)))
                 {
                     string[] fields = line.Split('|');
-                    if ((!NoParameterPrefixes.Any(prefix => line.StartsWith(prefix, StringComparison.Ordinal)) && !Resolves(fields[0], parameters))
+                    bool namesParameter = !NoParameterPrefixes.Any(prefix => line.StartsWith(prefix, StringComparison.Ordinal));
+
+                    // The label is the text of the bit name, else of the parameter name; a plain word may stand as it is.
+                    string labelKey = fields[0].Split(':').Last();
+                    if (namesParameter && !OwnLabelItems.Contains(fields[0])
+                        && ResourceManager.FindString(labelKey) == labelKey && !labelKey.Skip(1).All(char.IsLower))
+                    {
+                        unlabelled.Add(labelKey);
+                    }
+
+                    if ((namesParameter && !Resolves(fields[0], parameters))
                         || (fields.Length > 3 && !Resolves(fields[3].Trim(), parameters)))
                     {
                         unknown.Add(line);
@@ -75,6 +91,7 @@ namespace Solmera.Dalnoren.Tests
 
                 Assert.Contains(template, line => parameters.ContainsKey(line));
                 Assert.Empty(unknown);
+                Assert.Empty(unlabelled);
             }
         }
 
