@@ -16,7 +16,7 @@ namespace Solmera.Dalnoren.Tests
 {
     /// <summary>
     /// A UIP started as its UserInterface.Init starts it (UipStart, then UipStartup), less the view: the pages run on
-    /// this thread's dispatcher, which <see cref="Navigate"/> pumps until the navigation is done.
+    /// the dispatcher of the thread <see cref="Run"/> gives it, which <see cref="Navigate"/> pumps until the navigation is done.
     /// </summary>
     internal sealed class UipHarness : IUiDialogService, IUiMessageDialog, IUiProgressDialog, IDisposable
     {

@@ -7,7 +7,6 @@ using Solmera.Dalnoren.Framework;
 using Solmera.Dalnoren.Hart;
 using Solmera.Dalnoren.UI;
 using Solmera.Dalnoren.UI.Controls.Dialog;
-using Solmera.Dalnoren.UI.Pages;
 
 namespace Solmera.Dalnoren.FENVANOR.Hart
 {

@@ -1,13 +1,9 @@
 using Fdi.Dtm.Ui;
-using Solmera.Dalnoren.Fdi;
 using Solmera.Dalnoren.Fdi.UI;
-using Solmera.Dalnoren.Hart;
 using Solmera.Dalnoren.UI;
 using Solmera.Dalnoren.UI.Controls.Dialog;
 using Solmera.Dalnoren.UI.Pages;
-using System;
 using System.Diagnostics.CodeAnalysis;
-using System.IO;
 using System.Windows;
 using Solmera.Dalnoren.Framework;
 

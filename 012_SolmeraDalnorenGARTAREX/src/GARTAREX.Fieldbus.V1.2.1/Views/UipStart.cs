@@ -9,7 +9,6 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
     using Solmera.Dalnoren.Fieldbus;
     using Solmera.Dalnoren.UI;
     using Solmera.Dalnoren.UI.Controls.Dialog;
-    using Solmera.Dalnoren.UI.Pages;
 
     /// <summary>
     /// The GARTAREX Foundation Fieldbus UIP below its view, as <see cref="UserInterface"/> starts it: the FDI Foundation Fieldbus connection over the

@@ -9,7 +9,6 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
     using Solmera.Dalnoren.Hart;
     using Solmera.Dalnoren.UI;
     using Solmera.Dalnoren.UI.Controls.Dialog;
-    using Solmera.Dalnoren.UI.Pages;
 
     /// <summary>
     /// The GARTAREX HART UIP below its view, as <see cref="UserInterface"/> starts it: the FDI HART connection over the

@@ -1,11 +1,6 @@
 namespace Solmera.Dalnoren.GARTAREX.Hart
 {
-    using System;
-    using System.IO;
-    using Solmera.Dalnoren.Fdi;
     using Solmera.Dalnoren.Fdi.UI;
-    using Solmera.Dalnoren.Framework;
-    using Solmera.Dalnoren.Hart;
     using Solmera.Dalnoren.UI;
     using Solmera.Dalnoren.UI.Controls.Dialog;
     using Solmera.Dalnoren.UI.Pages;
