@@ -47,6 +47,15 @@ namespace Solmera.Dalnoren.Tests
             Assert.Equal("Solmera.Dalnoren.UI.Pages.GsTankShapeView", view(typeof(GsTankTopShapeViewModel)));
             Assert.Equal("Solmera.Dalnoren.GARTAREX.Pages.PtFeatureView", view(typeof(PtFeatureAViewModel)));
             Assert.Null(view(typeof(StartupRefreshSettingsViewModel)));
+            Assert.Equal("Solmera.Dalnoren.GARTAREX.Hart.UpgradeView", view(typeof(Solmera.Dalnoren.GARTAREX.Hart.UpgradeViewModel)));
+
+            // The GARTAREX Fieldbus pages without a view of their own, and the backup file overview that the other UIPs link in
+            Assembly fieldbus = typeof(Solmera.Dalnoren.GARTAREX.Fieldbus.UipNavigation).Assembly;
+            Assert.Equal("Solmera.Dalnoren.GARTAREX.Fieldbus.DeviceInfoUpgradeView", PageViews.FindViewType(fieldbus.GetType("Solmera.Dalnoren.GARTAREX.Fieldbus.UpgradeViewModel"), fieldbus)?.FullName);
+            Assert.Equal("Solmera.Dalnoren.GARTAREX.Fieldbus.DeviceSetupView", PageViews.FindViewType(fieldbus.GetType("Solmera.Dalnoren.GARTAREX.Fieldbus.DeviceSetupViewModel"), fieldbus)?.FullName);
+            Assert.Same(fieldbus, PageViews.FindViewType(typeof(DiagOverviewViewModelHart).Assembly.GetType("Solmera.Dalnoren.UI.Pages.DiagOverviewViewModelFieldbus"), fieldbus)?.Assembly);
+            Assembly fenvanor = typeof(Solmera.Dalnoren.FENVANOR.Hart.UipNavigation).Assembly;
+            Assert.Same(fenvanor, PageViews.FindViewType(typeof(DiagOverviewViewModelHart), fenvanor)?.Assembly);
 
             foreach (string key in new[] { "STR_UnsavedChanges", "STR_UnsavedChangesMsg", "STR_Back", "STR_Distance", "STR_Level" })
             {

@@ -9,9 +9,10 @@ namespace Solmera.Dalnoren.UI
     /// show their pages through it (<see cref="PageViewSelector"/>). FooView shows FooViewModel, also
     /// FooHartViewModel, FooFieldbusViewModel, FooViewModelHart and FooViewModelBase (when there is no FooHartView),
     /// FooPageBase and the pages derived from these; the proof test wizards (PtFeatureAViewModel, ...) are shown by
-    /// PtFeatureView. The view is looked for in the namespace and assembly of the page type, of its base types, then of
-    /// the UIP (its assembly, whose name is its namespace); the page bases of this assembly have no views. A page
-    /// may have none (startup pages).
+    /// PtFeatureView, the GARTAREX Fieldbus UpgradeViewModel (no UpgradeView beside it) by DeviceInfoUpgradeView. The view
+    /// is looked for in the namespace and assembly of the page type, of its base types, then of the UIP (its assembly,
+    /// whose name is its namespace, and the views linked into it from GARTAREX HART, 013's DiagOverviewView); the page
+    /// bases of this assembly have no views. A page may have none (startup pages).
     /// </summary>
     public static class PageViews
     {
@@ -22,7 +23,11 @@ namespace Solmera.Dalnoren.UI
         private static readonly Dictionary<string, string> OtherViewNames = new Dictionary<string, string>
         {
             { "ProofTestWizardRootPage", "PtFeatureView" },
+            { "UpgradeViewModel", "DeviceInfoUpgradeView" },
         };
+
+        // The namespace of the views that a UIP links in from GARTAREX HART (013): DiagOverviewView, the overview of a backup file
+        private const string LinkedViewNamespace = "Solmera.Dalnoren.GARTAREX.Hart";
 
         /// <summary>
         /// Finds the view type of a page type.
@@ -41,6 +46,7 @@ namespace Solmera.Dalnoren.UI
             if (uipAssembly != null)
             {
                 places.Add(new KeyValuePair<Assembly, string>(uipAssembly, uipAssembly.GetName().Name));
+                places.Add(new KeyValuePair<Assembly, string>(uipAssembly, LinkedViewNamespace));
             }
 
             for (Type type = pageType; type != null && type.Assembly != typeof(PageViews).Assembly; type = type.BaseType)
@@ -63,12 +69,6 @@ namespace Solmera.Dalnoren.UI
 
         private static IEnumerable<string> GetViewNames(string pageName)
         {
-            string viewName;
-            if (OtherViewNames.TryGetValue(pageName, out viewName))
-            {
-                yield return viewName;
-            }
-
             foreach (string suffix in PageSuffixes)
             {
                 int index = pageName.IndexOf(suffix, StringComparison.Ordinal);
@@ -86,6 +86,13 @@ namespace Solmera.Dalnoren.UI
                         yield return stem.Substring(0, stem.Length - protocol.Length) + "View";
                     }
                 }
+            }
+
+            // After the page's own names: a page whose view stands under another name
+            string viewName;
+            if (OtherViewNames.TryGetValue(pageName, out viewName))
+            {
+                yield return viewName;
             }
         }
     }
