@@ -53,9 +53,10 @@ namespace Solmera.Dalnoren.Tests
             Assembly fieldbus = typeof(Solmera.Dalnoren.GARTAREX.Fieldbus.UipNavigation).Assembly;
             Assert.Equal("Solmera.Dalnoren.GARTAREX.Fieldbus.DeviceInfoUpgradeView", PageViews.FindViewType(fieldbus.GetType("Solmera.Dalnoren.GARTAREX.Fieldbus.UpgradeViewModel"), fieldbus)?.FullName);
             Assert.Equal("Solmera.Dalnoren.GARTAREX.Fieldbus.DeviceSetupView", PageViews.FindViewType(fieldbus.GetType("Solmera.Dalnoren.GARTAREX.Fieldbus.DeviceSetupViewModel"), fieldbus)?.FullName);
-            Assert.Same(fieldbus, PageViews.FindViewType(typeof(DiagOverviewViewModelHart).Assembly.GetType("Solmera.Dalnoren.UI.Pages.DiagOverviewViewModelFieldbus"), fieldbus)?.Assembly);
+            Assembly pages = Assembly.Load("Solmera.Dalnoren.UI.Pages");
+            Assert.Same(fieldbus, PageViews.FindViewType(pages.GetType("Solmera.Dalnoren.UI.Pages.DiagOverviewViewModelFieldbus"), fieldbus)?.Assembly);
             Assembly fenvanor = typeof(Solmera.Dalnoren.FENVANOR.Hart.UipNavigation).Assembly;
-            Assert.Same(fenvanor, PageViews.FindViewType(typeof(DiagOverviewViewModelHart), fenvanor)?.Assembly);
+            Assert.Same(fenvanor, PageViews.FindViewType(pages.GetType("Solmera.Dalnoren.UI.Pages.DiagOverviewViewModelHart"), fenvanor)?.Assembly);
 
             foreach (string key in new[] { "STR_UnsavedChanges", "STR_UnsavedChangesMsg", "STR_Back", "STR_Distance", "STR_Level" })
             {
