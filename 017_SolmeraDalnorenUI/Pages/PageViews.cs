@@ -23,7 +23,7 @@ namespace Solmera.Dalnoren.UI
         private static readonly Dictionary<string, string> OtherViewNames = new Dictionary<string, string>
         {
             { "ProofTestWizardRootPage", "PtFeatureView" },
-            { "UpgradeViewModel", "DeviceInfoUpgradeView" },
+            { "Solmera.Dalnoren.GARTAREX.Fieldbus.UpgradeViewModel", "DeviceInfoUpgradeView" },
         };
 
         // The namespace of the views that a UIP links in from GARTAREX HART (013): DiagOverviewView, the overview of a backup file
@@ -51,7 +51,7 @@ namespace Solmera.Dalnoren.UI
 
             for (Type type = pageType; type != null && type.Assembly != typeof(PageViews).Assembly; type = type.BaseType)
             {
-                foreach (string viewName in GetViewNames(type.Name.Split('`')[0]))
+                foreach (string viewName in GetViewNames(type.Name.Split('`')[0], type.FullName))
                 {
                     foreach (KeyValuePair<Assembly, string> place in places)
                     {
@@ -67,8 +67,14 @@ namespace Solmera.Dalnoren.UI
             return null;
         }
 
-        private static IEnumerable<string> GetViewNames(string pageName)
+        private static IEnumerable<string> GetViewNames(string pageName, string fullName)
         {
+            string viewName;
+            if (OtherViewNames.TryGetValue(pageName, out viewName) || OtherViewNames.TryGetValue(fullName, out viewName))
+            {
+                yield return viewName;
+            }
+
             foreach (string suffix in PageSuffixes)
             {
                 int index = pageName.IndexOf(suffix, StringComparison.Ordinal);
@@ -86,13 +92,6 @@ namespace Solmera.Dalnoren.UI
                         yield return stem.Substring(0, stem.Length - protocol.Length) + "View";
                     }
                 }
-            }
-
-            // After the page's own names: a page whose view stands under another name
-            string viewName;
-            if (OtherViewNames.TryGetValue(pageName, out viewName))
-            {
-                yield return viewName;
             }
         }
     }
