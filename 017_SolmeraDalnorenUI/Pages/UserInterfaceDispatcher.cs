@@ -43,7 +43,7 @@ namespace Solmera.Dalnoren.UI
             }
             else
             {
-                uiDispatcher.Invoke(action);
+                uiDispatcher.Invoke(DispatcherPriority.Send, action);
             }
         }
 

@@ -32,11 +32,11 @@ namespace Solmera.Dalnoren.UI
         /// <summary>The value is simulated.</summary>
         Simulated,
 
-        /// <summary>The value carries a warning.</summary>
-        Warning,
+        /// <summary>Same as <see cref="Simulated"/>: the pages name the simulation bit of a status so too.</summary>
+        Warning = Simulated,
 
-        /// <summary>The value is not available.</summary>
-        Unavailable,
+        /// <summary>Same as <see cref="Simulated"/>: the pages name the simulation bit of a status so too.</summary>
+        Unavailable = Simulated,
 
         /// <summary>The value is bad.</summary>
         Bad,

@@ -5,6 +5,7 @@ using System.Data.Entity.Core.Common;
 using System.Data.Entity.Infrastructure;
 using System.Data.SQLite;
 using System.Data.SQLite.EF6;
+using System.Linq;
 using System.Reflection;
 
 namespace Solmera.Dalnoren.Database.GARTAREX
@@ -16,6 +17,16 @@ namespace Solmera.Dalnoren.Database.GARTAREX
     /// </summary>
     public class DatabaseConfiguration : DbConfiguration
     {
+        /// <summary>
+        /// Initializes static members of the <see cref="DatabaseConfiguration"/> class: before the EF6 provider is
+        /// touched, its System.Data.SQLite (1.0.115.5) is bound to the one that ships (1.0.111), which the .NET
+        /// Framework does not do without a binding redirect, and a UIP's host gives it no configuration file.
+        /// </summary>
+        static DatabaseConfiguration()
+        {
+            AppDomain.CurrentDomain.AssemblyResolve += ResolveSqlite;
+        }
+
         /// <summary>
         /// Initializes a new instance of the <see cref="DatabaseConfiguration"/> class.
         /// </summary>
@@ -37,6 +48,16 @@ namespace Solmera.Dalnoren.Database.GARTAREX
             Type servicesType = typeof(SQLiteProviderFactory).Assembly.GetType("System.Data.SQLite.EF6.SQLiteProviderServices", true);
             FieldInfo instance = servicesType.GetField("Instance", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
             return (DbProviderServices)instance.GetValue(null);
+        }
+
+        /// <summary>
+        /// Gives the System.Data.SQLite that ships (loaded by the constructor before the EF6 provider asks for its
+        /// version) for any version of it asked for.
+        /// </summary>
+        private static Assembly ResolveSqlite(object sender, ResolveEventArgs args)
+        {
+            string name = new AssemblyName(args.Name).Name;
+            return name == "System.Data.SQLite" ? AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(assembly => assembly.GetName().Name == name) : null;
         }
 
         /// <summary>

@@ -12,6 +12,8 @@ namespace Solmera.Dalnoren.Framework
         private const long SolmeraHartManufacturer = 0x26;
         private const long GartarexHartDeviceType = 0x7A;
         private const long FenvanorHartDeviceType = 0x93;
+        private const long GartarexHartExpandedDeviceType = 0x267A;
+        private const long FenvanorHartExpandedDeviceType = 0x2693;
         private const long SolmeraFieldbusManufacturer = 0x1151;
         private const long GartarexFieldbusDeviceType = 0x5408;
 
@@ -20,18 +22,19 @@ namespace Solmera.Dalnoren.Framework
         /// </summary>
         /// <param name="protocol">The protocol.</param>
         /// <param name="manufacturer">The manufacturer code.</param>
-        /// <param name="deviceType">The device type code.</param>
+        /// <param name="deviceType">The device type code (HART: the device's code, or with the manufacturer's before
+        /// it as the history database headers hold it).</param>
         /// <returns>The device type, or <see cref="DeviceType.Unspecified"/>.</returns>
         public static DeviceType GetDeviceType(ProtocolType protocol, long manufacturer, long deviceType)
         {
             if (protocol == ProtocolType.Hart && manufacturer == SolmeraHartManufacturer)
             {
-                if (deviceType == GartarexHartDeviceType)
+                if (deviceType == GartarexHartDeviceType || deviceType == GartarexHartExpandedDeviceType)
                 {
                     return DeviceType.GARTAREX;
                 }
 
-                if (deviceType == FenvanorHartDeviceType)
+                if (deviceType == FenvanorHartDeviceType || deviceType == FenvanorHartExpandedDeviceType)
                 {
                     return DeviceType.FENVANOR;
                 }

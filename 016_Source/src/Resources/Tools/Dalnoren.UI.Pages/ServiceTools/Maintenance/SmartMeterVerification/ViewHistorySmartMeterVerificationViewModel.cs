@@ -38,7 +38,7 @@ namespace Solmera.Dalnoren.UI.Pages
         /// Gets the name of the page.
         /// </summary>
         /// <value>The name.</value>
-        public override string Name { get { return "ViewLastSmartMeterVerification"; } }
+        public override string Name { get { return "ViewHistorySmartMeterVerification"; } }
 
         /// <summary>
         /// Gets or sets the smart meter verification history page.
