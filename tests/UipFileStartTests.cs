@@ -4,6 +4,7 @@ using System.Linq;
 using Solmera.Dalnoren.Database;
 using Solmera.Dalnoren.Database.GARTAREX;
 using Solmera.Dalnoren.Framework;
+using Solmera.Dalnoren.Plugins;
 using Solmera.Dalnoren.UI;
 using Solmera.Dalnoren.UI.Pages;
 using Xunit;
@@ -11,7 +12,7 @@ using Xunit;
 namespace Solmera.Dalnoren.Tests
 {
     /// <summary>
-    /// The GARTAREX HART UIP started on a file, as the plug-ins start it: a backup (.rmbak) or a history database (.rmdb).
+    /// A HART UIP started on a file, as the plug-ins start it: a backup (.rmbak) or a history database (.rmdb).
     /// </summary>
     public class UipFileStartTests : IDisposable
     {
@@ -61,7 +62,7 @@ namespace Solmera.Dalnoren.Tests
                 manager.Run(path, false);
                 manager.SetHeader(new DbHeader
                 {
-                    ProtocolType = ProtocolType.Hart, Manufacturer = 0x26, DeviceType = 0x7A, SerialNumber = "SN1",
+                    ProtocolType = ProtocolType.Hart, Manufacturer = 0x26, DeviceType = 0x267A, SerialNumber = "SN1",
                     ModelCode = "5408-A", Tag = "TANK1", DeviceRevision = "1D0", DbFormat = 1
                 });
             }
@@ -72,6 +73,33 @@ namespace Solmera.Dalnoren.Tests
                 Assert.Empty(harness.Messages);
                 var statusBar = (StatusBarViewModel)((IRootPage)harness.Tools.Navigation.RootPage).StatusBar;
                 Assert.Equal(new[] { "TANK1", "SN1", "5408-A", "1.D0", "GARTAREX R5408" }, new[] { statusBar.Tag, statusBar.SerialNumber, statusBar.ModelCode, statusBar.SoftwareRevision, statusBar.DeviceType });
+            }, UipMode.ParticularDiagnostics, path);
+        }
+
+        [Theory]
+        [InlineData("GARTAREX.Hart", "1D0")]
+        [InlineData("FENVANOR.Hart", "1B0")]
+        public void HistoryDatabaseOfTheUipsStartupPageOpensAgainWithItsUip(string uip, string revision)
+        {
+            // The database and header as the UIP's startup page makes them (the page reads the revision through a WPF converter)
+            string path = Path.Combine(this.folder, "SN7.rmdb");
+            UipHarness.Run(uip, null, harness =>
+            {
+                using (var page = (ConfigStartupHistoryDatabaseEagleViewModel)harness.Tools.Navigation.CreatePage("StartupDeviceHistoryDatabase"))
+                {
+                    var manager = (DatabaseManager)harness.Tools.CustomTools["DataManager"];
+                    manager.Run(path, false);
+                    manager.SetHeader(new DbHeader { ProtocolType = ProtocolType.Hart, Manufacturer = page.ManufacturerId, DeviceType = page.DeviceType, SerialNumber = "SN7", DeviceRevision = revision, DbFormat = 1 });
+                }
+            });
+
+            string assembly = Path.Combine(this.folder, "Solmera.Dalnoren." + uip + ".dll");
+            File.WriteAllBytes(assembly, new byte[0]);
+            Assert.Equal(assembly, Plugin.GetAssemblyPath(path, this.folder));
+            UipHarness.Run(uip, null, harness =>
+            {
+                Assert.Equal("DiagEchoCurve", harness.Navigate(harness.StartPath, "DiagEchoCurve"));
+                Assert.Empty(harness.Messages);
             }, UipMode.ParticularDiagnostics, path);
         }
     }
