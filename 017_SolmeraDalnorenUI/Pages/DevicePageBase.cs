@@ -635,7 +635,11 @@ namespace Solmera.Dalnoren.UI
                         callback();
                     }
 
-                    operationCallback?.Invoke();
+                    // A page that passes its own callback again has it run once
+                    if (!Equals(operationCallback, callback))
+                    {
+                        operationCallback?.Invoke();
+                    }
                 });
             };
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
+using System.Windows.Threading;
 using Solmera.Dalnoren.Framework;
 
 namespace Solmera.Dalnoren.UI
@@ -18,6 +19,7 @@ namespace Solmera.Dalnoren.UI
     public abstract class NavigationBase
     {
         private NavigationMenu menu;
+        private Dispatcher dispatcher;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="NavigationBase"/> class.
@@ -102,6 +104,7 @@ namespace Solmera.Dalnoren.UI
         {
             this.RootPage = rootPage;
             this.UipTools = uipTools;
+            this.dispatcher = Dispatcher.CurrentDispatcher;
 
             GeneralUipSettings settings = uipTools?.Settings as GeneralUipSettings;
             this.menu = new NavigationMenu(menuEntries, settings != null && settings.ShowMoreOptions);
@@ -114,12 +117,18 @@ namespace Solmera.Dalnoren.UI
         }
 
         /// <summary>
-        /// Navigates to a path.
+        /// Navigates to a path, on the UIP's UI thread (the one that initialized the navigation).
         /// </summary>
         /// <param name="path">The path ('\' separated).</param>
         /// <param name="isBackAvailable">'True' to keep the page shown for back navigation; 'False' to start a new history.</param>
         public void ExecuteNavigate(string path, bool isBackAvailable = false)
         {
+            if (this.dispatcher != null && !this.dispatcher.CheckAccess())
+            {
+                this.dispatcher.Invoke(new Action(() => this.ExecuteNavigate(path, isBackAvailable)));
+                return;
+            }
+
             path = path ?? string.Empty;
             IRootPage root = this.RootPage as IRootPage;
             IPage currentPage = root?.CurrentPage;
@@ -184,10 +193,16 @@ namespace Solmera.Dalnoren.UI
         }
 
         /// <summary>
-        /// Navigates back to the page shown before the current one.
+        /// Navigates back to the page shown before the current one, on the UIP's UI thread.
         /// </summary>
         public void ExecuteNavigateBack()
         {
+            if (this.dispatcher != null && !this.dispatcher.CheckAccess())
+            {
+                this.dispatcher.Invoke(new Action(this.ExecuteNavigateBack));
+                return;
+            }
+
             if (!this.CanNavigateBack)
             {
                 return;

@@ -58,11 +58,24 @@ namespace Solmera.Dalnoren.UI
         }
 
         /// <summary>
-        /// Whether the wizard may move on: no operation running and the entered values are valid.
+        /// Gets a value indicating whether the wizard passes over the page: it is optional and
+        /// <see cref="CheckValidity"/> says that it does not apply.
+        /// </summary>
+        public bool IsSkipped
+        {
+            get
+            {
+                return this.IsOptional && !this.CheckValidity();
+            }
+        }
+
+        /// <summary>
+        /// Whether the wizard may move on: no operation running and the entered values are valid (for an optional
+        /// page <see cref="CheckValidity"/> tells whether it applies, which the wizard checks before showing it).
         /// </summary>
         public virtual bool CanMoveToNextPage()
         {
-            return !this.IsCommunicationBusy && this.CheckValidity();
+            return !this.IsCommunicationBusy && (this.IsOptional || this.CheckValidity());
         }
 
         /// <summary>
@@ -102,7 +115,8 @@ namespace Solmera.Dalnoren.UI
         }
 
         /// <summary>
-        /// Checks that the entered values may be applied (no validation and no status error).
+        /// Checks that the entered values may be applied (no validation and no status error); an optional page tells
+        /// by it whether it applies.
         /// </summary>
         protected virtual bool CheckValidity()
         {

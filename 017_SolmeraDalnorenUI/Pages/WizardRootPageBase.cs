@@ -6,56 +6,22 @@ namespace Solmera.Dalnoren.UI
     /// <summary>
     /// A wizard: its sub pages are shown one after the other; moving on applies the changes of the page shown.
     /// </summary>
-    public abstract class WizardRootPageBase : DevicePageBase, IWizardPage
+    public abstract class WizardRootPageBase : WizardPageBase
     {
-        private int stepIndex;
-        private int stepCount;
-
         /// <summary>
         /// Initializes a new instance of the <see cref="WizardRootPageBase"/> class.
         /// </summary>
         /// <param name="uipTools">The UIP tools.</param>
         /// <param name="parentPage">The page that holds the wizard.</param>
         protected WizardRootPageBase(UipUiTools uipTools, IPage parentPage)
-            : base(uipTools, parentPage)
+            : base(uipTools, parentPage, false)
         {
+            this.StepCount = 0;
             this.NextButtonLabel = new LocalizedString("STR_NextWithArrow");
             this.BackButtonLabel = new LocalizedString("STR_Back");
             this.NextCommand = new RelayCommand<string>(s => this.MoveToNextPage(), p => this.CanMoveToNextPage());
             this.BackCommand = new RelayCommand<string>(s => this.MoveToPreviousPage(), p => this.CanMoveToPreviousPage());
             this.CancelCommand = new RelayCommand<string>(s => this.UipTools.Navigation.ExecuteNavigateBack(), p => !this.IsCommunicationBusy);
-        }
-
-        /// <summary>
-        /// Gets or sets the number of the step shown (1 for the first).
-        /// </summary>
-        public int StepIndex
-        {
-            get
-            {
-                return this.stepIndex;
-            }
-
-            protected set
-            {
-                this.Set("StepIndex", ref this.stepIndex, value);
-            }
-        }
-
-        /// <summary>
-        /// Gets or sets the number of steps (the number of pages unless set).
-        /// </summary>
-        public int StepCount
-        {
-            get
-            {
-                return this.stepCount;
-            }
-
-            protected set
-            {
-                this.Set("StepCount", ref this.stepCount, value);
-            }
         }
 
         /// <summary>
@@ -97,7 +63,7 @@ namespace Solmera.Dalnoren.UI
         /// <summary>
         /// Whether the wizard may move on: no operation running and the page shown agrees.
         /// </summary>
-        public virtual bool CanMoveToNextPage()
+        public override bool CanMoveToNextPage()
         {
             IWizardPage page = this.CurrentPage as IWizardPage;
             return !this.IsCommunicationBusy && (page == null || page.CanMoveToNextPage());
@@ -106,7 +72,7 @@ namespace Solmera.Dalnoren.UI
         /// <summary>
         /// Whether the wizard may move back: not on its first step and the page shown agrees.
         /// </summary>
-        public virtual bool CanMoveToPreviousPage()
+        public override bool CanMoveToPreviousPage()
         {
             IWizardPage page = this.CurrentPage as IWizardPage;
             bool hasPrevious = this.CurrentPageIndex > 0 || (page != null && page.StepIndex > 0);
@@ -117,7 +83,7 @@ namespace Solmera.Dalnoren.UI
         /// Moves on: lets the page shown step on; when it is done, applies its changes (or goes to the next page).
         /// </summary>
         /// <returns>'True' when the wizard's last page is done.</returns>
-        public virtual bool MoveToNextPage()
+        public override bool MoveToNextPage()
         {
             IWizardPage page = this.CurrentPage as IWizardPage;
             if (page != null && !page.MoveToNextPage())
@@ -127,7 +93,24 @@ namespace Solmera.Dalnoren.UI
 
             if (this.CurrentPageIndex < this.Pages.Count - 1)
             {
-                if (this.ApplyChangesCommandCanExecute(null))
+                // The step writes its changes its own way (a step that wraps a page: that page), then the wizard moves on
+                DevicePageBase step = this.CurrentPage as DevicePageBase;
+                if (step != null && step.Pages.Count == 0 && step.CurrentPage is DevicePageBase)
+                {
+                    step = (DevicePageBase)step.CurrentPage;
+                }
+
+                if (step != null && (step.HasValuesUpdated || step.ApplyChangesCommand.CanExecute(null)))
+                {
+                    step.ApplyChanges(() =>
+                    {
+                        if (!step.HasStatusErrorWrite)
+                        {
+                            this.SwitchToNextPage();
+                        }
+                    });
+                }
+                else if (this.ApplyChangesCommandCanExecute(null))
                 {
                     this.ApplyChangesCommandExecute(string.Empty);
                 }
@@ -146,7 +129,7 @@ namespace Solmera.Dalnoren.UI
         /// Moves back: lets the page shown step back; when it is at its start, shows the previous page.
         /// </summary>
         /// <returns>'True' when the wizard is at its first page.</returns>
-        public virtual bool MoveToPreviousPage()
+        public override bool MoveToPreviousPage()
         {
             IWizardPage page = this.CurrentPage as IWizardPage;
             if (page != null && !page.MoveToPreviousPage())
@@ -164,27 +147,37 @@ namespace Solmera.Dalnoren.UI
         }
 
         /// <summary>
-        /// Shows the next page and counts the step.
+        /// Shows the next page that applies (passing over the pages the wizard skips) and counts the step.
         /// </summary>
         protected virtual void SwitchToNextPage()
         {
-            int index = this.CurrentPageIndex;
-            if (index < this.Pages.Count - 1)
+            int index = this.CurrentPageIndex + 1;
+            while (index < this.Pages.Count && ((this.Pages[index] as WizardPageBase)?.IsSkipped ?? false))
             {
-                this.CurrentPage = this.Pages[index + 1];
+                index++;
+            }
+
+            if (index < this.Pages.Count)
+            {
+                this.CurrentPage = this.Pages[index];
                 this.StepIndex++;
             }
         }
 
         /// <summary>
-        /// Shows the previous page and counts the step back.
+        /// Shows the previous page that applies and counts the step back.
         /// </summary>
         protected virtual void SwitchToPreviousPage()
         {
-            int index = this.CurrentPageIndex;
-            if (index > 0)
+            int index = this.CurrentPageIndex - 1;
+            while (index >= 0 && ((this.Pages[index] as WizardPageBase)?.IsSkipped ?? false))
             {
-                this.CurrentPage = this.Pages[index - 1];
+                index--;
+            }
+
+            if (index >= 0)
+            {
+                this.CurrentPage = this.Pages[index];
                 this.StepIndex--;
             }
         }

@@ -24,7 +24,7 @@ namespace Solmera.Dalnoren.Framework
 
         /// <summary>
         /// Checks that the path may be written: a folder must exist and take a new file, a file must be writable if it
-        /// exists (else <see cref="FileCheckState.FileNotFound"/>, when its folder is writable).
+        /// exists, else its folder must be (a new file to save is <see cref="FileCheckState.Ok"/>).
         /// </summary>
         /// <param name="path">The file or folder path.</param>
         /// <param name="isFolder">'True' if the path names a folder, 'False' for a file.</param>

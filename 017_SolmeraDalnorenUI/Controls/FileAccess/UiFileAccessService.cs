@@ -87,8 +87,7 @@ namespace Solmera.Dalnoren.UI
 
                 if (!File.Exists(fullPath))
                 {
-                    FileCheckState folderState = this.CheckPathForAccessByACL(Path.GetDirectoryName(fullPath), true);
-                    return folderState == FileCheckState.Ok ? FileCheckState.FileNotFound : folderState;
+                    return this.CheckPathForAccessByACL(Path.GetDirectoryName(fullPath), true);
                 }
 
                 if ((File.GetAttributes(fullPath) & FileAttributes.ReadOnly) != 0)

@@ -45,7 +45,7 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
             settings.ReadSettings();
 
             var uipTools = new UipUiTools(connection, device, assembly, new UiFileAccessService(dataFolder, dataFolder), settings,
-                currentCulture, closeUip, new UipNavigation(), dialog, new UiCommands());
+                currentCulture, closeUip, new UipNavigation(), dialog, new R3408HartUipUiCommands());
             return new UserInterfaceViewModel(uipTools, uipMode);
         }
     }

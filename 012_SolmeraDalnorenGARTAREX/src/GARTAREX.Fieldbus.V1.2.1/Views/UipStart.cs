@@ -45,7 +45,7 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
             settings.ReadSettings();
 
             var uipTools = new UipUiTools(connection, device, assembly, new UiFileAccessService(dataFolder, dataFolder), settings,
-                currentCulture, closeUip, new UipNavigation(), dialog, new UiCommands());
+                currentCulture, closeUip, new UipNavigation(), dialog, new R5408FieldbusUipUiCommands());
             return new UserInterfaceViewModel(uipTools, uipMode, false);
         }
     }

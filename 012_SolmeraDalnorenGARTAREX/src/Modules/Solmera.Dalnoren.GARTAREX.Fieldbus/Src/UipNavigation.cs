@@ -125,7 +125,7 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
                 this.pageMap.Add("Antenna", () => new GsAntennaViewModel(this.UipTools, this.RootPage, false));
                 this.pageMap.Add("Security", () => new DeviceSetupSecurityViewModelBuilder(this.UipTools, this.RootPage)
                     .DeviceOptions("DeviceInfo-SwFuncActive")
-                    .WriteProtection("Status-WriteProtectStatus", "IsWriteProtectedSoftware", "IsWriteProtectedHardware")
+                    .WriteProtection("Status-WriteProtectStatus", "IsWriteProtectedFieldbusSoftware", "IsWriteProtectedHardware")
                     .Build());
                 this.pageMap.Add("Revisions", () => new DeviceInfoRevisionsViewModel(this.UipTools, this.RootPage));
                 this.pageMap.Add("Upgrade", () => new DeviceInfoUpgradeViewModel(this.UipTools, this.RootPage));

@@ -40,12 +40,12 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
             string dataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Solmera", "Dalnoren", "GARTAREX.Hart");
 
             var connection = new FdiHartConnection(deviceAccess);
-            var device = new FieldDevice(connection, new R5408DeviceOptions()) { DataService = new SolmeraHartDeviceDataService() };
+            var device = new R5408HartDevice(connection, new R5408DeviceOptions()) { DataService = new SolmeraHartDeviceDataService() };
             var settings = new R5408UipSettings(new XmlFileSettingsSource(Path.Combine(dataFolder, "Settings.xml")));
             settings.ReadSettings();
 
             var uipTools = new UipUiTools(connection, device, assembly, new UiFileAccessService(dataFolder, dataFolder), settings,
-                currentCulture, closeUip, new UipNavigation(), dialog, new UiCommands());
+                currentCulture, closeUip, new UipNavigation(), dialog, new R5408HartUipUiCommands());
             return new UserInterfaceViewModel(uipTools, uipMode);
         }
     }

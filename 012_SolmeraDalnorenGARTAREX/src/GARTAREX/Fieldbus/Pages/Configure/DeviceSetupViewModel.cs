@@ -23,7 +23,7 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
 
             this.Pages.Add(new DeviceSetupSecurityViewModelBuilder(this.UipTools, this)
                 .DeviceOptions("DeviceInfo-SwFuncActive")
-                .WriteProtection("Status-WriteProtectStatus", "IsWriteProtectedSoftware", "IsWriteProtectedHardware")
+                .WriteProtection("Status-WriteProtectStatus", "IsWriteProtectedFieldbusSoftware", "IsWriteProtectedHardware")
                 .Build());
 
             IdentificationFieldbusViewModelBuilder identification = new IdentificationFieldbusViewModelBuilder(this.UipTools, this)

@@ -188,7 +188,7 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
 
             UipTools.Dialog.Progress.UpdateText(ResourceManager.FindString("STR_ChangingWriteProtection"));
 
-            Solmera65kCommandResult result = ((FieldDevice)UipTools.Device).Send65kCommand(0x3C, password, 0, QueuePriority.Low);
+            Solmera65kCommandResult result = ((R5408HartDevice)UipTools.Device).Send65kCommand(0x3C, password, 0, QueuePriority.Low);
 
             if (result.Status == Solmera65kCommandStatus.OK)
             {

@@ -496,7 +496,7 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
             string dialogText = string.Empty;
 
             // Calling this method to set the desired current for the 870 transmitter.
-            Solmera65kCommandResult response = ((FieldDevice)this.UipTools.Device).Send65kCommand(1, 12245933, current, QueuePriority.High);
+            Solmera65kCommandResult response = ((R5408HartDevice)this.UipTools.Device).Send65kCommand(1, 12245933, current, QueuePriority.High);
 
             // If successful, update this device with ReadDeviceData.
             // This is needed to obtain the new Status value, because the HART command that

@@ -85,7 +85,7 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
 
             this.UipTools.Dialog.Progress.UpdateText(ResourceManager.FindString("STR_ChangingOperationalMode"));
 
-            Solmera65kCommandResult response = ((FieldDevice)this.UipTools.Device).Send65kCommand(100, mainCommand, current, QueuePriority.High);
+            Solmera65kCommandResult response = ((R5408HartDevice)this.UipTools.Device).Send65kCommand(100, mainCommand, current, QueuePriority.High);
 
             // If successful, update this device with ReadDeviceData.
             // This is needed to obtain the new Operational Mode value, because the HART command that

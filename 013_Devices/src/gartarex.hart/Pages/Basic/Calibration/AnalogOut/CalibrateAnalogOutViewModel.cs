@@ -506,7 +506,7 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
             uint commandCode = (uint)(zeroGain ? 5 : 3);
 
             // Send a characterize command to the device
-            Solmera65kCommandResult solmera65kCommandResult = ((FieldDevice)this.UipTools.Device).Send65kCommand(
+            Solmera65kCommandResult solmera65kCommandResult = ((R5408HartDevice)this.UipTools.Device).Send65kCommand(
                 commandCode,
                 0,
                 current,
@@ -566,7 +566,7 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
         {
             bool result = false;
 
-            Solmera65kCommandResult solmera65kCommandResult = ((FieldDevice)this.UipTools.Device).Send65kCommand(
+            Solmera65kCommandResult solmera65kCommandResult = ((R5408HartDevice)this.UipTools.Device).Send65kCommand(
                 1,
                 12245933,
                 current,
