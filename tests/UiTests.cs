@@ -68,7 +68,8 @@ namespace Solmera.Dalnoren.Tests
             {
                 Assert.Equal(FileCheckState.Ok, fileAccess.CheckPathForAccessByACL(folder, true));
                 Assert.Equal(FileCheckState.FolderNotFound, fileAccess.CheckPathForAccessByACL(Path.Combine(folder, "missing"), true));
-                Assert.Equal(FileCheckState.FileNotFound, fileAccess.CheckPathForAccessByACL(Path.Combine(folder, "new.rmbak"), false));
+                // A new file to save in a folder that can be written: what the save dialog hands on
+                Assert.Equal(FileCheckState.Ok, fileAccess.CheckPathForAccessByACL(Path.Combine(folder, "new.rmbak"), false));
                 Assert.Equal(FileCheckState.FileNoAccess, fileAccess.CheckPathForAccessByACL(readOnlyFile, false));
                 Assert.EndsWith(Path.DirectorySeparatorChar.ToString(), fileAccess.RootDataFolderPath);
             }

@@ -98,11 +98,11 @@ namespace Solmera.Dalnoren.Tests
         }
 
         /// <summary>
-        /// A HART host whose device is the UIP's, with the given software revision.
+        /// A HART host whose device (a new one unless given) is the UIP's, with the given software revision.
         /// </summary>
-        public static HostDeviceAccess HartHost(ushort deviceType, uint softwareRevision)
+        public static HostDeviceAccess HartHost(ushort deviceType, uint softwareRevision, SimulatedHartDevice device = null)
         {
-            var device = new SimulatedHartDevice();
+            device = device ?? new SimulatedHartDevice();
             device.Identity.ManufacturerId = 0x26;
             device.Identity.DeviceType = deviceType;
             device.Identity.UniversalRevision = 5;
@@ -189,6 +189,26 @@ namespace Solmera.Dalnoren.Tests
 
             this.Tools.Navigation.Navigated -= navigated;
             return this.Tools.Navigation.CurrentPath;
+        }
+
+        /// <summary>
+        /// Runs the pages' work (the callbacks queued on the UIP's thread) until a condition holds or a minute has passed.
+        /// </summary>
+        public bool RunUntil(Func<bool> done)
+        {
+            for (DateTime end = DateTime.Now.AddMinutes(1); !done(); Thread.Sleep(10))
+            {
+                if (DateTime.Now > end)
+                {
+                    return false;
+                }
+
+                this.frame = new DispatcherFrame();
+                Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Background, (Action)(() => this.frame.Continue = false));
+                Dispatcher.PushFrame(this.frame);
+            }
+
+            return true;
         }
 
         public void Dispose()

@@ -1,5 +1,6 @@
 using System.Linq;
 using Fdi.Host;
+using Solmera.Dalnoren.Framework;
 using Solmera.Dalnoren.UI;
 using Solmera.Dalnoren.UI.Pages;
 using Xunit;
@@ -37,6 +38,69 @@ namespace Solmera.Dalnoren.Tests
                 harness.Navigate("StartupDeviceSpecific", "StartupStatusBar");
                 Assert.Equal(shown, harness.Tools.Navigation.Menu.MenuItems.Single(entry => entry.Name == "Communications").IsVisible);
             });
+        }
+
+        [Fact]
+        public void UpgradeGoesBackOnceAfterTheStartCodeIsWritten()
+        {
+            // The page passes its own callback to its operation: it runs once
+            UipHarness.Run("GARTAREX.Hart", UipHarness.HartHost(0x7A, 0x1D0), harness =>
+            {
+                NavigationBase navigation = harness.Tools.Navigation;
+                harness.Navigate("WriteProtectionEnable", "WriteProtectionEnable");
+                navigation.ExecuteNavigate("WriteProtectionDisable", true);
+                navigation.ExecuteNavigate("UpgradeDevice", true);
+                var page = (DevicePageBase)CurrentPage(harness);
+                Assert.True(harness.RunUntil(() => !page.IsCommunicationBusy));
+                page.ApplyChangesCommand.Execute(null);
+                Assert.True(harness.RunUntil(() => navigation.CurrentPath != "UpgradeDevice"));
+                Assert.Equal("WriteProtectionDisable", navigation.CurrentPath);
+            });
+        }
+
+        [Fact]
+        public void ShownWriteProtectionDisablePageIsLeftWithoutAskingAboutUnsavedChanges()
+        {
+            UipHarness.Run("GARTAREX.Hart", UipHarness.HartHost(0x7A, 0x1D0), harness =>
+            {
+                harness.Navigate("WriteProtectionDisable", "WriteProtectionDisable", true);
+                Assert.Equal("WriteProtectionEnable", harness.Navigate("WriteProtectionEnable", "WriteProtectionEnable"));
+                Assert.Empty(harness.Messages);
+            });
+        }
+
+        [Fact]
+        public void WizardPassesOverAStepThatDoesNotApplyAndMovingOnRunsTheStepsOwnWrite()
+        {
+            // Under Mono the guided setup's own classes need WPF: its first steps run in a guided setup of their own
+            HostDeviceAccess host = UipHarness.HartHost(0x7A, 0x1D0);
+            UipHarness.Run("GARTAREX.Hart", host, harness =>
+            {
+                var wizard = new GuidedSetup(harness.Tools);
+                var operationalMode = new GsOperationalModeViewModelBuilder(harness.Tools, wizard, true)
+                    .OperationalMode("PM_SystemInfo-OperationalMode").SisOptions("OperationalMode", "IsSisEnabled").Build();
+                wizard.Pages.Add(operationalMode);
+                wizard.Pages.Add(new GsDisableSafetyModeViewModelBuilder(harness.Tools, wizard, true)
+                    .DeviceStatus("PM_SystemInfo-OperationalMode", "Status-WriteProtectStatus").SisMessage("CM_HostData-Scratch_0")
+                    .SisStatus("PM_SystemInfo-SISModeTimeStamp", "PM_SystemInfo-SISModeCounter").SisOptions("IsSafetyModeEnabled").Build());
+                var last = new WizardPageWrapperViewModel(harness.Tools, wizard, false, harness.Tools.Navigation.CreatePage("WriteProtectionEnable"), null, null);
+                wizard.Pages.Add(last);
+                wizard.Load();
+
+                // Safety SIS chosen: moving on sends the operational mode and passes over disabling the safety mode, which is off
+                operationalMode.SelectButton.Execute(1);
+                wizard.MoveToNextPage();
+                Assert.True(harness.RunUntil(() => wizard.CurrentPage == last));
+                Assert.Contains(host.HartDevice.Received65kCommands, c => c.Command == 100 && c.Parameter1 == 1u);
+            });
+        }
+
+        private sealed class GuidedSetup : GuidedSetupPageBase
+        {
+            public GuidedSetup(UipUiTools uipTools)
+                : base(uipTools, null)
+            {
+            }
         }
     }
 }

@@ -1,9 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Windows.Input;
 using Fdi.DeviceAccess;
 using Fdi.Host;
 using Solmera.Dalnoren.Framework;
+using Solmera.Dalnoren.GARTAREX;
+using Solmera.Dalnoren.UI;
 using Xunit;
 
 namespace Solmera.Dalnoren.Tests
@@ -88,6 +93,59 @@ namespace Solmera.Dalnoren.Tests
             {
                 Assert.Equal("StartupDeviceCheck", harness.Navigate(harness.StartPath, "StartupReadCriticalParameters"));
                 Assert.Contains("2A0", Assert.Single(harness.Messages));
+            });
+        }
+
+        [Fact]
+        public void GartarexHartDeviceKeepsItsOptionsInStepWithTheDeviceAndItsPagesSendTheir65kCommands()
+        {
+            var device = new SimulatedHartDevice(SimulatedRegisterType.Input, 1212);
+            device.SetPurchasedOptions(8192u | 16384u);
+            device.SetRegister(SimulatedRegisterType.Input, 1216, 6u);
+            device.SetRegister(SimulatedRegisterType.Input, 1534, 1u);
+            UipHarness.Run("GARTAREX.Hart", UipHarness.HartHost(0x7A, 0x1D0, device), harness =>
+            {
+                harness.Tools.Device.ReadParameters(new List<string> { "Status-WriteProtectStatus", "DeviceInfo-SwFuncActive", "PM_SystemInfo-OperationalMode" });
+                var options = (R5408DeviceOptions)harness.Tools.Device.Options;
+                Assert.True(options.IsOptionScaledVariableEnabled && options.IsOptionUserDefinedVariableEnabled && !options.IsSisEnabled);
+                Assert.True(options.IsWriteProtected && options.IsWriteProtectedWithPassword);
+                Assert.Equal(1u, options.OperationalMode);
+
+                // A first-commit page that casts the device to its class: disabling write protection sends the password
+                var page = new GARTAREX.Hart.WriteProtectionDisableViewModel(harness.Tools, harness.Tools.Navigation.RootPage);
+                page.SelectButton.Execute(0);
+                Assert.True(SpinWait.SpinUntil(() => device.Received65kCommands.Any(c => c.Command == 0x3C && c.Parameter1 == 1111u), 10000));
+            });
+        }
+
+        [Theory]
+        [InlineData("GARTAREX.Hart")]
+        [InlineData("GARTAREX.Fieldbus")]
+        [InlineData("FENVANOR.Hart")]
+        public void UpgradeCommandOfTheUipsCommandSetShowsTheUpgradePage(string uip)
+        {
+            // (The LoopTest page needs UserInterfaceDispatcher.DispatchAction, whose Dispatcher.Invoke(Action) Mono lacks)
+            UipHarness.Run(uip, Host(uip), harness =>
+            {
+                UiCommands commands = harness.Tools.Commands;
+                ICommand upgrade = uip == "FENVANOR.Hart" ? ((FENVANOR.Hart.R3408HartUipUiCommands)commands).UpgradeDeviceCommand
+                    : uip == "GARTAREX.Hart" ? ((GARTAREX.Hart.R5408HartUipUiCommands)commands).UpgradeDeviceCommand
+                    : ((GARTAREX.Fieldbus.R5408FieldbusUipUiCommands)commands).UpgradeDeviceCommand;
+                upgrade.Execute(null);
+                Assert.Equal("UpgradeDevice", harness.Tools.Navigation.CurrentPath);
+            });
+        }
+
+        [Fact]
+        public void NavigationAskedForFromAWorkerThreadShowsThePageOnTheUipsThread()
+        {
+            UipHarness.Run("GARTAREX.Hart", Host("GARTAREX.Hart"), harness =>
+            {
+                Thread shownOn = null;
+                harness.Tools.Navigation.Navigated += (sender, e) => shownOn = Thread.CurrentThread;
+                ThreadPool.QueueUserWorkItem(state => harness.Tools.Navigation.ExecuteNavigate("UpgradeDevice", true));
+                Assert.True(harness.RunUntil(() => shownOn != null));
+                Assert.Same(Thread.CurrentThread, shownOn);
             });
         }
     }

@@ -489,11 +489,14 @@ namespace Solmera.Dalnoren.UI
         }
 
         /// <summary>
-        /// Checks whether the page holds changes that would be lost when it is left.
+        /// Checks whether the page holds changes that would be lost when it is left: values the user changed in its
+        /// parameters (or its sub pages'). A page's <see cref="CheckValuesUpdated"/> may also say that its command can
+        /// be applied (WriteProtectionDisable always); a page with changes of its own overrides this method.
         /// </summary>
         protected virtual bool CheckUnsavedChanges()
         {
-            return this.CheckValuesUpdated();
+            return this.Parameters.HasValuesUpdated
+                || this.Pages.OfType<DevicePageBase>().Any(p => p.Parameters.HasValuesUpdated);
         }
 
         /// <summary>

@@ -125,7 +125,7 @@ namespace Solmera.Dalnoren.UI
         {
             if (this.dispatcher != null && !this.dispatcher.CheckAccess())
             {
-                this.dispatcher.Invoke(new Action(() => this.ExecuteNavigate(path, isBackAvailable)));
+                this.dispatcher.Invoke(DispatcherPriority.Normal, new Action(() => this.ExecuteNavigate(path, isBackAvailable)));
                 return;
             }
 
@@ -199,7 +199,7 @@ namespace Solmera.Dalnoren.UI
         {
             if (this.dispatcher != null && !this.dispatcher.CheckAccess())
             {
-                this.dispatcher.Invoke(new Action(this.ExecuteNavigateBack));
+                this.dispatcher.Invoke(DispatcherPriority.Normal, new Action(this.ExecuteNavigateBack));
                 return;
             }
 
