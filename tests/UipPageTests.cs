@@ -48,13 +48,13 @@ namespace Solmera.Dalnoren.Tests
             {
                 NavigationBase navigation = harness.Tools.Navigation;
                 harness.Navigate("WriteProtectionEnable", "WriteProtectionEnable");
-                navigation.ExecuteNavigate("WriteProtectionDisable", true);
+                navigation.ExecuteNavigate("SafetyModeDisable", true);
                 navigation.ExecuteNavigate("UpgradeDevice", true);
                 var page = (DevicePageBase)CurrentPage(harness);
                 Assert.True(harness.RunUntil(() => !page.IsCommunicationBusy));
                 page.ApplyChangesCommand.Execute(null);
                 Assert.True(harness.RunUntil(() => navigation.CurrentPath != "UpgradeDevice"));
-                Assert.Equal("WriteProtectionDisable", navigation.CurrentPath);
+                Assert.Equal("SafetyModeDisable", navigation.CurrentPath);
             });
         }
 

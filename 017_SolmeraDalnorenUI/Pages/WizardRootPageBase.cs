@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Input;
 using Solmera.Dalnoren.Framework;
 
@@ -50,6 +51,19 @@ namespace Solmera.Dalnoren.UI
         public ICommand CancelCommand { get; }
 
         /// <summary>
+        /// Gets the step shown, which writes its changes its own way when the wizard moves on (for a step that wraps a
+        /// page: that page), or null.
+        /// </summary>
+        protected DevicePageBase CurrentStep
+        {
+            get
+            {
+                DevicePageBase step = this.CurrentPage as DevicePageBase;
+                return step != null && step.Pages.Count == 0 && step.CurrentPage is DevicePageBase ? (DevicePageBase)step.CurrentPage : step;
+            }
+        }
+
+        /// <summary>
         /// Gets the index of the page shown in <see cref="DevicePageBase.Pages"/>.
         /// </summary>
         protected int CurrentPageIndex
@@ -93,24 +107,7 @@ namespace Solmera.Dalnoren.UI
 
             if (this.CurrentPageIndex < this.Pages.Count - 1)
             {
-                // The step writes its changes its own way (a step that wraps a page: that page), then the wizard moves on
-                DevicePageBase step = this.CurrentPage as DevicePageBase;
-                if (step != null && step.Pages.Count == 0 && step.CurrentPage is DevicePageBase)
-                {
-                    step = (DevicePageBase)step.CurrentPage;
-                }
-
-                if (step != null && (step.HasValuesUpdated || step.ApplyChangesCommand.CanExecute(null)))
-                {
-                    step.ApplyChanges(() =>
-                    {
-                        if (!step.HasStatusErrorWrite)
-                        {
-                            this.SwitchToNextPage();
-                        }
-                    });
-                }
-                else if (this.ApplyChangesCommandCanExecute(null))
+                if (this.ApplyChangesCommandCanExecute(null))
                 {
                     this.ApplyChangesCommandExecute(string.Empty);
                 }
@@ -206,13 +203,38 @@ namespace Solmera.Dalnoren.UI
         }
 
         /// <summary>
+        /// Whether moving on writes: the step shown has changes, or its own apply command may run.
+        /// </summary>
+        /// <param name="param">Command parameter (unused).</param>
+        protected override bool ApplyChangesCommandCanExecute(object param)
+        {
+            DevicePageBase step = this.CurrentStep;
+            return step == null
+                ? base.ApplyChangesCommandCanExecute(param)
+                : !this.IsCommunicationBusy && (step.HasValuesUpdated || step.ApplyChangesCommand.CanExecute(null));
+        }
+
+        /// <summary>
+        /// Writes the changes of the step shown its own way (its ApplyChangesSync); the wizard's callback follows the step's.
+        /// </summary>
+        /// <param name="operationCallback">Completion of the operation.</param>
+        protected override void ApplyChangesSync(Action operationCallback)
+        {
+            DevicePageBase step = this.CurrentStep;
+            if (step == null || !step.ApplyChanges(operationCallback))
+            {
+                base.ApplyChangesSync(operationCallback);
+            }
+        }
+
+        /// <summary>
         /// After the changes were written: goes to the next page unless the write failed.
         /// </summary>
         protected override void ApplyChangesCallback()
         {
             base.ApplyChangesCallback();
 
-            if (!this.HasStatusErrorWrite)
+            if (!(this.CurrentStep ?? this).HasStatusErrorWrite)
             {
                 this.SwitchToNextPage();
             }
