@@ -70,12 +70,11 @@ namespace Solmera.Dalnoren.UI
         }
 
         /// <summary>
-        /// Whether the wizard may move on: no operation running and the entered values are valid (for an optional
-        /// page <see cref="CheckValidity"/> tells whether it applies, which the wizard checks before showing it).
+        /// Whether the wizard may move on: no operation running and the entered values are valid.
         /// </summary>
         public virtual bool CanMoveToNextPage()
         {
-            return !this.IsCommunicationBusy && (this.IsOptional || this.CheckValidity());
+            return !this.IsCommunicationBusy && this.CheckValidity();
         }
 
         /// <summary>
