@@ -58,6 +58,18 @@ namespace Solmera.Dalnoren.UI
         }
 
         /// <summary>
+        /// Gets a value indicating whether the wizard passes over the page: it is optional and
+        /// <see cref="CheckValidity"/> says that it does not apply.
+        /// </summary>
+        public bool IsSkipped
+        {
+            get
+            {
+                return this.IsOptional && !this.CheckValidity();
+            }
+        }
+
+        /// <summary>
         /// Whether the wizard may move on: no operation running and the entered values are valid.
         /// </summary>
         public virtual bool CanMoveToNextPage()
@@ -102,7 +114,8 @@ namespace Solmera.Dalnoren.UI
         }
 
         /// <summary>
-        /// Checks that the entered values may be applied (no validation and no status error).
+        /// Checks that the entered values may be applied (no validation and no status error); an optional page tells
+        /// by it whether it applies.
         /// </summary>
         protected virtual bool CheckValidity()
         {
