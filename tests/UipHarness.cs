@@ -191,8 +191,28 @@ namespace Solmera.Dalnoren.Tests
             return this.Tools.Navigation.CurrentPath;
         }
 
+        /// <summary>
+        /// Runs the pages' work until the condition holds (checked every 100 ms) or a minute has passed.
+        /// </summary>
+        public bool RunUntil(Func<bool> condition)
+        {
+            var until = new DispatcherFrame();
+            DateTime end = DateTime.Now.AddMinutes(1);
+            var timer = new DispatcherTimer(TimeSpan.FromMilliseconds(100), DispatcherPriority.Normal, (sender, e) => until.Continue = !condition() && DateTime.Now < end, Dispatcher.CurrentDispatcher);
+            timer.Start();
+            Dispatcher.PushFrame(until);
+            timer.Stop();
+            return condition();
+        }
+
         public void Dispose()
         {
+            // As the UIP's close: the custom tools first
+            foreach (IUipTool tool in this.Tools.CustomTools.Values)
+            {
+                tool.Dispose();
+            }
+
             this.Tools.Navigation.CloseAll();
             this.Tools.Connection.Disconnect();
         }

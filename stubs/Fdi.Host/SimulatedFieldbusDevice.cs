@@ -14,7 +14,8 @@
 //   reprogram length and subfunction; zero padded to 118 bytes. A refused request answers the command byte with 0x80
 //   set and an exception code, which the parser takes as an error.
 // Registers are 16 bits wide, sent big-endian; a 32-bit value takes two registers in the layout of RegistersData16
-// (low word first). A write of 6 registers at 65000 is a 65k command: command, parameter 1, parameter 2.
+// (low word first). A write of 6 registers at 65000 is a 65k command: command, parameter 1, parameter 2. The log
+// commands 1200 to 1203 fill raw holding register areas from the device's Logs (SimulatedDeviceLogs).
 // A failed object dictionary access answers with an error class (FMS style: 6, access) and an additional code.
 
 using System;
@@ -268,6 +269,19 @@ namespace Fdi.Host
                 additionalCode = this.blockParameters.ContainsKey(key) || IsMessageData(index)
                     ? AdditionalCodeTypeConflict
                     : AdditionalCodeObjectNonExistent;
+            }
+        }
+
+        /// <summary>
+        /// Writes bytes into holding registers as a raw read gives them back (each register little-endian).
+        /// </summary>
+        /// <param name="address">The first register.</param>
+        /// <param name="data">The bytes (an even count).</param>
+        protected override void WriteRawData(int address, byte[] data)
+        {
+            for (int i = 0; i < data.Length / 2; i++)
+            {
+                this.holdingRegisters[(ushort)(address + i)] = (ushort)(data[i * 2] | (data[(i * 2) + 1] << 8));
             }
         }
 

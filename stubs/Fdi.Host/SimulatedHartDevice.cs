@@ -24,7 +24,8 @@
 // 65k commands: a 212 write of 3 registers at 65000: command, parameter 1, parameter 2 (lines 110-121).
 //     The reply needs at least 2 bytes; a response code other than 0 is a failed command (lines 290-304).
 //     Afterwards 007 may read "CM_HregCmdInfo-CmdStatus" / "-CmdDetailedStatus" (lines 221-240); these are
-//     ordinary registers here, at the addresses the device description gives them.
+//     ordinary registers here, at the addresses the device description gives them. The log commands 1200 to 1203
+//     fill raw holding register areas from the device's Logs (SimulatedDeviceLogs).
 // Any other command: RC 64 (command not implemented).
 
 using System;
@@ -259,6 +260,25 @@ namespace Fdi.Host
         protected virtual byte On65kCommand(Received65kCommand command)
         {
             return ResponseCodeSuccess;
+        }
+
+        /// <summary>
+        /// Writes bytes into holding registers as a raw read gives them back: an even address is the low half of
+        /// its 32-bit register, an odd one the high half.
+        /// </summary>
+        /// <param name="address">The address of the first word.</param>
+        /// <param name="data">The bytes (an even count).</param>
+        protected override void WriteRawData(int address, byte[] data)
+        {
+            for (int i = 0; i < data.Length / 2; i++)
+            {
+                int word = address + i;
+                ushort key = (ushort)(word & ~1);
+                uint value = data[i * 2] | ((uint)data[(i * 2) + 1] << 8);
+                uint old;
+                this.holdingRegisters.TryGetValue(key, out old);
+                this.holdingRegisters[key] = (word & 1) == 0 ? (old & 0xFFFF0000u) | value : (old & 0xFFFFu) | (value << 16);
+            }
         }
 
         private static ushort ReadUInt16(byte[] data, int index)

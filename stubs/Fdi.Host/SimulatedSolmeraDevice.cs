@@ -1,6 +1,7 @@
 // Simulated device of the stand-in FDI host, for tests and the example host (not the vendor's code).
 // What the simulated Solmera HART and Fieldbus devices share: read-only registers, the paid software options register
-// ("DeviceInfo-SwFuncActive", not purchased until a test sets it) and the 65k commands received.
+// ("DeviceInfo-SwFuncActive", not purchased until a test sets it), the 65k commands received and the logs
+// (SimulatedDeviceLogs), which answer the log commands.
 
 using System;
 using System.Collections.Generic;
@@ -49,6 +50,11 @@ namespace Fdi.Host
                 }
             }
         }
+
+        /// <summary>
+        /// Gets the logs and the live echo curve of the device, which a test fills.
+        /// </summary>
+        public SimulatedDeviceLogs Logs { get; } = new SimulatedDeviceLogs();
 
         /// <summary>
         /// Gets the lock of the device state.
@@ -119,12 +125,21 @@ namespace Fdi.Host
         }
 
         /// <summary>
-        /// Records a received 65k command.
+        /// Records a received 65k command; a log command fills its raw area.
         /// </summary>
         /// <param name="command">The command.</param>
         protected void Add65kCommand(Received65kCommand command)
         {
             this.received65kCommands.Add(command);
+            this.Logs.Serve(command, this.WriteRawData);
         }
+
+        /// <summary>
+        /// Writes bytes into holding registers as a raw read gives them back (16-bit words, each little-endian).
+        /// Called under the device lock.
+        /// </summary>
+        /// <param name="address">The holding register of the first word.</param>
+        /// <param name="data">The bytes (an even count).</param>
+        protected abstract void WriteRawData(int address, byte[] data);
     }
 }

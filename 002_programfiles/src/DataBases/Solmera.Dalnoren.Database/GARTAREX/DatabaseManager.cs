@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Solmera.Dalnoren.Framework;
 using Solmera.Dalnoren.Database.GARTAREX.Converter;
 
@@ -52,6 +53,8 @@ namespace Solmera.Dalnoren.Database.GARTAREX
     /// <summary>
     /// Keeps the history database (.RMDB) of a GARTAREX: its header and the trends (data log, alert log and
     /// live echo records with their time, level, threshold and false echo contexts).
+    /// While the device is online it reads the records of the device's logs that the database lacks, newest first,
+    /// in the background (<see cref="LogHeaderFrame"/>, <see cref="SimpleAlertLogFrame"/>, <see cref="DataLogFrame"/>).
     /// Registered in the UIP tools as "DataManager".
     /// </summary>
     public class DatabaseManager : UipToolBase
@@ -64,6 +67,7 @@ namespace Solmera.Dalnoren.Database.GARTAREX
         private readonly McuTimestampConverterTool timeConverter;
         private readonly Func<uint, int> alertCategoryProvider;
         private readonly object databaseLock = new object();
+        private readonly object deviceLock = new object();
 
         private DatabaseContext context;
         private DatabaseManagerState state = DatabaseManagerState.Stop;
@@ -74,6 +78,14 @@ namespace Solmera.Dalnoren.Database.GARTAREX
         private bool isInitialized;
         private bool isAlertLogSynchronized;
         private uint synchronizationPercent;
+        private bool isOnline;
+        private LogHeaderInfo[] deviceLogInfos;
+        private Thread synchronizationThread;
+        private volatile bool isStopRequested;
+        private TimeContext deviceTimeContext;
+        private LevelContext deviceLevelContext;
+        private ThresholdContext deviceThresholdContext;
+        private FalseEchoContext deviceFalseEchoContext;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="DatabaseManager"/> class.
@@ -110,6 +122,11 @@ namespace Solmera.Dalnoren.Database.GARTAREX
         /// Occurs when alert records have been added to the database.
         /// </summary>
         public event EventHandler AlertsUpdated;
+
+        /// <summary>
+        /// Occurs while <see cref="ReadLiveLogRecord"/> reads the live echo curve from the device.
+        /// </summary>
+        public event EventHandler<ReadLiveLogRecordProgressChangedEventArgs> ReadLiveLogRecordProgressChanged;
 
         /// <summary>
         /// Gets the state of the manager.
@@ -194,6 +211,7 @@ namespace Solmera.Dalnoren.Database.GARTAREX
 
         /// <summary>
         /// Opens the database file of a device; a file that does not exist is created with the tables of the model.
+        /// Online, the records of the device's logs that the database lacks are read into it in the background.
         /// </summary>
         /// <param name="path">The database file; null or empty for a volatile (in-memory) database.</param>
         /// <param name="isOnline">'True' if the device is connected.</param>
@@ -204,6 +222,7 @@ namespace Solmera.Dalnoren.Database.GARTAREX
             bool isVolatile = string.IsNullOrEmpty(path);
             bool fileExisted = !isVolatile && File.Exists(path);
 
+            this.StopSynchronization();
             lock (this.databaseLock)
             {
                 this.Close();
@@ -237,11 +256,18 @@ namespace Solmera.Dalnoren.Database.GARTAREX
                     throw new IOException(string.Format("Cannot create the database '{0}'.", path), ex);
                 }
 
-                // The logs are not read from the device here: the database holds all there is to show.
+                // Online, the device's logs are read in the background; a file holds all there is to show.
                 this.state = DatabaseManagerState.Stop;
                 this.isInitialized = true;
-                this.synchronizationPercent = isOnline ? 0u : 100u;
-                this.isAlertLogSynchronized = !isOnline;
+                this.isOnline = isOnline && this.UipTools?.Device is ISolmeraFieldDevice;
+                this.synchronizationPercent = this.isOnline ? 0u : 100u;
+                this.isAlertLogSynchronized = !this.isOnline;
+                if (this.isOnline)
+                {
+                    this.isStopRequested = false;
+                    this.synchronizationThread = new Thread(this.Synchronize) { IsBackground = true, Name = "DatabaseManager" };
+                    this.synchronizationThread.Start();
+                }
             }
 
             Logger.Trace(TraceLevel.Info, "Database '{0}' opened.", isVolatile ? ":memory:" : path);
@@ -276,6 +302,7 @@ namespace Solmera.Dalnoren.Database.GARTAREX
                 if (this.state == DatabaseManagerState.Pause)
                 {
                     this.state = this.stateBeforePause;
+                    Monitor.PulseAll(this.databaseLock);
                 }
             }
         }
@@ -432,7 +459,8 @@ namespace Solmera.Dalnoren.Database.GARTAREX
         }
 
         /// <summary>
-        /// Gets the newest live echo curve record of the database, cut to the distance range.
+        /// Reads the live echo curve from the device (online and not paused) and stores it as a live record; gets
+        /// the newest live echo curve record of the database, cut to the distance range.
         /// </summary>
         /// <param name="minDistance">Smallest distance to keep, in meters.</param>
         /// <param name="maxDistance">Largest distance to keep, in meters.</param>
@@ -441,6 +469,32 @@ namespace Solmera.Dalnoren.Database.GARTAREX
         public Trend ReadLiveLogRecord(double minDistance, double maxDistance, uint alertSummary)
         {
             Trend live;
+            if (this.isOnline && this.state != DatabaseManagerState.Pause)
+            {
+                lock (this.deviceLock)
+                {
+                    live = new LiveLogFrame().ReadRecord(this.UipTools, progress => this.ReadLiveLogRecordProgressChanged?.Invoke(this, new ReadLiveLogRecordProgressChangedEventArgs(progress)));
+                    if (live != null)
+                    {
+                        this.WithDeviceContexts(live);
+                    }
+                }
+
+                if (live != null)
+                {
+                    // Stored without TrendItemsChanged: the echo curve page reads the live echo curve again on it
+                    live.Details.AlertSummary = alertSummary;
+                    lock (this.databaseLock)
+                    {
+                        if (this.context != null)
+                        {
+                            this.context.AddTrends(new List<Trend> { live });
+                            this.LoadTrendItems();
+                        }
+                    }
+                }
+            }
+
             lock (this.databaseLock)
             {
                 if (this.context == null)
@@ -492,6 +546,7 @@ namespace Solmera.Dalnoren.Database.GARTAREX
         {
             if (disposing)
             {
+                this.StopSynchronization();
                 lock (this.databaseLock)
                 {
                     this.Close();
@@ -554,14 +609,39 @@ namespace Solmera.Dalnoren.Database.GARTAREX
             }
 
             this.trendItems = items;
-            this.shortLogInfo = GetLogInfo(trends, RecordType.Short);
-            this.longLogInfo = GetLogInfo(trends, RecordType.Long);
+            this.shortLogInfo = GetLogInfo(trends, RecordType.Short, this.deviceLogInfos?[0]);
+            this.longLogInfo = GetLogInfo(trends, RecordType.Long, this.deviceLogInfos?[1]);
+            if (this.deviceLogInfos != null)
+            {
+                LogHeaderInfo alertLogInfo = GetLogInfo(trends, RecordType.Alert, this.deviceLogInfos[2]);
+                long count = this.shortLogInfo.RecordCount + this.longLogInfo.RecordCount + alertLogInfo.RecordCount;
+                long held = this.shortLogInfo.RecordCount * this.shortLogInfo.SynchronizationPercent + this.longLogInfo.RecordCount * this.longLogInfo.SynchronizationPercent
+                            + alertLogInfo.RecordCount * alertLogInfo.SynchronizationPercent;
+                this.synchronizationPercent = count > 0 ? (uint)(held / count) : 100u;
+                this.isAlertLogSynchronized = alertLogInfo.IsSynchronized;
+            }
         }
 
-        private static LogHeaderInfo GetLogInfo(List<Trend> trends, RecordType recordType)
+        /// <summary>
+        /// Gets the record range of a log: of the device's log (<paramref name="deviceLog"/>), with the share the
+        /// database holds, or of the database's records.
+        /// </summary>
+        private static LogHeaderInfo GetLogInfo(List<Trend> trends, RecordType recordType, LogHeaderInfo deviceLog)
         {
             var info = new LogHeaderInfo();
             List<Trend> log = trends.FindAll(trend => trend.RecordType == recordType);
+            if (deviceLog != null)
+            {
+                info.RecordCount = deviceLog.RecordCount;
+                info.FirstRecordId = deviceLog.FirstRecordId;
+                info.LastRecordId = deviceLog.LastRecordId;
+                info.FirstMcuTimestamp = deviceLog.FirstMcuTimestamp;
+                info.LastMcuTimestamp = deviceLog.LastMcuTimestamp;
+                long held = log.Select(trend => trend.RecordId).Distinct().Count(id => id >= deviceLog.FirstRecordId && id <= deviceLog.LastRecordId);
+                info.SynchronizationPercent = deviceLog.RecordCount > 0 ? (uint)(held * 100 / deviceLog.RecordCount) : 100u;
+                return info;
+            }
+
             if (log.Count > 0)
             {
                 info.RecordCount = log.Count;
@@ -586,8 +666,290 @@ namespace Solmera.Dalnoren.Database.GARTAREX
             this.trendItems = new List<List<Trend>>();
             this.shortLogInfo = new LogHeaderInfo();
             this.longLogInfo = new LogHeaderInfo();
+            this.deviceLogInfos = null;
+            this.deviceTimeContext = null;
+            this.isOnline = false;
             this.isInitialized = false;
             this.state = DatabaseManagerState.Stop;
+        }
+
+        /// <summary>
+        /// Stops the reading of the device's logs and waits for it. Call without <see cref="databaseLock"/> held.
+        /// </summary>
+        private void StopSynchronization()
+        {
+            Thread thread;
+            lock (this.databaseLock)
+            {
+                thread = this.synchronizationThread;
+                this.synchronizationThread = null;
+                this.isStopRequested = true;
+                Monitor.PulseAll(this.databaseLock);
+            }
+
+            if (thread != null && thread != Thread.CurrentThread)
+            {
+                thread.Join();
+            }
+        }
+
+        /// <summary>
+        /// Waits while the work with the device is paused.
+        /// </summary>
+        /// <param name="state">The state of the work that goes on.</param>
+        /// <returns>False if the reading of the logs is to stop.</returns>
+        private bool GoOn(DatabaseManagerState state)
+        {
+            lock (this.databaseLock)
+            {
+                while (this.state == DatabaseManagerState.Pause && !this.isStopRequested)
+                {
+                    this.stateBeforePause = state;
+                    Monitor.Wait(this.databaseLock);
+                }
+
+                if (!this.isStopRequested)
+                {
+                    this.state = state;
+                }
+
+                return !this.isStopRequested;
+            }
+        }
+
+        /// <summary>
+        /// Reads the device's logs into the database: the alert log, then the short and the long term data logs,
+        /// each newest first, the records the database lacks.
+        /// </summary>
+        private void Synchronize()
+        {
+            try
+            {
+                if (!this.GoOn(DatabaseManagerState.Initialize))
+                {
+                    return;
+                }
+
+                LogHeaderInfo[] logs;
+                lock (this.deviceLock)
+                {
+                    logs = new LogHeaderFrame().Read(this.UipTools);
+                    this.ReadDeviceContexts();
+                }
+
+                if (logs == null)
+                {
+                    return;
+                }
+
+                lock (this.databaseLock)
+                {
+                    this.deviceLogInfos = logs;
+                    this.LoadTrendItems();
+                }
+
+                this.Raise(this.SynchronizationChanged);
+                this.Raise(this.AlertLogSynchronizationChanged);
+                this.SynchronizeLog(logs[2], RecordType.Alert);
+                this.SynchronizeLog(logs[0], RecordType.Short);
+                this.SynchronizeLog(logs[1], RecordType.Long);
+            }
+            catch (Exception ex) when (!(ex is ThreadAbortException))
+            {
+                Logger.Trace(ex, "Reading the device's logs into the history database failed.");
+            }
+            finally
+            {
+                lock (this.databaseLock)
+                {
+                    if (this.state != DatabaseManagerState.Pause)
+                    {
+                        this.state = DatabaseManagerState.Stop;
+                    }
+
+                    this.stateBeforePause = DatabaseManagerState.Stop;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Reads the records of a log that the database lacks, newest first, a frame at a time.
+        /// </summary>
+        private void SynchronizeLog(LogHeaderInfo log, RecordType recordType)
+        {
+            HashSet<long> held;
+            lock (this.databaseLock)
+            {
+                held = new HashSet<long>(this.trendItems.SelectMany(list => list).Where(trend => trend.RecordType == recordType).Select(trend => trend.RecordId));
+            }
+
+            bool isAlertLog = recordType == RecordType.Alert;
+            long recordId = log.LastRecordId;
+            while (log.RecordCount > 0 && recordId >= log.FirstRecordId)
+            {
+                if (held.Contains(recordId))
+                {
+                    --recordId;
+                    continue;
+                }
+
+                if (!this.GoOn(isAlertLog ? DatabaseManagerState.AlertLog : DatabaseManagerState.DataLog))
+                {
+                    return;
+                }
+
+                var trends = new List<Trend>();
+                long nextRecordId = -1;
+                long frameLength = isAlertLog ? SimpleAlertLogFrame.AlertLogFrameMaxLength : DataLogFrame.DataLogFrameMaxLength;
+                long firstRecordId = Math.Max(log.FirstRecordId, recordId - frameLength + 1);
+                lock (this.deviceLock)
+                {
+                    if (isAlertLog)
+                    {
+                        var request = new AlertLogReadRequestInfo(recordId);
+                        var frame = new SimpleAlertLogFrame((uint)(request.RecordId - firstRecordId + 1), (uint)request.RecordId, (uint)firstRecordId);
+                        while (!frame.EndOfFrame && frame.NextRecordId >= firstRecordId && frame.NextRecordId <= request.RecordId)
+                        {
+                            if (this.IsInterrupted())
+                            {
+                                nextRecordId = frame.NextRecordId;
+                                break;
+                            }
+
+                            if (held.Contains(frame.NextRecordId))
+                            {
+                                frame.SkipNextRecord();
+                                continue;
+                            }
+
+                            Trend trend = frame.ReadNextRecord(this.UipTools);
+                            if (trend != null)
+                            {
+                                trends.Add(this.WithDeviceContexts(trend));
+                            }
+                        }
+                    }
+                    else
+                    {
+                        var request = new DataLogReadRequestInfo(DataLogCursorPosition.InsideRange, DataLogReadDirection.Backward, firstRecordId, log.FirstMcuTimestamp, log.LastMcuTimestamp);
+                        var frame = new DataLogFrame((uint)(recordId - request.RecordId + 1), (uint)request.RecordId, request.ReadDirection);
+                        bool isRequested = frame.Request(this.UipTools, recordType);
+                        while (isRequested && !frame.EndOfFrame)
+                        {
+                            if (this.IsInterrupted())
+                            {
+                                nextRecordId = frame.NextRecordId;
+                                break;
+                            }
+
+                            if (held.Contains(frame.NextRecordId))
+                            {
+                                frame.SkipNextRecord();
+                                continue;
+                            }
+
+                            Trend trend = frame.ReadNextRecord(this.UipTools);
+                            if (trend != null && trend.RecordType == recordType)
+                            {
+                                trends.Add(this.WithDeviceContexts(trend));
+                            }
+                        }
+                    }
+                }
+
+                bool wasAlertLogSynchronized = this.isAlertLogSynchronized;
+                this.SetRawTrendData(trends);
+                this.Raise(this.SynchronizationChanged);
+                if (wasAlertLogSynchronized != this.isAlertLogSynchronized)
+                {
+                    this.Raise(this.AlertLogSynchronizationChanged);
+                }
+
+                recordId = nextRecordId >= 0 ? nextRecordId : firstRecordId - 1;
+            }
+        }
+
+        /// <summary>
+        /// Gets a value indicating whether the work with the device is paused or to stop: a frame stops between records.
+        /// </summary>
+        private bool IsInterrupted()
+        {
+            return this.isStopRequested || this.state == DatabaseManagerState.Pause;
+        }
+
+        /// <summary>
+        /// Reads the device's configuration that the records of the device are stored with: the time, level,
+        /// threshold and false echo contexts. Call with <see cref="deviceLock"/> held.
+        /// </summary>
+        private void ReadDeviceContexts()
+        {
+            var device = this.UipTools.Device as FieldDeviceBase;
+            var names = new List<string>
+            {
+                "PM_SystemInfo-OperationTime", "CM_MeasCtrl-ShortTermWriteInterval", "CM_MeasCtrl-LongTermWriteIntervalFactor",
+                "PM_Tank-ReferenceHeight", "PM_Tank-ReferenceOffset", "PM_Tank-BottomOffset", "AoutCtrl-UpperRangeValue", "AoutCtrl-LowerRangeValue",
+                "PM_RangeInfo-LevelAtURV", "PM_RangeInfo-LevelAtLRV", "PM_RangeInfo-UllageAtURV", "PM_RangeInfo-UllageAtLRV", "AoutCtrl-PVAssignment",
+            };
+            names.RemoveAll(name => device == null || device.GetParameter(name) == null);
+            var values = new Dictionary<string, ReadResult>();
+            if (names.Count > 0)
+            {
+                foreach (ReadResult result in device.ReadParameters(names, QueuePriority.Low))
+                {
+                    if (result.Status == ReadStatus.Success && result.Value != null)
+                    {
+                        values[result.Name] = result;
+                    }
+                }
+            }
+
+            Func<string, double> value = name => values.ContainsKey(name) ? Convert.ToDouble(values[name].Value, System.Globalization.CultureInfo.InvariantCulture) : 0;
+            ReadResult operationTime;
+            values.TryGetValue("PM_SystemInfo-OperationTime", out operationTime);
+            DateTime now = DateTime.Now;
+            this.deviceTimeContext = new TimeContext
+            {
+                McuTimestamp = operationTime != null ? (long)value(operationTime.Name) : this.timeConverter.GetMcuTime(now),
+                RealTimestamp = operationTime != null ? operationTime.Timestamp : now,
+                DataLogInterval = (long)value("CM_MeasCtrl-ShortTermWriteInterval"),
+                DataLogScaling = (long)value("CM_MeasCtrl-LongTermWriteIntervalFactor"),
+            };
+            double pvAssignment = values.ContainsKey("AoutCtrl-PVAssignment") ? value("AoutCtrl-PVAssignment") : -1;
+            this.deviceLevelContext = new LevelContext
+            {
+                McuTimestamp = this.deviceTimeContext.McuTimestamp,
+                TankHeight = value("PM_Tank-ReferenceHeight"),
+                ReferenceHeight = value("PM_Tank-ReferenceHeight"),
+                ReferenceOffset = value("PM_Tank-ReferenceOffset"),
+                BottomOffset = value("PM_Tank-BottomOffset"),
+                UpperRangeValue = value("AoutCtrl-UpperRangeValue"),
+                LowerRangeValue = value("AoutCtrl-LowerRangeValue"),
+                LevelUpperRangeValue = value("PM_RangeInfo-LevelAtURV"),
+                LevelLowerRangeValue = value("PM_RangeInfo-LevelAtLRV"),
+                DistanceUpperRangeValue = value("PM_RangeInfo-UllageAtURV"),
+                DistanceLowerRangeValue = value("PM_RangeInfo-UllageAtLRV"),
+                PvAssignment = pvAssignment == 0 ? PvAssignment.Level : pvAssignment == 1 ? PvAssignment.Distance : PvAssignment.Unknown,
+            };
+            this.deviceThresholdContext = new ThresholdContext { McuTimestamp = this.deviceTimeContext.McuTimestamp };
+            this.deviceFalseEchoContext = new FalseEchoContext { McuTimestamp = this.deviceTimeContext.McuTimestamp };
+        }
+
+        /// <summary>
+        /// Links a record read from the device to the contexts of the device's configuration, and gives its value.
+        /// </summary>
+        private Trend WithDeviceContexts(Trend trend)
+        {
+            if (this.deviceTimeContext == null)
+            {
+                this.ReadDeviceContexts();
+            }
+
+            trend.TimeContextInfo = this.deviceTimeContext;
+            trend.LevelContextInfo = this.deviceLevelContext;
+            trend.ThresholdContextInfo = this.deviceThresholdContext;
+            trend.FalseEchoContextInfo = this.deviceFalseEchoContext;
+            trend.CalculateValue();
+            return trend;
         }
 
         private void Raise(EventHandler handler)

@@ -8,6 +8,7 @@ namespace Solmera.Dalnoren.Database.GARTAREX
         public const int DataLogFrameMaxLength = 13;
         public const int DataLogRecordLength = 35;
         private const uint DataLogFrameAddress = 40020;
+        private const uint DataLogFrameCommand = 1201;
 
         private uint startAddress;
         private uint recordCount;
@@ -73,6 +74,24 @@ namespace Solmera.Dalnoren.Database.GARTAREX
         public void SkipNextRecord()
         {
             ++recordIndex;
+        }
+
+        /// <summary>
+        /// Asks the device to put the frame's records at 40020 (65k command 1201: the frame's first record id, and
+        /// the log as the record's type octet names it: 1 short term, 2 long term).
+        /// </summary>
+        public bool Request(UipTools uipTools, RecordType logType)
+        {
+            uint firstRecordId = Math.Min(startRecordId, endRecordId);
+            uint log = logType == RecordType.Long ? 2u : 1u;
+            Solmera65kCommandResult response = ((ISolmeraFieldDevice)uipTools.Device).Send65kCommand(DataLogFrameCommand, firstRecordId, log, QueuePriority.Low);
+            if (response.Status != Solmera65kCommandStatus.Success)
+            {
+                Logger.Trace(TraceLevel.Error, "Failed to send 65k cmd 1201 to request data log frame.");
+                return false;
+            }
+
+            return true;
         }
 
         private Trend ParseTrendData(byte[] data)

@@ -127,16 +127,16 @@ namespace Solmera.Dalnoren.Database.GARTAREX
                 dataIndex += sizeof(UInt32); // alert_level.alert_level
                 ((AlertLogDetails)newTrend.Details).InfoSummary = BitConverter.ToUInt32(data, dataIndex);
                 dataIndex += sizeof(UInt32); // info.genie_code
-                newTrend.Details.Level = BitConverter.ToDouble(data, dataIndex);
+                newTrend.Details.Level = BitConverter.ToSingle(data, dataIndex);
                 dataIndex += sizeof(UInt32);
-                ((AlertLogDetails)newTrend.Details).SignalStrength = BitConverter.ToDouble(data, dataIndex);
+                ((AlertLogDetails)newTrend.Details).SignalStrength = BitConverter.ToSingle(data, dataIndex);
                 dataIndex += sizeof(UInt32);
 
                 for (var i = 0; i < 10; ++i)
                 {
-                    var range  = BitConverter.ToDouble(data, dataIndex);
+                    var range  = BitConverter.ToSingle(data, dataIndex);
                     dataIndex += sizeof(UInt32);
-                    var mag    = BitConverter.ToDouble(data, dataIndex);
+                    var mag    = BitConverter.ToSingle(data, dataIndex);
                     dataIndex += sizeof(UInt32);
                     var type   = BitConverter.ToInt32(data, dataIndex);
                     dataIndex += sizeof(UInt32);
@@ -158,7 +158,7 @@ namespace Solmera.Dalnoren.Database.GARTAREX
                         newTrend.Details.Peaks.Add(currentPeak);
                     }
                 }
-                ((AlertLogDetails)newTrend.Details).InternalTemperature = BitConverter.ToDouble(data, dataIndex);
+                ((AlertLogDetails)newTrend.Details).InternalTemperature = BitConverter.ToSingle(data, dataIndex);
                 dataIndex += sizeof(UInt32);
                 ((AlertLogDetails)newTrend.Details).UserSource1 = BitConverter.ToUInt32(data, dataIndex);
                 dataIndex += sizeof(UInt32);
