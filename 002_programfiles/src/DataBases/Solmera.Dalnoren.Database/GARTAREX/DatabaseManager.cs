@@ -468,7 +468,7 @@ namespace Solmera.Dalnoren.Database.GARTAREX
         /// <returns>A copy of the record, or null if the database holds no live echo record.</returns>
         public Trend ReadLiveLogRecord(double minDistance, double maxDistance, uint alertSummary)
         {
-            Trend live;
+            Trend live = null;
             if (this.isOnline && this.state != DatabaseManagerState.Pause)
             {
                 lock (this.deviceLock)
@@ -502,7 +502,7 @@ namespace Solmera.Dalnoren.Database.GARTAREX
                     return null;
                 }
 
-                live = WithAllLinks(this.context.Trends)
+                live = live ?? WithAllLinks(this.context.Trends)
                     .Where(trend => trend.RecordType == RecordType.Live)
                     .OrderByDescending(trend => trend.McuTimestamp)
                     .FirstOrDefault();
