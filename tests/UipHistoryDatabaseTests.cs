@@ -22,6 +22,8 @@ namespace Solmera.Dalnoren.Tests
         public UipHistoryDatabaseTests()
         {
             Directory.CreateDirectory(this.folder);
+
+            // Length unit m, reference height 5 m, level range 0 to 8 m
             this.host.HartDevice.SetRegister(SimulatedRegisterType.Holding, 1100, 45u);
             this.host.HartDevice.SetRegister(SimulatedRegisterType.Holding, 2024, 5f);
             this.host.HartDevice.SetRegister(SimulatedRegisterType.Input, 1526, 8f);
@@ -76,6 +78,28 @@ namespace Solmera.Dalnoren.Tests
             // The log header, the new alert and one short term log frame (of which the new record is read)
             var commands = this.host.HartDevice.Received65kCommands.Skip(commandsBefore).Where(command => command.Command >= 1200 && command.Command <= 1203);
             Assert.Equal(new[] { "1200 0", "1202 9", "1201 11" }, commands.Select(command => command.Command + " " + command.Parameter1));
+        }
+
+        [Fact]
+        public void PausedReadingSendsNothingToTheDeviceUntilUnpaused()
+        {
+            // As a software upgrade pauses it
+            UipHarness.Run("GARTAREX.Hart", this.host, harness =>
+            {
+                var manager = (DatabaseManager)harness.Tools.CustomTools["DataManager"];
+                manager.Run(Path.Combine(this.folder, "SN18.rmdb"), true);
+                manager.Pause();
+
+                // A command asked for before the pause is done by then; then nothing
+                Thread.Sleep(5000);
+                int commands = this.host.HartDevice.Received65kCommands.Count;
+                Thread.Sleep(3000);
+                Assert.Equal(commands, this.host.HartDevice.Received65kCommands.Count);
+                Assert.Equal(DatabaseManagerState.Pause, manager.State);
+
+                manager.Unpause();
+                Assert.True(SpinWait.SpinUntil(() => manager.SynchronizationPercent == 100, TimeSpan.FromMinutes(1)));
+            });
         }
 
         [Fact]
