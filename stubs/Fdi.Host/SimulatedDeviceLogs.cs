@@ -63,6 +63,7 @@ namespace Fdi.Host
         private const int DataLogRecordLength = 70;
         private const int AlertLogRecordLength = 184;
 
+        private readonly object syncRoot = new object();
         private readonly SortedDictionary<uint, byte[]> shortLog = new SortedDictionary<uint, byte[]>();
         private readonly SortedDictionary<uint, byte[]> longLog = new SortedDictionary<uint, byte[]>();
         private readonly SortedDictionary<uint, byte[]> alertLog = new SortedDictionary<uint, byte[]>();
@@ -84,7 +85,7 @@ namespace Fdi.Host
             Put(record, 5, mcuTimestamp);
             Put(record, 9, alertSummary);
             BitConverter.GetBytes((short)Math.Round(level * 100)).CopyTo(record, 13);
-            lock (this.shortLog)
+            lock (this.syncRoot)
             {
                 (isLongLog ? this.longLog : this.shortLog)[recordId] = record;
             }
@@ -111,7 +112,7 @@ namespace Fdi.Host
             Put(record, 20, alertDetailedInfo);
             Put(record, 28, alertSummary);
             BitConverter.GetBytes(level).CopyTo(record, 36);
-            lock (this.shortLog)
+            lock (this.syncRoot)
             {
                 this.alertLog[recordId] = record;
             }
@@ -136,7 +137,7 @@ namespace Fdi.Host
             BitConverter.GetBytes(level).CopyTo(curve, 24);
             Put(curve, 28, mcuTimestamp);
             signal.CopyTo(curve, 152);
-            lock (this.shortLog)
+            lock (this.syncRoot)
             {
                 this.liveEchoCurve = curve;
             }
@@ -149,7 +150,7 @@ namespace Fdi.Host
         /// <param name="writeRaw">Writes bytes at a holding register (little-endian words).</param>
         internal void Serve(Received65kCommand command, Action<int, byte[]> writeRaw)
         {
-            lock (this.shortLog)
+            lock (this.syncRoot)
             {
                 switch (command.Command)
                 {
