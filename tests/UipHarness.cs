@@ -213,6 +213,12 @@ namespace Solmera.Dalnoren.Tests
 
         public void Dispose()
         {
+            // As the UIP's close: the custom tools first
+            foreach (IUipTool tool in this.Tools.CustomTools.Values)
+            {
+                tool.Dispose();
+            }
+
             this.Tools.Navigation.CloseAll();
             this.Tools.Connection.Disconnect();
         }
