@@ -9,10 +9,11 @@ namespace Solmera.Dalnoren.UI
     /// show their pages through it (<see cref="PageViewSelector"/>). FooView shows FooViewModel, also
     /// FooHartViewModel, FooFieldbusViewModel, FooViewModelHart and FooViewModelBase (when there is no FooHartView),
     /// FooPageBase and the pages derived from these; the proof test wizards (PtFeatureAViewModel, ...) are shown by
-    /// PtFeatureView, GARTAREX's device setup display tab (DeviceSetupDisplayViewModel, HART only) by
+    /// PtFeatureView, the GARTAREX Fieldbus UpgradeViewModel (no UpgradeView beside it) by DeviceInfoUpgradeView, GARTAREX
+    /// HART's device setup display tab (DeviceSetupDisplayViewModel, no DeviceSetupDisplayView) by
     /// DeviceSetupDisplayHartView. The view is looked for in the namespace and assembly of the page type, of its base
-    /// types, then of the UIP (its assembly, whose name is its namespace); the page bases of this assembly have no
-    /// views. A page may have none (startup pages).
+    /// types, then of the UIP (its assembly, whose name is its namespace, and the views linked into it from GARTAREX
+    /// HART, 013's DiagOverviewView); the page bases of this assembly have no views. A page may have none (startup pages).
     /// </summary>
     public static class PageViews
     {
@@ -23,8 +24,12 @@ namespace Solmera.Dalnoren.UI
         private static readonly Dictionary<string, string> OtherViewNames = new Dictionary<string, string>
         {
             { "ProofTestWizardRootPage", "PtFeatureView" },
-            { "DeviceSetupDisplayViewModel", "DeviceSetupDisplayHartView" },
+            { "Solmera.Dalnoren.GARTAREX.Fieldbus.UpgradeViewModel", "DeviceInfoUpgradeView" },
+            { "Solmera.Dalnoren.GARTAREX.DeviceSetupDisplayViewModel", "DeviceSetupDisplayHartView" },
         };
+
+        // The namespace of the views that a UIP links in from GARTAREX HART (013): DiagOverviewView, the overview of a backup file
+        private const string LinkedViewNamespace = "Solmera.Dalnoren.GARTAREX.Hart";
 
         /// <summary>
         /// Finds the view type of a page type.
@@ -43,11 +48,12 @@ namespace Solmera.Dalnoren.UI
             if (uipAssembly != null)
             {
                 places.Add(new KeyValuePair<Assembly, string>(uipAssembly, uipAssembly.GetName().Name));
+                places.Add(new KeyValuePair<Assembly, string>(uipAssembly, LinkedViewNamespace));
             }
 
             for (Type type = pageType; type != null && type.Assembly != typeof(PageViews).Assembly; type = type.BaseType)
             {
-                foreach (string viewName in GetViewNames(type.Name.Split('`')[0]))
+                foreach (string viewName in GetViewNames(type.Name.Split('`')[0], type.FullName))
                 {
                     foreach (KeyValuePair<Assembly, string> place in places)
                     {
@@ -63,10 +69,10 @@ namespace Solmera.Dalnoren.UI
             return null;
         }
 
-        private static IEnumerable<string> GetViewNames(string pageName)
+        private static IEnumerable<string> GetViewNames(string pageName, string fullName)
         {
             string viewName;
-            if (OtherViewNames.TryGetValue(pageName, out viewName))
+            if (OtherViewNames.TryGetValue(pageName, out viewName) || OtherViewNames.TryGetValue(fullName, out viewName))
             {
                 yield return viewName;
             }
