@@ -47,6 +47,7 @@ namespace Solmera.Dalnoren.Tests
             Assert.Equal("Solmera.Dalnoren.UI.Pages.GsTankShapeView", view(typeof(GsTankTopShapeViewModel)));
             Assert.Equal("Solmera.Dalnoren.GARTAREX.Pages.PtFeatureView", view(typeof(PtFeatureAViewModel)));
             Assert.Equal("Solmera.Dalnoren.GARTAREX.DeviceSetupDisplayHartView", view(typeof(Solmera.Dalnoren.GARTAREX.DeviceSetupDisplayViewModel)));
+            Assert.Equal("Solmera.Dalnoren.UI.Pages.SmartMeterVerificationSimpleResultView", view(typeof(SmartMeterVerificationRecordViewModel)));
             Assert.Null(view(typeof(StartupRefreshSettingsViewModel)));
             Assert.Equal("Solmera.Dalnoren.GARTAREX.Hart.UpgradeView", view(typeof(Solmera.Dalnoren.GARTAREX.Hart.UpgradeViewModel)));
 

@@ -9,11 +9,12 @@ namespace Solmera.Dalnoren.UI
     /// show their pages through it (<see cref="PageViewSelector"/>). FooView shows FooViewModel, also
     /// FooHartViewModel, FooFieldbusViewModel, FooViewModelHart and FooViewModelBase (when there is no FooHartView),
     /// FooPageBase and the pages derived from these; the proof test wizards (PtFeatureAViewModel, ...) are shown by
-    /// PtFeatureView, the GARTAREX Fieldbus UpgradeViewModel (no UpgradeView beside it) by DeviceInfoUpgradeView, GARTAREX
-    /// HART's device setup display tab (DeviceSetupDisplayViewModel, no DeviceSetupDisplayView) by
-    /// DeviceSetupDisplayHartView. The view is looked for in the namespace and assembly of the page type, of its base
-    /// types, then of the UIP (its assembly, whose name is its namespace, and the views linked into it from GARTAREX
-    /// HART, 013's DiagOverviewView); the page bases of this assembly have no views. A page may have none (startup pages).
+    /// PtFeatureView, the GARTAREX Fieldbus UpgradeViewModel (no UpgradeView beside it) by DeviceInfoUpgradeView, the
+    /// verification record by SmartMeterVerificationSimpleResultView, GARTAREX HART's device setup display tab
+    /// (DeviceSetupDisplayViewModel, no DeviceSetupDisplayView) by DeviceSetupDisplayHartView. The view
+    /// is looked for in the namespace and assembly of the page type, of its base types, then of the UIP (its assembly,
+    /// whose name is its namespace, and the views linked into it from GARTAREX HART, 013's DiagOverviewView); the page
+    /// bases of this assembly have no views. A page may have none (startup pages).
     /// </summary>
     public static class PageViews
     {
@@ -26,6 +27,7 @@ namespace Solmera.Dalnoren.UI
             { "ProofTestWizardRootPage", "PtFeatureView" },
             { "Solmera.Dalnoren.GARTAREX.Fieldbus.UpgradeViewModel", "DeviceInfoUpgradeView" },
             { "Solmera.Dalnoren.GARTAREX.DeviceSetupDisplayViewModel", "DeviceSetupDisplayHartView" },
+            { "SmartMeterVerificationRecordViewModel", "SmartMeterVerificationSimpleResultView" },
         };
 
         // The namespace of the views that a UIP links in from GARTAREX HART (013): DiagOverviewView, the overview of a backup file
