@@ -10,7 +10,8 @@ namespace Solmera.Dalnoren.UI
     /// FooHartViewModel, FooFieldbusViewModel, FooViewModelHart and FooViewModelBase (when there is no FooHartView),
     /// FooPageBase and the pages derived from these; the proof test wizards (PtFeatureAViewModel, ...) are shown by
     /// PtFeatureView, the GARTAREX Fieldbus UpgradeViewModel (no UpgradeView beside it) by DeviceInfoUpgradeView, the
-    /// verification record by SmartMeterVerificationSimpleResultView. The view
+    /// verification record by SmartMeterVerificationSimpleResultView, GARTAREX HART's device setup display tab
+    /// (DeviceSetupDisplayViewModel, no DeviceSetupDisplayView) by DeviceSetupDisplayHartView. The view
     /// is looked for in the namespace and assembly of the page type, of its base types, then of the UIP (its assembly,
     /// whose name is its namespace, and the views linked into it from GARTAREX HART, 013's DiagOverviewView); the page
     /// bases of this assembly have no views. A page may have none (startup pages).
@@ -25,6 +26,7 @@ namespace Solmera.Dalnoren.UI
         {
             { "ProofTestWizardRootPage", "PtFeatureView" },
             { "Solmera.Dalnoren.GARTAREX.Fieldbus.UpgradeViewModel", "DeviceInfoUpgradeView" },
+            { "Solmera.Dalnoren.GARTAREX.DeviceSetupDisplayViewModel", "DeviceSetupDisplayHartView" },
             { "SmartMeterVerificationRecordViewModel", "SmartMeterVerificationSimpleResultView" },
         };
 
