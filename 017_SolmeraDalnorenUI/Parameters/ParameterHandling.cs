@@ -106,6 +106,9 @@ namespace Solmera.Dalnoren.Framework
         /// <summary>Same as <see cref="ReadOnly"/>.</summary>
         readOnly = ReadOnly,
 
+        /// <summary>Same as <see cref="ReadOnly"/> (the input, read only).</summary>
+        I = ReadOnly,
+
         /// <summary>Same as <see cref="ReadOnly"/>.</summary>
         IsDisplayOnly = ReadOnly,
 

@@ -27,7 +27,7 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
         {
             Label.Reference = "STR_WriteProtection";
 
-            Parameters.AddParameter("Status-WriteProtectStatus", ParameterHandling.ReadOnly);
+            Parameters.AddParameter("Status-WriteProtectStatus", ParameterHandling.I);
 
             string lockImage = ResourceManager.FindString("IMG_IconLock_128");
 
