@@ -32,7 +32,8 @@ namespace Solmera.Dalnoren.Tests
 
             // The pages: every page type that the code of the three maps names (their tabs, wizard steps, sub pages and dialogs).
             var seen = new HashSet<TypeDefinition>();
-            var queue = new Queue<TypeReference>(maps.Select(map => Read(resolver, map)));
+            // The root pages (their menus) with them, from the UIPs' starts.
+            var queue = new Queue<TypeReference>(maps.Concat(new[] { typeof(Solmera.Dalnoren.GARTAREX.Hart.UipStart), typeof(Solmera.Dalnoren.GARTAREX.Fieldbus.UipStart), typeof(Solmera.Dalnoren.FENVANOR.Hart.UipStart) }).Select(type => Read(resolver, type)));
             while (queue.Count > 0)
             {
                 TypeReference reference = queue.Dequeue();

@@ -9,9 +9,10 @@ namespace Solmera.Dalnoren.UI
     /// show their pages through it (<see cref="PageViewSelector"/>). FooView shows FooViewModel, also
     /// FooHartViewModel, FooFieldbusViewModel, FooViewModelHart and FooViewModelBase (when there is no FooHartView),
     /// FooPageBase and the pages derived from these; the proof test wizards (PtFeatureAViewModel, ...) are shown by
-    /// PtFeatureView. The view is looked for in the namespace and assembly of the page type, of its base types, then of
-    /// the UIP (its assembly, whose name is its namespace); the page bases of this assembly have no views. A page
-    /// may have none (startup pages).
+    /// PtFeatureView, the result of a smart meter verification (SmartMeterVerificationRecordViewModel) by
+    /// SmartMeterVerificationSimpleResultView. The view is looked for in the namespace and assembly of the page type, of
+    /// its base types, then of the UIP (its assembly, whose name is its namespace); the page bases of this assembly have
+    /// no views. A page may have none (startup pages).
     /// </summary>
     public static class PageViews
     {
@@ -22,6 +23,7 @@ namespace Solmera.Dalnoren.UI
         private static readonly Dictionary<string, string> OtherViewNames = new Dictionary<string, string>
         {
             { "ProofTestWizardRootPage", "PtFeatureView" },
+            { "SmartMeterVerificationRecordViewModel", "SmartMeterVerificationSimpleResultView" },
         };
 
         /// <summary>
