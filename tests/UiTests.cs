@@ -46,6 +46,7 @@ namespace Solmera.Dalnoren.Tests
             Assert.Equal("Solmera.Dalnoren.GARTAREX.Hart.DiagOverviewView", view(typeof(DiagOverviewViewModelHart)));
             Assert.Equal("Solmera.Dalnoren.UI.Pages.GsTankShapeView", view(typeof(GsTankTopShapeViewModel)));
             Assert.Equal("Solmera.Dalnoren.GARTAREX.Pages.PtFeatureView", view(typeof(PtFeatureAViewModel)));
+            Assert.Equal("Solmera.Dalnoren.UI.Pages.SmartMeterVerificationSimpleResultView", view(typeof(SmartMeterVerificationRecordViewModel)));
             Assert.Null(view(typeof(StartupRefreshSettingsViewModel)));
 
             foreach (string key in new[] { "STR_UnsavedChanges", "STR_UnsavedChangesMsg", "STR_Back", "STR_Distance", "STR_Level" })

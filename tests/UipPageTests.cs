@@ -2,6 +2,7 @@ using System.Linq;
 using Fdi.Host;
 using Solmera.Dalnoren.UI;
 using Solmera.Dalnoren.UI.Pages;
+using Solmera.Dalnoren.UI.Pages.Settings;
 using Xunit;
 
 namespace Solmera.Dalnoren.Tests
@@ -22,6 +23,19 @@ namespace Solmera.Dalnoren.Tests
                 Assert.Equal("EchoCurveSuppressedEchoes", harness.Navigate("EchoCurveSuppressedEchoes", "EchoCurveSuppressedEchoes", true));
                 var page = Assert.IsType<EchoCurveSuppressedEchoesViewModel>(CurrentPage(harness));
                 Assert.StartsWith("Distance [", page.DistanceHeader);
+            });
+        }
+
+        [Fact]
+        public void SettingsEntryOfTheRootViewsShowsTheAboutTab()
+        {
+            // The root views' Settings button navigates the menu's hidden entry by its path
+            UipHarness.Run("GARTAREX.Fieldbus", UipHarness.FieldbusHost(), harness =>
+            {
+                Assert.Equal("Settings", harness.Navigate("Settings", "Settings"));
+                var about = Assert.IsType<SettingsAboutViewModel>(Assert.IsType<SettingsViewModel>(CurrentPage(harness)).Pages.Single());
+                Assert.Equal(Framework.ProtocolType.Fieldbus, about.Protocol);
+                Assert.False(string.IsNullOrEmpty(about.UipVersion));
             });
         }
 
