@@ -28,12 +28,47 @@ namespace Solmera.Dalnoren.Tests
             using var context = new MetadataLoadContext(new PathAssemblyResolver(Directory.GetFiles(bin, "*.dll").Concat(Directory.GetFiles(framework, "*.dll")).Concat(Directory.GetFiles(Path.Combine(framework, "Facades"), "*.dll"))));
             Func<TypeDefinition, Type> typeOf = type => context.LoadFromAssemblyName(type.Module.Assembly.FullName).GetType(type.FullName.Replace('/', '+'));
             Type pageInterface = typeOf(Read(resolver, typeof(IPage)));
-            Type[] maps = { typeof(Solmera.Dalnoren.GARTAREX.Hart.UipNavigation), typeof(Solmera.Dalnoren.GARTAREX.Fieldbus.UipNavigation), typeof(Solmera.Dalnoren.FENVANOR.Hart.UipNavigation) };
+            Type[][] uips =
+            {
+                new[] { typeof(Solmera.Dalnoren.GARTAREX.Hart.UipNavigation), typeof(Solmera.Dalnoren.GARTAREX.Hart.UipStart) },
+                new[] { typeof(Solmera.Dalnoren.GARTAREX.Fieldbus.UipNavigation), typeof(Solmera.Dalnoren.GARTAREX.Fieldbus.UipStart) },
+                new[] { typeof(Solmera.Dalnoren.FENVANOR.Hart.UipNavigation), typeof(Solmera.Dalnoren.FENVANOR.Hart.UipStart) },
+            };
 
-            // The pages: every page type that the code of the three maps names (their tabs, wizard steps, sub pages and dialogs).
+            string root = bin;
+            while (!File.Exists(Path.Combine(root, "Solmera.Dalnoren.slnx")))
+            {
+                root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+            }
+
+            XName xamlClass = XName.Get("Class", "http://schemas.microsoft.com/winfx/2006/xaml");
+            var xamlByClass = Directory.GetFiles(root, "*.xaml", SearchOption.AllDirectories).Select(file => new { file, xaml = XDocument.Load(file) })
+                .Where(view => view.xaml.Root.Attribute(xamlClass) != null).ToDictionary(view => view.xaml.Root.Attribute(xamlClass).Value);
+            var failures = new List<string>();
+            foreach (Type[] uip in uips)
+            {
+                Assembly uipAssembly = context.LoadFromAssemblyName(uip[0].Assembly.FullName);
+                foreach (Type page in Pages(resolver, uip).Where(type => !type.IsAbstract).Select(typeOf).Where(pageInterface.IsAssignableFrom))
+                {
+                    Type view = PageViews.FindViewType(page, uipAssembly);
+                    if (view != null && xamlByClass.TryGetValue(view.FullName, out var found))
+                    {
+                        failures.AddRange(Unresolved(found.xaml, page, view.Assembly, context).Select(name => found.file.Substring(root.Length).TrimStart(Path.DirectorySeparatorChar) + ": " + name + " (" + page.FullName + ")"));
+                    }
+                }
+            }
+
+            Assert.True(failures.Count == 0, "Bindings their page lacks:\n" + string.Join("\n", failures.Distinct().OrderBy(line => line)));
+        }
+
+        /// <summary>
+        /// The types that the code of a UIP's map and start names, followed through their IL: its pages (the root page and
+        /// the pages of the map with their tabs, wizard steps, sub pages and dialogs) among them.
+        /// </summary>
+        private static HashSet<TypeDefinition> Pages(IAssemblyResolver resolver, Type[] roots)
+        {
             var seen = new HashSet<TypeDefinition>();
-            // The root pages (their menus) with them, from the UIPs' starts.
-            var queue = new Queue<TypeReference>(maps.Concat(new[] { typeof(Solmera.Dalnoren.GARTAREX.Hart.UipStart), typeof(Solmera.Dalnoren.GARTAREX.Fieldbus.UipStart), typeof(Solmera.Dalnoren.FENVANOR.Hart.UipStart) }).Select(type => Read(resolver, type)));
+            var queue = new Queue<TypeReference>(roots.Select(type => Read(resolver, type)));
             while (queue.Count > 0)
             {
                 TypeReference reference = queue.Dequeue();
@@ -54,28 +89,7 @@ namespace Solmera.Dalnoren.Tests
                 }
             }
 
-            string root = bin;
-            while (!File.Exists(Path.Combine(root, "Solmera.Dalnoren.slnx")))
-            {
-                root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
-            }
-
-            XName xamlClass = XName.Get("Class", "http://schemas.microsoft.com/winfx/2006/xaml");
-            var xamlByClass = Directory.GetFiles(root, "*.xaml", SearchOption.AllDirectories).Select(file => new { file, xaml = XDocument.Load(file) })
-                .Where(view => view.xaml.Root.Attribute(xamlClass) != null).ToDictionary(view => view.xaml.Root.Attribute(xamlClass).Value);
-            var failures = new List<string>();
-            foreach (Type page in seen.Where(type => !type.IsAbstract).Select(typeOf).Where(pageInterface.IsAssignableFrom))
-            {
-                foreach (Type view in maps.Select(map => PageViews.FindViewType(page, context.LoadFromAssemblyName(map.Assembly.FullName))).Where(view => view != null).Distinct())
-                {
-                    if (xamlByClass.TryGetValue(view.FullName, out var found))
-                    {
-                        failures.AddRange(Unresolved(found.xaml, page, view.Assembly, context).Select(name => found.file.Substring(root.Length).TrimStart(Path.DirectorySeparatorChar) + ": " + name + " (" + page.Name + ")"));
-                    }
-                }
-            }
-
-            Assert.True(failures.Count == 0, "Bindings their page lacks:\n" + string.Join("\n", failures.Distinct().OrderBy(line => line)));
+            return seen;
         }
 
         private static TypeDefinition Read(IAssemblyResolver resolver, Type type) => resolver.Resolve(AssemblyNameReference.Parse(type.Assembly.FullName)).MainModule.GetType(type.FullName);
