@@ -467,8 +467,7 @@ namespace Solmera.Dalnoren.UI
         /// </summary>
         protected virtual bool CheckValuesUpdated()
         {
-            return this.Parameters.HasValuesUpdated
-                || this.Pages.OfType<DevicePageBase>().Any(p => p.Parameters.HasValuesUpdated);
+            return this.HasParameterChanges();
         }
 
         /// <summary>
@@ -494,6 +493,14 @@ namespace Solmera.Dalnoren.UI
         /// be applied (WriteProtectionDisable always); a page with changes of its own overrides this method.
         /// </summary>
         protected virtual bool CheckUnsavedChanges()
+        {
+            return this.HasParameterChanges();
+        }
+
+        /// <summary>
+        /// Checks whether the user changed values in the parameters of the page (or of its sub pages).
+        /// </summary>
+        private bool HasParameterChanges()
         {
             return this.Parameters.HasValuesUpdated
                 || this.Pages.OfType<DevicePageBase>().Any(p => p.Parameters.HasValuesUpdated);

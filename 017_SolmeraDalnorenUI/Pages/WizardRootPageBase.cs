@@ -148,12 +148,7 @@ namespace Solmera.Dalnoren.UI
         /// </summary>
         protected virtual void SwitchToNextPage()
         {
-            int index = this.CurrentPageIndex + 1;
-            while (index < this.Pages.Count && ((this.Pages[index] as WizardPageBase)?.IsSkipped ?? false))
-            {
-                index++;
-            }
-
+            int index = this.FindPageThatApplies(this.CurrentPageIndex + 1, 1);
             if (index < this.Pages.Count)
             {
                 this.CurrentPage = this.Pages[index];
@@ -166,17 +161,28 @@ namespace Solmera.Dalnoren.UI
         /// </summary>
         protected virtual void SwitchToPreviousPage()
         {
-            int index = this.CurrentPageIndex - 1;
-            while (index >= 0 && ((this.Pages[index] as WizardPageBase)?.IsSkipped ?? false))
-            {
-                index--;
-            }
-
+            int index = this.FindPageThatApplies(this.CurrentPageIndex - 1, -1);
             if (index >= 0)
             {
                 this.CurrentPage = this.Pages[index];
                 this.StepIndex--;
             }
+        }
+
+        /// <summary>
+        /// Finds the first page from an index on, in a direction, that the wizard does not skip.
+        /// </summary>
+        /// <param name="index">The index of the first page to look at.</param>
+        /// <param name="direction">1 to look forward, -1 to look back.</param>
+        /// <returns>The index of the page; outside <see cref="DevicePageBase.Pages"/> when there is none.</returns>
+        private int FindPageThatApplies(int index, int direction)
+        {
+            while (index >= 0 && index < this.Pages.Count && ((this.Pages[index] as WizardPageBase)?.IsSkipped ?? false))
+            {
+                index += direction;
+            }
+
+            return index;
         }
 
         /// <summary>
