@@ -84,6 +84,22 @@ namespace Solmera.Dalnoren.Tests
         }
 
         [Fact]
+        public void GartarexFieldbusStartupTakesThePresentationLengthUnitFromTheDevice()
+        {
+            // MTB.LENGTH_UNITS (2 bytes) in feet, where the settings' default is metres
+            HostDeviceAccess host = UipHarness.FieldbusHost();
+            host.FieldbusDevice.SetBlockParameter(1120, 0, new byte[] { 0x03, 0xFA });
+            UipHarness.Run("GARTAREX.Fieldbus", host, harness =>
+            {
+                harness.Navigate(harness.StartPath, "StartupReadCriticalParameters", afterCallback: true);
+                Assert.Empty(harness.Messages);
+                uint feet = (uint)harness.Tools.Device.UnitConverter.ConvertProtocolUnitToUipUnit(1018u);
+                Assert.NotEqual(((R5408UipSettings)harness.Tools.Settings).LengthUnit, feet);
+                Assert.Equal(feet, harness.Tools.Device.GetParameter("PresentationLengthUnit").Value.DeviceValue);
+            });
+        }
+
+        [Fact]
         public void DeviceOfASoftwareRevisionWithoutDeviceFilesIsRefused()
         {
             // Revision 2A0 needs device files of 2A0 or newer: the UIP has 1D0 only

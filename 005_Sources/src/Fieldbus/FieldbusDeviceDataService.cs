@@ -482,7 +482,7 @@ namespace Solmera.Dalnoren.Fieldbus
                             deviceValue = Convert.ToUInt32(commandData.Data[0]);
                             break;
                         case 2:
-                            deviceValue = commandData.GetUInt16(0);
+                            deviceValue = (uint)commandData.GetUInt16(0);
                             break;
                         default:
                             deviceValue = commandData.GetUInt32(0);
