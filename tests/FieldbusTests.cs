@@ -107,7 +107,7 @@ namespace Solmera.Dalnoren.Tests
 
             Assert.Equal(21.5f, results[0].Value);
             Assert.Equal(44u, results[1].Value);
-            Assert.Equal((ushort)1018, results[2].Value);
+            Assert.Equal(1018u, results[2].Value);
         }
 
         [Fact]
@@ -168,7 +168,7 @@ namespace Solmera.Dalnoren.Tests
             List<ReadResult> results = fieldDevice.ReadParameters(new List<string> { "AoutCtrl-HighAlarmCurrent", "MTB.LENGTH_UNITS" });
 
             Assert.Equal(21.5f, results[0].Value);
-            Assert.Equal((ushort)1018, results[1].Value);
+            Assert.Equal(1018u, results[1].Value);
         }
 
         [Fact]

@@ -130,7 +130,7 @@ namespace Solmera.Dalnoren.Tests
             device.SetBlockParameter(1060, 0, Encoding.ASCII.GetBytes("GARTAREX".PadRight(32)));
             foreach (uint modeBlock in new uint[] { 1005, 1105, 1145 })
             {
-                device.AddModeBlock(modeBlock, 8);
+                device.AddModeBlock(modeBlock, 0x10);
             }
 
             return new HostDeviceAccess(device);
@@ -236,8 +236,12 @@ namespace Solmera.Dalnoren.Tests
         public MessageResult ShowModal(string title, string message, string details, MessageButtonPreset buttons, MessageIcon icon)
         {
             this.Messages.Add(message + " " + details);
-            this.frame.Continue = false;
-            return MessageResult.Ok;
+            if (this.frame != null)
+            {
+                this.frame.Continue = false;
+            }
+
+            return buttons == MessageButtonPreset.YesNo ? MessageResult.Yes : MessageResult.Ok;
         }
 
         void IUiProgressDialog.Show()

@@ -185,7 +185,7 @@ namespace Fdi.Host
         /// A write of the target mode sets the actual mode too.
         /// </summary>
         /// <param name="index">Object dictionary index of the MODE_BLK record.</param>
-        /// <param name="mode">The mode byte (e.g. 8 auto, 128 out of service).</param>
+        /// <param name="mode">The mode byte as it is sent: the bit string in reversed bit order (0x10 auto (8), 0x01 out of service (128)).</param>
         public void AddModeBlock(uint index, byte mode)
         {
             lock (this.SyncRoot)

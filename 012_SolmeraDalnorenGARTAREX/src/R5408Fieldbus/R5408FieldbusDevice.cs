@@ -95,6 +95,7 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
             {
                 uint status = (uint)e.NewValue;
                 Options.IsWriteProtectedHardware = (status & 8u) == 8u;
+                ((R5408DeviceOptions)Options).IsWriteProtectedFieldbusHardware = Options.IsWriteProtectedHardware;
                 ((R5408DeviceOptions)Options).IsWriteProtectedFieldbusSoftware = (status & 16u) == 16u;
 
                 CheckWriteProtection();
