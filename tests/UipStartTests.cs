@@ -91,7 +91,8 @@ namespace Solmera.Dalnoren.Tests
             host.FieldbusDevice.SetBlockParameter(1120, 0, new byte[] { 0x03, 0xFA });
             UipHarness.Run("GARTAREX.Fieldbus", host, harness =>
             {
-                harness.Navigate(harness.StartPath, "StartupReadCriticalParameters", afterCallback: true);
+                // On to the next startup page: StartupReadCriticalParameters' callback has updated the units
+                Assert.Equal("StartupDeviceSpecific", harness.Navigate(harness.StartPath, "StartupDeviceSpecific"));
                 Assert.Empty(harness.Messages);
                 uint feet = (uint)harness.Tools.Device.UnitConverter.ConvertProtocolUnitToUipUnit(1018u);
                 Assert.NotEqual(((R5408UipSettings)harness.Tools.Settings).LengthUnit, feet);
