@@ -50,7 +50,6 @@ namespace Solmera.Dalnoren.Tests
             SimulatedFieldbusDevice device = host.FieldbusDevice;
             UipHarness.Run("GARTAREX.Fieldbus", host, harness =>
             {
-
                 // Confirmed: the feature select's write lock bit, then the lock (2, locked)
                 Execute(harness, "ChangeWriteProtectionCommand");
                 Assert.True(harness.RunUntil(() => device.GetBlockParameter(1034, 0)[0] == 2));
