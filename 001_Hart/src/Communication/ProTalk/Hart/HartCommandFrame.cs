@@ -151,6 +151,11 @@ namespace Solmera.Dalnoren.Communication.Hart
                 else
                 {
                     // Expanded Request
+                    if (Data.Length < 2)
+                    {
+                        return new HartCommand(Address, (byte)HartCommandNumber.ExpandedHartCommand, Data, Status);
+                    }
+
                     byte[] tmpData = new byte[Data.Length - 2];
 
                     // Cut out expanded-command number
