@@ -176,6 +176,8 @@ namespace Solmera.Dalnoren.Database.GARTAREX.Converter
 							Logger.Trace(TraceLevel.Warning,
 								"Incorrect step of Distances array in record {0} ({1}). Record skipped.", RecordID,
 								step);
+							xml.Read();
+							xml.ReadEndElement();
 							return;
 						}
 					}
