@@ -319,7 +319,14 @@ namespace Solmera.Dalnoren.Database.GARTAREX.Converter
 			{
 				XmlSerializer serializer = new XmlSerializer(typeof(List<DataLogRecord>));
 
-				Framework.Serialization.DeserializeXmlFile(fileName, typeof(DataLogStorage));
+				DataLogStorage instance = Framework.Serialization.DeserializeXmlFile(fileName, typeof(DataLogStorage)) as DataLogStorage;
+				if (instance != null)
+				{
+					foreach (DataLogRecord record in instance.Items.Values)
+					{
+						AddDataLogRecord(record);
+					}
+				}
 			}
 			catch (Exception ex)
 			{
@@ -366,7 +373,12 @@ namespace Solmera.Dalnoren.Database.GARTAREX.Converter
 			xml.WriteEndElement();
 
 			var records = new List<DataLogRecord>();
-			foreach (DataLogRecord dataLogRecord in dataLog.Values.ToList())
+			List<DataLogRecord> snapshot;
+			lock (StorageLock)
+			{
+				snapshot = dataLog.Values.ToList();
+			}
+			foreach (DataLogRecord dataLogRecord in snapshot)
 			{
 				if (dataLogRecord.McuTimeStamp >= fileStartMcuTimestamp
 				    && dataLogRecord.McuTimeStamp <= fileEndMcuTimestamp)
