@@ -74,7 +74,7 @@ namespace Solmera.Dalnoren.Database.GARTAREX
             rval = rval ^ this.MinimumAmplitude.GetHashCode();
             rval = rval ^ this.NearZoneAmplitude.GetHashCode();
             rval = rval ^ this.NearZoneDistance.GetHashCode();
-            rval = rval ^ this.Points.GetHashCode();
+            rval = rval ^ this.Points.Count.GetHashCode();
             return rval;
         }
     }
