@@ -218,6 +218,8 @@ namespace Solmera.Dalnoren.Fdi
             {
                 Logger.Trace(ex, "Connection error.");
 
+                IsConnected = false;
+
                 return false;
             }
         }
