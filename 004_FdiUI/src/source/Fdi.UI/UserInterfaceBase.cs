@@ -145,7 +145,7 @@ namespace Solmera.Dalnoren.Fdi.UI
                 throw new ArgumentException("AsyncResult from earlier BeginClose call expected.");
             }
 
-            asyncResult.AsyncWaitHandle.WaitOne();
+            this.closeDel.EndInvoke(asyncResult);
             this.State = Solmera.Dalnoren.UI.UipState.Closed;
         }
 
