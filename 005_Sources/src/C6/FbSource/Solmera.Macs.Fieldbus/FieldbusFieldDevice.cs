@@ -77,6 +77,20 @@ namespace Solmera.Dalnoren.Fieldbus
             List<FieldbusDataRequest> dataRequest = this.PrepareReadFieldbusDataRequest(parameters, ref paramsToRead);
 
             SimpleOperation operation = new SimpleOperation(parameters, callback, asyncState);
+
+            if (!dataRequest.Any())
+            {
+                List<ReadResult> noOperationResult = new List<ReadResult>();
+                foreach (string name in parameters)
+                {
+                    ReadResult readResult = new ReadResult(name);
+                    readResult.SetResult(null, ReadStatus.NoOperation, DateTime.Now);
+                    noOperationResult.Add(readResult);
+                }
+                operation.Complete(noOperationResult, OperationResult.Success);
+                return operation;
+            }
+
             SimpleOperation childOperation = this.BeginSendFieldbusData(dataRequest, priority, this.ReadParametersCallback, null) as SimpleOperation;
 
             operation.SetChild(childOperation);
@@ -221,7 +235,10 @@ namespace Solmera.Dalnoren.Fieldbus
                 if (this.Parameters.TryGetValue(result[i].Name, out param))
                 {
                     result[i].SetResult(null, ReadStatus.Failure, timestamp);
-                    param.Value.ReadStatus.DecreaseReadCounter((int)childOperation.Priority);
+                    if (this.BlockParametersInfo.Any(b => b.Name == result[i].Name))
+                    {
+                        param.Value.ReadStatus.DecreaseReadCounter((int)childOperation.Priority);
+                    }
                 }
                 else
                 {
@@ -249,15 +266,22 @@ namespace Solmera.Dalnoren.Fieldbus
 
             parameter.Value.ReadStatus.DecreaseReadCounter((int)priority);
 
-            try
+            if (dataResponse.Status == AsyncStatus.Success && dataResponse.CommandData.ErrorClassification == 0)
             {
-                ushort size = parameter.Info.Size;
+                try
+                {
+                    ushort size = parameter.Info.Size;
 
-                deviceValue = this.ParseFieldbusDataBlockValue(dataResponse.CommandData, parameter.Info.ParameterType, size);
+                    deviceValue = this.ParseFieldbusDataBlockValue(dataResponse.CommandData, parameter.Info.ParameterType, size);
 
-                readStatus = ReadStatus.Success;
+                    readStatus = ReadStatus.Success;
+                }
+                catch (Exception)
+                {
+                    readStatus = ReadStatus.Failure;
+                }
             }
-            catch (Exception)
+            else
             {
                 readStatus = ReadStatus.Failure;
             }
