@@ -35,15 +35,19 @@ namespace Solmera.Dalnoren.Fieldbus
             List<IParameter> paramsToRead = new List<IParameter>();
             List<FieldbusDataRequest> dataRequest = PrepareReadFieldbusDataRequest(model, parameters, ref paramsToRead);
 
-            SimpleOperation readParametersOperation = new SimpleOperation(parameters, callback, asyncState);
-            SimpleOperation fieldbusDataOperation =
-                BeginSendFieldbusData(dataRequest, priority, (ar) => ReadParametersCallback(ar, model), null) as SimpleOperation;
-            readParametersOperation.SetChild(fieldbusDataOperation);
-
             // Increase to set that read operation is in progress.
             foreach (var param in paramsToRead)
             {
                 param.Value.ReadStatus.IncreaseReadCounter((int)priority);
+            }
+
+            SimpleOperation readParametersOperation = new SimpleOperation(parameters, callback, asyncState);
+            object childLinkLock = new object();
+            lock (childLinkLock)
+            {
+                SimpleOperation fieldbusDataOperation =
+                    BeginSendFieldbusData(dataRequest, priority, (ar) => { lock (childLinkLock) { } ReadParametersCallback(ar, model); }, null) as SimpleOperation;
+                readParametersOperation.SetChild(fieldbusDataOperation);
             }
 
             return readParametersOperation;
@@ -153,14 +157,22 @@ namespace Solmera.Dalnoren.Fieldbus
             parameter.Value.ReadStatus.DecreaseReadCounter((int)priority);
 
             // Process data from field device.
-            try
+            if (dataResponse.Status == AsyncStatus.Success && dataResponse.CommandData.ErrorClassification == 0)
             {
-                var blockSize = parameter.Info.Size;
-                deviceValue = ParseFieldbusDataBlockValue(dataResponse.CommandData, parameter.Info.ParameterType, blockSize);
-                deviceValueReadStatus = ReadStatus.Good;
+                try
+                {
+                    var blockSize = parameter.Info.Size;
+                    deviceValue = ParseFieldbusDataBlockValue(dataResponse.CommandData, parameter.Info.ParameterType, blockSize);
+                    deviceValueReadStatus = ReadStatus.Good;
+                }
+                catch (Exception)
+                {
+                    deviceValueReadStatus = ReadStatus.Error;
+                }
             }
-            catch (Exception)
+            else
             {
+                // Message transmission is not completely successful.
                 deviceValueReadStatus = ReadStatus.Error;
             }
 
