@@ -55,7 +55,7 @@ namespace Solmera.Dalnoren.Fieldbus
 		{
 			byte[] data = new byte[4];
 			Array.Copy(Data, offset, data, 0, 4);
-			data = new byte[] { data[1], data[0], data[3], data[2] };
+			Array.Reverse(data);
 			return BitConverter.ToInt32(data, 0);
 		}
 		public override uint GetUInt32(int offset)
