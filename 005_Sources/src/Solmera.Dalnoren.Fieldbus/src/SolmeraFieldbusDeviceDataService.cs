@@ -249,7 +249,7 @@ namespace Solmera.Dalnoren.Fieldbus
             uint startAddress = (address / 2) * 2;
             uint startOffset = address % 2;
 
-            uint byteCountWithoutFirstBytes = byteCount - (2 - startOffset) * 2;
+            uint byteCountWithoutFirstBytes = byteCount > (2 - startOffset) * 2 ? byteCount - (2 - startOffset) * 2 : 0;
 
             // Calculate total register count for reading required value
             uint regCountToRead = 2 + byteCountWithoutFirstBytes / 2;
@@ -947,6 +947,11 @@ namespace Solmera.Dalnoren.Fieldbus
                         }
                     }
                 }
+            }
+
+            if (changedValues.Count > 0)
+            {
+                RaiseDataChanged(changedValues);
             }
         }
 
