@@ -349,7 +349,7 @@ namespace Solmera.Dalnoren.Fieldbus
         {
             uint alignedAddress = (address / 2) * 2;
             uint alignedAddressOffset = address % 2;
-            uint tailByteCount = byteCount - ((2 - alignedAddressOffset) * 2);
+            uint tailByteCount = byteCount > (2 - alignedAddressOffset) * 2 ? byteCount - ((2 - alignedAddressOffset) * 2) : 0;
             uint registerCount = 2 + tailByteCount / 2;
             if (tailByteCount % 4 > 0) registerCount++;
 
@@ -1279,7 +1279,7 @@ namespace Solmera.Dalnoren.Fieldbus
                 }
             }
 
-            return true;
+            return isRequestAccepted;
         }
         #endregion
     }
