@@ -38,6 +38,7 @@ namespace Solmera.Dalnoren.Framework
             // register worker to perform dynamic changes
             this.subscriptionDispatcher = new BackgroundWorker();
             this.subscriptionDispatcher.DoWork += this.OnSubscriptionDispatcher;
+            this.subscriptionDispatcher.RunWorkerCompleted += this.OnSubscriptionDispatcherCompleted;
             this.subscriptionDispatcherInactiveFlag = new ManualResetEvent(true);
         }
 
@@ -86,7 +87,10 @@ namespace Solmera.Dalnoren.Framework
                         this.isActive = true;
 
                         // Trigger work to start
-                        this.subscriptionDispatcher.RunWorkerAsync();
+                        if (!this.subscriptionDispatcher.IsBusy)
+                        {
+                            this.subscriptionDispatcher.RunWorkerAsync();
+                        }
                     }
                 }
 
@@ -232,6 +236,22 @@ namespace Solmera.Dalnoren.Framework
         }
 
         /// <summary>
+        /// Starts the worker again if monitoring was activated while it was finishing.
+        /// </summary>
+        /// <param name="sender">The sender.</param>
+        /// <param name="args">The <see cref="RunWorkerCompletedEventArgs"/> instance containing the event data.</param>
+        private void OnSubscriptionDispatcherCompleted(object sender, RunWorkerCompletedEventArgs args)
+        {
+            lock (this.subscriptionLock)
+            {
+                if (this.isActive && !this.subscriptionDispatcher.IsBusy)
+                {
+                    this.subscriptionDispatcher.RunWorkerAsync();
+                }
+            }
+        }
+
+        /// <summary>
         /// Represents entry point for the subcscription object publisher that executes within another thread.
         /// </summary>
         /// <param name="sender">The sender.</param>
@@ -241,45 +261,58 @@ namespace Solmera.Dalnoren.Framework
             while (this.isActive)
             {
                 this.subscriptionDispatcherInactiveFlag.Reset();
-
-                var parametersToRead = new List<string>();
-                lock (this.subscriptionLock)
+                try
                 {
-                    if (this.subscriptions.Count > 0)
+                    var parametersToRead = new List<string>();
+                    lock (this.subscriptionLock)
                     {
-                        DateTime current = DateTime.Now;
-                        foreach (var subscription in this.subscriptions.Values)
+                        if (this.subscriptions.Count > 0)
                         {
-                            // only poll mode is handled here.
-                            if (subscription.Mode == SubscriptionMode.Poll && subscription.IsEnabled)
+                            DateTime current = DateTime.Now;
+                            foreach (var subscription in this.subscriptions.Values)
                             {
-                                foreach(var name in subscription.MonitoredItems)
+                                // only poll mode is handled here.
+                                if (subscription.Mode == SubscriptionMode.Poll && subscription.IsEnabled)
                                 {
-                                    if (name != null)
+                                    foreach(var name in subscription.MonitoredItems)
                                     {
-                                        var parameter = this.device.GetParameter(name);
-                                        if (((current - parameter.Value.Timestamp).TotalMilliseconds > subscription.UpdateRate) &&
-                                            parameter.Value.ReadStatus.CheckReadNecessity((int)this.priority))
+                                        if (name != null)
                                         {
-                                            parametersToRead.Add(name);
+                                            var parameter = this.device.GetParameter(name);
+                                            if (((current - parameter.Value.Timestamp).TotalMilliseconds > subscription.UpdateRate) &&
+                                                parameter.Value.ReadStatus.CheckReadNecessity((int)this.priority))
+                                            {
+                                                parametersToRead.Add(name);
+                                            }
                                         }
                                     }
                                 }
                             }
                         }
                     }
-                }
 
-                if (parametersToRead.Count > 0)
+                    if (parametersToRead.Count > 0)
+                    {
+                        // update only those values that are not up to date.
+                        this.device.BeginReadParameters(parametersToRead, priority, null, null);
+                    }
+
+                    // sleep to release more time for data processors.
+                    Thread.Sleep(100);
+                }
+                catch
                 {
-                    // update only those values that are not up to date.
-                    this.device.BeginReadParameters(parametersToRead, priority, null, null);
+                    lock (this.subscriptionLock)
+                    {
+                        this.isActive = false;
+                    }
+
+                    throw;
                 }
-
-                // sleep to release more time for data processors.
-                Thread.Sleep(100);
-
-                this.subscriptionDispatcherInactiveFlag.Set();
+                finally
+                {
+                    this.subscriptionDispatcherInactiveFlag.Set();
+                }
             }
         }
     }
