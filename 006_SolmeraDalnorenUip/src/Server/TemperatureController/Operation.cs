@@ -133,18 +133,21 @@ namespace Solmera.Dalnoren.Framework
 
         protected virtual bool InternalComplete(object response, OperationResult result, bool isAsyncCallback)
         {
-            if (Completed)
+            lock (OperationLock)
             {
-                return false;
-            }
-            Completed = true;
-            InnerResponse = response;
+                if (Completed)
+                {
+                    return false;
+                }
+                Completed = true;
+                InnerResponse = response;
 
-            Status.SetResult(result);
+                Status.SetResult(result);
 
-            if (OperationEvent != null)
-            {
-                OperationEvent.Set();
+                if (OperationEvent != null)
+                {
+                    OperationEvent.Set();
+                }
             }
 
             if (Callback != null)
