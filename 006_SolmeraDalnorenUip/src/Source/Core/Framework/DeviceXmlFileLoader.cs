@@ -263,6 +263,7 @@ namespace Solmera.Dalnoren.Framework
                                 if (pValidation != null)
                                 {
                                     device.AddParameter(pInfo, pValidation);
+                                    pValidation = null;
                                 }
                             }
                         }
