@@ -467,6 +467,7 @@ namespace Solmera.Dalnoren.Framework
                                 if (currentValidation != null)
                                 {
                                     model.AddParameter(currentInfo, currentValidation);
+                                    currentValidation = null;
                                 }
                             }
                         }
