@@ -41,13 +41,23 @@ namespace Solmera.Dalnoren.Hart
             }
 
             SimpleOperation operation = new SimpleOperation(parameters, callback, asyncState);
-            SimpleOperation subOperation = BeginSendHartData(hartRequest, priority, ar => ReadParametersCallback(ar, model), null) as SimpleOperation;
-            operation.SetChild(subOperation); //Cancel
+            int pendingSteps = 2;
+            IAsyncResult sentResult = null;
 
             foreach (IParameter param in paramsToRead)
             {
                 param.Value.ReadStatus.IncreaseReadCounter((int)priority);
             }
+
+            SimpleOperation subOperation = BeginSendHartData(hartRequest, priority, ar =>
+            {
+                sentResult = ar;
+                if (Interlocked.Decrement(ref pendingSteps) == 0)
+                    ReadParametersCallback(ar, model);
+            }, null) as SimpleOperation;
+            operation.SetChild(subOperation); //Cancel
+            if (Interlocked.Decrement(ref pendingSteps) == 0)
+                ReadParametersCallback(sentResult, model);
 
             return operation;
         }
@@ -230,8 +240,17 @@ namespace Solmera.Dalnoren.Hart
             }
 
             SimpleOperation operation = new SimpleOperation(parameters, callback, asyncState);
-            SimpleOperation subOperation = BeginSendHartData(hartRequest, priority, ar => WriteParametersCallback(ar, model), null) as SimpleOperation;
+            int pendingSteps = 2;
+            IAsyncResult sentResult = null;
+            SimpleOperation subOperation = BeginSendHartData(hartRequest, priority, ar =>
+            {
+                sentResult = ar;
+                if (Interlocked.Decrement(ref pendingSteps) == 0)
+                    WriteParametersCallback(ar, model);
+            }, null) as SimpleOperation;
             operation.SetChild(subOperation); //Cancel
+            if (Interlocked.Decrement(ref pendingSteps) == 0)
+                WriteParametersCallback(sentResult, model);
 
             return operation;
         }
