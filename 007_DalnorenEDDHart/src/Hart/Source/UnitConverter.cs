@@ -120,8 +120,8 @@ namespace Solmera.Dalnoren.Hart
                 case 115: { unitCode = UnitCode.MPM; } break;
                 case 120: { unitCode = UnitCode.IN_H2O; } break;
 
-                case 32: { unitCode = UnitCode.DEG_F; } break;
-                case 33: { unitCode = UnitCode.DEG_C; } break;
+                case 32: { unitCode = UnitCode.DEG_C; } break;
+                case 33: { unitCode = UnitCode.DEG_F; } break;
             }
 
             return unitCode;
