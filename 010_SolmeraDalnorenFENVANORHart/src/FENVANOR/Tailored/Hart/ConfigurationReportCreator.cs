@@ -787,7 +787,7 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
                     {
                         uint.TryParse(this.Parameters["DeviceInfo-StartCode_Lo"].DisplayValue, out uint deviceInfoStartCodeLo);
                         uint.TryParse(this.Parameters["DeviceInfo-StartCode_Hi"].DisplayValue, out uint deviceInfoStartCodeHi);
-                        ulong startCode = deviceInfoStartCodeHi + ((ulong)deviceInfoStartCodeLo << 32);
+                        ulong startCode = deviceInfoStartCodeLo + ((ulong)deviceInfoStartCodeHi << 32);
                         name = ResourceManager.FindString("STR_StartCode");
                         value = startCode.ToString("X16");
                         break;
