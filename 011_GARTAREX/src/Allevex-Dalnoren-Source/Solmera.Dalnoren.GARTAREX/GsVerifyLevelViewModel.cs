@@ -575,9 +575,10 @@ namespace Solmera.Dalnoren.GARTAREX
                             double displayedValueConverted = (float)this.actualLevelParameter.ValidatedDisplayValueConverted;
                             this.actualLevelParameter.DeviceParameter.Value.SetDeviceValue(displayedValueConverted);
 
-                            for (int i = 0; i < this.TankEchoes.Count; i++)
+                            List<double[]> echoesInMeters = this.TankEchoesInMeters;
+                            for (int i = 0; i < echoesInMeters.Count; i++)
                             {
-                                if (!double.IsNaN(this.TankEchoes[i][0]) && Math.Abs(displayedValueConverted - this.TankEchoesInMeters[i][0]) < 0.001)
+                                if (!double.IsNaN(echoesInMeters[i][0]) && Math.Abs(displayedValueConverted - echoesInMeters[i][0]) < 0.001)
                                 {
                                     mode = 0; // absolute
                                 }
