@@ -254,6 +254,10 @@ namespace Solmera.Dalnoren.GARTAREX
       {
         keepSafetyModeEnabled = true;
       }
+      else
+      {
+        keepSafetyModeEnabled = false;
+      }
 
       if ( IsProtectedWithoutPassword )
       {
