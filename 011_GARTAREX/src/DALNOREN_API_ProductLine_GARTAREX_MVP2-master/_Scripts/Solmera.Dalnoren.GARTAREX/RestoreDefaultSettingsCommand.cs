@@ -87,6 +87,7 @@ namespace Solmera.Dalnoren.GARTAREX
             instructionText = ResourceManager.FindString(functionResultTextKey) + Environment.NewLine + Environment.NewLine +
                 ResourceManager.FindString("STR_RestoreToDefaultsWarning") + Environment.NewLine + Environment.NewLine +
                 ResourceManager.FindString("STR_DoYouWantToRestoreDefaultSettingsMsg");
+            UipTools.Dialog.Progress.Hide();
             MessageResult response = UipTools.Dialog.Message.ShowModal(resultText, instructionText, string.Empty, MessageButtonPreset.YesNo, MessageIcon.Warning);
 
             if (response == MessageResult.Yes)
