@@ -136,7 +136,10 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
 		{
 			if (LevelValueDerivedAnalogOutputParameter != null)
 			{
-				calculatedDeviation = (float)LevelValueDerivedAnalogOutputParameter.ValidatedDisplayValueConverted - (float)MeasuredValueParameter.ValidatedDisplayValueConverted;
+				if (MeasuredValueParameter.ValidatedDisplayValueConverted != null && LevelValueDerivedAnalogOutputParameter.ValidatedDisplayValueConverted != null)
+				{
+					calculatedDeviation = (float)LevelValueDerivedAnalogOutputParameter.ValidatedDisplayValueConverted - (float)MeasuredValueParameter.ValidatedDisplayValueConverted;
+				}
 			}
 			else if (MeasuredValueParameter.ValidatedDisplayValueConverted != null && TargetOutputParameter.ValidatedDisplayValueConverted != null)
 			{
