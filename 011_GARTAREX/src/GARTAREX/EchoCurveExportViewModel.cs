@@ -671,7 +671,7 @@ namespace Solmera.Dalnoren.GARTAREX
                 return validatedValue;
             }
 
-            DateTime minTime = DateTime.Now;
+            DateTime minTime = info.MinValue;
             if (StartTimeParameter != null && StartTimeParameter.ValidatedDisplayValue != null)
             {
                 object valueStart = StartTimeParameter.ValidatedDisplayValue;
