@@ -302,7 +302,7 @@ namespace Solmera.Dalnoren.GARTAREX.Converters {
 
         public object Convert( object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture ) {
             bool useVentilation = parameter != null && parameter is string && (string)parameter == "Picture";
-            if ( values != null && values.Length > 0 && values[0].GetType( ) == typeof( string ) ) {
+            if ( values != null && values.Length > 0 && values[0] is string ) {
                 bool isExtended = false;
                 if ( values.Length >= 2 && values[1] != null && values[1] != DependencyProperty.UnsetValue ) {
                     if ( ( values[1].GetType( ) == typeof( double ) && Math.Abs( (double)values[1] ) > 0.00001 )
