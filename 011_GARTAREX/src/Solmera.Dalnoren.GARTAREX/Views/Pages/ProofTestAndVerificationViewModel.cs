@@ -52,7 +52,10 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
                 }
             }
 
-            this.CurrentPageInternal = this.Pages[0];
+            if (this.Pages.Count > 0)
+            {
+                this.CurrentPageInternal = this.Pages[0];
+            }
         }
         #endregion Constructors and Finalizers
     }
