@@ -344,6 +344,7 @@ namespace Solmera.Dalnoren.GARTAREX
 				else
 				{
 					// If argument value out of bound then will show a message.
+					UipTools.Dialog.Progress.Hide();
 
 					string details = ResourceManager.FindString("STR_InvalidArguments");
 
