@@ -15,6 +15,7 @@ namespace Solmera.Dalnoren.GARTAREX
     {
         private bool isDeviceStopped = false;
         private bool isCanceledByUser = false;
+        private readonly object stateLock = new object();
 
         public UpgradeDeviceSoftwareCommand()
         {
@@ -63,33 +64,55 @@ namespace Solmera.Dalnoren.GARTAREX
 
 			UipTools.Dialog.Progress.Show(ResourceManager.FindString("STR_UpgradeDeviceSoftwareStarting"), CancelDevicSoftwareUpgrade);
 
+            bool result = true;
             if (fieldDevice.SendReprogramData(ReprogramSubfunctionCode.RequestDeviceStop))
             {
-                isDeviceStopped = true;
+                lock (stateLock)
+                {
+                    if (isCanceledByUser)
+                    {
+                        fieldDevice.SendReprogramData(ReprogramSubfunctionCode.RequestDeviceStart);
+                        return;
+                    }
+                    isDeviceStopped = true;
 
-                dataManager.Pause();
+                    dataManager.Pause();
+                }
 
                 System.Threading.Thread.Sleep(5000);
 
                 List<string> fileData = new List<string>();
-                using (StreamReader sr = new StreamReader(File.OpenRead(fileFullPath)))
+                try
                 {
-                    while (!sr.EndOfStream)
+                    using (StreamReader sr = new StreamReader(File.OpenRead(fileFullPath)))
                     {
-                        string line = sr.ReadLine();
-                        fileData.Add(line);
+                        while (!sr.EndOfStream)
+                        {
+                            string line = sr.ReadLine();
+                            fileData.Add(line);
+                        }
                     }
+                }
+                catch (Exception)
+                {
+                    result = false;
                 }
 
                 IEnumerator<string> enumerator = fileData.GetEnumerator();
 
-                bool result = true;
                 int i = 0;
                 while (!isCanceledByUser && result && enumerator.MoveNext())
                 {
                     int percentComplete = (int)((float)i / (float)fileData.Count * 100.0f);
                     UipTools.Dialog.Progress.UpdateText(string.Format(ResourceManager.FindString("STR_UpgradeDeviceSoftwareProgress"), percentComplete));
-                    result = fieldDevice.SendReprogramData(ReprogramSubfunctionCode.RequestDataTransfer, ConvertHexStringToBytes(enumerator.Current));
+                    try
+                    {
+                        result = fieldDevice.SendReprogramData(ReprogramSubfunctionCode.RequestDataTransfer, ConvertHexStringToBytes(enumerator.Current));
+                    }
+                    catch (FormatException)
+                    {
+                        result = false;
+                    }
                     i++;
                     if (isCanceledByUser)
                     {
@@ -116,11 +139,18 @@ namespace Solmera.Dalnoren.GARTAREX
 
             }
             UipTools.Dialog.Progress.Hide();
+            if (!result)
+            {
+                UipTools.Dialog.Message.ShowModal(ResourceManager.FindString("STR_UpgradeDeviceSoftware"), ResourceManager.FindString("STR_CheckConnectionAndTryAgainMsg"), null, MessageButtonPreset.Ok, MessageIcon.Error);
+            }
         }
 
         private void CancelDevicSoftwareUpgrade()
         {
-            isCanceledByUser = true;
+            lock (stateLock)
+            {
+                isCanceledByUser = true;
+            }
 
             ThreadPool.QueueUserWorkItem(new WaitCallback(o =>
             {
