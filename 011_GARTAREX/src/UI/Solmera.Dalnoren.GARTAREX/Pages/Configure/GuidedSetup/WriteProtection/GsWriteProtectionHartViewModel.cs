@@ -298,10 +298,7 @@ namespace Solmera.Dalnoren.GARTAREX
         {
             this.Buttons.Select(value);
 
-            if (value == 1)
-            {
-                this.keepWriteProtected = true;
-            }
+            this.keepWriteProtected = value == 1;
 
             if (this.IsProtectedWithoutPassword)
             {
