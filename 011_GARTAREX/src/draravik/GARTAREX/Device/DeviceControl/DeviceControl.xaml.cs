@@ -139,6 +139,7 @@ namespace Solmera.Dalnoren.GARTAREX
 				case nameof(FitOnlyTransmitterHead):
 				case "ProportionalAntenna":
 				case nameof(AntennaType):
+				case nameof(SealType):
 				case "LayerIndex":
 					thisObj.Update(new Size(thisObj.ActualWidth, thisObj.ActualHeight));
 					break;
