@@ -950,6 +950,12 @@ namespace Solmera.Dalnoren.GARTAREX
 
         private void RefreshViewModelsView()
         {
+            if (Application.Current.Dispatcher != null && !Application.Current.Dispatcher.CheckAccess())
+            {
+                _ = Application.Current.Dispatcher.BeginInvoke(new Action(this.RefreshViewModelsView));
+                return;
+            }
+
             var tempList = new List<AlertPageBase>();
 
             foreach (var list in this.items)
@@ -1043,7 +1049,7 @@ namespace Solmera.Dalnoren.GARTAREX
             AlertPageBase vm = null;
             foreach (var item in list)
             {
-                if (vmTemplate.AlertRecord.Id == item.AlertRecord.Id || vmTemplate.AlertRecord.IsActive && item.AlertRecord.IsActive && vmTemplate.AlertRecord.AlertCode == item.AlertRecord.AlertCode)
+                if ((vmTemplate.AlertRecord.Id >= 0 && vmTemplate.AlertRecord.Id == item.AlertRecord.Id) || vmTemplate.AlertRecord.IsActive && item.AlertRecord.IsActive && vmTemplate.AlertRecord.AlertCode == item.AlertRecord.AlertCode)
                 {
                     vm = item;
                     break;
@@ -1154,7 +1160,7 @@ namespace Solmera.Dalnoren.GARTAREX
                     }
                 }
 
-                if (index > 0 && index < (alerts.Count - 1))
+                if (index >= 0 && index < (alerts.Count - 1))
                 {
                     // There should be another Alert record to identify end of this alert and to act as start of the following alert
                     if (locationRec.Details is AlertLogDetails details)
