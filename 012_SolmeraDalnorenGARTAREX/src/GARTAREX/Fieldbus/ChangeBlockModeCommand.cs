@@ -39,6 +39,7 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
             {
                 title = ResourceManager.FindString( "STR_CantChangeBlockMode" );
                 text1 = ResourceManager.FindString( "STR_DisableWriteProtectionTryAgainMsg" );
+                this.UipTools.Dialog.Progress.Hide();
                 this.UipTools.Dialog.Message.ShowModal( title, text1, string.Empty, MessageButtonPreset.Ok, MessageIcon.Warning );
 
                 return;
