@@ -36,6 +36,7 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
             {
                 title = ResourceManager.FindString( "STR_CantChangeDeviceMode" );
                 text1 = ResourceManager.FindString( "STR_DisableWriteProtectionTryAgainMsg" );
+                this.UipTools.Dialog.Progress.Hide();
                 this.UipTools.Dialog.Message.ShowModal( title, text1, string.Empty, MessageButtonPreset.Ok, MessageIcon.Warning );
                 return;
             }
