@@ -264,7 +264,7 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
 
             // Get the Tag and make sure it's not shown empty if unset
             AllParameters.TryGetValue(TagParameterName, out IParameter tagParam);
-            string subheader = ((tagParam.Value.DeviceValue).ToString() == string.Empty
+            string subheader = (string.IsNullOrEmpty(tagParam?.Value.DeviceValue?.ToString())
                 ? ResourceManager.FindString("STR_none") + @" | "
                 : (tagParam.Value.DeviceValue)?.ToString() + @" | ");
 
