@@ -58,7 +58,8 @@ namespace Solmera.Dalnoren.UI.Pages
             if (isRefreshing) { return; }
             isRefreshing = true;
             UipTools.Dialog.Progress.Show();
-
+            try
+            {
             InvalidateRangeParameters();
             UpdateActualLevel(true);
             if(!((Solmera.Dalnoren.Framework.UipTools)UipTools).Device.Options.IsWriteProtected)
@@ -67,9 +68,12 @@ namespace Solmera.Dalnoren.UI.Pages
             }
 
             base.RefreshValuesSync(operationCallback);
-
+            }
+            finally
+            {
             UipTools.Dialog.Progress.Hide();
             isRefreshing = false;
+            }
         }
 
         /// <summary>
