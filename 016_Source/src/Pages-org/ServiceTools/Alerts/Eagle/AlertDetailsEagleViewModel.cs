@@ -103,7 +103,7 @@ namespace Solmera.Dalnoren.UI.Pages
                 {
                     this.alertCode = tempAlertCode;
                     this.alertDetails = tempAlertDetails;
-                    this.alertList = this.GetAlertDetailsList(this.alertCode, this.alertDetails);
+                    this.AlertList = this.GetAlertDetailsList(this.alertCode, this.alertDetails);
 
                     if ((this.alertList != null) && (this.alertList.Count > 0))
                     {
