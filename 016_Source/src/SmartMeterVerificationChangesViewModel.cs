@@ -148,7 +148,7 @@ public class SmartMeterVerificationChangesViewModel : PageBase
     {
         lock (this.changesLock)
         {
-            foreach (SmartMeterVerificationConfigurationChange change in this.Changes)
+            foreach (SmartMeterVerificationConfigurationChange change in this.Changes ?? Enumerable.Empty<SmartMeterVerificationConfigurationChange>())
             {
                 change.Translate();
             }
