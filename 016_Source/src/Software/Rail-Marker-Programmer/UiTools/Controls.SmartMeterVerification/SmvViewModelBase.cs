@@ -217,6 +217,7 @@ namespace Solmera.Dalnoren.UI.Pages
         /// <returns>True on successful transfer and prepare.</returns>
         protected virtual bool CollectVerificationResults()
         {
+            this.Record = null;
             this.UipTools.Dialog.Progress.Show(ResourceManager.FindString("STR_ReadingDataFromDeviceMsg"));
             SmartMeterVerificationReader reader = new SmartMeterVerificationReader(this.UipTools);
 
