@@ -338,6 +338,10 @@ namespace Solmera.Dalnoren.UI.Pages
             {
                 keepSafetyModeEnabled = true;
             }
+            else
+            {
+                keepSafetyModeEnabled = false;
+            }
 
             if (IsProtectedWithoutPassword)
             {
