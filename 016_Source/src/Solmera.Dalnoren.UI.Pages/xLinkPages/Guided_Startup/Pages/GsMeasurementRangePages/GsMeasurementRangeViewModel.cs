@@ -1329,6 +1329,7 @@ namespace Solmera.Dalnoren.UI.Pages
             this.UpdateHeaderText();
             this.UpdateRangeLabels();
             this.RaisePropertyChanged("TankControlVisibility");
+            this.RaisePropertyChanged("SimpleRangeVisibility");
             this.RaisePropertyChanged("IsPvDistance");
         }
 
