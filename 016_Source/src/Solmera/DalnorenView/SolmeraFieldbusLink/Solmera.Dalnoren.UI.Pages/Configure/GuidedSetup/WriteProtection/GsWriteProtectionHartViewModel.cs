@@ -174,6 +174,10 @@ namespace Solmera.Dalnoren.UI.Pages
             {
                 keepWriteProtected = true;
             }
+            else
+            {
+                keepWriteProtected = false;
+            }
 
             if (IsProtectedWithoutPassword)
             {
