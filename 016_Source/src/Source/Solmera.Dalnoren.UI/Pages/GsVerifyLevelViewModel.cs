@@ -726,14 +726,15 @@ namespace Solmera.Dalnoren.UI.Pages
 
                             this.actualLevelParameter.DeviceParameter.Value.SetDeviceValue(newValueInF);
 
-                            for (int i = 0; i < this.TankEchoes.Count; i++)
+                            List<double[]> echoesInMeters = this.TankEchoesInMeters;
+                            for (int i = 0; i < echoesInMeters.Count; i++)
                             {
                                 // This is done to prevent float => double conversions from
                                 // making us createing a different float in F from the echo we
                                 // are adjusting.
-                                if (!double.IsNaN(this.TankEchoes[i][0]))
+                                if (!double.IsNaN(echoesInMeters[i][0]))
                                 {
-                                    if (Math.Abs(newValueInF - this.TankEchoesInMeters[i][0]) < 0.001)
+                                    if (Math.Abs(newValueInF - echoesInMeters[i][0]) < 0.001)
                                     {
                                         command = 0;
                                     }
