@@ -1111,7 +1111,7 @@ namespace Solmera.Dalnoren.UI.Pages
                 // LEVEL and ULLAGE.
                 case "0":
                 case "1":
-                    if (!this.Parameters["PresentationLengthUnit"].DeviceParameter.Value.DeviceValue.Equals(this.Parameters["PresentationPvRangeUnit"].DeviceParameter.Value.DeviceValue))
+                    if (!object.Equals(this.Parameters["PresentationLengthUnit"].DeviceParameter.Value.DeviceValue, this.Parameters["PresentationPvRangeUnit"].DeviceParameter.Value.DeviceValue))
                     {
                         this.Parameters["PresentationPvRangeUnit"].DeviceParameter.Value.SetDeviceValue(this.Parameters["PresentationLengthUnit"].DeviceParameter.Value.DeviceValue);
                     }
@@ -1120,7 +1120,7 @@ namespace Solmera.Dalnoren.UI.Pages
 
                     // VOLUME.
                 case "4":
-                    if (!this.Parameters["PresentationVolumeUnit"].DeviceParameter.Value.DeviceValue.Equals(this.Parameters["PresentationPvRangeUnit"].DeviceParameter.Value.DeviceValue))
+                    if (!object.Equals(this.Parameters["PresentationVolumeUnit"].DeviceParameter.Value.DeviceValue, this.Parameters["PresentationPvRangeUnit"].DeviceParameter.Value.DeviceValue))
                     {
                         this.Parameters["PresentationPvRangeUnit"].DeviceParameter.Value.SetDeviceValue(this.Parameters["PresentationVolumeUnit"].DeviceParameter.Value.DeviceValue);
                     }
@@ -1133,7 +1133,7 @@ namespace Solmera.Dalnoren.UI.Pages
                 // LEVEL or DISTANCE.
                 case "0":
                 case "1":
-                    if (!this.Parameters["PresentationLengthUnit"].DeviceParameter.Value.DeviceValue.Equals(this.Parameters["PresentationAuxRangeUnit"].DeviceParameter.Value.DeviceValue))
+                    if (!object.Equals(this.Parameters["PresentationLengthUnit"].DeviceParameter.Value.DeviceValue, this.Parameters["PresentationAuxRangeUnit"].DeviceParameter.Value.DeviceValue))
                     {
                         this.Parameters["PresentationAuxRangeUnit"].DeviceParameter.Value.SetDeviceValue(this.Parameters["PresentationLengthUnit"].DeviceParameter.Value.DeviceValue);
                     }
@@ -1142,7 +1142,7 @@ namespace Solmera.Dalnoren.UI.Pages
 
                     // LEVEL RATE.
                 case "2":
-                    if (!this.Parameters["PresentationVelocityUnit"].DeviceParameter.Value.DeviceValue.Equals(this.Parameters["PresentationAuxRangeUnit"].DeviceParameter.Value.DeviceValue))
+                    if (!object.Equals(this.Parameters["PresentationVelocityUnit"].DeviceParameter.Value.DeviceValue, this.Parameters["PresentationAuxRangeUnit"].DeviceParameter.Value.DeviceValue))
                     {
                         this.Parameters["PresentationAuxRangeUnit"].DeviceParameter.Value.SetDeviceValue(this.Parameters["PresentationVelocityUnit"].DeviceParameter.Value.DeviceValue);
                     }
@@ -1151,7 +1151,7 @@ namespace Solmera.Dalnoren.UI.Pages
 
                     // VOLUME.
                 case "4":
-                    if (!this.Parameters["PresentationVolumeUnit"].DeviceParameter.Value.DeviceValue.Equals(this.Parameters["PresentationAuxRangeUnit"].DeviceParameter.Value.DeviceValue))
+                    if (!object.Equals(this.Parameters["PresentationVolumeUnit"].DeviceParameter.Value.DeviceValue, this.Parameters["PresentationAuxRangeUnit"].DeviceParameter.Value.DeviceValue))
                     {
                         this.Parameters["PresentationAuxRangeUnit"].DeviceParameter.Value.SetDeviceValue(this.Parameters["PresentationVolumeUnit"].DeviceParameter.Value.DeviceValue);
                     }
@@ -1160,7 +1160,7 @@ namespace Solmera.Dalnoren.UI.Pages
 
                     // ELECTRONICS TEMPERATURE.
                 case "10":
-                    if (!this.Parameters["PresentationTemperatureUnit"].DeviceParameter.Value.DeviceValue.Equals(this.Parameters["PresentationAuxRangeUnit"].DeviceParameter.Value.DeviceValue))
+                    if (!object.Equals(this.Parameters["PresentationTemperatureUnit"].DeviceParameter.Value.DeviceValue, this.Parameters["PresentationAuxRangeUnit"].DeviceParameter.Value.DeviceValue))
                     {
                         this.Parameters["PresentationAuxRangeUnit"].DeviceParameter.Value.SetDeviceValue(this.Parameters["PresentationTemperatureUnit"].DeviceParameter.Value.DeviceValue);
                     }
