@@ -298,6 +298,7 @@ namespace Solmera.Dalnoren.UI.Pages
                 }
                 else
                 {
+                    UipTools.Dialog.Progress.Hide();
                     string arguementIssue = ResourceManager.FindString("STR_InvalidArguments");
                     if (!firstValid && secondValid)
                     {
