@@ -233,8 +233,6 @@ namespace Solmera.Dalnoren.UI.Pages
         private void OnDeviceOptionsChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             this.UpdateDeviceOptions();
-
-            this.IsBlocked = false;
         }
 
         #endregion
