@@ -39,6 +39,8 @@ namespace Solmera.Dalnoren.UI.Pages
         private bool showExtendedEchoCurve;
         private double playbackSpeed;
         private bool useDefaultDistanceRange = true;
+        private object savedDistanceRangeFrom;
+        private object savedDistanceRangeTo;
         private bool disposed;
 
         #endregion
@@ -205,8 +207,20 @@ namespace Solmera.Dalnoren.UI.Pages
                 this.TimelineResolutionParameter?.DeviceParameter.Value.SetDeviceValue((float)this.settings.TimelineResolution);
             }
 
+            this.savedDistanceRangeFrom = this.DistanceRangeFromParameter?.DeviceParameter.Value.DeviceValue;
+            this.savedDistanceRangeTo = this.DistanceRangeToParameter?.DeviceParameter.Value.DeviceValue;
+
             object useDefault = this.UseDefaultDistanceRangeParameter?.DeviceParameter.Value.DeviceValue;
             this.UseDefaultDistanceRange = useDefault == null || Convert.ToUInt32(useDefault, CultureInfo.InvariantCulture) != 0;
+        }
+
+        /// <summary>
+        /// Unloads the page: a range it showed but did not save is undone.
+        /// </summary>
+        public override void Unload()
+        {
+            this.RestoreDistanceRange();
+            base.Unload();
         }
 
         /// <summary>
@@ -285,6 +299,22 @@ namespace Solmera.Dalnoren.UI.Pages
             this.DistanceRangeToParameter.DeviceParameter.Value.SetDeviceValue((float)to);
         }
 
+        private void RestoreDistanceRange()
+        {
+            if (this.savedDistanceRangeFrom != null)
+            {
+                this.DistanceRangeFromParameter?.DeviceParameter.Value.SetDeviceValue(this.savedDistanceRangeFrom);
+            }
+
+            if (this.savedDistanceRangeTo != null)
+            {
+                this.DistanceRangeToParameter?.DeviceParameter.Value.SetDeviceValue(this.savedDistanceRangeTo);
+            }
+
+            this.savedDistanceRangeFrom = null;
+            this.savedDistanceRangeTo = null;
+        }
+
         private bool SaveCommandCanExecute(object param)
         {
             return !this.CheckValidationError();
@@ -292,6 +322,9 @@ namespace Solmera.Dalnoren.UI.Pages
 
         private void SaveCommandExecute(string str)
         {
+            this.savedDistanceRangeFrom = null;
+            this.savedDistanceRangeTo = null;
+
             if (this.IsRangeVisible && this.DistanceRangeFromParameter != null && this.DistanceRangeToParameter != null)
             {
                 if (!this.UseDefaultDistanceRange)
