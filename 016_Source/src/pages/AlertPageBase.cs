@@ -88,7 +88,7 @@ namespace Solmera.Dalnoren.UI.Pages
         #region Methods
         public override void Translate()
         {
-            alertHeader = infoProvider.ProvideAlertHeader(alertRecord.AlertCode);
+            AlertHeader = infoProvider.ProvideAlertHeader(alertRecord.AlertCode);
             AlertDescription = infoProvider.ProvideAlertDescription(alertRecord.AlertCode);
             SubAlertHeader = infoProvider.ProvideSubAlertHeader(alertRecord.AlertCode, alertRecord.AlertDetails);
             SubAlertDescription = infoProvider.ProvideSubAlertDescription(alertRecord.AlertCode, alertRecord.AlertDetails);
