@@ -232,7 +232,7 @@ namespace Solmera.Dalnoren.UI.Pages
         /// </summary>
         public override void Translate()
         {
-            ((ParameterViewModelBase)MountingTypeParameter).RaisePropertyChanged("DisplayValue");
+            ((ParameterViewModelBase)MountingTypeParameter)?.RaisePropertyChanged("DisplayValue");
             base.Translate();
         }
 
