@@ -312,7 +312,11 @@ namespace Solmera.Dalnoren.UI
             switch (result)
             {
                 case MessageResult.Yes:
-                    this.LockCommunication();
+                    if (!this.LockCommunication())
+                    {
+                        return false;
+                    }
+
                     try
                     {
                         this.ApplyChangesSync(null);
@@ -424,6 +428,7 @@ namespace Solmera.Dalnoren.UI
         /// <param name="operationCallback">Completion of the operation.</param>
         protected virtual void ApplyChangesSync(Action operationCallback)
         {
+            this.hasStatusErrorWrite = true;
             bool success = this.Parameters.ApplyChanges(false);
             foreach (DevicePageBase page in this.Pages.OfType<DevicePageBase>().ToList())
             {
