@@ -84,16 +84,20 @@ namespace Solmera.Dalnoren.UI.Pages
             if (isRefreshing) { return; }
             isRefreshing = true;
             UipTools.Dialog.Progress.Show();
-
+            try
+            {
             InvalidateRangeParameters();
             if (!((Solmera.Dalnoren.Framework.UipTools)UipTools).Device.Options.IsWriteProtected)
             {
                 UpdateEchoesListTask();
             }
             base.ForceRefreshValuesSync(operationCallback);
-
+            }
+            finally
+            {
             UipTools.Dialog.Progress.Hide();
             isRefreshing = false;
+            }
         }
         #endregion
 
