@@ -36,7 +36,8 @@ namespace Solmera.Dalnoren.UI.Pages
             this.isRefreshing = true;
 
             this.UipTools.Dialog.Progress.Show();
-
+            try
+            {
             //// Update the actual level first so as not to jump around a lot in the chart.
             UpdateActualLevel(true);
 
@@ -47,10 +48,13 @@ namespace Solmera.Dalnoren.UI.Pages
             }
 
             base.RefreshValuesSync(operationCallback);
-
+            }
+            finally
+            {
             this.UipTools.Dialog.Progress.Hide();
 
             this.isRefreshing = false;
+            }
         }
 
         /// <summary>
@@ -73,17 +77,21 @@ namespace Solmera.Dalnoren.UI.Pages
             this.isRefreshing = true;
 
             this.UipTools.Dialog.Progress.Show();
-
+            try
+            {
             if (!this.UipTools.Device.Options.IsWriteProtected)
             {
                 UpdateEchoesListTask();
             }
 
             base.ForceRefreshValuesSync(operationCallback);
-
+            }
+            finally
+            {
             this.UipTools.Dialog.Progress.Hide();
 
             this.isRefreshing = false;
+            }
         }
 
         protected override void UpdatePvRangeInfo()
