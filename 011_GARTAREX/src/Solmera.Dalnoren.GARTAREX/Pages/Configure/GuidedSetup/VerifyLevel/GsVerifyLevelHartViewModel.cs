@@ -42,7 +42,8 @@ namespace Solmera.Dalnoren.GARTAREX
             }
             this.isRefreshing = true;
             UipTools.Dialog.Progress.Show();
-
+            try
+            {
             Parameters["PM_RangeInfo-LevelAtLRV"].DeviceParameter.Value.Invalidate();
             Parameters["PM_RangeInfo-LevelAtURV"].DeviceParameter.Value.Invalidate();
             Parameters["PM_RangeInfo-UllageAtLRV"].DeviceParameter.Value.Invalidate();
@@ -56,8 +57,12 @@ namespace Solmera.Dalnoren.GARTAREX
             }
 
             base.RefreshValuesSync(operationCallback);
+            }
+            finally
+            {
             UipTools.Dialog.Progress.Hide();
             this.isRefreshing = false;
+            }
         }
 
         protected override void ForceRefreshValuesSync(Action operationCallback)
@@ -68,7 +73,8 @@ namespace Solmera.Dalnoren.GARTAREX
             }
             this.isRefreshing = true;
             UipTools.Dialog.Progress.Show();
-
+            try
+            {
             Parameters["PM_RangeInfo-LevelAtLRV"].DeviceParameter.Value.Invalidate();
             Parameters["PM_RangeInfo-LevelAtURV"].DeviceParameter.Value.Invalidate();
             Parameters["PM_RangeInfo-UllageAtLRV"].DeviceParameter.Value.Invalidate();
@@ -80,8 +86,12 @@ namespace Solmera.Dalnoren.GARTAREX
             }
 
             base.ForceRefreshValuesSync(operationCallback);
+            }
+            finally
+            {
             UipTools.Dialog.Progress.Hide();
             this.isRefreshing = false;
+            }
         }
 
         protected override void UpdatePvRangeInfo()
