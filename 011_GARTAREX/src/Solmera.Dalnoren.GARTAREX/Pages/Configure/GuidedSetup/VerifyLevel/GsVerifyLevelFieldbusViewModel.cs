@@ -32,7 +32,8 @@ namespace Solmera.Dalnoren.GARTAREX
             }
             this.isRefreshing = true;
             UipTools.Dialog.Progress.Show();
-
+            try
+            {
             UpdateActualLevel(true);
 
             if (!((Solmera.Dalnoren.Framework.UipTools)UipTools).Device.Options.IsWriteProtected)
@@ -41,8 +42,12 @@ namespace Solmera.Dalnoren.GARTAREX
             }
 
             base.RefreshValuesSync(operationCallback);
+            }
+            finally
+            {
             UipTools.Dialog.Progress.Hide();
             this.isRefreshing = false;
+            }
         }
 
         protected override void ForceRefreshValuesSync(Action operationCallback)
@@ -53,14 +58,20 @@ namespace Solmera.Dalnoren.GARTAREX
             }
             this.isRefreshing = true;
             UipTools.Dialog.Progress.Show();
+            try
+            {
             if (!((Solmera.Dalnoren.Framework.UipTools)UipTools).Device.Options.IsWriteProtected)
             {
                 UpdateEchoesListTask();
             }
 
             base.ForceRefreshValuesSync(operationCallback);
+            }
+            finally
+            {
             UipTools.Dialog.Progress.Hide();
             this.isRefreshing = false;
+            }
         }
 
         protected override void UpdatePvRangeInfo()
