@@ -191,10 +191,7 @@ namespace Solmera.Dalnoren.GARTAREX
         {
             this.Buttons.Select(value);
 
-            if (value == 1)
-            {
-                this.keepWriteProtection = true;
-            }
+            this.keepWriteProtection = value == 1;
 
             var page = this.ParentPage as IWizardPage;
             if (page != null)
