@@ -553,7 +553,7 @@ namespace Solmera.Dalnoren.UI.Pages
             {
                 case "0":
                 case "1":
-                    if (!Parameters["PresentationLengthUnit"].DeviceParameter.Value.DeviceValue.Equals(
+                    if (!object.Equals(Parameters["PresentationLengthUnit"].DeviceParameter.Value.DeviceValue,
                         Parameters["PresentationPvRangeUnit"].DeviceParameter.Value.DeviceValue))
                     {
                         Parameters["PresentationPvRangeUnit"].DeviceParameter.Value.SetDeviceValue(
@@ -562,7 +562,7 @@ namespace Solmera.Dalnoren.UI.Pages
 
                     break;
                 case "4":
-                    if (!Parameters["PresentationVolumeUnit"].DeviceParameter.Value.DeviceValue.Equals(
+                    if (!object.Equals(Parameters["PresentationVolumeUnit"].DeviceParameter.Value.DeviceValue,
                         Parameters["PresentationPvRangeUnit"].DeviceParameter.Value.DeviceValue))
                     {
                         Parameters["PresentationPvRangeUnit"].DeviceParameter.Value.SetDeviceValue(
