@@ -1120,12 +1120,12 @@ namespace Solmera.Dalnoren.UI.Pages
             {
                 if (this.pvAssignment == this.IndexLevel || this.pvAssignment == this.IndexDistance)
                 {
-                    if (!this.PresentationLengthUnitParameter.DeviceParameter.Value.DeviceValue.Equals(this.PresentationPrimaryVariableRangeUnitParameter.DeviceParameter.Value.DeviceValue))
+                    if (!object.Equals(this.PresentationLengthUnitParameter.DeviceParameter.Value.DeviceValue, this.PresentationPrimaryVariableRangeUnitParameter.DeviceParameter.Value.DeviceValue))
                     {
                         this.PresentationPrimaryVariableRangeUnitParameter.DeviceParameter.Value.SetDeviceValue(this.PresentationLengthUnitParameter.DeviceParameter.Value.DeviceValue);
                     }
                 }
-                else if (this.pvAssignment == this.IndexVolume && !this.PresentationVolumeUnitParameter.DeviceParameter.Value.DeviceValue.Equals(this.PresentationPrimaryVariableRangeUnitParameter.DeviceParameter.Value.DeviceValue))
+                else if (this.pvAssignment == this.IndexVolume && !object.Equals(this.PresentationVolumeUnitParameter.DeviceParameter.Value.DeviceValue, this.PresentationPrimaryVariableRangeUnitParameter.DeviceParameter.Value.DeviceValue))
                 {
                     this.PresentationPrimaryVariableRangeUnitParameter.DeviceParameter.Value.SetDeviceValue(this.PresentationVolumeUnitParameter.DeviceParameter.Value.DeviceValue);
                 }
