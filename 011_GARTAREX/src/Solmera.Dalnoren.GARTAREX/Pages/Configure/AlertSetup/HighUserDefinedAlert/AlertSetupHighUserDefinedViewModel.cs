@@ -316,7 +316,7 @@ namespace Solmera.Dalnoren.GARTAREX
 					case "0": // Level
 					case "1": // Ullage
 
-						if (!Parameters["PresentationLengthUnit"].DeviceParameter.Value.DeviceValue.Equals(Parameters["PresentationHighAlertRangeUnit"].DeviceParameter.Value.DeviceValue))
+						if (!object.Equals(Parameters["PresentationLengthUnit"].DeviceParameter.Value.DeviceValue, Parameters["PresentationHighAlertRangeUnit"].DeviceParameter.Value.DeviceValue))
 						{
 							Parameters["PresentationHighAlertRangeUnit"].DeviceParameter.Value.SetDeviceValue(Parameters["PresentationLengthUnit"].DeviceParameter.Value.DeviceValue);
 						}
@@ -325,7 +325,7 @@ namespace Solmera.Dalnoren.GARTAREX
 
 					case "2": // Level Rate
 
-						if (!Parameters["PresentationVelocityUnit"].DeviceParameter.Value.DeviceValue.Equals(Parameters["PresentationHighAlertRangeUnit"].DeviceParameter.Value.DeviceValue))
+						if (!object.Equals(Parameters["PresentationVelocityUnit"].DeviceParameter.Value.DeviceValue, Parameters["PresentationHighAlertRangeUnit"].DeviceParameter.Value.DeviceValue))
 						{
 							Parameters["PresentationHighAlertRangeUnit"].DeviceParameter.Value.SetDeviceValue(Parameters["PresentationVelocityUnit"].DeviceParameter.Value.DeviceValue);
 						}
@@ -334,7 +334,7 @@ namespace Solmera.Dalnoren.GARTAREX
 
 					case "4": // Volume
 
-						if (!Parameters["PresentationVolumeUnit"].DeviceParameter.Value.DeviceValue.Equals(Parameters["PresentationHighAlertRangeUnit"].DeviceParameter.Value.DeviceValue))
+						if (!object.Equals(Parameters["PresentationVolumeUnit"].DeviceParameter.Value.DeviceValue, Parameters["PresentationHighAlertRangeUnit"].DeviceParameter.Value.DeviceValue))
 						{
 							Parameters["PresentationHighAlertRangeUnit"].DeviceParameter.Value.SetDeviceValue(Parameters["PresentationVolumeUnit"].DeviceParameter.Value.DeviceValue);
 						}
@@ -343,7 +343,7 @@ namespace Solmera.Dalnoren.GARTAREX
 
 					case "10": // Electronics Temperature
 
-						if (!Parameters["PresentationTemperatureUnit"].DeviceParameter.Value.DeviceValue.Equals(Parameters["PresentationHighAlertRangeUnit"].DeviceParameter.Value.DeviceValue))
+						if (!object.Equals(Parameters["PresentationTemperatureUnit"].DeviceParameter.Value.DeviceValue, Parameters["PresentationHighAlertRangeUnit"].DeviceParameter.Value.DeviceValue))
 						{
 							Parameters["PresentationHighAlertRangeUnit"].DeviceParameter.Value.SetDeviceValue(Parameters["PresentationTemperatureUnit"].DeviceParameter.Value.DeviceValue);
 						}
