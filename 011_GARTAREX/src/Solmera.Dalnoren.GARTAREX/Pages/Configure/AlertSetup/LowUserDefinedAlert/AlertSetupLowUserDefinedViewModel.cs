@@ -341,7 +341,7 @@ namespace Solmera.Dalnoren.GARTAREX
                     case "0": // Level
                     case "1": // Ullage
 
-                        if (!Parameters["PresentationLengthUnit"].DeviceParameter.Value.DeviceValue.Equals(Parameters[R5408Constants.UIParamIDPresentationLowAlertRangeUnit].DeviceParameter.Value.DeviceValue))
+                        if (!object.Equals(Parameters["PresentationLengthUnit"].DeviceParameter.Value.DeviceValue, Parameters[R5408Constants.UIParamIDPresentationLowAlertRangeUnit].DeviceParameter.Value.DeviceValue))
                         {
                             Parameters[R5408Constants.UIParamIDPresentationLowAlertRangeUnit].DeviceParameter.Value.SetDeviceValue(Parameters["PresentationLengthUnit"].DeviceParameter.Value.DeviceValue);
                         }
@@ -350,7 +350,7 @@ namespace Solmera.Dalnoren.GARTAREX
 
                     case "2": // Level Rate
 
-                        if (!Parameters["PresentationVelocityUnit"].DeviceParameter.Value.DeviceValue.Equals(Parameters[R5408Constants.UIParamIDPresentationLowAlertRangeUnit].DeviceParameter.Value.DeviceValue))
+                        if (!object.Equals(Parameters["PresentationVelocityUnit"].DeviceParameter.Value.DeviceValue, Parameters[R5408Constants.UIParamIDPresentationLowAlertRangeUnit].DeviceParameter.Value.DeviceValue))
                         {
                             Parameters[R5408Constants.UIParamIDPresentationLowAlertRangeUnit].DeviceParameter.Value.SetDeviceValue(Parameters["PresentationVelocityUnit"].DeviceParameter.Value.DeviceValue);
                         }
@@ -359,7 +359,7 @@ namespace Solmera.Dalnoren.GARTAREX
 
                     case "4": // Volume
 
-                        if (!Parameters["PresentationVolumeUnit"].DeviceParameter.Value.DeviceValue.Equals(Parameters[R5408Constants.UIParamIDPresentationLowAlertRangeUnit].DeviceParameter.Value.DeviceValue))
+                        if (!object.Equals(Parameters["PresentationVolumeUnit"].DeviceParameter.Value.DeviceValue, Parameters[R5408Constants.UIParamIDPresentationLowAlertRangeUnit].DeviceParameter.Value.DeviceValue))
                         {
                             Parameters[R5408Constants.UIParamIDPresentationLowAlertRangeUnit].DeviceParameter.Value.SetDeviceValue(Parameters["PresentationVolumeUnit"].DeviceParameter.Value.DeviceValue);
                         }
@@ -368,7 +368,7 @@ namespace Solmera.Dalnoren.GARTAREX
 
                     case "10": // Electronics Temperature
 
-                        if (!Parameters["PresentationTemperatureUnit"].DeviceParameter.Value.DeviceValue.Equals(Parameters[R5408Constants.UIParamIDPresentationLowAlertRangeUnit].DeviceParameter.Value.DeviceValue))
+                        if (!object.Equals(Parameters["PresentationTemperatureUnit"].DeviceParameter.Value.DeviceValue, Parameters[R5408Constants.UIParamIDPresentationLowAlertRangeUnit].DeviceParameter.Value.DeviceValue))
                         {
                             Parameters[R5408Constants.UIParamIDPresentationLowAlertRangeUnit].DeviceParameter.Value.SetDeviceValue(Parameters["PresentationTemperatureUnit"].DeviceParameter.Value.DeviceValue);
                         }
