@@ -689,7 +689,7 @@ namespace Solmera.Dalnoren.UI.Pages
                 return validatedValue;
             }
 
-            DateTime minValue = DateTime.Now;
+            DateTime minValue = validation.MinValue;
             object startValue = StartTimeParameter?.ValidatedDisplayValue;
 
             if (startValue is DateTime)
