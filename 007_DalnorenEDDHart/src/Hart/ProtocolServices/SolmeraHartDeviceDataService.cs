@@ -122,9 +122,18 @@ namespace Solmera.Dalnoren.Hart
             };
 
             SimpleOperation so = new SimpleOperation(null, callback, asyncState);
-            SimpleOperation soOp = BeginSendHartData(dr, priority, new AsyncCallback(Send65kCommandCallback), null) as SimpleOperation;
+            int pendingSteps = 2;
+            IAsyncResult sentResult = null;
+            SimpleOperation soOp = BeginSendHartData(dr, priority, ar =>
+            {
+                sentResult = ar;
+                if (Interlocked.Decrement(ref pendingSteps) == 0)
+                    Send65kCommandCallback(ar);
+            }, null) as SimpleOperation;
 
             so.SetChild(soOp);
+            if (Interlocked.Decrement(ref pendingSteps) == 0)
+                Send65kCommandCallback(sentResult);
 
             return so;
         }
@@ -364,10 +373,18 @@ namespace Solmera.Dalnoren.Hart
             SimpleOperation so = new SimpleOperation(null, callback, asyncState);
             SimpleOperation soOp;
 
-            soOp = BeginSendHartData(hrts, priority,
-                new AsyncCallback(ar => ReadRawDeviceDataCallback(ar, address, byteCount)), null) as SimpleOperation;
+            int pendingSteps = 2;
+            IAsyncResult sentResult = null;
+            soOp = BeginSendHartData(hrts, priority, ar =>
+            {
+                sentResult = ar;
+                if (Interlocked.Decrement(ref pendingSteps) == 0)
+                    ReadRawDeviceDataCallback(ar, address, byteCount);
+            }, null) as SimpleOperation;
 
             so.SetChild(soOp);
+            if (Interlocked.Decrement(ref pendingSteps) == 0)
+                ReadRawDeviceDataCallback(sentResult, address, byteCount);
 
             return so;
         }
