@@ -34,8 +34,17 @@ namespace Solmera.Dalnoren.Hart
       hartDataRequest.Add(new HartDataRequest(new HartCommandData(WriteHoldingRegistersCommand, parameters.GetDataBytes())));
 
       var operation = new SimpleOperation(null, callback, asyncState);
-      var sendingOperation = BeginSendHartData(hartDataRequest, priority, Send65kCommandCallback, null) as SimpleOperation;
+      int pendingSteps = 2;
+      IAsyncResult sentResult = null;
+      var sendingOperation = BeginSendHartData(hartDataRequest, priority, ar =>
+      {
+        sentResult = ar;
+        if (Interlocked.Decrement(ref pendingSteps) == 0)
+          Send65kCommandCallback(ar);
+      }, null) as SimpleOperation;
       operation.SetChild(sendingOperation);
+      if (Interlocked.Decrement(ref pendingSteps) == 0)
+        Send65kCommandCallback(sentResult);
 
       return operation;
     }
@@ -302,8 +311,17 @@ namespace Solmera.Dalnoren.Hart
       }
 
       var operation = new SimpleOperation(null, callback, asyncState);
-      var readOperation = BeginSendHartData(cmdDataList, priority, (IAsyncResult ar) => ReadRawDeviceDataCallback(ar, address, byteCount), null) as SimpleOperation;
+      int pendingSteps = 2;
+      IAsyncResult sentResult = null;
+      var readOperation = BeginSendHartData(cmdDataList, priority, ar =>
+      {
+        sentResult = ar;
+        if (Interlocked.Decrement(ref pendingSteps) == 0)
+          ReadRawDeviceDataCallback(ar, address, byteCount);
+      }, null) as SimpleOperation;
       operation.SetChild(readOperation);
+      if (Interlocked.Decrement(ref pendingSteps) == 0)
+        ReadRawDeviceDataCallback(sentResult, address, byteCount);
 
       return operation;
     }
