@@ -762,7 +762,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
                 case "StartCode":
                     uint.TryParse(Parameters["DeviceInfo-StartCode_Lo"].DisplayValue, out var valueLow);
                     uint.TryParse(Parameters["DeviceInfo-StartCode_Hi"].DisplayValue, out var valueHigh);
-                    var startCodeValue = ((ulong)valueHigh) + (((ulong)valueLow) << 32);
+                    var startCodeValue = ((ulong)valueLow) + (((ulong)valueHigh) << 32);
                     name = ResourceManager.FindString("STR_StartCode");
                     value = startCodeValue.ToString("X16");
                     break;
