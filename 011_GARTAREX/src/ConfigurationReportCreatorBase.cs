@@ -192,7 +192,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
             // title block
             IParameter parameter;
             AllParameters.TryGetValue(TagParameterName, out parameter);
-            string tagValue = parameter.Value.DeviceValue.ToString() == string.Empty ? ResourceManager.FindString("STR_none") : parameter.Value.DeviceValue.ToString();
+            string tagValue = string.IsNullOrEmpty(parameter?.Value.DeviceValue?.ToString()) ? ResourceManager.FindString("STR_none") : parameter.Value.DeviceValue.ToString();
             string m5408Var = "Pelvato 5408";
             string configurationReport = ResourceManager.FindString("STR_ConfigurationReport");
 
