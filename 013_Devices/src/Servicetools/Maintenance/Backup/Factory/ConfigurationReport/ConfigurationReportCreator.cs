@@ -270,7 +270,7 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
 
             AllParameters.TryGetValue("DeviceInfo-SwFuncActive", out IParameter deviceFunctionalityParameter);
             uint deviceFunctionalityRaw;
-            uint.TryParse(deviceFunctionalityParameter.Value.DeviceValue.ToString(), out deviceFunctionalityRaw);
+            uint.TryParse(deviceFunctionalityParameter?.Value.DeviceValue?.ToString(), out deviceFunctionalityRaw);
 
             // Create the configuration report subheader
             subheader += (deviceFunctionalityRaw & 0x0001) == 1
