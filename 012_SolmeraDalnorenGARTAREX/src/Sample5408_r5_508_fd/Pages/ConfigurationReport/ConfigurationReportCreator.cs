@@ -163,15 +163,15 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
       IParameter parameter1;
       AllParameters.TryGetValue("CM_HostData-Scratch_49", out parameter1);
       uint result;
-      uint.TryParse(((object) parameter1.Value.DeviceValue).ToString(), out result);
+      uint.TryParse(parameter1?.Value.DeviceValue?.ToString(), out result);
       IParameter parameter2;
       AllParameters.TryGetValue(TagParameterName, out parameter2);
-      var str1 = ((object) parameter2.Value.DeviceValue).ToString() == string.Empty
+      var str1 = string.IsNullOrEmpty(parameter2?.Value.DeviceValue?.ToString())
         ? ResourceManager.FindString("STR_none") + " | "
         : ((object) parameter2.Value.DeviceValue)?.ToString() + " | ";
       AllParameters.TryGetValue("DeviceInfo-SwFuncActive", out parameter2);
       uint softwareOptions;
-      uint.TryParse(((object) parameter2.Value.DeviceValue).ToString(), out softwareOptions);
+      uint.TryParse(parameter2?.Value.DeviceValue?.ToString(), out softwareOptions);
       var str2 = str1 + "Pelvato 5408";
       page.SetTextFont("Arial", 16.0, System.Drawing.FontStyle.Bold);
       page.SetTextColor(XBlue);
