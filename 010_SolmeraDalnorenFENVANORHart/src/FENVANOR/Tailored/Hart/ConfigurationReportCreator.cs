@@ -452,7 +452,7 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
             var page = this.doc.AddPage();
 
             this.allParameters.TryGetValue("CM_HART-Tag", out IParameter tagParameter);
-            string tagValue = tagParameter.Value.DeviceValue.ToString() == string.Empty
+            string tagValue = string.IsNullOrEmpty(tagParameter?.Value.DeviceValue?.ToString())
                 ? ResourceManager.FindString("STR_none") : tagParameter.Value.DeviceValue.ToString();
             string nameValue = "Pelvato 3408";
             string configurationReportValue = ResourceManager.FindString("STR_ConfigurationReport");
@@ -825,10 +825,10 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
             this.doc = new ReportDocument("Configuration Report for 3408");
             ReportPage page = this.AddNewPage(out int topOffset);
             this.allParameters.TryGetValue("CM_HART-Tag", out IParameter tagParameter);
-            string tagValue = tagParameter.Value.DeviceValue.ToString() == string.Empty
+            string tagValue = string.IsNullOrEmpty(tagParameter?.Value.DeviceValue?.ToString())
                 ? ResourceManager.FindString("STR_none") + " | " : tagParameter.Value.DeviceValue?.ToString() + " | ";
             this.allParameters.TryGetValue("DeviceInfo-SwFuncActive", out IParameter swFuncActiveParameter);
-            uint.TryParse(swFuncActiveParameter.Value.DeviceValue.ToString(), out uint swFuncActiveValue);
+            uint.TryParse(swFuncActiveParameter?.Value.DeviceValue?.ToString(), out uint swFuncActiveValue);
             tagValue = tagValue + (((uint)swFuncActiveValue & 0x01) == 0x01 ? "Pelvato 3408:SIS" : "Pelvato 3408");
 
             page.SetTextFont("Arial", 16, System.Drawing.FontStyle.Bold);
