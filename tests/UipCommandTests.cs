@@ -127,6 +127,24 @@ namespace Solmera.Dalnoren.Tests
         }
 
         [Fact]
+        public void FieldbusModeCommandsUnderSoftwareWriteProtectionHideTheProgress()
+        {
+            HostDeviceAccess host = UipHarness.FieldbusHost();
+            UipHarness.Run("GARTAREX.Fieldbus", host, harness =>
+            {
+                ReadWriteProtectStatus(harness, host.FieldbusDevice, 16u);
+                foreach (string name in new[] { "ChangeDeviceModeCommand", "ChangeRbModeCommand" })
+                {
+                    harness.Messages.Clear();
+                    Execute(harness, name);
+                    Assert.True(harness.RunUntil(() => harness.Messages.Count > 0));
+                    Assert.StartsWith(ResourceManager.FindString("STR_DisableWriteProtectionTryAgainMsg"), Assert.Single(harness.Messages));
+                    Assert.False(harness.IsProgressShown);
+                }
+            });
+        }
+
+        [Fact]
         public void FenvanorBluetoothResetSendsItsCommand()
         {
             HostDeviceAccess host = UipHarness.HartHost(0x93, 0x1B0);

@@ -60,6 +60,8 @@ namespace Solmera.Dalnoren.Tests
 
         public List<string> Visited { get; } = new List<string>();
 
+        public bool IsProgressShown { get; private set; }
+
         public IUiMessageDialog Message => this;
 
         public IUiProgressDialog Progress => this;
@@ -246,14 +248,17 @@ namespace Solmera.Dalnoren.Tests
 
         void IUiProgressDialog.Show()
         {
+            this.IsProgressShown = true;
         }
 
         void IUiProgressDialog.Show(string text)
         {
+            this.IsProgressShown = true;
         }
 
         void IUiProgressDialog.Show(string text, CancelProgressCallback cancelCallback)
         {
+            this.IsProgressShown = true;
         }
 
         void IUiProgressDialog.UpdateText(string text)
@@ -262,14 +267,17 @@ namespace Solmera.Dalnoren.Tests
 
         void IUiProgressDialog.Hide()
         {
+            this.IsProgressShown = false;
         }
 
         void IUiProgressDialog.Hide(int waitTime)
         {
+            this.IsProgressShown = false;
         }
 
         void IUiProgressDialog.Hide(bool closeOnlyIfCancelPressed, int hideTimerMSec)
         {
+            this.IsProgressShown = false;
         }
     }
 }
