@@ -145,6 +145,36 @@ namespace Solmera.Dalnoren.Tests
         }
 
         [Fact]
+        public void GartarexRunDeviceCommandWithAnArgumentThatDoesNotParseHidesTheProgress()
+        {
+            UipHarness.Run("GARTAREX.Fieldbus", UipHarness.FieldbusHost(), harness =>
+            {
+                var page = new GARTAREX.RunDeviceCommandViewModel(harness.Tools, null);
+                page.SelectedCommand = ((ISolmeraFieldDevice)harness.Tools.Device).Solmera65kCommands.First(c => c.Value.FirstArgType == "DWORD").Key;
+                page.FirstArgument = "x";
+                page.RunCommand.Execute(null);
+                Assert.True(harness.RunUntil(() => harness.Messages.Count > 0));
+                Assert.StartsWith(ResourceManager.FindString("STR_InvalidFirstArgument"), Assert.Single(harness.Messages));
+                Assert.False(harness.IsProgressShown);
+            });
+        }
+
+        [Fact]
+        public void FenvanorRunDeviceCommandWithAnArgumentThatDoesNotParseHidesTheProgress()
+        {
+            UipHarness.Run("FENVANOR.Hart", UipHarness.HartHost(0x93, 0x1B0), harness =>
+            {
+                var page = new UI.Pages.RunDeviceCommandViewModel(harness.Tools, null);
+                page.SelectedCommand = harness.Tools.Device.Model.Solmera65kCommands.First(c => c.Value.FirstArgType == "DWORD").Key;
+                page.FirstArgument = "x";
+                page.RunCommand.Execute(null);
+                Assert.True(harness.RunUntil(() => harness.Messages.Count > 0));
+                Assert.StartsWith(ResourceManager.FindString("STR_InvalidFirstArgument"), Assert.Single(harness.Messages));
+                Assert.False(harness.IsProgressShown);
+            });
+        }
+
+        [Fact]
         public void FenvanorBluetoothResetSendsItsCommand()
         {
             HostDeviceAccess host = UipHarness.HartHost(0x93, 0x1B0);
