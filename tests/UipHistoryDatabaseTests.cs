@@ -121,6 +121,20 @@ namespace Solmera.Dalnoren.Tests
             });
         }
 
+        [Fact]
+        public void ExportEndDateBeforeTodayIsAcceptedWhenTheStartIsTheFirstDate()
+        {
+            this.Start((harness, manager) =>
+            {
+                harness.Navigate("EchoCurveExport", "EchoCurveExport", true);
+                var page = Assert.IsType<EchoCurveEagleExportViewModel>(((IRootPage)harness.Tools.Navigation.RootPage).CurrentPage);
+                page.StartTimeParameter.DisplayValue = new DateTime(1900, 1, 1).ToShortDateString();
+                page.EndTimeParameter.DisplayValue = DateTime.Today.AddDays(-1).ToShortDateString();
+                Assert.False(page.EndTimeParameter.ErrorStatus.Validation.IsSet);
+                Assert.Equal(DateTime.Today.AddDays(-1), page.EndTimeParameter.ValidatedDisplayValue);
+            });
+        }
+
         /// <summary>
         /// Starts the UIP on the device and opens its history database as the history database page does (whose
         /// revision converter needs WPF), and waits until the database holds the device's logs.
