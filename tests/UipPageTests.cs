@@ -31,6 +31,34 @@ namespace Solmera.Dalnoren.Tests
         }
 
         [Fact]
+        public void EchoCurveOptionsLeftWithoutSavingKeepTheCustomRange()
+        {
+            UipHarness.Run("GARTAREX.Hart", UipHarness.HartHost(0x7A, 0x1D0), harness =>
+            {
+                // The page adds its local range parameters; a saved custom range of 2..5 m
+                harness.Navigate("EchoCurveOptions", "EchoCurveOptions", true);
+                harness.Tools.Navigation.ExecuteNavigate("Settings");
+                FieldDeviceBase device = harness.Tools.Device;
+                IParameter from = device.GetParameter(EchoCurveOptionsViewModel.DistanceRangeFromName);
+                IParameter to = device.GetParameter(EchoCurveOptionsViewModel.DistanceRangeToName);
+                from.Value.SetDeviceValue(2.0f);
+                to.Value.SetDeviceValue(5.0f);
+                device.GetParameter(EchoCurveOptionsViewModel.UseDefaultDistanceRangeName).Value.SetDeviceValue(0u);
+
+                harness.Navigate("EchoCurveOptions", "EchoCurveOptions", true);
+                var page = Assert.IsType<EchoCurveOptionsViewModel>(CurrentPage(harness));
+                Assert.False(page.UseDefaultDistanceRange);
+                page.UseDefaultDistanceRange = true;
+                Assert.Equal(0.0f, Convert.ToSingle(from.Value.DeviceValue)); // the tick shows the default range (reference offset 0)
+
+                // Left by the menu without saving: the custom range is kept
+                harness.Tools.Navigation.ExecuteNavigate("Settings");
+                Assert.Equal(2.0f, Convert.ToSingle(from.Value.DeviceValue));
+                Assert.Equal(5.0f, Convert.ToSingle(to.Value.DeviceValue));
+            });
+        }
+
+        [Fact]
         public void SettingsEntryOfTheRootViewsShowsTheAboutTab()
         {
             // The root views' Settings button navigates the menu's hidden entry by its path
