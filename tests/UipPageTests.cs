@@ -105,6 +105,18 @@ namespace Solmera.Dalnoren.Tests
         }
 
         [Fact]
+        public void ProofTestPageOfADeviceReportingHartRevisionZeroOpensWithoutASubPage()
+        {
+            // HART revision (holding register 1010) left at 0: neither proof test applies
+            UipHarness.Run("GARTAREX.Hart", UipHarness.HartHost(0x7A, 0x1D0), harness =>
+            {
+                harness.Tools.Device.ReadParameters(new List<string> { "CM_HART-HartVersion" });
+                Assert.Equal("ProofTest", harness.Navigate("ProofTest", "ProofTest"));
+                Assert.Empty(Assert.IsType<GARTAREX.Pages.ProofTestAndVerificationViewModel>(CurrentPage(harness)).Pages);
+            });
+        }
+
+        [Fact]
         public void LoopTestSetsTheLoopCurrentThroughItsCommand()
         {
             HostDeviceAccess host = UipHarness.HartHost(0x7A, 0x1D0);
