@@ -187,6 +187,21 @@ namespace Solmera.Dalnoren.Tests
             });
         }
 
+        [Fact]
+        public void DisableSafetyModeStepWithAPasswordMovesOnWhenYesIsChosenAfterNo()
+        {
+            UipHarness.Run("GARTAREX.Hart", UipHarness.HartHost(0x7A, 0x1D0), harness =>
+            {
+                harness.Tools.Device.Options.IsWriteProtectedWithPassword = true;
+                var page = new GsDisableSafetyModeViewModelBuilder(harness.Tools, new GuidedSetup(harness.Tools), true)
+                    .DeviceStatus("PM_SystemInfo-OperationalMode", "Status-WriteProtectStatus").SisMessage("CM_HostData-Scratch_0")
+                    .SisStatus("PM_SystemInfo-SISModeTimeStamp", "PM_SystemInfo-SISModeCounter").SisOptions("IsSafetyModeEnabled").Build();
+                page.SelectButton.Execute((int)DisableSafetyModeButtonState.No);
+                page.SelectButton.Execute((int)DisableSafetyModeButtonState.Yes);
+                Assert.True(page.HasValuesUpdated);
+            });
+        }
+
         private sealed class GuidedSetup : GuidedSetupPageBase
         {
             public GuidedSetup(UipUiTools uipTools)
