@@ -92,5 +92,31 @@ namespace Solmera.Dalnoren.Tests
                 Assert.NotNull(Monitor(manager, "B", null));
             }
         }
+
+        [Fact]
+        public void DisposeReturnsAfterThePollingWorkerFailed()
+        {
+            var manager = new SubscriptionManager(new IdleDevice());
+            // IdleDevice knows no parameter: the poll worker fails in its first round
+            manager.CreateSubscription(new List<string> { "A" }, 0, SubscriptionMode.Poll, null);
+            Thread.Sleep(300);
+            var disposing = new Thread(manager.Dispose) { IsBackground = true };
+            disposing.Start();
+            Assert.True(disposing.Join(5000));
+        }
+
+        [Fact]
+        public void SubscriptionCanFollowUnsubscribeAll()
+        {
+            using (var manager = new SubscriptionManager(new IdleDevice()))
+            {
+                Monitor(manager, "A", null);
+                for (int round = 0; round < 5; round++)
+                {
+                    manager.UnsubscribeAll();
+                    Assert.NotNull(Monitor(manager, "B", null));
+                }
+            }
+        }
     }
 }
