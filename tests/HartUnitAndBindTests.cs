@@ -19,6 +19,16 @@ namespace Solmera.Dalnoren.Tests
         }
 
         [Fact]
+        public void HartUnitCode32IsCelsiusAnd33Fahrenheit()
+        {
+            var converter = new HartUnitConverter(new CommonTemperatureConverter());
+
+            Assert.Equal(UnitCode.Celsius, converter.ConvertProtocolUnitToUipUnit(32));
+            Assert.Equal(UnitCode.Fahrenheit, converter.ConvertProtocolUnitToUipUnit(33));
+            Assert.Equal(212.0, converter.ConvertValueToPresentationUnit(100.0, 32, UnitCode.Fahrenheit), 6);
+        }
+
+        [Fact]
         public void BindExpressionNamesTheParameterAndTakesItsSize()
         {
             var model = new FieldDeviceModel(null, null, null);
