@@ -293,25 +293,25 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
 					{
 						case "0":
 						case "1":
-							if(!Parameters["PresentationLengthUnit"].DeviceParameter.Value.DeviceValue.Equals(Parameters["PresentationAuxRangeUnit"].DeviceParameter.Value.DeviceValue))
+							if(!object.Equals(Parameters["PresentationLengthUnit"].DeviceParameter.Value.DeviceValue, Parameters["PresentationAuxRangeUnit"].DeviceParameter.Value.DeviceValue))
 							{
 								Parameters["PresentationAuxRangeUnit"].DeviceParameter.Value.SetDeviceValue(Parameters["PresentationLengthUnit"].DeviceParameter.Value.DeviceValue);
 							}
 							break;
 						case "2":
-							if(!Parameters["PresentationVelocityUnit"].DeviceParameter.Value.DeviceValue.Equals(Parameters["PresentationAuxRangeUnit"].DeviceParameter.Value.DeviceValue))
+							if(!object.Equals(Parameters["PresentationVelocityUnit"].DeviceParameter.Value.DeviceValue, Parameters["PresentationAuxRangeUnit"].DeviceParameter.Value.DeviceValue))
 							{
 								Parameters["PresentationAuxRangeUnit"].DeviceParameter.Value.SetDeviceValue(Parameters["PresentationVelocityUnit"].DeviceParameter.Value.DeviceValue);
 							}
 							break;
 						case "4":
-							if(!Parameters["PresentationVolumeUnit"].DeviceParameter.Value.DeviceValue.Equals(Parameters["PresentationAuxRangeUnit"].DeviceParameter.Value.DeviceValue))
+							if(!object.Equals(Parameters["PresentationVolumeUnit"].DeviceParameter.Value.DeviceValue, Parameters["PresentationAuxRangeUnit"].DeviceParameter.Value.DeviceValue))
 							{
 								Parameters["PresentationAuxRangeUnit"].DeviceParameter.Value.SetDeviceValue(Parameters["PresentationVolumeUnit"].DeviceParameter.Value.DeviceValue);
 							}
 							break;
                         case "10":
-                            if (!Parameters["PresentationTemperatureUnit"].DeviceParameter.Value.DeviceValue.Equals(Parameters["PresentationAuxRangeUnit"].DeviceParameter.Value.DeviceValue))
+                            if (!object.Equals(Parameters["PresentationTemperatureUnit"].DeviceParameter.Value.DeviceValue, Parameters["PresentationAuxRangeUnit"].DeviceParameter.Value.DeviceValue))
                             {
                                 Parameters["PresentationAuxRangeUnit"].DeviceParameter.Value.SetDeviceValue(Parameters["PresentationTemperatureUnit"].DeviceParameter.Value.DeviceValue);
                             }
