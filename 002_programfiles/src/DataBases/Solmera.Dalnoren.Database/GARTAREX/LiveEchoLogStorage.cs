@@ -95,7 +95,13 @@ namespace Solmera.Dalnoren.Database.GARTAREX.Converter
             //////////////////////////////////////////////////////////////////////////
             // DataLogStorage DataLog
             var list = new List<DataLogRecord>();
-            foreach (var u in Items.Values.ToList())
+            List<DataLogRecord> snapshot;
+            lock (StorageLock)
+            {
+                snapshot = Items.Values.ToList();
+            }
+
+            foreach (var u in snapshot)
             {
                 if (u.McuTimeStamp >= FileStart && u.McuTimeStamp <= FileEnd)
                 {
