@@ -49,6 +49,18 @@ namespace Solmera.Dalnoren.Tests
         }
 
         [Fact]
+        public void ExpandedRequestShorterThanItsCommandNumberIsKeptAsCommand31()
+        {
+            var command = new HartCommand(new HartShortAddress(1), 31, new byte[] { 0x04 });
+            byte[] bytes = command.ToHartCommandFrame(5, new HartStartDelimiter(AddressType.Polling, FrameType.Stx)).ToByteArray();
+
+            HartCommand parsed = Parse(bytes)[0].ToHartCommand();
+
+            Assert.Equal(31, parsed.CommandNumber);
+            Assert.Equal(new byte[] { 0x04 }, parsed.Data);
+        }
+
+        [Fact]
         public void FrameWithWrongChecksumIsRefused()
         {
             var command = new HartCommand(new HartShortAddress(1), 0, new byte[0]);
