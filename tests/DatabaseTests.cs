@@ -186,6 +186,22 @@ namespace Solmera.Dalnoren.Tests
         }
 
         [Fact]
+        public void LiveRecordWithZeroStepDoesNotSpoilTheRecordsAfterIt()
+        {
+            string Record(uint id, string step) =>
+                "<DataLogRecord RecordID=\"" + id + "\" RecordType=\"0\" TimeStamp=\"01/02/2024 10:01:00\" TimeStampMcu=\"" + (1300 + id) + "\" AlertSummary=\"0\" Level=\"2.5\" IntTemperature=\"25\" LoopVoltage=\"12\">"
+                + "<UserDefined Source1=\"0\" Value1=\"0\" Source2=\"0\" Value2=\"0\" /><ArrayOfTrackedEchoInfo /><EchoCurve Length=\"3\" Start=\"0.5\" Step=\"" + step + "\" Amplitudes=\"003264\" /></DataLogRecord>";
+            File.WriteAllText(Path.Combine(this.folder, "live.tmp"),
+                "<LiveEchoLogStorage><Tag>LiveEcho</Tag><ArrayOfDataLogRecord>" + Record(9, "0") + Record(10, "0.25") + "</ArrayOfDataLogRecord></LiveEchoLogStorage>");
+
+            var log = Deserialize<LiveEchoLogStorage>("live.tmp");
+
+            Assert.Equal(new uint[] { 9, 10 }, log.Items.Keys.ToArray());
+            Assert.Null(log.Items[9].Amplitudes);
+            Assert.Equal(3, log.Items[10].Amplitudes.Length);
+        }
+
+        [Fact]
         public void OpeningAFileThatIsNotADatabaseFailsCleanly()
         {
             string path = Path.Combine(this.folder, "notes.rmdb");
