@@ -35,6 +35,21 @@ namespace Solmera.Dalnoren.Fieldbus
             List<IParameter> paramsToRead = new List<IParameter>();
             List<FieldbusDataRequest> dataRequest = PrepareReadFieldbusDataRequest(model, parameters, ref paramsToRead);
 
+            if (!dataRequest.Any())
+            {
+                var noOperationResult = new List<ReadResult>();
+                foreach (var name in parameters)
+                {
+                    var result = new ReadResult(name);
+                    result.SetResult(null, ReadStatus.NoOperation, DateTime.Now);
+                    noOperationResult.Add(result);
+                }
+
+                var noOperation = new SimpleOperation(parameters, callback, asyncState);
+                noOperation.Complete(noOperationResult, OperationResult.Success);
+                return noOperation;
+            }
+
             // Increase to set that read operation is in progress.
             foreach (var param in paramsToRead)
             {
@@ -132,7 +147,10 @@ namespace Solmera.Dalnoren.Fieldbus
                     if (model.Parameters.TryGetValue(readResult[i].Name, out param))
                     {
                         readResult[i].SetResult(null, ReadStatus.Error, timestamp);
-                        param.Value.ReadStatus.DecreaseReadCounter((int)queueOperation.Priority);
+                        if (((FieldbusFieldDeviceModel)model.ProtocolSpecificModel).BlockParametersInfo.Any(b => b.Name == readResult[i].Name))
+                        {
+                            param.Value.ReadStatus.DecreaseReadCounter((int)queueOperation.Priority);
+                        }
                     }
                     else
                     {
@@ -302,9 +320,13 @@ namespace Solmera.Dalnoren.Fieldbus
             List<FieldbusDataRequest> dataRequest = PrepareWriteFieldbusDataRequest(model, parameters);
 
             SimpleOperation writeParametersOperation = new SimpleOperation(parameters, callback, asyncState);
-            SimpleOperation queueOperation =
-                BeginSendFieldbusData(dataRequest, priority, (ar) => WriteParametersCallback(ar, model), null) as SimpleOperation;
-            writeParametersOperation.SetChild(queueOperation);
+            object childLinkLock = new object();
+            lock (childLinkLock)
+            {
+                SimpleOperation queueOperation =
+                    BeginSendFieldbusData(dataRequest, priority, (ar) => { lock (childLinkLock) { } WriteParametersCallback(ar, model); }, null) as SimpleOperation;
+                writeParametersOperation.SetChild(queueOperation);
+            }
             return writeParametersOperation;
         }
 
