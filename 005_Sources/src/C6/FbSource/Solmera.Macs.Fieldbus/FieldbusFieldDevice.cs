@@ -91,14 +91,17 @@ namespace Solmera.Dalnoren.Fieldbus
                 return operation;
             }
 
-            SimpleOperation childOperation = this.BeginSendFieldbusData(dataRequest, priority, this.ReadParametersCallback, null) as SimpleOperation;
-
-            operation.SetChild(childOperation);
-
             // Increase refresh counters of parameters prameters to avoid race conditions
             foreach (IParameter param in paramsToRead)
             {
                 param.Value.ReadStatus.IncreaseReadCounter((int)priority);
+            }
+
+            object childLinkLock = new object();
+            lock (childLinkLock)
+            {
+                SimpleOperation childOperation = this.BeginSendFieldbusData(dataRequest, priority, ar => { lock (childLinkLock) { } this.ReadParametersCallback(ar); }, null) as SimpleOperation;
+                operation.SetChild(childOperation);
             }
 
             return operation;
@@ -124,9 +127,12 @@ namespace Solmera.Dalnoren.Fieldbus
             List<FieldbusDataRequest> dataRequest = this.PrepareWriteFieldbusDataRequest(parameters);
 
             SimpleOperation operation = new SimpleOperation(parameters, callback, asyncState);
-            SimpleOperation childOperation = this.BeginSendFieldbusData(dataRequest, priority, this.WriteParametersCallback, null) as SimpleOperation;
-
-            operation.SetChild(childOperation);
+            object childLinkLock = new object();
+            lock (childLinkLock)
+            {
+                SimpleOperation childOperation = this.BeginSendFieldbusData(dataRequest, priority, ar => { lock (childLinkLock) { } this.WriteParametersCallback(ar); }, null) as SimpleOperation;
+                operation.SetChild(childOperation);
+            }
 
             return operation;
         }
