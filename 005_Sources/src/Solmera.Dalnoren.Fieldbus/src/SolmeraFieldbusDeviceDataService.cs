@@ -67,8 +67,12 @@ namespace Solmera.Dalnoren.Fieldbus
             };
 
             var result = new SimpleOperation(null, callback, asyncState);
-            var boundResult = BeginSendFieldbusData(requests, priority, Send65kCommandCallback, null) as SimpleOperation;
-            result.SetChild(boundResult);
+            object childLinkLock = new object();
+            lock (childLinkLock)
+            {
+                var boundResult = BeginSendFieldbusData(requests, priority, (ar) => { lock (childLinkLock) { } Send65kCommandCallback(ar); }, null) as SimpleOperation;
+                result.SetChild(boundResult);
+            }
 
             return result;
         }
@@ -298,11 +302,15 @@ namespace Solmera.Dalnoren.Fieldbus
 
             var result = new SimpleOperation(null, callback, asyncState);
 
-            var boundResult =
-                BeginSendFieldbusData(dataRequest, priority,
-                    ar => ReadRawDeviceDataCallback(ar, address, byteCount), null) as SimpleOperation;
+            object childLinkLock = new object();
+            lock (childLinkLock)
+            {
+                var boundResult =
+                    BeginSendFieldbusData(dataRequest, priority,
+                        ar => { lock (childLinkLock) { } ReadRawDeviceDataCallback(ar, address, byteCount); }, null) as SimpleOperation;
 
-            result.SetChild(boundResult);
+                result.SetChild(boundResult);
+            }
 
             return result;
         }
