@@ -56,10 +56,14 @@ namespace Solmera.Dalnoren.Fieldbus
             };
 
             var result = new SimpleOperation(null, callback, asyncState);
-            var o = BeginSendFieldbusData(dataRequest, priority, Send65kCommandCallback, null) as SimpleOperation;
-            // ReSharper disable PossibleNullReferenceException
-            result.SetChild(o);
-            // ReSharper restore PossibleNullReferenceException
+            object childLinkLock = new object();
+            lock (childLinkLock)
+            {
+                var o = BeginSendFieldbusData(dataRequest, priority, ar => { lock (childLinkLock) { } Send65kCommandCallback(ar); }, null) as SimpleOperation;
+                // ReSharper disable PossibleNullReferenceException
+                result.SetChild(o);
+                // ReSharper restore PossibleNullReferenceException
+            }
             return result;
         }
 
@@ -394,12 +398,16 @@ namespace Solmera.Dalnoren.Fieldbus
             }
 
             var result = new SimpleOperation(null, callback, asyncState);
-            // ReSharper disable ImplicitlyCapturedClosure
-            var o = BeginSendFieldbusData(dataRequest, priority, ar => ReadRawDeviceDataCallback(ar, address, byteCount), null) as SimpleOperation;
-            // ReSharper restore ImplicitlyCapturedClosure
-            // ReSharper disable PossibleNullReferenceException
-            result.SetChild(o);
-            // ReSharper restore PossibleNullReferenceException
+            object childLinkLock = new object();
+            lock (childLinkLock)
+            {
+                // ReSharper disable ImplicitlyCapturedClosure
+                var o = BeginSendFieldbusData(dataRequest, priority, ar => { lock (childLinkLock) { } ReadRawDeviceDataCallback(ar, address, byteCount); }, null) as SimpleOperation;
+                // ReSharper restore ImplicitlyCapturedClosure
+                // ReSharper disable PossibleNullReferenceException
+                result.SetChild(o);
+                // ReSharper restore PossibleNullReferenceException
+            }
             return result;
         }
 
@@ -704,6 +712,11 @@ namespace Solmera.Dalnoren.Fieldbus
                             }
                         }
                     }
+                }
+
+                if (dataChangeNotifications.Count > 0)
+                {
+                    base.ProcessSubscriptionDataChanges(dataChangeNotifications);
                 }
             }
         }
