@@ -172,6 +172,22 @@ namespace Solmera.Dalnoren.Tests
         }
 
         [Fact]
+        public void ReadOfANameTheDeviceDoesNotHaveIsNoOperation()
+        {
+            List<ReadResult> results = this.device.ReadParameters(new List<string> { "NoSuchParameter" });
+
+            Assert.Equal(ReadStatus.NoOperation, results[0].Status);
+        }
+
+        [Fact]
+        public void ReadOfANameTheDeviceDoesNotHaveIsNoOperationInTheDataService()
+        {
+            List<ReadResult> results = this.UipDevice(new SolmeraFieldbusDeviceDataService()).ReadParameters(new List<string> { "NoSuchParameter" });
+
+            Assert.Equal(ReadStatus.NoOperation, results[0].Status);
+        }
+
+        [Fact]
         public void FieldbusUnitCodesConvertThroughTheUipUnits()
         {
             var converter = new FieldbusUnitConverter(new CommonTemperatureConverter());
@@ -179,6 +195,14 @@ namespace Solmera.Dalnoren.Tests
             Assert.Equal(UnitType.Velocity, converter.GetProtocolUnitType(1061));
             Assert.Equal(1000.0, converter.ConvertValueToPresentationUnit(1.0, 1034, UnitCode.Liter), 6);
             Assert.Equal(UnitCode.Unknown, converter.ConvertProtocolUnitToUipUnit(1011));
+        }
+
+        private FieldDevice UipDevice(SolmeraFieldbusDeviceDataService service)
+        {
+            var fieldDevice = new FieldDevice(this.connection, new Options()) { DataService = service };
+            fieldDevice.ExternalDeviceLocation = TestDeviceFiles.Folder("012_SolmeraDalnorenGARTAREX");
+            fieldDevice.LoadDeviceInfo(new SolmeraFieldDeviceInfo(ProtocolType.Fieldbus, 0x1151, 0x5408, 1, "1D0", "1.0"), typeof(FieldbusTests).Assembly);
+            return fieldDevice;
         }
     }
 }
