@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Fdi.Host;
 using Solmera.Dalnoren.Fdi;
 using Solmera.Dalnoren.Fieldbus;
@@ -188,6 +189,20 @@ namespace Solmera.Dalnoren.Tests
         }
 
         [Fact]
+        public void ShortRawReadIsOneRequest()
+        {
+            Assert.Equal(2, ReadWithin(30000, () => this.device.ReadRawDeviceData(1100, 2, RegisterType.Holding, QueuePriority.Normal))?.Length);
+        }
+
+        [Fact]
+        public void ShortRawReadOfTheDataServiceIsOneRequest()
+        {
+            FieldDevice fieldDevice = this.UipDevice(new SolmeraFieldbusDeviceDataService());
+
+            Assert.Equal(2, ReadWithin(30000, () => fieldDevice.ReadRawDeviceData(1100, 2, RegisterType.Holding, QueuePriority.Normal))?.Length);
+        }
+
+        [Fact]
         public void FieldbusUnitCodesConvertThroughTheUipUnits()
         {
             var converter = new FieldbusUnitConverter(new CommonTemperatureConverter());
@@ -203,6 +218,20 @@ namespace Solmera.Dalnoren.Tests
             fieldDevice.ExternalDeviceLocation = TestDeviceFiles.Folder("012_SolmeraDalnorenGARTAREX");
             fieldDevice.LoadDeviceInfo(new SolmeraFieldDeviceInfo(ProtocolType.Fieldbus, 0x1151, 0x5408, 1, "1D0", "1.0"), typeof(FieldbusTests).Assembly);
             return fieldDevice;
+        }
+
+        // Without the underflow guard a short read builds millions of requests: stop it rather than let it eat the memory.
+        private static byte[] ReadWithin(int milliseconds, Func<byte[]> read)
+        {
+            byte[] data = null;
+            var reading = new Thread(() => data = read());
+            reading.Start();
+            if (!reading.Join(milliseconds))
+            {
+                reading.Abort();
+            }
+
+            return data;
         }
     }
 }
