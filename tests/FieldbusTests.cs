@@ -203,6 +203,34 @@ namespace Solmera.Dalnoren.Tests
         }
 
         [Fact]
+        public void RegisterWrittenByTheDataServiceRaisesDataChanged()
+        {
+            var service = new SolmeraFieldbusDeviceDataService();
+            FieldDevice fieldDevice = this.UipDevice(service);
+            var changed = new List<string>();
+            service.DataChanged += (s, e) => { lock (changed) changed.AddRange(e.Notifications.Select(n => n.Name)); };
+
+            fieldDevice.WriteParameters(new List<WriteSpecifier> { new WriteSpecifier("AoutCtrl-HighAlarmCurrent", 22.0f) });
+
+            lock (changed) Assert.Contains("AoutCtrl-HighAlarmCurrent", changed);
+        }
+
+        [Fact]
+        public void WrittenRegisterReachesTheSubscriptions()
+        {
+            // The device is disposed to stop the worker of its subscriptions.
+            using (this.device)
+            using (var called = new ManualResetEvent(false))
+            {
+                this.device.CreateSubscription(new List<string> { "AoutCtrl-HighAlarmCurrent" }, 0, SubscriptionMode.Monitor, (id, changes) => called.Set());
+
+                this.device.WriteParameters(new List<WriteSpecifier> { new WriteSpecifier("AoutCtrl-HighAlarmCurrent", 22.0f) });
+
+                Assert.True(called.WaitOne(5000));
+            }
+        }
+
+        [Fact]
         public void FieldbusUnitCodesConvertThroughTheUipUnits()
         {
             var converter = new FieldbusUnitConverter(new CommonTemperatureConverter());
