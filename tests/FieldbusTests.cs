@@ -231,6 +231,14 @@ namespace Solmera.Dalnoren.Tests
         }
 
         [Fact]
+        public void ReprogramMessageThatGetsNoAnswerIsNotAccepted()
+        {
+            this.connection.Disconnect();
+
+            Assert.False(this.device.SendReprogramData(ReprogramSubfunctionCode.RequestDeviceStop));
+        }
+
+        [Fact]
         public void FieldbusUnitCodesConvertThroughTheUipUnits()
         {
             var converter = new FieldbusUnitConverter(new CommonTemperatureConverter());
