@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Fdi.Host;
 using Solmera.Dalnoren.Fdi;
 using Solmera.Dalnoren.Fieldbus;
@@ -172,6 +173,72 @@ namespace Solmera.Dalnoren.Tests
         }
 
         [Fact]
+        public void ReadOfANameTheDeviceDoesNotHaveIsNoOperation()
+        {
+            List<ReadResult> results = this.device.ReadParameters(new List<string> { "NoSuchParameter" });
+
+            Assert.Equal(ReadStatus.NoOperation, results[0].Status);
+        }
+
+        [Fact]
+        public void ReadOfANameTheDeviceDoesNotHaveIsNoOperationInTheDataService()
+        {
+            List<ReadResult> results = this.UipDevice(new SolmeraFieldbusDeviceDataService()).ReadParameters(new List<string> { "NoSuchParameter" });
+
+            Assert.Equal(ReadStatus.NoOperation, results[0].Status);
+        }
+
+        [Fact]
+        public void ShortRawReadIsOneRequest()
+        {
+            Assert.Equal(2, ReadWithin(30000, () => this.device.ReadRawDeviceData(1100, 2, RegisterType.Holding, QueuePriority.Normal))?.Length);
+        }
+
+        [Fact]
+        public void ShortRawReadOfTheDataServiceIsOneRequest()
+        {
+            FieldDevice fieldDevice = this.UipDevice(new SolmeraFieldbusDeviceDataService());
+
+            Assert.Equal(2, ReadWithin(30000, () => fieldDevice.ReadRawDeviceData(1100, 2, RegisterType.Holding, QueuePriority.Normal))?.Length);
+        }
+
+        [Fact]
+        public void RegisterWrittenByTheDataServiceRaisesDataChanged()
+        {
+            var service = new SolmeraFieldbusDeviceDataService();
+            FieldDevice fieldDevice = this.UipDevice(service);
+            var changed = new List<string>();
+            service.DataChanged += (s, e) => { lock (changed) changed.AddRange(e.Notifications.Select(n => n.Name)); };
+
+            fieldDevice.WriteParameters(new List<WriteSpecifier> { new WriteSpecifier("AoutCtrl-HighAlarmCurrent", 22.0f) });
+
+            lock (changed) Assert.Contains("AoutCtrl-HighAlarmCurrent", changed);
+        }
+
+        [Fact]
+        public void WrittenRegisterReachesTheSubscriptions()
+        {
+            // The device is disposed to stop the worker of its subscriptions.
+            using (this.device)
+            using (var called = new ManualResetEvent(false))
+            {
+                this.device.CreateSubscription(new List<string> { "AoutCtrl-HighAlarmCurrent" }, 0, SubscriptionMode.Monitor, (id, changes) => called.Set());
+
+                this.device.WriteParameters(new List<WriteSpecifier> { new WriteSpecifier("AoutCtrl-HighAlarmCurrent", 22.0f) });
+
+                Assert.True(called.WaitOne(5000));
+            }
+        }
+
+        [Fact]
+        public void ReprogramMessageThatGetsNoAnswerIsNotAccepted()
+        {
+            this.connection.Disconnect();
+
+            Assert.False(this.device.SendReprogramData(ReprogramSubfunctionCode.RequestDeviceStop));
+        }
+
+        [Fact]
         public void FieldbusUnitCodesConvertThroughTheUipUnits()
         {
             var converter = new FieldbusUnitConverter(new CommonTemperatureConverter());
@@ -179,6 +246,28 @@ namespace Solmera.Dalnoren.Tests
             Assert.Equal(UnitType.Velocity, converter.GetProtocolUnitType(1061));
             Assert.Equal(1000.0, converter.ConvertValueToPresentationUnit(1.0, 1034, UnitCode.Liter), 6);
             Assert.Equal(UnitCode.Unknown, converter.ConvertProtocolUnitToUipUnit(1011));
+        }
+
+        private FieldDevice UipDevice(SolmeraFieldbusDeviceDataService service)
+        {
+            var fieldDevice = new FieldDevice(this.connection, new Options()) { DataService = service };
+            fieldDevice.ExternalDeviceLocation = TestDeviceFiles.Folder("012_SolmeraDalnorenGARTAREX");
+            fieldDevice.LoadDeviceInfo(new SolmeraFieldDeviceInfo(ProtocolType.Fieldbus, 0x1151, 0x5408, 1, "1D0", "1.0"), typeof(FieldbusTests).Assembly);
+            return fieldDevice;
+        }
+
+        // Without the underflow guard a short read builds millions of requests: stop it rather than let it eat the memory.
+        private static byte[] ReadWithin(int milliseconds, Func<byte[]> read)
+        {
+            byte[] data = null;
+            var reading = new Thread(() => data = read());
+            reading.Start();
+            if (!reading.Join(milliseconds))
+            {
+                reading.Abort();
+            }
+
+            return data;
         }
     }
 }

@@ -31,6 +31,34 @@ namespace Solmera.Dalnoren.Tests
         }
 
         [Fact]
+        public void EchoCurveOptionsLeftWithoutSavingKeepTheCustomRange()
+        {
+            UipHarness.Run("GARTAREX.Hart", UipHarness.HartHost(0x7A, 0x1D0), harness =>
+            {
+                // The page adds its local range parameters; a saved custom range of 2..5 m
+                harness.Navigate("EchoCurveOptions", "EchoCurveOptions", true);
+                harness.Tools.Navigation.ExecuteNavigate("Settings");
+                FieldDeviceBase device = harness.Tools.Device;
+                IParameter from = device.GetParameter(EchoCurveOptionsViewModel.DistanceRangeFromName);
+                IParameter to = device.GetParameter(EchoCurveOptionsViewModel.DistanceRangeToName);
+                from.Value.SetDeviceValue(2.0f);
+                to.Value.SetDeviceValue(5.0f);
+                device.GetParameter(EchoCurveOptionsViewModel.UseDefaultDistanceRangeName).Value.SetDeviceValue(0u);
+
+                harness.Navigate("EchoCurveOptions", "EchoCurveOptions", true);
+                var page = Assert.IsType<EchoCurveOptionsViewModel>(CurrentPage(harness));
+                Assert.False(page.UseDefaultDistanceRange);
+                page.UseDefaultDistanceRange = true;
+                Assert.Equal(0.0f, Convert.ToSingle(from.Value.DeviceValue)); // the tick shows the default range (reference offset 0)
+
+                // Left by the menu without saving: the custom range is kept
+                harness.Tools.Navigation.ExecuteNavigate("Settings");
+                Assert.Equal(2.0f, Convert.ToSingle(from.Value.DeviceValue));
+                Assert.Equal(5.0f, Convert.ToSingle(to.Value.DeviceValue));
+            });
+        }
+
+        [Fact]
         public void SettingsEntryOfTheRootViewsShowsTheAboutTab()
         {
             // The root views' Settings button navigates the menu's hidden entry by its path
@@ -74,6 +102,18 @@ namespace Solmera.Dalnoren.Tests
                 var alert = Assert.Single(Assert.IsType<DiagActiveAlertsEagleViewModel>(CurrentPage(harness)).Alerts);
                 Assert.Equal(new uint[] { 3, 5, 2 }, new[] { alert.BitNumber, alert.Details, (uint)alert.Items.Count });
             }, UipMode.Diagnostics);
+        }
+
+        [Fact]
+        public void ProofTestPageOfADeviceReportingHartRevisionZeroOpensWithoutASubPage()
+        {
+            // HART revision (holding register 1010) left at 0: neither proof test applies
+            UipHarness.Run("GARTAREX.Hart", UipHarness.HartHost(0x7A, 0x1D0), harness =>
+            {
+                harness.Tools.Device.ReadParameters(new List<string> { "CM_HART-HartVersion" });
+                Assert.Equal("ProofTest", harness.Navigate("ProofTest", "ProofTest"));
+                Assert.Empty(Assert.IsType<GARTAREX.Pages.ProofTestAndVerificationViewModel>(CurrentPage(harness)).Pages);
+            });
         }
 
         [Fact]
@@ -144,6 +184,21 @@ namespace Solmera.Dalnoren.Tests
                 wizard.MoveToNextPage();
                 Assert.True(harness.RunUntil(() => wizard.CurrentPage == last));
                 Assert.Contains(host.HartDevice.Received65kCommands, c => c.Command == 100 && c.Parameter1 == 1u);
+            });
+        }
+
+        [Fact]
+        public void DisableSafetyModeStepWithAPasswordMovesOnWhenYesIsChosenAfterNo()
+        {
+            UipHarness.Run("GARTAREX.Hart", UipHarness.HartHost(0x7A, 0x1D0), harness =>
+            {
+                harness.Tools.Device.Options.IsWriteProtectedWithPassword = true;
+                var page = new GsDisableSafetyModeViewModelBuilder(harness.Tools, new GuidedSetup(harness.Tools), true)
+                    .DeviceStatus("PM_SystemInfo-OperationalMode", "Status-WriteProtectStatus").SisMessage("CM_HostData-Scratch_0")
+                    .SisStatus("PM_SystemInfo-SISModeTimeStamp", "PM_SystemInfo-SISModeCounter").SisOptions("IsSafetyModeEnabled").Build();
+                page.SelectButton.Execute((int)DisableSafetyModeButtonState.No);
+                page.SelectButton.Execute((int)DisableSafetyModeButtonState.Yes);
+                Assert.True(page.HasValuesUpdated);
             });
         }
 

@@ -192,7 +192,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
             // title block
             IParameter parameter;
             AllParameters.TryGetValue(TagParameterName, out parameter);
-            string tagValue = parameter.Value.DeviceValue.ToString() == string.Empty ? ResourceManager.FindString("STR_none") : parameter.Value.DeviceValue.ToString();
+            string tagValue = string.IsNullOrEmpty(parameter?.Value.DeviceValue?.ToString()) ? ResourceManager.FindString("STR_none") : parameter.Value.DeviceValue.ToString();
             string m5408Var = "Pelvato 5408";
             string configurationReport = ResourceManager.FindString("STR_ConfigurationReport");
 
@@ -762,7 +762,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
                 case "StartCode":
                     uint.TryParse(Parameters["DeviceInfo-StartCode_Lo"].DisplayValue, out var valueLow);
                     uint.TryParse(Parameters["DeviceInfo-StartCode_Hi"].DisplayValue, out var valueHigh);
-                    var startCodeValue = ((ulong)valueHigh) + (((ulong)valueLow) << 32);
+                    var startCodeValue = ((ulong)valueLow) + (((ulong)valueHigh) << 32);
                     name = ResourceManager.FindString("STR_StartCode");
                     value = startCodeValue.ToString("X16");
                     break;

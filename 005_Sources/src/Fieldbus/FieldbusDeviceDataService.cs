@@ -35,15 +35,34 @@ namespace Solmera.Dalnoren.Fieldbus
             List<IParameter> paramsToRead = new List<IParameter>();
             List<FieldbusDataRequest> dataRequest = PrepareReadFieldbusDataRequest(model, parameters, ref paramsToRead);
 
-            SimpleOperation readParametersOperation = new SimpleOperation(parameters, callback, asyncState);
-            SimpleOperation fieldbusDataOperation =
-                BeginSendFieldbusData(dataRequest, priority, (ar) => ReadParametersCallback(ar, model), null) as SimpleOperation;
-            readParametersOperation.SetChild(fieldbusDataOperation);
+            if (!dataRequest.Any())
+            {
+                var noOperationResult = new List<ReadResult>();
+                foreach (var name in parameters)
+                {
+                    var result = new ReadResult(name);
+                    result.SetResult(null, ReadStatus.NoOperation, DateTime.Now);
+                    noOperationResult.Add(result);
+                }
+
+                var noOperation = new SimpleOperation(parameters, callback, asyncState);
+                noOperation.Complete(noOperationResult, OperationResult.Success);
+                return noOperation;
+            }
 
             // Increase to set that read operation is in progress.
             foreach (var param in paramsToRead)
             {
                 param.Value.ReadStatus.IncreaseReadCounter((int)priority);
+            }
+
+            SimpleOperation readParametersOperation = new SimpleOperation(parameters, callback, asyncState);
+            object childLinkLock = new object();
+            lock (childLinkLock)
+            {
+                SimpleOperation fieldbusDataOperation =
+                    BeginSendFieldbusData(dataRequest, priority, (ar) => { lock (childLinkLock) { } ReadParametersCallback(ar, model); }, null) as SimpleOperation;
+                readParametersOperation.SetChild(fieldbusDataOperation);
             }
 
             return readParametersOperation;
@@ -128,7 +147,10 @@ namespace Solmera.Dalnoren.Fieldbus
                     if (model.Parameters.TryGetValue(readResult[i].Name, out param))
                     {
                         readResult[i].SetResult(null, ReadStatus.Error, timestamp);
-                        param.Value.ReadStatus.DecreaseReadCounter((int)queueOperation.Priority);
+                        if (((FieldbusFieldDeviceModel)model.ProtocolSpecificModel).BlockParametersInfo.Any(b => b.Name == readResult[i].Name))
+                        {
+                            param.Value.ReadStatus.DecreaseReadCounter((int)queueOperation.Priority);
+                        }
                     }
                     else
                     {
@@ -153,14 +175,22 @@ namespace Solmera.Dalnoren.Fieldbus
             parameter.Value.ReadStatus.DecreaseReadCounter((int)priority);
 
             // Process data from field device.
-            try
+            if (dataResponse.Status == AsyncStatus.Success && dataResponse.CommandData.ErrorClassification == 0)
             {
-                var blockSize = parameter.Info.Size;
-                deviceValue = ParseFieldbusDataBlockValue(dataResponse.CommandData, parameter.Info.ParameterType, blockSize);
-                deviceValueReadStatus = ReadStatus.Good;
+                try
+                {
+                    var blockSize = parameter.Info.Size;
+                    deviceValue = ParseFieldbusDataBlockValue(dataResponse.CommandData, parameter.Info.ParameterType, blockSize);
+                    deviceValueReadStatus = ReadStatus.Good;
+                }
+                catch (Exception)
+                {
+                    deviceValueReadStatus = ReadStatus.Error;
+                }
             }
-            catch (Exception)
+            else
             {
+                // Message transmission is not completely successful.
                 deviceValueReadStatus = ReadStatus.Error;
             }
 
@@ -290,9 +320,13 @@ namespace Solmera.Dalnoren.Fieldbus
             List<FieldbusDataRequest> dataRequest = PrepareWriteFieldbusDataRequest(model, parameters);
 
             SimpleOperation writeParametersOperation = new SimpleOperation(parameters, callback, asyncState);
-            SimpleOperation queueOperation =
-                BeginSendFieldbusData(dataRequest, priority, (ar) => WriteParametersCallback(ar, model), null) as SimpleOperation;
-            writeParametersOperation.SetChild(queueOperation);
+            object childLinkLock = new object();
+            lock (childLinkLock)
+            {
+                SimpleOperation queueOperation =
+                    BeginSendFieldbusData(dataRequest, priority, (ar) => { lock (childLinkLock) { } WriteParametersCallback(ar, model); }, null) as SimpleOperation;
+                writeParametersOperation.SetChild(queueOperation);
+            }
             return writeParametersOperation;
         }
 

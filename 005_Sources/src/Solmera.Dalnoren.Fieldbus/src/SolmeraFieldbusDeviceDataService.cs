@@ -67,8 +67,12 @@ namespace Solmera.Dalnoren.Fieldbus
             };
 
             var result = new SimpleOperation(null, callback, asyncState);
-            var boundResult = BeginSendFieldbusData(requests, priority, Send65kCommandCallback, null) as SimpleOperation;
-            result.SetChild(boundResult);
+            object childLinkLock = new object();
+            lock (childLinkLock)
+            {
+                var boundResult = BeginSendFieldbusData(requests, priority, (ar) => { lock (childLinkLock) { } Send65kCommandCallback(ar); }, null) as SimpleOperation;
+                result.SetChild(boundResult);
+            }
 
             return result;
         }
@@ -249,7 +253,7 @@ namespace Solmera.Dalnoren.Fieldbus
             uint startAddress = (address / 2) * 2;
             uint startOffset = address % 2;
 
-            uint byteCountWithoutFirstBytes = byteCount - (2 - startOffset) * 2;
+            uint byteCountWithoutFirstBytes = byteCount > (2 - startOffset) * 2 ? byteCount - (2 - startOffset) * 2 : 0;
 
             // Calculate total register count for reading required value
             uint regCountToRead = 2 + byteCountWithoutFirstBytes / 2;
@@ -298,11 +302,15 @@ namespace Solmera.Dalnoren.Fieldbus
 
             var result = new SimpleOperation(null, callback, asyncState);
 
-            var boundResult =
-                BeginSendFieldbusData(dataRequest, priority,
-                    ar => ReadRawDeviceDataCallback(ar, address, byteCount), null) as SimpleOperation;
+            object childLinkLock = new object();
+            lock (childLinkLock)
+            {
+                var boundResult =
+                    BeginSendFieldbusData(dataRequest, priority,
+                        ar => { lock (childLinkLock) { } ReadRawDeviceDataCallback(ar, address, byteCount); }, null) as SimpleOperation;
 
-            result.SetChild(boundResult);
+                result.SetChild(boundResult);
+            }
 
             return result;
         }
@@ -947,6 +955,11 @@ namespace Solmera.Dalnoren.Fieldbus
                         }
                     }
                 }
+            }
+
+            if (changedValues.Count > 0)
+            {
+                RaiseDataChanged(changedValues);
             }
         }
 

@@ -264,13 +264,13 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
 
             // Get the Tag and make sure it's not shown empty if unset
             AllParameters.TryGetValue(TagParameterName, out IParameter tagParam);
-            string subheader = ((tagParam.Value.DeviceValue).ToString() == string.Empty
+            string subheader = (string.IsNullOrEmpty(tagParam?.Value.DeviceValue?.ToString())
                 ? ResourceManager.FindString("STR_none") + @" | "
                 : (tagParam.Value.DeviceValue)?.ToString() + @" | ");
 
             AllParameters.TryGetValue("DeviceInfo-SwFuncActive", out IParameter deviceFunctionalityParameter);
             uint deviceFunctionalityRaw;
-            uint.TryParse(deviceFunctionalityParameter.Value.DeviceValue.ToString(), out deviceFunctionalityRaw);
+            uint.TryParse(deviceFunctionalityParameter?.Value.DeviceValue?.ToString(), out deviceFunctionalityRaw);
 
             // Create the configuration report subheader
             subheader += (deviceFunctionalityRaw & 0x0001) == 1
