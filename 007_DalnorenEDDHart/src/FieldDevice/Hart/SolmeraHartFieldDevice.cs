@@ -287,9 +287,9 @@ namespace Solmera.Dalnoren.Hart
       if (count > MaxRegistersInCommand)
         count = MaxRegistersInCommand;
 
-      var queriousToSent = (int)(registerCountToRead / count);
+      var requestCount = (int)(registerCountToRead / count);
       if (0 < registerCountToRead % count)
-        queriousToSent++;
+        requestCount++;
 
       ushort commandNumber = 0;
       if (RegisterType.HoldingRegisters == registerType)
@@ -299,7 +299,7 @@ namespace Solmera.Dalnoren.Hart
 
       var remaining = registerCountToRead;
       var cmdDataList = new List<HartDataRequest>();
-      for (int i = 0; i < queriousToSent; i++)
+      for (int i = 0; i < requestCount; i++)
       {
         var cmdData = new HartCommandData(commandNumber);
         cmdData.PutValue((ushort)(addressToRead + i * (uint)count * 2));
@@ -394,8 +394,8 @@ namespace Solmera.Dalnoren.Hart
           Array.Copy(receivedData[i].CommandData.Data, 6, registerValues, p, size);
         }
 
-        var lambCount = registerValues.Length / 4;
-        for (int i = 0; i < lambCount; i++)
+        var valueCount = registerValues.Length / 4;
+        for (int i = 0; i < valueCount; i++)
         {
           Array.Reverse(registerValues, i * 4, 4);
         }
@@ -429,7 +429,7 @@ namespace Solmera.Dalnoren.Hart
 
       var inputRegAddrInUse = new SortedDictionary<ushort, IParameter>();
       var holdingRegAddrInUse = new SortedDictionary<ushort, IParameter>();
-      var params_dld  = new List<string>();
+      var nonRegisterParameters  = new List<string>();
 
       foreach (var param in parameters)
       {
@@ -462,7 +462,7 @@ namespace Solmera.Dalnoren.Hart
           }
           else
           {
-            params_dld.Add(param);
+            nonRegisterParameters.Add(param);
           }
         }
       }
@@ -472,9 +472,9 @@ namespace Solmera.Dalnoren.Hart
         PrepareReadRegistersRequest(ref cmdDataList, inputRegAddrInUse, RegisterType.InputRegisters, ref paramsToRead);
       if (0 < holdingRegAddrInUse.Count)
         PrepareReadRegistersRequest(ref cmdDataList, holdingRegAddrInUse, RegisterType.HoldingRegisters, ref paramsToRead);
-      if (0 < params_dld.Count)
+      if (0 < nonRegisterParameters.Count)
       {
-        var list = base.PrepareReadHartDataRequest(params_dld, ref paramsToRead);
+        var list = base.PrepareReadHartDataRequest(nonRegisterParameters, ref paramsToRead);
         cmdDataList.AddRange(list);
       }
 
@@ -487,19 +487,19 @@ namespace Solmera.Dalnoren.Hart
       {
         var addressSpace = (dataRequest.CommandData.CommandNumber == ReadInputRegistersCommand) ? InputRegisters : HoldingRegisters;
 
-        byte responceCode = 0;
+        byte responseCode = 0;
         if ((AsyncStatus.Ok == dataResponse.Status) && (2 <= dataResponse.CommandData.Data.Count()))
         {
-          responceCode = dataResponse.CommandData.Data[0];
+          responseCode = dataResponse.CommandData.Data[0];
           var responceStatus = dataResponse.CommandData.Data[1];
         }
         else
         {
-          responceCode = 0x80;
+          responseCode = 0x80;
         }
 
         var changeNotifications = new List<DataChangeNotification>();
-        if (0 == responceCode && 6 <= dataResponse.CommandData.Data.Length)
+        if (0 == responseCode && 6 <= dataResponse.CommandData.Data.Length)
         {
           var regData = new byte[dataResponse.CommandData.Data.Length - 2];
           Array.Copy(dataResponse.CommandData.Data, 2, regData, 0, regData.Length);
@@ -615,8 +615,8 @@ namespace Solmera.Dalnoren.Hart
       }
 
       var haddrInUse = new SortedDictionary<ushort, IParameter>();
-      var haressInUseWSpecs = new SortedDictionary<ushort, WriteSpecifier>();
-      var params_dld = new List<WriteSpecifier>();
+      var holdingWriteSpecsInUse = new SortedDictionary<ushort, WriteSpecifier>();
+      var nonRegisterParameters = new List<WriteSpecifier>();
 
       foreach (var param in parameters)
       {
@@ -632,13 +632,13 @@ namespace Solmera.Dalnoren.Hart
               if (!haddrInUse.ContainsKey(addr))
               {
                 haddrInUse.Add(addr, reg);
-                haressInUseWSpecs.Add(addr, param);
+                holdingWriteSpecsInUse.Add(addr, param);
               }
             }
           }
           else
           {
-            params_dld.Add(param);
+            nonRegisterParameters.Add(param);
           }
         }
       }
@@ -646,11 +646,11 @@ namespace Solmera.Dalnoren.Hart
       var cmdDataList = new List<HartDataRequest>();
       
       if (0 < haddrInUse.Count)
-        PrepareWriteRegistersRequest(ref cmdDataList, haddrInUse, haressInUseWSpecs);
+        PrepareWriteRegistersRequest(ref cmdDataList, haddrInUse, holdingWriteSpecsInUse);
 
-      if (0 < params_dld.Count)
+      if (0 < nonRegisterParameters.Count)
       {
-        var list = base.PrepareWriteHartDataRequest(params_dld);
+        var list = base.PrepareWriteHartDataRequest(nonRegisterParameters);
         cmdDataList.AddRange(list);
       }
 
@@ -663,19 +663,19 @@ namespace Solmera.Dalnoren.Hart
       {
         var addressSpace = HoldingRegisters;
 
-        byte responceCode = 0;
+        byte responseCode = 0;
         if ((AsyncStatus.Ok == dataResponse.Status) && (2 <= dataResponse.CommandData.Data.Count()))
         {
-          responceCode = dataResponse.CommandData.Data[0];
+          responseCode = dataResponse.CommandData.Data[0];
           var responceStatus = dataResponse.CommandData.Data[1];
         }
         else
         {
-          responceCode = 0x80;
+          responseCode = 0x80;
         }
 
         var changeNotifications = new List<DataChangeNotification>();
-        if (0 == responceCode && 6 <= dataResponse.CommandData.Data.Length)
+        if (0 == responseCode && 6 <= dataResponse.CommandData.Data.Length)
         {
           var regData = new byte[dataResponse.CommandData.Data.Length - 2];
           Array.Copy(dataResponse.CommandData.Data, 2, regData, 0, regData.Length);
