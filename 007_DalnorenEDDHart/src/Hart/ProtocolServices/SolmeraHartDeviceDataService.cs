@@ -186,7 +186,7 @@ namespace Solmera.Dalnoren.Hart
         {
             Solmera65kCommandResult solmeraResult = new Solmera65kCommandResult(Solmera65kCommandStatus.ErrorDevice, 0);
             List<ReadResult> rea;
-            Solmera65kCommandResult regRegsult;
+            Solmera65kCommandResult sendResult;
 
             DateTime beforeStart = DateTime.Now;
 
@@ -210,12 +210,12 @@ namespace Solmera.Dalnoren.Hart
                 }
                 else
                 {
-                    regRegsult = EndSend65kCommand(ar);
+                    sendResult = EndSend65kCommand(ar);
 
-                    if ((attempts == 0) || (regRegsult.Status != Solmera65kCommandStatus.Succeeded))
+                    if ((attempts == 0) || (sendResult.Status != Solmera65kCommandStatus.Succeeded))
                     {
-                        solmeraResult.Status = regRegsult.Status;
-                        solmeraResult.DetailedStatus = regRegsult.DetailedStatus;
+                        solmeraResult.Status = sendResult.Status;
+                        solmeraResult.DetailedStatus = sendResult.DetailedStatus;
 
                         string msgFinal = "65k cmd {0} ({1}, {2}) sent without check, status {3}, elapsed {4:0} ms, wait {5:0} ms.";
                         Logger.Trace(TraceLevel.Warning, msgFinal
@@ -349,8 +349,8 @@ namespace Solmera.Dalnoren.Hart
 
             if (possibleVectorLen > MaxRegistersInCommand) possibleVectorLen = MaxRegistersInCommand; // HART limitaion
 
-            int minreqests = (int)(countOfReg / possibleVectorLen);
-            if (countOfReg % possibleVectorLen != 0) minreqests++;
+            int requestCount = (int)(countOfReg / possibleVectorLen);
+            if (countOfReg % possibleVectorLen != 0) requestCount++;
 
             UInt16 readCommand = 0;
             if (registerType == RegisterType.Holding)
@@ -359,13 +359,13 @@ namespace Solmera.Dalnoren.Hart
                 readCommand = ReadInputRegistersCommand;
 
             uint regCount = countOfReg;
-            List<HartDataRequest> hrts = new List<HartDataRequest>();
-            for (int i = 0; i < minreqests; i++)
+            List<HartDataRequest> requests = new List<HartDataRequest>();
+            for (int i = 0; i < requestCount; i++)
             {
-                HartCommandData hcd = new HartCommandData(readCommand);
-                hcd.PutValue((UInt16)(((ulong)regAddressAdj) + ((ulong)i) * ((ulong)possibleVectorLen) * 2)); // offset
-                hcd.PutValue((UInt16)((regCount > possibleVectorLen) ? possibleVectorLen : regCount)); // count
-                hrts.Add(new HartDataRequest(hcd));
+                HartCommandData commandData = new HartCommandData(readCommand);
+                commandData.PutValue((UInt16)(((ulong)regAddressAdj) + ((ulong)i) * ((ulong)possibleVectorLen) * 2)); // offset
+                commandData.PutValue((UInt16)((regCount > possibleVectorLen) ? possibleVectorLen : regCount)); // count
+                requests.Add(new HartDataRequest(commandData));
                 if (((int)regCount - (int)possibleVectorLen) >= 0)
                     regCount = regCount - possibleVectorLen;
             }
@@ -375,7 +375,7 @@ namespace Solmera.Dalnoren.Hart
 
             int pendingSteps = 2;
             IAsyncResult sentResult = null;
-            soOp = BeginSendHartData(hrts, priority, ar =>
+            soOp = BeginSendHartData(requests, priority, ar =>
             {
                 sentResult = ar;
                 if (Interlocked.Decrement(ref pendingSteps) == 0)
@@ -416,7 +416,7 @@ namespace Solmera.Dalnoren.Hart
 
             SimpleOperation r_o = so.Parent as SimpleOperation;
             
-            byte[] reslt = new byte[] {};
+            byte[] bytes = new byte[] {};
             bool isCompleted = true;
             for (int i = 0; i < result.Count; i++)
             {
@@ -453,12 +453,12 @@ namespace Solmera.Dalnoren.Hart
 
                 if (reg.Length >= (startAddrOffs + byteCount))
                 {
-                    reslt = new byte[byteCount];
-                    Array.Copy(reg, startAddrOffs, reslt, 0, byteCount);
+                    bytes = new byte[byteCount];
+                    Array.Copy(reg, startAddrOffs, bytes, 0, byteCount);
                 }
             }
 
-            r_o.Complete(reslt, OperationResult.Success);
+            r_o.Complete(bytes, OperationResult.Success);
 
         }
 
@@ -522,21 +522,21 @@ namespace Solmera.Dalnoren.Hart
                 }
             }
 
-            List<HartDataRequest> hrts = new List<HartDataRequest>();
+            List<HartDataRequest> requests = new List<HartDataRequest>();
 
             if (iregs.Count > 0)
-                PrepareReadRegistersRequest(model, ref hrts, iregs, RegisterType.Input, ref paramsToRead);
+                PrepareReadRegistersRequest(model, ref requests, iregs, RegisterType.Input, ref paramsToRead);
 
             if (hregs.Count > 0)
-                PrepareReadRegistersRequest(model, ref hrts, hregs, RegisterType.Holding, ref paramsToRead);
+                PrepareReadRegistersRequest(model, ref requests, hregs, RegisterType.Holding, ref paramsToRead);
 
             if (regularParams.Count > 0)
             {
                 List<HartDataRequest> tmpReq = base.PrepareReadHartDataRequest(model, regularParams, ref paramsToRead);
-                hrts.AddRange(tmpReq);
+                requests.AddRange(tmpReq);
             }
             
-            return hrts;
+            return requests;
         }
 
         /// <summary>
@@ -558,7 +558,7 @@ namespace Solmera.Dalnoren.Hart
             }
 
             // GET REGS TYPE
-            SortedDictionary<UInt16, IParameter> regTargetDicti = dataRequest.CommandData.CommandNumber == ReadInputRegistersCommand ? model.InputRegisters : model.HoldingRegisters;
+            SortedDictionary<UInt16, IParameter> targetRegisters = dataRequest.CommandData.CommandNumber == ReadInputRegistersCommand ? model.InputRegisters : model.HoldingRegisters;
             
             // Read Response Codes
             byte responseCode, deviceStatus;
@@ -594,7 +594,7 @@ namespace Solmera.Dalnoren.Hart
                     // Find the Register in target list
                     IParameter regParam = null;
 
-                    if (regTargetDicti.TryGetValue((ushort)(regsData.Offset + i * 2), out regParam))
+                    if (targetRegisters.TryGetValue((ushort)(regsData.Offset + i * 2), out regParam))
                     {
                         regParam.Value.ReadStatus.DecreaseReadCounter((int)priority);
 
@@ -673,7 +673,7 @@ namespace Solmera.Dalnoren.Hart
                 {
                     IParameter regParam = null;
 
-                    if (regTargetDicti.TryGetValue((ushort)(start + i * 2), out regParam))
+                    if (targetRegisters.TryGetValue((ushort)(start + i * 2), out regParam))
                     {
                         regParam.Value.ReadStatus.DecreaseReadCounter((int)priority);
 
@@ -736,7 +736,7 @@ namespace Solmera.Dalnoren.Hart
 
             // CREATE READ REQUESTS
 
-            HartCommandData hcd = null;
+            HartCommandData commandData = null;
 
             UInt16 mStart = 0;
             UInt16 mCount = 0;
@@ -748,7 +748,7 @@ namespace Solmera.Dalnoren.Hart
                 // [K]
                 // check if overcharged
 
-                if (hcd != null)
+                if (commandData != null)
                 {
                     cntrStart = (UInt16)(add + (UInt16)(regs[add].Info.Size / 2));
 
@@ -757,11 +757,11 @@ namespace Solmera.Dalnoren.Hart
                         ((cntrStart - mStart) * 2) > MaxQueryLength
                         )
                     {
-                        // add hcd to the list
+                        // add commandData to the list
 
-                        hcd.PutValue(mCount);
-                        dataRequest.Add(new HartDataRequest(hcd));
-                        hcd = null;
+                        commandData.PutValue(mCount);
+                        dataRequest.Add(new HartDataRequest(commandData));
+                        commandData = null;
 
                         // get list of registers to read
 
@@ -781,7 +781,7 @@ namespace Solmera.Dalnoren.Hart
                 
                 // [M]
 
-                if (hcd == null)
+                if (commandData == null)
                 {
                     mStart = add;
                     mCount = (ushort)(regs[add].Info.Size / 4);
@@ -789,16 +789,16 @@ namespace Solmera.Dalnoren.Hart
                     if (regs[add].Info.Size % 4 > 0)
                         mCount++;
 
-                    hcd = new HartCommandData(readCommand);
-                    hcd.PutValue(add);
+                    commandData = new HartCommandData(readCommand);
+                    commandData.PutValue(add);
                 }
             }
 
-            if (hcd != null)
+            if (commandData != null)
             {
-                hcd.PutValue(mCount);
-                dataRequest.Add(new HartDataRequest(hcd));
-                hcd = null;
+                commandData.PutValue(mCount);
+                dataRequest.Add(new HartDataRequest(commandData));
+                commandData = null;
 
                 // get list of registers to read
 
@@ -886,18 +886,18 @@ namespace Solmera.Dalnoren.Hart
                 }
             }
 
-            List<HartDataRequest> hrts = new List<HartDataRequest>();
+            List<HartDataRequest> requests = new List<HartDataRequest>();
 
             if (hregs.Count > 0)
-                PrepareWriteRegistersRequest(ref hrts, hregs, hregsWs);
+                PrepareWriteRegistersRequest(ref requests, hregs, hregsWs);
 
             if (regularParams.Count > 0)
             {
                 List<HartDataRequest> tmpReq = base.PrepareWriteHartDataRequest(model, regularParams);
-                hrts.AddRange(tmpReq);
+                requests.AddRange(tmpReq);
             }
 
-            return hrts;
+            return requests;
         }
 
         protected override void ParseWriteHartDataResponse(FieldDeviceModel model, HartDataRequest dataRequest, HartDataResponse dataResponse, ref List<WriteResult> writeResult)
@@ -908,7 +908,7 @@ namespace Solmera.Dalnoren.Hart
                 return;// TRANSFERRED TO PARENT
             }
 
-            SortedDictionary<UInt16, IParameter> regTargetDicti = model.HoldingRegisters;
+            SortedDictionary<UInt16, IParameter> targetRegisters = model.HoldingRegisters;
 
             byte responseCode, deviceStatus;
 
@@ -944,7 +944,7 @@ namespace Solmera.Dalnoren.Hart
                     IParameter regParam = null;
 
                     
-                    if (regTargetDicti.TryGetValue((ushort)(regsData.Offset + i * 2), out regParam))
+                    if (targetRegisters.TryGetValue((ushort)(regsData.Offset + i * 2), out regParam))
                     {
                         WriteStatus status;
 
@@ -1021,7 +1021,7 @@ namespace Solmera.Dalnoren.Hart
                 {
                     IParameter regParam = null;
 
-                    if (regTargetDicti.TryGetValue((ushort)(start + i * 2), out regParam))
+                    if (targetRegisters.TryGetValue((ushort)(start + i * 2), out regParam))
                     {
                         for (int j = 0; j < writeResult.Count; j++)
                         {
@@ -1066,7 +1066,7 @@ namespace Solmera.Dalnoren.Hart
             
 
             // Write Codes based on type
-            HartCommandData hcd;
+            HartCommandData commandData;
 
             UInt16 writeCommand = WriteHoldingRegistersCommand;
             
@@ -1076,25 +1076,25 @@ namespace Solmera.Dalnoren.Hart
 
             // Firstly, group the registers to writing queries
             
-            List<List<UInt16>> writeQuments = new List<List<UInt16>>();
+            List<List<UInt16>> writeQueries = new List<List<UInt16>>();
             
-            List<UInt16> curQumnt = new List<UInt16>();
-            UInt16 qFirstAddr = 0;
+            List<UInt16> currentQuery = new List<UInt16>();
+            UInt16 queryFirstAddress = 0;
 
             foreach (UInt16 add in regs.Keys)
             {
                 // next register - check if continious
 
                 // regiter WS is the next 
-                if (curQumnt.Count == 0)
+                if (currentQuery.Count == 0)
                 {
-                    qFirstAddr = add;
-                    curQumnt.Add(add);
+                    queryFirstAddress = add;
+                    currentQuery.Add(add);
                     continue;
                 }
 
 
-                UInt16 lastaddress = curQumnt[curQumnt.Count - 1];
+                UInt16 lastaddress = currentQuery[currentQuery.Count - 1];
 
                 UInt16 lastsize = regs[lastaddress].Info.Size;
 
@@ -1117,22 +1117,22 @@ namespace Solmera.Dalnoren.Hart
                 if ((
                     (add == nextaddrpredicted) 
                     &&
-                    (((nextaddrend - qFirstAddr) / 2) <= MaxRegistersInCommand)
+                    (((nextaddrend - queryFirstAddress) / 2) <= MaxRegistersInCommand)
                     &&
-                    (((nextaddrend - qFirstAddr) * 2) <= MaxQueryLength)
+                    (((nextaddrend - queryFirstAddress) * 2) <= MaxQueryLength)
                     ))
                 {
                     // add to the cur group
-                    curQumnt.Add(add);
+                    currentQuery.Add(add);
                 }
                 else
                 {
                     // not the next create request
-                    writeQuments.Add(curQumnt);
-                    curQumnt = new List<UInt16>();
+                    writeQueries.Add(currentQuery);
+                    currentQuery = new List<UInt16>();
 
-                    qFirstAddr = add;
-                    curQumnt.Add(add);
+                    queryFirstAddress = add;
+                    currentQuery.Add(add);
                     
                     continue;
                 }
@@ -1140,10 +1140,10 @@ namespace Solmera.Dalnoren.Hart
 
             }
 
-            writeQuments.Add(curQumnt);
+            writeQueries.Add(currentQuery);
             
 
-            foreach (List<UInt16> dtList in writeQuments)
+            foreach (List<UInt16> dtList in writeQueries)
             {
                 regsData = new RegistersData32(dtList[0]);
 
@@ -1184,9 +1184,9 @@ namespace Solmera.Dalnoren.Hart
                 }
 
 
-                hcd = new HartCommandData(writeCommand);
-                hcd.PutBytes(regsData.GetDataBytes());
-                dataRequest.Add(new HartDataRequest(hcd));
+                commandData = new HartCommandData(writeCommand);
+                commandData.PutBytes(regsData.GetDataBytes());
+                dataRequest.Add(new HartDataRequest(commandData));
             }
 
 
