@@ -25,7 +25,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
             this.Label.Reference = "STR_FeatureB";
             this.ProofTestType = (PtType)2;
 
-            PtStepsViewModel ptStepsViewModie = new PtStepsViewModelBuilder(uipTools, this)
+            PtStepsViewModel ptStepsViewModel = new PtStepsViewModelBuilder(uipTools, this)
                 .SetAntennaParameters("PM_Tank-AntennaType", "PM_Tank-AntennaExtensionLength")
                 .SetDeviceControlInformation(DeviceControlTransmitterHeadType.ModelR5, new DeviceControlInformationProvider())
                 .SetBottomParameters("PM_Tank-BottomOffset", "PM_Tank-TankBottomShape", "PM_Tank-BottomShapeHeight")
@@ -67,19 +67,19 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
             LocalizedString deviationInformation = new LocalizedString("STR_PtCalculatedDeviationInfo");
             LocalizedString deviationStepSubTitle = new LocalizedString("STR_DeviationSubTitle");
 
-            PtSetDeviceOutputViewModel setOutputStep1 = new PtSetDeviceOutputViewModel(uipTools, ptStepsViewModie, false)
+            PtSetDeviceOutputViewModel setOutputStep1 = new PtSetDeviceOutputViewModel(uipTools, ptStepsViewModel, false)
             {
                 Title = setOutputStep1Title,
                 SubTitle = setOutputStep1SubTitle,
                 DeviceOutput = 4f,
                 TargetOutputParameter = LocalParameters[TargetOutput4mAParameterName],
-                RefreshParametersList = ptStepsViewModie.RefreshParametersList,
+                RefreshParametersList = ptStepsViewModel.RefreshParametersList,
                 CurrentModeSwitcher = this.CurrentModeSwitcher
             };
 
-            setOutputStep1.SimulationSuccessComplete += ptStepsViewModie.SimulationCompletionUpdate;
-            setOutputStep1.UpdateTankControl += ptStepsViewModie.UpdateTankControl;
-            PtMeasuredValueViewModel measureOutputStep1 = new PtMeasuredValueViewModel(uipTools, ptStepsViewModie, false)
+            setOutputStep1.SimulationSuccessComplete += ptStepsViewModel.SimulationCompletionUpdate;
+            setOutputStep1.UpdateTankControl += ptStepsViewModel.UpdateTankControl;
+            PtMeasuredValueViewModel measureOutputStep1 = new PtMeasuredValueViewModel(uipTools, ptStepsViewModel, false)
             {
                 Title = setOutputStep1Title,
                 SubTitle = measureStep1SubTitle,
@@ -89,7 +89,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
                 MeasuredInfo = measureStep1Info
             };
 
-            PtCalculatedValueViewModel calculatedOutputStep1 = new PtCalculatedValueViewModel(uipTools, ptStepsViewModie, false)
+            PtCalculatedValueViewModel calculatedOutputStep1 = new PtCalculatedValueViewModel(uipTools, ptStepsViewModel, false)
             {
                 Title = setOutputStep1Title,
                 SubTitle = deviationStepSubTitle,
@@ -101,28 +101,28 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
             };
             calculatedOutputStep1.ProofTestStepFinished += new ProofTestStepFinishedHandler(this.OnStepFinished);
 
-            ptStepsViewModie.Pages.Add(setOutputStep1);
-            ptStepsViewModie.Pages.Add(measureOutputStep1);
-            ptStepsViewModie.Pages.Add(calculatedOutputStep1);
+            ptStepsViewModel.Pages.Add(setOutputStep1);
+            ptStepsViewModel.Pages.Add(measureOutputStep1);
+            ptStepsViewModel.Pages.Add(calculatedOutputStep1);
 
             LocalizedString setOutputStep2Title = new LocalizedString("STR_AnalogOutputVerification2OutOf2");
             LocalizedString setOutputStep2SubTitle = new LocalizedString("STR_ProofTestAnalog2SubTitle");
 
-            PtSetDeviceOutputViewModel setOutputStep2 = new PtSetDeviceOutputViewModel(uipTools, ptStepsViewModie, false)
+            PtSetDeviceOutputViewModel setOutputStep2 = new PtSetDeviceOutputViewModel(uipTools, ptStepsViewModel, false)
             {
                 Title = setOutputStep2Title,
                 SubTitle = setOutputStep2SubTitle,
                 DeviceOutput = 20f,
                 TargetOutputParameter = LocalParameters[TargetOutput20mAParameterName],
-                RefreshParametersList = ptStepsViewModie.RefreshParametersList,
+                RefreshParametersList = ptStepsViewModel.RefreshParametersList,
                 CurrentModeSwitcher = this.CurrentModeSwitcher,
                 IsWarningAlertNotRequired = true
             };
 
-            setOutputStep2.SimulationSuccessComplete += ptStepsViewModie.SimulationCompletionUpdate;
-            setOutputStep2.UpdateTankControl += ptStepsViewModie.UpdateTankControl;
+            setOutputStep2.SimulationSuccessComplete += ptStepsViewModel.SimulationCompletionUpdate;
+            setOutputStep2.UpdateTankControl += ptStepsViewModel.UpdateTankControl;
 
-            PtMeasuredValueViewModel measureOutputStep2 = new PtMeasuredValueViewModel(uipTools, ptStepsViewModie, false)
+            PtMeasuredValueViewModel measureOutputStep2 = new PtMeasuredValueViewModel(uipTools, ptStepsViewModel, false)
             {
                 Title = setOutputStep2Title,
                 SubTitle = measureStep1SubTitle,
@@ -132,7 +132,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
                 MeasuredInfo = measureStep1Info,
             };
 
-            PtCalculatedValueViewModel calculatedOutputStep2 = new PtCalculatedValueViewModel(uipTools, ptStepsViewModie, false)
+            PtCalculatedValueViewModel calculatedOutputStep2 = new PtCalculatedValueViewModel(uipTools, ptStepsViewModel, false)
             {
                 Title = setOutputStep2Title,
                 SubTitle = deviationStepSubTitle,
@@ -145,9 +145,9 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
             };
             calculatedOutputStep2.ProofTestStepFinished += new ProofTestStepFinishedHandler(this.OnStepFinished);
 
-            ptStepsViewModie.Pages.Add(setOutputStep2);
-            ptStepsViewModie.Pages.Add(measureOutputStep2);
-            ptStepsViewModie.Pages.Add(calculatedOutputStep2);
+            ptStepsViewModel.Pages.Add(setOutputStep2);
+            ptStepsViewModel.Pages.Add(measureOutputStep2);
+            ptStepsViewModel.Pages.Add(calculatedOutputStep2);
 
             LocalizedString pTWLevelVerificationTitle1 = new LocalizedString("STR_PTWLevelVerificationTitle1");
             LocalizedString independentLevelMeasurementMsg1 = new LocalizedString("STR_IndependentLevelMeasurementMsg");
@@ -181,7 +181,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
 
             LocalizedString independentLevelCalculatedInfo1 = new LocalizedString("STR_IndependentLevelCalculatedInfo");
 
-            PtMeasuredValueViewModel independentLevelMeasurement = new PtMeasuredValueViewModel(uipTools, ptStepsViewModie, false)
+            PtMeasuredValueViewModel independentLevelMeasurement = new PtMeasuredValueViewModel(uipTools, ptStepsViewModel, false)
             {
                 Title = pTWLevelVerificationTitle1,
                 SubTitle = independentLevelMeasurementMsg1,
@@ -195,7 +195,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
                 HandledValueType = PtStepHandledValueType.Level
             };
 
-            PtCalculatedValueViewModel independentLevelCalculated = new PtCalculatedValueViewModel(uipTools, ptStepsViewModie, false)
+            PtCalculatedValueViewModel independentLevelCalculated = new PtCalculatedValueViewModel(uipTools, ptStepsViewModel, false)
             {
                 Title = pTWLevelVerificationTitle1,
                 SubTitle = deviationStepSubTitle,
@@ -209,8 +209,8 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
             };
             independentLevelCalculated.ProofTestStepFinished += new ProofTestStepFinishedHandler(this.OnStepFinished);
 
-            ptStepsViewModie.Pages.Add(independentLevelMeasurement);
-            ptStepsViewModie.Pages.Add(independentLevelCalculated);
+            ptStepsViewModel.Pages.Add(independentLevelMeasurement);
+            ptStepsViewModel.Pages.Add(independentLevelCalculated);
 
             LocalizedString pTWLevelVerificationTitle2 = new LocalizedString("STR_PTWLevelVerificationTitle2");
             LocalizedString pTWLevelVerificationSubTitle2 = new LocalizedString("STR_PTWLevelVerificationSubTitle2");
@@ -220,7 +220,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
                 pTWLevelVerificationSubTitle2 = new LocalizedString("STR_PTWDistanceVerificationSubTitle2");
             }
 
-            PtMeasuredValueViewModel independentLevelMeasurement2 = new PtMeasuredValueViewModel(uipTools, ptStepsViewModie, false)
+            PtMeasuredValueViewModel independentLevelMeasurement2 = new PtMeasuredValueViewModel(uipTools, ptStepsViewModel, false)
             {
                 Title = pTWLevelVerificationTitle2,
                 SubTitle = pTWLevelVerificationSubTitle2,
@@ -238,7 +238,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
                 MinimumRequiredChangeTitle = minimumRequiredLevelChange
             };
 
-            PtCalculatedValueViewModel independentLevelCalculated2 = new PtCalculatedValueViewModel(uipTools, ptStepsViewModie, false)
+            PtCalculatedValueViewModel independentLevelCalculated2 = new PtCalculatedValueViewModel(uipTools, ptStepsViewModel, false)
             {
                 Title = pTWLevelVerificationTitle2,
                 SubTitle = deviationStepSubTitle,
@@ -253,10 +253,10 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
             independentLevelCalculated2.ProofTestStepFinished += new ProofTestStepFinishedHandler(this.OnStepFinished);
             independentLevelCalculated2.ProofTestFinished += new Action(this.OnProofTestFinished);
 
-            ptStepsViewModie.Pages.Add(independentLevelMeasurement2);
-            ptStepsViewModie.Pages.Add(independentLevelCalculated2);
+            ptStepsViewModel.Pages.Add(independentLevelMeasurement2);
+            ptStepsViewModel.Pages.Add(independentLevelCalculated2);
 
-            this.Pages.Add(ptStepsViewModie);
+            this.Pages.Add(ptStepsViewModel);
             this.Results = new PtStepResult[]
             {
                 new PtStepResult(new LocalizedString("STR_PTLoopCurrent4mA"), false)
