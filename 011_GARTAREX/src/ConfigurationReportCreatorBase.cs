@@ -1065,8 +1065,8 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
                     page = AddNewPage(out currentOffset);
                 }
 
-                int tempKoef = (int)page.Width / 2 - ((int)(sourceImage.Width * 72 / 96)) / 2;
-                page.DrawImage(sourceImage, tempKoef, currentOffset);
+                int imageLeft = (int)page.Width / 2 - ((int)(sourceImage.Width * 72 / 96)) / 2;
+                page.DrawImage(sourceImage, imageLeft, currentOffset);
                 currentOffset += nextOffset;
             }
         }
