@@ -642,8 +642,8 @@ namespace Solmera.Dalnoren.UI.Controls.Tank
             double centerHorizontal = area.Left + (area.Width / 2);
             double centerVertical = area.Top + (area.Height / 2);
 
-            // Dome arrowness.
-            double arrowNess = 0.02;
+            // Dome rise.
+            double domeRise = 0.02;
 
             if (isUp)
             {
@@ -651,7 +651,7 @@ namespace Solmera.Dalnoren.UI.Controls.Tank
                 {
                     ctx.BezierTo(
                     new Point(centerHorizontal, area.Top), // Top
-                    new Point(area.Right, area.Top + (arrowNess * area.Height)), // Right Up
+                    new Point(area.Right, area.Top + (domeRise * area.Height)), // Right Up
                     new Point(area.Right, area.Top + (0.036 * area.Height)), // Right
                     true,
                     true);
@@ -662,7 +662,7 @@ namespace Solmera.Dalnoren.UI.Controls.Tank
                     true);
 
                     ctx.BezierTo(
-                    new Point(area.Right, area.Bottom - (arrowNess * area.Height)), // Right Down
+                    new Point(area.Right, area.Bottom - (domeRise * area.Height)), // Right Down
                     new Point(centerHorizontal, area.Bottom), // Bottom Right
                     area.BottomLeft, // Bottom
                     true,
@@ -672,7 +672,7 @@ namespace Solmera.Dalnoren.UI.Controls.Tank
                 {
                     ctx.BezierTo(
                     new Point(area.Left, centerVertical), // Left
-                    new Point(area.Left + (arrowNess * area.Width), area.Top), // Left Up
+                    new Point(area.Left + (domeRise * area.Width), area.Top), // Left Up
                     new Point(area.Left + (0.036 * area.Width), area.Top), // Top
                     true,
                     true);
@@ -683,7 +683,7 @@ namespace Solmera.Dalnoren.UI.Controls.Tank
                     true);
 
                     ctx.BezierTo(
-                    new Point(area.Right - (arrowNess * area.Width), area.Top), // Left Up
+                    new Point(area.Right - (domeRise * area.Width), area.Top), // Left Up
                     new Point(area.Right, centerVertical), // Right
                     area.BottomRight, // Bottom
                     true,
@@ -696,7 +696,7 @@ namespace Solmera.Dalnoren.UI.Controls.Tank
                 {
                     ctx.BezierTo(
                     new Point(centerHorizontal, area.Bottom), // Bottom
-                    new Point(area.Left, area.Bottom - (arrowNess * area.Height)), // Bottom Left
+                    new Point(area.Left, area.Bottom - (domeRise * area.Height)), // Bottom Left
                     new Point(area.Left, area.Bottom - (0.036 * area.Height)), // Left
                     true,
                     true);
@@ -707,7 +707,7 @@ namespace Solmera.Dalnoren.UI.Controls.Tank
                     true);
 
                     ctx.BezierTo(
-                    new Point(area.Left, area.Top + (arrowNess * area.Height)), // Left Up.
+                    new Point(area.Left, area.Top + (domeRise * area.Height)), // Left Up.
                     new Point(centerHorizontal, area.Top), // Top
                     area.TopRight, // Right Up
                     true,
@@ -717,7 +717,7 @@ namespace Solmera.Dalnoren.UI.Controls.Tank
                 {
                     ctx.BezierTo(
                     new Point(area.Right, centerVertical), // Right
-                    new Point(area.Right - (arrowNess * area.Width), area.Bottom), // Right Bottom
+                    new Point(area.Right - (domeRise * area.Width), area.Bottom), // Right Bottom
                     new Point(area.Right - (0.036 * area.Width), area.Bottom), // Bottom
                     true,
                     true);
@@ -728,7 +728,7 @@ namespace Solmera.Dalnoren.UI.Controls.Tank
                     true);
 
                     ctx.BezierTo(
-                    new Point(area.Left + (arrowNess * area.Width), area.Bottom), // Bottom Left
+                    new Point(area.Left + (domeRise * area.Width), area.Bottom), // Bottom Left
                     new Point(area.Left, centerVertical), // Left Bottom
                     area.TopLeft, // Left Top
                     true,
