@@ -8,7 +8,7 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
     /// </summary>
     public class UpgradeViewModel : DevicePageBase
     {
-        private const string fileNam = "File_1C0.ini";
+        private const string MinimumGswFileName = "File_1C0.ini";
         /// <summary>
         /// Initializes a new instance of the <see cref="UpgradeViewModel"/> class.
         /// </summary>
@@ -25,7 +25,7 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
 
             var gswParameter = UipTools.Device.DeviceInformation.GswRevision;
             IniFileInfo gswIniFileInfo = new IniFileInfo(string.Concat("File_", gswParameter, ".ini"), DeviceFileLocationType.DeviceTypeFile);
-            IniFileInfo iniFileInfo = new IniFileInfo(fileNam, DeviceFileLocationType.DeviceTypeFile);
+            IniFileInfo iniFileInfo = new IniFileInfo(MinimumGswFileName, DeviceFileLocationType.DeviceTypeFile);
             IsSmartProofTestVisible = gswIniFileInfo.CompareTo(iniFileInfo) >= 0;
         }
 
