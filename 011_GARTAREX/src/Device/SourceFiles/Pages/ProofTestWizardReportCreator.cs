@@ -660,7 +660,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
 
         private void DrawProofTestResultsDetails(ReportPage page, ref int currentOffset, PtType ptType)
         {
-            var middlerPageVertical = page.Width / 4;
+            var quarterPageWidth = page.Width / 4;
             string statusElements = ResourceManager.FindString("STR_PTResults");
             page.SetTextFont("Arial", 16, FontStyle.Bold);
             page.SetTextColor(this.xBlue);
@@ -671,11 +671,11 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
                 currentOffset += 10;
                 page.SetTextColor(this.xBlack);
                 page.SetTextFont("Arial", 11, FontStyle.Regular);
-                var outputCurrentHeader = new Rect(middlerPageVertical + 50, currentOffset, DefaultHeight, currentOffset);
+                var outputCurrentHeader = new Rect(quarterPageWidth + 50, currentOffset, DefaultHeight, currentOffset);
                 page.DrawRectangle(outputCurrentHeader);
                 page.DrawString(ResourceManager.FindString("STR_DeviceOutput"), outputCurrentHeader);
 
-                var ioOutputCurrentHeader = new Rect(middlerPageVertical + 140, currentOffset, DefaultHeight, currentOffset);
+                var ioOutputCurrentHeader = new Rect(quarterPageWidth + 140, currentOffset, DefaultHeight, currentOffset);
                 page.DrawRectangle(ioOutputCurrentHeader);
                 page.DrawString(ResourceManager.FindString("STR_LoopCurrent"), ioOutputCurrentHeader);
 
@@ -771,11 +771,11 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
                 page.SetTextColor(this.xBlack);
                 page.SetTextFont("Arial", 11, FontStyle.Regular);
 
-                var levelLVDeviceVerificationHeader = new Rect(middlerPageVertical + 50, currentOffset + 2.2, DefaultHeight, currentOffset + 2.2);
+                var levelLVDeviceVerificationHeader = new Rect(quarterPageWidth + 50, currentOffset + 2.2, DefaultHeight, currentOffset + 2.2);
                 page.DrawRectangle(levelLVDeviceVerificationHeader);
                 page.DrawString(this.pvVerificationHeader1, levelLVDeviceVerificationHeader);
 
-                var levelLVVerificationHeader = new Rect(middlerPageVertical + 140, currentOffset + 2.2, 120, currentOffset + 2.2);
+                var levelLVVerificationHeader = new Rect(quarterPageWidth + 140, currentOffset + 2.2, 120, currentOffset + 2.2);
                 page.DrawRectangle(levelLVVerificationHeader);
                 page.DrawString(this.pvVerificationHeader2, levelLVVerificationHeader);
 
@@ -883,7 +883,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
 
         private void DrawProofTestResultsDEDetails(ReportPage page, ref int currentOffset, PtType ptType)
         {
-            var middlerPageVertical = page.Width / 4;
+            var quarterPageWidth = page.Width / 4;
             string statusElements = ResourceManager.FindString("STR_PTResults");
             page.SetTextFont("Arial", 16, FontStyle.Bold);
             page.SetTextColor(this.xBlue);
@@ -894,11 +894,11 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
                 currentOffset += 10;
                 page.SetTextColor(this.xBlack);
                 page.SetTextFont("Arial", 11, FontStyle.Regular);
-                var outputCurrentHeader = new Rect(middlerPageVertical + 40, currentOffset, 100, currentOffset);
+                var outputCurrentHeader = new Rect(quarterPageWidth + 40, currentOffset, 100, currentOffset);
                 page.DrawRectangle(outputCurrentHeader);
                 page.DrawString(ResourceManager.FindString("STR_DeviceOutput"), outputCurrentHeader);
 
-                var ioOutputCurrentHeader = new Rect(middlerPageVertical + 160, currentOffset, 100, currentOffset);
+                var ioOutputCurrentHeader = new Rect(quarterPageWidth + 160, currentOffset, 100, currentOffset);
                 page.DrawRectangle(ioOutputCurrentHeader);
                 page.DrawString(ResourceManager.FindString("STR_LoopCurrent"), ioOutputCurrentHeader);
 
@@ -994,11 +994,11 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
                 page.SetTextColor(this.xBlack);
                 page.SetTextFont("Arial", 11, FontStyle.Regular);
 
-                var levelLVDeviceVerificationHeader = new Rect(middlerPageVertical + 40, currentOffset + 2.2, 120, currentOffset + 2.2);
+                var levelLVDeviceVerificationHeader = new Rect(quarterPageWidth + 40, currentOffset + 2.2, 120, currentOffset + 2.2);
                 page.DrawRectangle(levelLVDeviceVerificationHeader);
                 page.DrawString(this.pvVerificationHeader1, levelLVDeviceVerificationHeader);
 
-                var levelLVVerificationHeader = new Rect(middlerPageVertical + 160, currentOffset + 2.2, 120, currentOffset + 2.2);
+                var levelLVVerificationHeader = new Rect(quarterPageWidth + 160, currentOffset + 2.2, 120, currentOffset + 2.2);
                 page.DrawRectangle(levelLVVerificationHeader);
                 page.DrawString(this.pvVerificationHeader2, levelLVVerificationHeader);
 
