@@ -351,9 +351,9 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
 			// Update the options and show the detail based upon the present option and error check
 			if(assignmentError)
 			{
-				string upgradeMessage = ResourceManager.FindString("STR_VariableNotSupported");
-				string irridiumMessage = ResourceManager.FindString("STR_UpgradeRequired");
-				parameter.ErrorStatus.Quality.SetSecondaryInfo(upgradeMessage, irridiumMessage, ErrorDetailsQualityState.Error);
+				string notSupportedMessage = ResourceManager.FindString("STR_VariableNotSupported");
+				string upgradeRequiredMessage = ResourceManager.FindString("STR_UpgradeRequired");
+				parameter.ErrorStatus.Quality.SetSecondaryInfo(notSupportedMessage, upgradeRequiredMessage, ErrorDetailsQualityState.Error);
 			}
 			else
 			{
@@ -364,9 +364,9 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
 		// Refreshes the errors status fields of the unsupported parameter after a translation
 		private void RefreshUnsupportedErrorStatus()
 		{
-			string upgradeMessage = ResourceManager.FindString("STR_VariableNotSupported");
-			string irridiumMessage = ResourceManager.FindString("STR_UpgradeRequired");
-			UnsupportedParameter.ErrorStatus.Quality.SetSecondaryInfo(upgradeMessage, irridiumMessage, ErrorDetailsQualityState.Error);
+			string notSupportedMessage = ResourceManager.FindString("STR_VariableNotSupported");
+			string upgradeRequiredMessage = ResourceManager.FindString("STR_UpgradeRequired");
+			UnsupportedParameter.ErrorStatus.Quality.SetSecondaryInfo(notSupportedMessage, upgradeRequiredMessage, ErrorDetailsQualityState.Error);
 		}
 
 		private readonly string savedAuxConstantUnit;
