@@ -61,11 +61,11 @@ namespace Solmera.Dalnoren.UI.Pages
         {
             bool success = false;
 
-            uint newMode = (uint)this.newMode;
+            uint requestedMode = (uint)this.newMode;
             uint transmitterStatus = ModeControlMonitoring; // We are still on CM
 
             UipTools.Dialog.Progress.UpdateText(ResourceManager.FindString("STR_ChangingOperationalMode"));
-            Solmera65kCommandResult result = UipTools.Device.Send65kCommand(100, newMode, transmitterStatus, QueuePriority.PriorityEnlisted);
+            Solmera65kCommandResult result = UipTools.Device.Send65kCommand(100, requestedMode, transmitterStatus, QueuePriority.PriorityEnlisted);
             if (result.Status == Solmera65kCommandStatus.Success)
             {
                 System.Threading.Thread.Sleep(1000);        // Transmitter is doing a hard reset, hence this wait 
