@@ -14,9 +14,9 @@ namespace Solmera.Dalnoren.Tests
     /// </summary>
     public class HartDeviceChainTests : IDisposable
     {
-        private const ushort SwFuncActive = 1212;
+        private const ushort SwFuncActiveAddress = 1212;
 
-        private readonly SimulatedHartDevice simulated = new SimulatedHartDevice(SimulatedRegisterType.Input, SwFuncActive);
+        private readonly SimulatedHartDevice simulated = new SimulatedHartDevice(SimulatedRegisterType.Input, SwFuncActiveAddress);
         private readonly FdiHartConnection connection;
         private readonly SolmeraHartFieldDevice device;
 
