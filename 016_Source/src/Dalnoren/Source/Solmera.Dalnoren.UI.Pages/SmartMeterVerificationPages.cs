@@ -20,8 +20,8 @@ namespace Solmera.Dalnoren.UI.Pages
             {
                 return true;
             }
-            IEnumerable<IRegister> enumerable = registers.Values.ToList();
-            foreach (IRegister current in enumerable)
+            IEnumerable<IRegister> registerList = registers.Values.ToList();
+            foreach (IRegister current in registerList)
             {
                 if (current.RegisterInfo.Address < address && address < current.RegisterInfo.Address + current.Info.Size / 2)
                 {
@@ -35,55 +35,54 @@ namespace Solmera.Dalnoren.UI.Pages
         internal static SortedDictionary<uint, IRegister> GetSortedHoldingRegisters(IFieldDevice device)
         {
             Dictionary<string, IParameter> allParameters = device.GetAllParameters();
-            SortedDictionary<uint, IRegister> sortedDictionary = new SortedDictionary<uint, IRegister>();
+            SortedDictionary<uint, IRegister> holdingRegisters = new SortedDictionary<uint, IRegister>();
             foreach (KeyValuePair<string, IParameter> item in allParameters)
             {
-                IRegister obj = item.Value as IRegister;
-                if (obj != null && obj.RegisterInfo.RegisterType == RegisterType.HoldingRegister)
+                IRegister register = item.Value as IRegister;
+                if (register != null && register.RegisterInfo.RegisterType == RegisterType.HoldingRegister)
                 {
-                    sortedDictionary.Add((uint)obj.RegisterInfo.Address, obj);
+                    holdingRegisters.Add((uint)register.RegisterInfo.Address, register);
                 }
             }
-            return sortedDictionary;
+            return holdingRegisters;
         }
 
         internal static string ReplayBackPackedStringChanges(string currentValue, IEnumerable<SmartMeterVerificationRawChange> rawChanges, IRegister register)
         {
-            string text = currentValue;
-            IEnumerable<SmartMeterVerificationRawChange> enumerable = (from r in rawChanges
+            string value = currentValue;
+            IEnumerable<SmartMeterVerificationRawChange> orderedChanges = (from r in rawChanges
                                                                        orderby r.RegisterNumber
                                                                        select r).ToList();
-            List<List<SmartMeterVerificationRawChange>> list = new List<List<SmartMeterVerificationRawChange>>();
-            List<SmartMeterVerificationRawChange> list2 = new List<SmartMeterVerificationRawChange>();
-            foreach (SmartMeterVerificationRawChange item in enumerable)
+            List<List<SmartMeterVerificationRawChange>> runs = new List<List<SmartMeterVerificationRawChange>>();
+            List<SmartMeterVerificationRawChange> currentRun = new List<SmartMeterVerificationRawChange>();
+            foreach (SmartMeterVerificationRawChange item in orderedChanges)
             {
-                if (list2.Count == 0 || item.RegisterNumber - list2[list2.Count - 1].RegisterNumber == 2)
+                if (currentRun.Count == 0 || item.RegisterNumber - currentRun[currentRun.Count - 1].RegisterNumber == 2)
                 {
-                    list2.Add(item);
+                    currentRun.Add(item);
                     continue;
                 }
-                list.Add(list2);
-                list2 = new List<SmartMeterVerificationRawChange>
+                runs.Add(currentRun);
+                currentRun = new List<SmartMeterVerificationRawChange>
                 {
                     item
                 };
             }
-            list.Add(list2);
-            foreach (List<SmartMeterVerificationRawChange> item2 in list)
+            runs.Add(currentRun);
+            foreach (List<SmartMeterVerificationRawChange> run in runs)
             {
-                list2 = item2;
-                int num = register.Info.Size * 4 / 3;
+                int charCount = register.Info.Size * 4 / 3;
                 RegistersData32 registersData = new RegistersData32();
-                registersData.PutPackedAscii(text, text.Length);
-                foreach (SmartMeterVerificationRawChange item3 in list2)
+                registersData.PutPackedAscii(value, value.Length);
+                foreach (SmartMeterVerificationRawChange change in run)
                 {
-                    int num2 = (int)(item3.RegisterNumber - register.RegisterInfo.Address) / 2;
-                    registersData.InsertUInt32(item3.OldValue, num2);
+                    int registerIndex = (int)(change.RegisterNumber - register.RegisterInfo.Address) / 2;
+                    registersData.InsertUInt32(change.OldValue, registerIndex);
                 }
-                string packedAscii = registersData.GetPackedAscii(0, num);
-                text = packedAscii.PadRight(num);
+                string packedAscii = registersData.GetPackedAscii(0, charCount);
+                value = packedAscii.PadRight(charCount);
             }
-            return text;
+            return value;
         }
     }
     public class SmartMeterVerificationRecordViewModel : DevicePageBase
@@ -327,8 +326,8 @@ namespace Solmera.Dalnoren.UI.Pages
 
         private string GetPassFail(uint status, int bitNumber)
         {
-            uint num = (uint)(1 << bitNumber);
-            if ((status & num) == num)
+            uint mask = (uint)(1 << bitNumber);
+            if ((status & mask) == mask)
             {
                 return ResourceManager.FindString("STR_Fail");
             }
@@ -337,8 +336,8 @@ namespace Solmera.Dalnoren.UI.Pages
 
         private string GetYesNo(uint status, int bitNumber)
         {
-            uint num = (uint)(1 << bitNumber);
-            if ((status & num) == num)
+            uint mask = (uint)(1 << bitNumber);
+            if ((status & mask) == mask)
             {
                 return ResourceManager.FindString("STR_Yes");
             }
@@ -354,10 +353,10 @@ namespace Solmera.Dalnoren.UI.Pages
         {
             if (base.Parameters[deviceInfo.ProofTestCheckSumParameters].ValidatedDisplayValueConverted != null && base.Parameters[deviceInfo.DeviceInfoSerialNumberParameters].ValidatedDisplayValueConverted != null)
             {
-                uint devieveSerialNumber = (uint)base.Parameters[deviceInfo.DeviceInfoSerialNumberParameters].ValidatedDisplayValueConverted;
-                uint num = PtResultPostman.CalculateChecksum(ptDeviceResult, devieveSerialNumber);
+                uint deviceSerialNumber = (uint)base.Parameters[deviceInfo.DeviceInfoSerialNumberParameters].ValidatedDisplayValueConverted;
+                uint checksum = PtResultPostman.CalculateChecksum(ptDeviceResult, deviceSerialNumber);
                 object validatedDisplayValueConverted = base.Parameters[deviceInfo.ProofTestCheckSumParameters]?.ValidatedDisplayValueConverted;
-                return num == (uint)validatedDisplayValueConverted;
+                return checksum == (uint)validatedDisplayValueConverted;
             }
             return false;
         }
