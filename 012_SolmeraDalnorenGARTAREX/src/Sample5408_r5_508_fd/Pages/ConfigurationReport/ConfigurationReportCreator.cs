@@ -78,15 +78,15 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
 
     protected override double GetRange100()
     {
-      double num = 0.0;
+      double range100 = 0.0;
       IParameterViewModel parameter = Parameters["PM_Tank-ReferenceHeight"];
       if (parameter.DisplayValue != null)
       {
-        object obj = parameter.ValidatedDisplayValueConverted;
-        if (obj is float)
-          num = (double)(float) obj;
+        object value = parameter.ValidatedDisplayValueConverted;
+        if (value is float)
+          range100 = (double)(float) value;
       }
-      return num;
+      return range100;
     }
 
     protected override void SetDeviceVariablesToShow(ref TankControl ctrl)
@@ -160,45 +160,45 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
       Doc = new ReportDocument("Configuration Report for 5408");
       int currentOffset;
       ReportPage page = AddNewPage(out currentOffset);
-      IParameter parameter1;
-      AllParameters.TryGetValue("CM_HostData-Scratch_49", out parameter1);
-      uint result;
-      uint.TryParse(parameter1?.Value.DeviceValue?.ToString(), out result);
+      IParameter scratch49Parameter;
+      AllParameters.TryGetValue("CM_HostData-Scratch_49", out scratch49Parameter);
+      uint pvOptions;
+      uint.TryParse(scratch49Parameter?.Value.DeviceValue?.ToString(), out pvOptions);
       IParameter parameter2;
       AllParameters.TryGetValue(TagParameterName, out parameter2);
-      var str1 = string.IsNullOrEmpty(parameter2?.Value.DeviceValue?.ToString())
+      var tagText = string.IsNullOrEmpty(parameter2?.Value.DeviceValue?.ToString())
         ? ResourceManager.FindString("STR_none") + " | "
         : ((object) parameter2.Value.DeviceValue)?.ToString() + " | ";
       AllParameters.TryGetValue("DeviceInfo-SwFuncActive", out parameter2);
       uint softwareOptions;
       uint.TryParse(parameter2?.Value.DeviceValue?.ToString(), out softwareOptions);
-      var str2 = str1 + "Pelvato 5408";
+      var title = tagText + "Pelvato 5408";
       page.SetTextFont("Arial", 16.0, System.Drawing.FontStyle.Bold);
       page.SetTextColor(XBlue);
-      ReportDrawingHelper.PutStandardText(page, new Rect(40.0, (double) currentOffset, 500.0, 5.0), str2);
-      int currentOffset1 = currentOffset + 20;
+      ReportDrawingHelper.PutStandardText(page, new Rect(40.0, (double) currentOffset, 500.0, 5.0), title);
+      int headerOffset = currentOffset + 20;
       page.SetTextFont("Arial", 13.0, System.Drawing.FontStyle.Bold);
       page.SetTextColor(Colors.Gray);
-      ReportDrawingHelper.PutStandardText(page, new Rect(40.0, (double) currentOffset1, 250.0, 5.0),
+      ReportDrawingHelper.PutStandardText(page, new Rect(40.0, (double) headerOffset, 250.0, 5.0),
         ResourceManager.FindString("STR_ConfigurationReport"));
-      int currentOffset2 = currentOffset1 + 40;
-      int num = 0;
-      foreach (string str3 in ReportStructure)
+      int bodyOffset = headerOffset + 40;
+      int drawnLineCount = 0;
+      foreach (string line in ReportStructure)
       {
         if (NeedCancelReport)
           break;
         try
         {
-          if (!ProcessString(str3, ref page, ref currentOffset2, softwareOptions, result))
+          if (!ProcessString(line, ref page, ref bodyOffset, softwareOptions, pvOptions))
             continue;
         }
         catch (ReportDrawingException)
         {
           return false;
         }
-        if (currentOffset2 > (double) page.Height - ((page.Tag == "title") ? 150 : 80))
-          page = AddNewPage(out currentOffset2);
-        Progress = (int) (num++ / (float) ReportStructure.Count * 100.0);
+        if (bodyOffset > (double) page.Height - ((page.Tag == "title") ? 150 : 80))
+          page = AddNewPage(out bodyOffset);
+        Progress = (int) (drawnLineCount++ / (float) ReportStructure.Count * 100.0);
       }
       if (NeedCancelReport)
         return true;
