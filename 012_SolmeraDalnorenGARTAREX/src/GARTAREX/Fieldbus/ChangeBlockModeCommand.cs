@@ -32,15 +32,15 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
         private void ChangeBlockModeSync( int blockIndex )
         {
             string title;
-            string text1;
-            string text2;
+            string message;
+            string details;
 
             if( this.UipTools.Device.Options.IsWriteProtectedHardware || ((R5408DeviceOptions)this.UipTools.Device.Options).IsWriteProtectedFieldbusSoftware )
             {
                 title = ResourceManager.FindString( "STR_CantChangeBlockMode" );
-                text1 = ResourceManager.FindString( "STR_DisableWriteProtectionTryAgainMsg" );
+                message = ResourceManager.FindString( "STR_DisableWriteProtectionTryAgainMsg" );
                 this.UipTools.Dialog.Progress.Hide();
-                this.UipTools.Dialog.Message.ShowModal( title, text1, string.Empty, MessageButtonPreset.Ok, MessageIcon.Warning );
+                this.UipTools.Dialog.Message.ShowModal( title, message, string.Empty, MessageButtonPreset.Ok, MessageIcon.Warning );
 
                 return;
             }
@@ -72,10 +72,10 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
                 actualModeReadResults[2].Status != ReadStatus.Ok )
             {
                 title = ResourceManager.FindString( "STR_ChangeBlockModeFailedMsg" );
-                text1 = ResourceManager.FindString( "STR_CheckConnectionAndTryAgainMsg" );
-                text2 = ResourceManager.FindString( "STR_ErrorReadingBlockModeConfigurationMsg" );
+                message = ResourceManager.FindString( "STR_CheckConnectionAndTryAgainMsg" );
+                details = ResourceManager.FindString( "STR_ErrorReadingBlockModeConfigurationMsg" );
                 this.UipTools.Dialog.Progress.Hide();
-                this.UipTools.Dialog.Message.ShowModal( title, text1, text2, MessageButtonPreset.Ok, MessageIcon.Error );
+                this.UipTools.Dialog.Message.ShowModal( title, message, details, MessageButtonPreset.Ok, MessageIcon.Error );
                 return;
             }
 
@@ -90,10 +90,10 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
             )
             {
                 title = ResourceManager.FindString( "STR_ChangeBlockModeFailedMsg" );
-                text1 = ResourceManager.FindString( "STR_CheckDeviceAndTryAgainMsg" );
-                text2 = ResourceManager.FindString( "STR_BlockModeConfigurationInvalidMsg" );
+                message = ResourceManager.FindString( "STR_CheckDeviceAndTryAgainMsg" );
+                details = ResourceManager.FindString( "STR_BlockModeConfigurationInvalidMsg" );
                 this.UipTools.Dialog.Progress.Hide();
-                this.UipTools.Dialog.Message.ShowModal( title, text1, text2, MessageButtonPreset.Ok, MessageIcon.Error );
+                this.UipTools.Dialog.Message.ShowModal( title, message, details, MessageButtonPreset.Ok, MessageIcon.Error );
                 return;
             }
 
@@ -103,7 +103,7 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
             {
                 if( (BlockMode)actualModeReadResults[blockIndex].Value == BlockMode.Oos )
                 {
-                    text1 = ResourceManager.FindString( "STR_ChangeResBlockModeToAutoWarning1" ) +
+                    message = ResourceManager.FindString( "STR_ChangeResBlockModeToAutoWarning1" ) +
                             "\n\n" + ResourceManager.FindString( "STR_ChangeResBlockModeToAutoWarning2" ) +
                             "\n\n" + ResourceManager.FindString( "STR_ChangeResBlockModeToAutoQuestion" );
 
@@ -112,7 +112,7 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
                 }
                 else
                 {
-                    text1 = ResourceManager.FindString( "STR_ChangeBlockModeToOOSWarningQuestion" );
+                    message = ResourceManager.FindString( "STR_ChangeBlockModeToOOSWarningQuestion" );
                     newBlockMode = BlockMode.Oos;
                     newBlockModeScale = 1;
                 }
@@ -121,7 +121,7 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
             {
                 if( blockIndex != 0 && (BlockMode)targetModeReadResults[0].Value == BlockMode.Oos )
                 {
-                    text1 = ResourceManager.FindString( "STR_ChangeResBlockModeToAutoWarning1" ) +
+                    message = ResourceManager.FindString( "STR_ChangeResBlockModeToAutoWarning1" ) +
                             "\n\n" + ResourceManager.FindString( "STR_ChangeResBlockModeToAutoWarning2" ) +
                             "\n\n" + ResourceManager.FindString( "STR_ChangeResBlockModeToAutoQuestion" );
 
@@ -129,7 +129,7 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
                 }
                 else
                 {
-                    text1 = ResourceManager.FindString( "STR_ChangeBlockModeToAutoWarningQuestion" );
+                    message = ResourceManager.FindString( "STR_ChangeBlockModeToAutoWarningQuestion" );
                     newBlockModeScale = 1;
                 }
 
@@ -137,7 +137,7 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
             }
 
             this.UipTools.Dialog.Progress.Hide();
-            var result = this.UipTools.Dialog.Message.ShowModal( title, text1, string.Empty, MessageButtonPreset.YesNo, MessageIcon.Question );
+            var result = this.UipTools.Dialog.Message.ShowModal( title, message, string.Empty, MessageButtonPreset.YesNo, MessageIcon.Question );
 
             if( result != MessageResult.Yes )
             {
@@ -193,10 +193,10 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
             if( writeResults[0].Status != WriteStatus.Ok || ( newBlockModeScale > 1 && writeResults[1].Status != WriteStatus.Ok ) )
             {
                 title = ResourceManager.FindString( "STR_ChangeBlockModeFailedMsg" );
-                text1 = ResourceManager.FindString( "STR_CheckConnectionAndTryAgainMsg" );
-                text2 = ResourceManager.FindString( "STR_ErrorWritingBlockModeConfigurationMsg" );
+                message = ResourceManager.FindString( "STR_CheckConnectionAndTryAgainMsg" );
+                details = ResourceManager.FindString( "STR_ErrorWritingBlockModeConfigurationMsg" );
                 this.UipTools.Dialog.Progress.Hide();
-                this.UipTools.Dialog.Message.ShowModal( title, text1, text2, MessageButtonPreset.Ok, MessageIcon.Error );
+                this.UipTools.Dialog.Message.ShowModal( title, message, details, MessageButtonPreset.Ok, MessageIcon.Error );
                 return;
             }
 
@@ -225,10 +225,10 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
                 )
                 {
                     title = ResourceManager.FindString( "STR_ChangeBlockModeFailedMsg" );
-                    text1 = ResourceManager.FindString( "STR_CheckConnectionAndTryAgainMsg" );
-                    text2 = ResourceManager.FindString( "STR_ErrorReadingBlockModeConfigurationMsg" );
+                    message = ResourceManager.FindString( "STR_CheckConnectionAndTryAgainMsg" );
+                    details = ResourceManager.FindString( "STR_ErrorReadingBlockModeConfigurationMsg" );
                     this.UipTools.Dialog.Progress.Hide();
-                    this.UipTools.Dialog.Message.ShowModal( title, text1, text2, MessageButtonPreset.Ok, MessageIcon.Error );
+                    this.UipTools.Dialog.Message.ShowModal( title, message, details, MessageButtonPreset.Ok, MessageIcon.Error );
                     return;
                 }
 
@@ -245,9 +245,9 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
             {
                 this.UipTools.Dialog.Progress.Hide();
                 title = ResourceManager.FindString( "STR_ChangeBlockModeFailedMsg" );
-                text1 = ResourceManager.FindString( "STR_CheckDeviceAndTryAgainMsg" );
-                text2 = ResourceManager.FindString( "STR_BlockModeConfigurationInvalidMsg" );
-                this.UipTools.Dialog.Message.ShowModal( title, text1, text2, MessageButtonPreset.Ok, MessageIcon.Error );
+                message = ResourceManager.FindString( "STR_CheckDeviceAndTryAgainMsg" );
+                details = ResourceManager.FindString( "STR_BlockModeConfigurationInvalidMsg" );
+                this.UipTools.Dialog.Message.ShowModal( title, message, details, MessageButtonPreset.Ok, MessageIcon.Error );
                 return;
             }
 

@@ -29,15 +29,15 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
         private void ChangeDeviceModeSync()
         {
             string title;
-            string text1;
-            string text2;
+            string message;
+            string details;
 
             if( this.UipTools.Device.Options.IsWriteProtectedHardware || ((R5408DeviceOptions)this.UipTools.Device.Options).IsWriteProtectedFieldbusSoftware )
             {
                 title = ResourceManager.FindString( "STR_CantChangeDeviceMode" );
-                text1 = ResourceManager.FindString( "STR_DisableWriteProtectionTryAgainMsg" );
+                message = ResourceManager.FindString( "STR_DisableWriteProtectionTryAgainMsg" );
                 this.UipTools.Dialog.Progress.Hide();
-                this.UipTools.Dialog.Message.ShowModal( title, text1, string.Empty, MessageButtonPreset.Ok, MessageIcon.Warning );
+                this.UipTools.Dialog.Message.ShowModal( title, message, string.Empty, MessageButtonPreset.Ok, MessageIcon.Warning );
                 return;
             }
 
@@ -65,10 +65,10 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
                 actualModeReadResults[2].Status != ReadStatus.Ok )
             {
                 title = ResourceManager.FindString( "STR_ChangeDeviceModeFailedMsg" );
-                text1 = ResourceManager.FindString( "STR_CheckConnectionAndTryAgainMsg" );
-                text2 = ResourceManager.FindString( "STR_ErrorReadingBlockModeConfigurationMsg" );
+                message = ResourceManager.FindString( "STR_CheckConnectionAndTryAgainMsg" );
+                details = ResourceManager.FindString( "STR_ErrorReadingBlockModeConfigurationMsg" );
                 this.UipTools.Dialog.Progress.Hide();
-                this.UipTools.Dialog.Message.ShowModal( title, text1, text2, MessageButtonPreset.Ok, MessageIcon.Error );
+                this.UipTools.Dialog.Message.ShowModal( title, message, details, MessageButtonPreset.Ok, MessageIcon.Error );
                 return;
             }
 
@@ -79,10 +79,10 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
                          || (BlockMode)targetModeReadResults[2].Value != (BlockMode)actualModeReadResults[2].Value ) ) )
             {
                 title = ResourceManager.FindString( "STR_ChangeDeviceModeFailedMsg" );
-                text1 = ResourceManager.FindString( "STR_CheckDeviceAndTryAgainMsg" );
-                text2 = ResourceManager.FindString( "STR_BlockModeConfigurationInvalidMsg" );
+                message = ResourceManager.FindString( "STR_CheckDeviceAndTryAgainMsg" );
+                details = ResourceManager.FindString( "STR_BlockModeConfigurationInvalidMsg" );
                 this.UipTools.Dialog.Progress.Hide();
-                this.UipTools.Dialog.Message.ShowModal( title, text1, text2, MessageButtonPreset.Ok, MessageIcon.Error );
+                this.UipTools.Dialog.Message.ShowModal( title, message, details, MessageButtonPreset.Ok, MessageIcon.Error );
                 return;
             }
 
@@ -92,17 +92,17 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
 
             if( (BlockMode)targetModeReadResults[0].Value == BlockMode.Auto && (BlockMode)targetModeReadResults[1].Value == BlockMode.Auto && (BlockMode)targetModeReadResults[2].Value == BlockMode.Auto )
             {
-                text1 = ResourceManager.FindString( "STR_ChangeDeviceModeToOOSWarningQuestion" );
+                message = ResourceManager.FindString( "STR_ChangeDeviceModeToOOSWarningQuestion" );
                 newBlockModeNotResource = BlockMode.Oos;
             }
             else
             {
-                text1 = ResourceManager.FindString( "STR_ChangeDeviceModeToAutoWarningQuestion" );
+                message = ResourceManager.FindString( "STR_ChangeDeviceModeToAutoWarningQuestion" );
                 newBlockModeNotResource = BlockMode.Auto;
             }
 
             this.UipTools.Dialog.Progress.Hide();
-            var result = this.UipTools.Dialog.Message.ShowModal( title, text1, string.Empty, MessageButtonPreset.YesNo, MessageIcon.Question );
+            var result = this.UipTools.Dialog.Message.ShowModal( title, message, string.Empty, MessageButtonPreset.YesNo, MessageIcon.Question );
 
             if( result != MessageResult.Yes )
             {
@@ -122,10 +122,10 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
             if( writeResults[0].Status != WriteStatus.Ok || writeResults[1].Status != WriteStatus.Ok  || writeResults[2].Status != WriteStatus.Ok )
             {
                 title = ResourceManager.FindString( "STR_ChangeDeviceModeFailedMsg" );
-                text1 = ResourceManager.FindString( "STR_CheckConnectionAndTryAgainMsg" );
-                text2 = ResourceManager.FindString( "STR_ErrorWritingBlockModeConfigurationMsg" );
+                message = ResourceManager.FindString( "STR_CheckConnectionAndTryAgainMsg" );
+                details = ResourceManager.FindString( "STR_ErrorWritingBlockModeConfigurationMsg" );
                 this.UipTools.Dialog.Progress.Hide();
-                this.UipTools.Dialog.Message.ShowModal( title, text1, text2, MessageButtonPreset.Ok, MessageIcon.Error );
+                this.UipTools.Dialog.Message.ShowModal( title, message, details, MessageButtonPreset.Ok, MessageIcon.Error );
                 return;
             }
 
@@ -147,10 +147,10 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
                     actualModeReadResults[2].Status != ReadStatus.Ok )
                 {
                     title = ResourceManager.FindString( "STR_ChangeDeviceModeFailedMsg" );
-                    text1 = ResourceManager.FindString( "STR_CheckConnectionAndTryAgainMsg" );
-                    text2 = ResourceManager.FindString( "STR_ErrorReadingBlockModeConfigurationMsg" );
+                    message = ResourceManager.FindString( "STR_CheckConnectionAndTryAgainMsg" );
+                    details = ResourceManager.FindString( "STR_ErrorReadingBlockModeConfigurationMsg" );
                     this.UipTools.Dialog.Progress.Hide();
-                    this.UipTools.Dialog.Message.ShowModal( title, text1, text2, MessageButtonPreset.Ok, MessageIcon.Error );
+                    this.UipTools.Dialog.Message.ShowModal( title, message, details, MessageButtonPreset.Ok, MessageIcon.Error );
                     return;
                 }
 
@@ -167,9 +167,9 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
             {
                 this.UipTools.Dialog.Progress.Hide();
                 title = ResourceManager.FindString( "STR_ChangeDeviceModeFailedMsg" );
-                text1 = ResourceManager.FindString( "STR_CheckDeviceAndTryAgainMsg" );
-                text2 = ResourceManager.FindString( "STR_BlockModeConfigurationInvalidMsg" );
-                this.UipTools.Dialog.Message.ShowModal( title, text1, text2, MessageButtonPreset.Ok, MessageIcon.Error );
+                message = ResourceManager.FindString( "STR_CheckDeviceAndTryAgainMsg" );
+                details = ResourceManager.FindString( "STR_BlockModeConfigurationInvalidMsg" );
+                this.UipTools.Dialog.Message.ShowModal( title, message, details, MessageButtonPreset.Ok, MessageIcon.Error );
                 return;
             }
 
