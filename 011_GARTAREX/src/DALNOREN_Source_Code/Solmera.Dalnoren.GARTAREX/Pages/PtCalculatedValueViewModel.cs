@@ -79,16 +79,16 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
 
 		protected override bool ApplyChangesCommandCanExecute(object param)
 		{
-			bool flag = false;
+			bool isModeActive = false;
 			if (CurrentModeSwitcher != null)
 			{
-				flag = CurrentModeSwitcher.IsFixedCurrentModeActive;
+				isModeActive = CurrentModeSwitcher.IsFixedCurrentModeActive;
 			}
 			else if (SmartEchoModeSwitcher != null)
 			{
-				flag = SmartEchoModeSwitcher.IsSmartEchoModeActive;
+				isModeActive = SmartEchoModeSwitcher.IsSmartEchoModeActive;
 			}
-			return flag || base.ApplyChangesCommandCanExecute(param);
+			return isModeActive || base.ApplyChangesCommandCanExecute(param);
 		}
 
 		protected override void ApplyChangesSync(Action operationCallback)
@@ -106,16 +106,16 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
 
 		protected override bool CheckStatusError()
 		{
-			bool flag = false;
+			bool isModeActive = false;
 			if (CurrentModeSwitcher != null)
 			{
-				flag = CurrentModeSwitcher.IsFixedCurrentModeActive;
+				isModeActive = CurrentModeSwitcher.IsFixedCurrentModeActive;
 			}
 			else if (SmartEchoModeSwitcher != null)
 			{
-				flag = SmartEchoModeSwitcher.IsSmartEchoModeActive;
+				isModeActive = SmartEchoModeSwitcher.IsSmartEchoModeActive;
 			}
-			return flag || base.CheckStatusError();
+			return isModeActive || base.CheckStatusError();
 		}
 
 		private void CheckIfMeasuredValueChanged()
