@@ -27,11 +27,11 @@ namespace Solmera.Dalnoren.UI.Pages
             return this;
         }
 
-        public LoopTestCommandBuilder FixedCurrentModeCommand(uint commandNumber, uint firstAgrument, uint secondAgrument)
+        public LoopTestCommandBuilder FixedCurrentModeCommand(uint commandNumber, uint firstArgument, uint secondArgument)
         {
             product.FixedCurrentModeCommandNumber = commandNumber;
-            product.FixedCurrentModeCommandArg1 = firstAgrument;
-            product.FixedCurrentModeCommandArg2 = secondAgrument;
+            product.FixedCurrentModeCommandArg1 = firstArgument;
+            product.FixedCurrentModeCommandArg2 = secondArgument;
             parts["FixedCurrentModeCommand"] = true;
             return this;
         }
