@@ -77,7 +77,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
 
         private bool isAnalogOutput1Enabled;
 
-        private bool isGermanLanguageSeleted;
+        private bool isGermanLanguageSelected;
 
         private IEnumerable<SummaryEntryItem> items;
        
@@ -146,7 +146,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
         {
             if (UipTools.Localization.CurrentLocale == "de")
             {
-                this.isGermanLanguageSeleted = true;
+                this.isGermanLanguageSelected = true;
             }
             this.type = (PtType)this.Parameters["CM_ProofTest-TestType"].ValidatedDisplayValueConverted;
 
@@ -439,7 +439,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
 
             cancellationToken.ThrowIfCancellationRequested();
 
-            this.DrawOwnerInformation(page, ref currentOffset,this.isGermanLanguageSeleted);
+            this.DrawOwnerInformation(page, ref currentOffset,this.isGermanLanguageSelected);
 
             cancellationToken.ThrowIfCancellationRequested();
 
@@ -477,7 +477,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
                     currentOffset = PageStartOffset;
                 }
             }
-            if (this.isGermanLanguageSeleted == true)
+            if (this.isGermanLanguageSelected == true)
             {
                 this.DrawProofTestResultsDEDetails(page, ref currentOffset, this.type);
             }
