@@ -100,7 +100,7 @@ namespace Solmera.Dalnoren.UI.Pages
         /// <summary>
         /// This variable used to check english text replace with german text
         /// </summary>
-        private bool IsGermanLanguageSeleted;
+        private bool IsGermanLanguageSelected;
 
         /// <summary>
         /// The token which can be used to cancel reporting
@@ -710,7 +710,7 @@ namespace Solmera.Dalnoren.UI.Pages
             cancellationToken.ThrowIfCancellationRequested();
             this.DrawStatus(page, ref currentOffset);
             cancellationToken.ThrowIfCancellationRequested();
-            this.DrawOwnerInformation(page, ref currentOffset, this.IsGermanLanguageSeleted);
+            this.DrawOwnerInformation(page, ref currentOffset, this.IsGermanLanguageSelected);
             cancellationToken.ThrowIfCancellationRequested();
 
             if (currentOffset > page.Height - 200)
@@ -787,7 +787,7 @@ namespace Solmera.Dalnoren.UI.Pages
             string tagParameterName = ResourceManager.FindString("STR_Tag");
             if (tagParameterName == "Kennzeichnung")
             {
-                IsGermanLanguageSeleted = true;
+                IsGermanLanguageSelected = true;
             }
            
             SummaryEntryItem tag = TestResults.First(item => item.Label == tagParameterName);
