@@ -179,9 +179,9 @@ namespace Solmera.Dalnoren.UI.Pages
 
         public override void Translate()
         {
-            bool isSafteyModeEnabled = UipTools.Device.Options.GetBoolOption(SafetyModeEnabledOption);
+            bool isSafetyModeEnabled = UipTools.Device.Options.GetBoolOption(SafetyModeEnabledOption);
 
-            BlockMessage = isSafteyModeEnabled ? ResourceManager.FindString("STR_VerifyLevelSafetyModeInfo"): ResourceManager.FindString("STR_VerifyLevelWpInfo");
+            BlockMessage = isSafetyModeEnabled ? ResourceManager.FindString("STR_VerifyLevelSafetyModeInfo"): ResourceManager.FindString("STR_VerifyLevelWpInfo");
 
             base.Translate();
         }
@@ -193,13 +193,13 @@ namespace Solmera.Dalnoren.UI.Pages
         protected virtual void UpdateDeviceOptions()
         {
             bool deviceIsWriteProtected = UipTools.Device.Options.IsWriteProtected;
-            bool isSafteyModeEnabled = UipTools.Device.Options.GetBoolOption(SafetyModeEnabledOption);
+            bool isSafetyModeEnabled = UipTools.Device.Options.GetBoolOption(SafetyModeEnabledOption);
 
-            IsBlockedBySafetyMode = isSafteyModeEnabled;
-            IsBlockedByWriteProtection = deviceIsWriteProtected && !isSafteyModeEnabled;
+            IsBlockedBySafetyMode = isSafetyModeEnabled;
+            IsBlockedByWriteProtection = deviceIsWriteProtected && !isSafetyModeEnabled;
 
-            BlockMessage = isSafteyModeEnabled ? ResourceManager.FindString("STR_VerifyLevelSafetyModeInfo") : ResourceManager.FindString("STR_VerifyLevelWpInfo");
-            IsBlocked = deviceIsWriteProtected || isSafteyModeEnabled;
+            BlockMessage = isSafetyModeEnabled ? ResourceManager.FindString("STR_VerifyLevelSafetyModeInfo") : ResourceManager.FindString("STR_VerifyLevelWpInfo");
+            IsBlocked = deviceIsWriteProtected || isSafetyModeEnabled;
         }
 
         #endregion
