@@ -53,7 +53,7 @@ namespace Solmera.Dalnoren.Framework
             }
 
             var units = new List<string>();
-            var measurmentParams = new List<List<string>>();
+            var measurementParams = new List<List<string>>();
 
             string currentSection = string.Empty;
             char[] delimetr = { '=', ',' };
@@ -117,11 +117,11 @@ namespace Solmera.Dalnoren.Framework
                                 if (!units.Contains(unit))
                                 {
                                     units.Add(unit);
-                                    measurmentParams.Add(new List<string>());
+                                    measurementParams.Add(new List<string>());
                                 }
 
                                 var index = units.IndexOf(unit);
-                                measurmentParams[index].Add(paramId);
+                                measurementParams[index].Add(paramId);
 
                                 ParameterType parameterType;
                                 ushort parameterLength;
@@ -322,11 +322,11 @@ namespace Solmera.Dalnoren.Framework
                                 if (!units.Contains(unit))
                                 {
                                     units.Add(unit);
-                                    measurmentParams.Add(new List<string>());
+                                    measurementParams.Add(new List<string>());
                                 }
 
                                 var index = units.IndexOf(unit);
-                                measurmentParams[index].Add(paramId);
+                                measurementParams[index].Add(paramId);
 
                                 ParameterType parameterType;
                                 ushort parameterLength;
@@ -479,11 +479,11 @@ namespace Solmera.Dalnoren.Framework
 
                 if (paramOfUnit != null)
                 {
-                    solmeraDevice.AddUnitRelation(paramOfUnit.Info.Name, measurmentParams[i]);
+                    solmeraDevice.AddUnitRelation(paramOfUnit.Info.Name, measurementParams[i]);
                 }
                 else
                 {
-                    foreach (var paramName in measurmentParams[i])
+                    foreach (var paramName in measurementParams[i])
                     {
                         var parameter = solmeraDevice.GetParameter(paramName);
                         if (parameter.Info.ParameterType != ParameterType.Undefined)
