@@ -1178,7 +1178,7 @@ namespace Solmera.Dalnoren.GARTAREX
 
         #endregion
 
-        #region Abstarct methods
+        #region Abstract methods
         protected abstract void UpdatePvRangeInfo();
         #endregion
     }
