@@ -184,7 +184,7 @@ namespace Solmera.Dalnoren.Database.GARTAREX.Converter
                     hgh = rnd.Next((int)ampl, (int)peakAmpl);
                     idx = rnd.Next(0, (int)(length - peakWidth));
                     cls = new Random(DateTime.Now.Millisecond + (int)nPeak).Next(0, 9);
-                    if ((int)cls == (int)PeakClassification.Surface)
+                    if (cls == (int)PeakClassification.Surface)
                     {
                         cls = (int)PeakClassification.DoubleBounce;
                     }
