@@ -829,7 +829,7 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
                 ? ResourceManager.FindString("STR_none") + " | " : tagParameter.Value.DeviceValue?.ToString() + " | ";
             this.allParameters.TryGetValue("DeviceInfo-SwFuncActive", out IParameter swFuncActiveParameter);
             uint.TryParse(swFuncActiveParameter?.Value.DeviceValue?.ToString(), out uint swFuncActiveValue);
-            tagValue = tagValue + (((uint)swFuncActiveValue & 0x01) == 0x01 ? "Pelvato 3408:SIS" : "Pelvato 3408");
+            tagValue = tagValue + ((swFuncActiveValue & 0x01) == 0x01 ? "Pelvato 3408:SIS" : "Pelvato 3408");
 
             page.SetTextFont("Arial", 16, System.Drawing.FontStyle.Bold);
             page.SetTextColor(this.xBlue);
