@@ -533,7 +533,7 @@ namespace Solmera.Dalnoren.GARTAREX
 				var inputVariableParameter = sender as IParameterViewModel;
 				if (inputVariableParameter != null)
 				{
-					PaidParameterHelper.CheckVariableAssignment(inputVariableParameter, (R5408DeviceOptions)(object)UipTools.Device.Options);
+					PaidParameterHelper.CheckVariableAssignment(inputVariableParameter, (R5408DeviceOptions)UipTools.Device.Options);
 				}
 
 				if (this.isPageRefreshed)
@@ -813,8 +813,8 @@ namespace Solmera.Dalnoren.GARTAREX
 			point.InputValue.DeviceParameter.Access.IsWriteProtected = this.UipTools.Device.Options.IsWriteProtected;
 			point.OutputValue.DeviceParameter.Access.IsWriteProtected = this.UipTools.Device.Options.IsWriteProtected;
 
-			((ParameterViewModelBase)(object)point.InputValue).UnitConverter = this.UipTools.Device.UnitConverter;
-			((ParameterViewModelBase)(object)point.OutputValue).UnitConverter = this.UipTools.Device.UnitConverter;
+			((ParameterViewModelBase)point.InputValue).UnitConverter = this.UipTools.Device.UnitConverter;
+			((ParameterViewModelBase)point.OutputValue).UnitConverter = this.UipTools.Device.UnitConverter;
 		}
 
 		private bool TableHasValidationError()

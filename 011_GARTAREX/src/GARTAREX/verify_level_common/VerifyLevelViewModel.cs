@@ -78,7 +78,7 @@ namespace Solmera.Dalnoren.GARTAREX
             {
                 if (this.Pages.IndexOf(this.CurrentPage) < this.Pages.Count - 1)
                 {
-                    if (this.ApplyChangesCommandCanExecute((object)null))
+                    if (this.ApplyChangesCommandCanExecute(null))
                         this.ApplyChangesCommandExecute(string.Empty);
                     else
                         this.SwitchToNextPage();
