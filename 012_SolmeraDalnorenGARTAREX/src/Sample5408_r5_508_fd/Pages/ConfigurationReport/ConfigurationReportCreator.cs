@@ -27,12 +27,12 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
         Parameters["PM_ScaledVar-InputVariable"].ValidationInfo as ValueWithItemsParameterValidation<uint>;
       if (validationData1 != null)
       {
-        ParameterValidationEntry<uint> entry1 = validationData1.Items.Find((Predicate<ParameterValidationEntry<uint>>) (t =>
+        ParameterValidationEntry<uint> entry1 = validationData1.Items.Find(t =>
         {
           if (t.Value == 9U)
             return true;
           return false;
-        }));
+        });
         if (entry1 is LocalizedEnumeratedParameterEntry)
         {
           LocalizedEnumeratedParameterEntry parameterEntry1 = entry1 as LocalizedEnumeratedParameterEntry;
@@ -43,12 +43,12 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
         Parameters["PM_MeasVars-POR_SourceDV"].ValidationInfo as ValueWithItemsParameterValidation<uint>;
       if (validationData2 == null)
         return;
-      ParameterValidationEntry<uint> entry2 = validationData2.Items.Find((Predicate<ParameterValidationEntry<uint>>) (t =>
+      ParameterValidationEntry<uint> entry2 = validationData2.Items.Find(t =>
       {
         if ((int) t.Value == 9)
           return true;
         return false;
-      }));
+      });
       if (!(entry2 is LocalizedEnumeratedParameterEntry))
         return;
       LocalizedEnumeratedParameterEntry parameterEntry2 = entry2 as LocalizedEnumeratedParameterEntry;
@@ -84,7 +84,7 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
       {
         object value = parameter.ValidatedDisplayValueConverted;
         if (value is float)
-          range100 = (double)(float) value;
+          range100 = (float) value;
       }
       return range100;
     }
@@ -99,18 +99,18 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
         {
           CloudParameter cloudParameter = new CloudParameter();
           cloudParameter.FontSizeValue = 16.0;
-          cloudParameter.Tag = (object) mappingProvider.Variables[index].MappingType;
+          cloudParameter.Tag = mappingProvider.Variables[index].MappingType;
           object[] values = new object[3];
           values[0] = mappingProvider.Variables[index].ValueParameter.Label.Value;
           values[1] = Parameters["CM_Display-ScaledVarName"].DisplayValueText;
           values[2] = Parameters["CM_Display-UserVarName"].DisplayValueText;
-          cloudParameter.Label = (string) new ParameterLabelConverter().Convert(values, (Type) null, (object) null, (System.Globalization.CultureInfo) null);
+          cloudParameter.Label = (string) new ParameterLabelConverter().Convert(values, null, null, null);
           cloudParameter.Value = mappingProvider.Variables[index].ValueParameter;
-          cloudParameter.Status = (ParameterStatusState) new VariableStatusValueConverter().Convert(mappingProvider.Variables[index].StatusParameter.DisplayValue, (Type) null, (object) null, (System.Globalization.CultureInfo) null);
-          cloudParameter.SecondaryValue = (IParameterViewModel) null;
+          cloudParameter.Status = (ParameterStatusState) new VariableStatusValueConverter().Convert(mappingProvider.Variables[index].StatusParameter.DisplayValue, null, null, null);
+          cloudParameter.SecondaryValue = null;
           cloudParameter.IsEnabled = true;
           cloudParameter.MaxWidth = 168.0;
-          ctrl.VariableControlsCollection.Add((ParameterControl) cloudParameter);
+          ctrl.VariableControlsCollection.Add(cloudParameter);
         }
       }
     }
@@ -136,7 +136,7 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
             ? ResourceManager.FindString("STR_Yes")
             : ResourceManager.FindString("STR_No");
           ReportDrawingHelper.DrawNameValue(page, ResourceManager.FindString(t.name), str, ref currentOffset);
-          if (currentOffset > (double) page.Height - ((page.Tag == "title") ? 150 : 80))
+          if (currentOffset > page.Height - ((page.Tag == "title") ? 150 : 80))
             page = AddNewPage(out currentOffset);
         }
       }
@@ -154,7 +154,7 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
         "Solmera.Dalnoren.GARTAREX.Fieldbus.Pages.ServiceTools.Maintenance.Backup.ConfigurationReport.11515408cfgrpt.txt");
       if (ReportStructure == null)
         return false;
-      R5408DisplayMaskHandler.AdjustDisplayMask((IEnumerable<IParameterViewModel>) Parameters.Parameters.Values);
+      R5408DisplayMaskHandler.AdjustDisplayMask(Parameters.Parameters.Values);
       UpdateLocalParameters();
       Timestamp = DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToShortTimeString();
       Doc = new ReportDocument("Configuration Report for 5408");
@@ -168,18 +168,18 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
       AllParameters.TryGetValue(TagParameterName, out parameter2);
       var tagText = string.IsNullOrEmpty(parameter2?.Value.DeviceValue?.ToString())
         ? ResourceManager.FindString("STR_none") + " | "
-        : ((object) parameter2.Value.DeviceValue)?.ToString() + " | ";
+        : parameter2.Value.DeviceValue?.ToString() + " | ";
       AllParameters.TryGetValue("DeviceInfo-SwFuncActive", out parameter2);
       uint softwareOptions;
       uint.TryParse(parameter2?.Value.DeviceValue?.ToString(), out softwareOptions);
       var title = tagText + "Pelvato 5408";
       page.SetTextFont("Arial", 16.0, System.Drawing.FontStyle.Bold);
       page.SetTextColor(XBlue);
-      ReportDrawingHelper.PutStandardText(page, new Rect(40.0, (double) currentOffset, 500.0, 5.0), title);
+      ReportDrawingHelper.PutStandardText(page, new Rect(40.0, currentOffset, 500.0, 5.0), title);
       int headerOffset = currentOffset + 20;
       page.SetTextFont("Arial", 13.0, System.Drawing.FontStyle.Bold);
       page.SetTextColor(Colors.Gray);
-      ReportDrawingHelper.PutStandardText(page, new Rect(40.0, (double) headerOffset, 250.0, 5.0),
+      ReportDrawingHelper.PutStandardText(page, new Rect(40.0, headerOffset, 250.0, 5.0),
         ResourceManager.FindString("STR_ConfigurationReport"));
       int bodyOffset = headerOffset + 40;
       int drawnLineCount = 0;
@@ -196,7 +196,7 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
         {
           return false;
         }
-        if (bodyOffset > (double) page.Height - ((page.Tag == "title") ? 150 : 80))
+        if (bodyOffset > page.Height - ((page.Tag == "title") ? 150 : 80))
           page = AddNewPage(out bodyOffset);
         Progress = (int) (drawnLineCount++ / (float) ReportStructure.Count * 100.0);
       }
@@ -223,12 +223,12 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
             return ReportSerializationHelper.GetConfigTemplateFromFile(path);
           Logger.Trace(TraceLevel.Info,
             "Access denied to create report template file '{0}'. Trying to use default template.",
-            (object) path);
-          return ReportSerializationHelper.GetConfigTemplateFromRes(reportResourcePath, (string) null);
+            path);
+          return ReportSerializationHelper.GetConfigTemplateFromRes(reportResourcePath, null);
         default:
           Logger.Trace(TraceLevel.Info, "Access denied to report template file '{0}'. Trying to use default template.",
-            (object) path);
-          return ReportSerializationHelper.GetConfigTemplateFromRes(reportResourcePath, (string) null);
+            path);
+          return ReportSerializationHelper.GetConfigTemplateFromRes(reportResourcePath, null);
       }
     }
   }
