@@ -61,7 +61,7 @@ namespace Solmera.Dalnoren.UI.Pages
         {
             bool success = false;
 
-            uint requestedMode = (uint)this.newMode;
+            uint requestedMode = this.newMode;
             uint transmitterStatus = ModeControlMonitoring; // We are still on CM
 
             UipTools.Dialog.Progress.UpdateText(ResourceManager.FindString("STR_ChangingOperationalMode"));
