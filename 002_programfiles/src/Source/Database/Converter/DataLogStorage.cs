@@ -195,8 +195,7 @@ namespace Solmera.Dalnoren.Database.GARTAREX.Converter
 		public byte GetFrameSizeReg16(bool isOddAddress)
 		{
 			// if the data frame crosses the multiple of record ID boundary, add an additional recordr
-			byte size = isOddAddress ? (byte)(dataLogRecordSizeReg16 + 1) : dataLogRecordSizeReg16;
-			return size;
+			return isOddAddress ? (byte)(dataLogRecordSizeReg16 + 1) : dataLogRecordSizeReg16;
 		}
 
 		public byte GetFrameSizeBytes(bool isOddAddress)

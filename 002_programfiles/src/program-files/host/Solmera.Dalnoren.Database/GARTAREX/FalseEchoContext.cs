@@ -54,8 +54,7 @@ namespace Solmera.Dalnoren.Database.GARTAREX
         }
         public override int GetHashCode()
         {
-            Int32 rval = this.Points.Count;
-            return rval;
+            return this.Points.Count;
         }
     }
 }

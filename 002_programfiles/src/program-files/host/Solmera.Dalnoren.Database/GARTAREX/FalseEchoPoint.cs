@@ -30,8 +30,7 @@ namespace Solmera.Dalnoren.Database.GARTAREX
         }
         public override int GetHashCode()
         {
-            Int32 rval = this.Distance.GetHashCode();
-            return rval;
+            return this.Distance.GetHashCode();
         }
     }
 }
