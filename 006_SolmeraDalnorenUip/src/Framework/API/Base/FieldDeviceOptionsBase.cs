@@ -78,8 +78,7 @@ namespace Solmera.Dalnoren.Framework
             {
                 try
                 {
-                    var tmp = (bool)pi.GetValue(this, null);
-                    return tmp;
+                    return (bool)pi.GetValue(this, null);
                 }
                 catch
                 {
@@ -124,8 +123,7 @@ namespace Solmera.Dalnoren.Framework
             PropertyInfo pi = GetType().GetProperty(optionName);
             if (pi != null)
             {
-                var tmp = (uint)pi.GetValue(this, null);
-                return tmp;
+                return (uint)pi.GetValue(this, null);
             }
             return 0;
         }
