@@ -64,15 +64,13 @@ namespace Solmera.Dalnoren.FENVANOR
 			var velocityUnitReader = device.GetParameter("VelocityUnit_m/s");
 			var temperatureUnitReader = device.GetParameter("TemperatureUnit_C");
 
-			var typeMapping = new Dictionary<UnitType, UnitParameterPair>
+			return new Dictionary<UnitType, UnitParameterPair>
 			{
 				{ UnitType.Length, new UnitParameterPair(lengthUnitReader, lengthUnitSelector) },
 				{ UnitType.Volume, new UnitParameterPair(volumeUnitReader, volumeUnitSelector) },
 				{ UnitType.Velocity, new UnitParameterPair(velocityUnitReader, velocityUnitSelector) },
 				{ UnitType.Temperature, new UnitParameterPair(temperatureUnitReader, temperatureUnitSelector) },
 			};
-
-			return typeMapping;
 		}
 
 		private static Dictionary<uint, DynamicUnitParameterInfo> CreateDynamicUnitsIndexMapping(IFieldDevice device, string deviceUnit, string presentationUnit)
@@ -82,7 +80,7 @@ namespace Solmera.Dalnoren.FENVANOR
 			var scaledVarUnit = device.GetParameter("CM_Display-ScaledVarUnit");
 			var userVarUnit = device.GetParameter("CM_Display-UserVarUnit");
 
-			var indexMapping = new Dictionary<uint, DynamicUnitParameterInfo>
+			return new Dictionary<uint, DynamicUnitParameterInfo>
 			{
 				{ 0, new DynamicUnitParameterInfo(ParameterUnitType.DeviceWithMapping, UnitType.Length, devUnit, presentUnit) },
 				{ 1, new DynamicUnitParameterInfo(ParameterUnitType.DeviceWithMapping, UnitType.Length, devUnit, presentUnit) },
@@ -97,8 +95,6 @@ namespace Solmera.Dalnoren.FENVANOR
 				{ 10, new DynamicUnitParameterInfo(ParameterUnitType.DeviceWithMapping, UnitType.Temperature, devUnit, presentUnit) },
 				{ 11, new DynamicUnitParameterInfo(ParameterUnitType.Static, UnitType.None, null, null) },
 			};
-
-			return indexMapping;
 		}
 	}
 }
