@@ -397,8 +397,7 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
 				}
 			}
 
-			var pathelement = new PathElement(page, label, isBackAvailable);
-			return pathelement;
+			return new PathElement(page, label, isBackAvailable);
 		}
 
 		protected override IPage GetPage(string path, IPage currentPage)
@@ -586,11 +585,10 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
 				suppressedEchoesMask[i] = String.Format("PM_RegEchoInfo-SuppressedEcho_{0}", (i + 1));
 			}
 
-			var viewModel = new EchoCurveSuppressedEchoesViewModelBuilder(UipTools, RootPage)
+			return new EchoCurveSuppressedEchoesViewModelBuilder(UipTools, RootPage)
 				.SetSuppressedEchoesTableStatusParameter("SuppressedEchoesTableStatusLocal")
 				.SetSuppressedEchoes(distanceMask, widthMask, suppressedEchoesMask)
 				.Build();
-			return viewModel;
 		}
 
 		private SmvDeviceInfo GetSmvInfo()

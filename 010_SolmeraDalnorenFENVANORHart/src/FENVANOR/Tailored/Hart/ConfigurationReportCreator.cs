@@ -415,7 +415,7 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
 
         private EchoCurveChart CreateEchoCurveChart(EchoCurveDescription data, DeviceControlSealType sealType, DeviceControlAntennaType antennaType)
         {
-            var echoCurveControl = new EchoCurveChart
+            return new EchoCurveChart
             {
                 Width = 700,
                 Height = 500,
@@ -436,7 +436,6 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
                     AntennaType = antennaType,
                 },
             };
-            return echoCurveControl;
         }
 
         private void UpdateLocalParameters()
@@ -507,7 +506,7 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
 
         private CloudParameter CreateLevelCloud()
         {
-            var levelCloud = new CloudParameter
+            return new CloudParameter
             {
                 FontSizeValue = 16,
                 Status = ParameterStatusState.Ok,
@@ -515,7 +514,6 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
                 Value = this.Parameters["EchoCurveLevel"],
                 SecondaryValue = this.Parameters["EchoCurveLevelPercent"],
             };
-            return levelCloud;
         }
 
         private void SetTankDimensions(TankControl tankControl)

@@ -209,7 +209,7 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
 
         private List<ParameterValidationEntry<uint>> GetAlertVariableItems()
         {
-            var list = new List<ParameterValidationEntry<uint>>()
+            return new List<ParameterValidationEntry<uint>>()
             {
                 new LocalizedEnumeratedParameterEntry((uint) Pelvato.Messaging.Transmitter.AlertVariableSelection.None_, "STR_none"),
                 new LocalizedEnumeratedParameterEntry((uint) Pelvato.Messaging.Transmitter.AlertVariableSelection.Level, "STR_Level"),
@@ -224,8 +224,6 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
                 new LocalizedEnumeratedParameterEntry((uint) Pelvato.Messaging.Transmitter.AlertVariableSelection.AuxPercentOfRange, "STR_AuxPercentOfRange"),
                 new LocalizedEnumeratedParameterEntry((uint) Pelvato.Messaging.Transmitter.AlertVariableSelection.UserDefinedVariable, "STR_UserDefinedVariable")
             };
-
-            return list;
         }
 
         #endregion
