@@ -645,7 +645,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
         /// </returns>
         protected virtual EchoCurveChart CreateEchoCurveChart(EchoCurveDescription data, DeviceControlSealType sealType, DeviceControlAntennaType antennaType)
         {
-            var echoCurveControl = new EchoCurveChart
+            return new EchoCurveChart
             {
                 Width = 700,
                 Height = 500,
@@ -667,8 +667,6 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
                     AntennaType = antennaType
                 }
             };
-
-            return echoCurveControl;
         }
 
         /// <summary>
@@ -677,15 +675,13 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
         /// <returns>Cloud</returns>
         protected virtual CloudParameter CreateLevelCloud()
         {
-            var levelCloud = new CloudParameter()
+            return new CloudParameter()
             {
                 FontSizeValue = 16,
                 Status = ParameterStatusState.Normal,
                 Label = ResourceManager.FindString("STR_Level"),
                 Value = Parameters["EchoCurveLevel"]
             };
-
-            return levelCloud;
         }
 
         protected virtual void SetTankDimensions(TankControl tankControl)
@@ -724,8 +720,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
 
         protected virtual double GetRange0()
         {
-            double range0 = 0;
-            return range0;
+            return 0;
         }
 
         /// <summary>

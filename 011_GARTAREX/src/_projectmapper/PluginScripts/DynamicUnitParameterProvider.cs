@@ -48,15 +48,13 @@ namespace Solmera.Dalnoren.GARTAREX
             var dalnorenVelocityUnit = device.GetParameter("VelocityUnit_m/s");
             var dalnorenTemperatureUnit = device.GetParameter("TemperatureUnit_C");
 
-            var unitTypeMapping = new Dictionary<UnitType, UnitParameterPair>
+            return new Dictionary<UnitType, UnitParameterPair>
             {
                 { UnitType.Length, new UnitParameterPair(dalnorenLengthUnit, deviceLengthUnit) },
                 { UnitType.Volume, new UnitParameterPair(dalnorenVolumeUnit, deviceVolumeUnit) },
                 { UnitType.Velocity, new UnitParameterPair(dalnorenVelocityUnit, deviceVelocityUnit) },
                 { UnitType.Temperature, new UnitParameterPair(dalnorenTemperatureUnit, deviceTemperatureUnit) }
             };
-
-            return unitTypeMapping;
         }
 
         private static Dictionary<uint, DynamicUnitParameterInfo> CreateDynamicUnitsIndexMapping(IFieldDevice device, string deviceUnit, string presentationUnit)
@@ -66,7 +64,7 @@ namespace Solmera.Dalnoren.GARTAREX
             var scaledVarUnit = device.GetParameter("CM_Display-ScaledVarUnit");
             var userVarUnit = device.GetParameter("CM_Display-UserVarUnit");
 
-            var indexMapping = new Dictionary<uint, DynamicUnitParameterInfo>
+            return new Dictionary<uint, DynamicUnitParameterInfo>
             {
                 { 0, new DynamicUnitParameterInfo(ParameterUnitType.DynamicIndexedUnit, UnitType.Length, deviceUnitsParameter, presentationUnitsParameter) },
                 { 1, new DynamicUnitParameterInfo(ParameterUnitType.DynamicIndexedUnit, UnitType.Length, deviceUnitsParameter, presentationUnitsParameter) },
@@ -81,8 +79,6 @@ namespace Solmera.Dalnoren.GARTAREX
                 { 10, new DynamicUnitParameterInfo(ParameterUnitType.DynamicIndexedUnit, UnitType.Temperature, deviceUnitsParameter, presentationUnitsParameter) },
                 { 11, new DynamicUnitParameterInfo(ParameterUnitType.EmbeddedString, UnitType.Unknown, null, null) }
             };
-
-            return indexMapping;
         }
     }
 }

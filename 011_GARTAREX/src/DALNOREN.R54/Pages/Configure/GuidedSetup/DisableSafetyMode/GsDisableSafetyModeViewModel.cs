@@ -158,9 +158,7 @@ namespace Solmera.Dalnoren.GARTAREX
     {
       R5408DeviceOptions options = UipTools.Device.Options as R5408DeviceOptions;
 
-      bool safetyModeIsEnabled = options.IsSafetyModeEnabled;
-
-      return safetyModeIsEnabled;
+      return options.IsSafetyModeEnabled;
     }
 
     protected override void Dispose( bool disposing )

@@ -216,10 +216,8 @@ namespace Solmera.Dalnoren.GARTAREX
         /// <returns> The value whether wirte protection can be operated. </returns>
         protected override bool CheckValidity()
         {
-            var isValid = this.UipTools.Device.Options.IsWriteProtected &&
-                          !((R5408DeviceOptions)this.UipTools.Device.Options).IsSafetyModeEnabled;
-
-            return isValid;
+            return this.UipTools.Device.Options.IsWriteProtected &&
+                   !((R5408DeviceOptions)this.UipTools.Device.Options).IsSafetyModeEnabled;
         }
 
         /// <summary>
