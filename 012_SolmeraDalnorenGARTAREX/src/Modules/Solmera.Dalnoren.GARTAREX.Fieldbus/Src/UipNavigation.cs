@@ -277,12 +277,10 @@ namespace Solmera.Dalnoren.GARTAREX.Fieldbus
                     break;
             }
 
-            PathElement pathElement = new PathElement(
+            return new PathElement(
                 page,
                 label,
                 isBackAvailable);
-
-            return pathElement;
         }
 
         protected override IPage GetPage(string path, IPage currentPage)
