@@ -406,8 +406,7 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
                     break;
             }
 
-            PathElement pathElement = new PathElement(page, reference, isBackAvailable);
-            return pathElement;
+            return new PathElement(page, reference, isBackAvailable);
         }
 
         protected override IPage GetPage(string path, IPage currentPage)
