@@ -468,11 +468,8 @@ namespace Solmera.Dalnoren.UI.Pages
         /// <returns>A value indicating whether command can be executed.</returns>
         private bool StartBackupReportCommandCanExecute(object param)
         {
-            bool canExecute =
-                !string.IsNullOrWhiteSpace(this.FileFolder) && !string.IsNullOrEmpty(this.FileFolder) &&
+            return !string.IsNullOrWhiteSpace(this.FileFolder) && !string.IsNullOrEmpty(this.FileFolder) &&
                 !string.IsNullOrWhiteSpace(this.FileName) && !string.IsNullOrEmpty(this.FileName);
-
-            return canExecute;
         }
 
         /// <summary>

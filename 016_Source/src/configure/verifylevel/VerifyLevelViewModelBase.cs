@@ -53,7 +53,7 @@ namespace Solmera.Dalnoren.UI.Pages
         {
             get
             {
-                List<PathElement> breadCrumbsList = new List<PathElement>
+                return new List<PathElement>
                     {
                         new PathElement(Label.Reference, false)
                         {
@@ -61,8 +61,6 @@ namespace Solmera.Dalnoren.UI.Pages
                             IsLast = true
                         }
                     };
-
-                return breadCrumbsList;
             }
         }
 

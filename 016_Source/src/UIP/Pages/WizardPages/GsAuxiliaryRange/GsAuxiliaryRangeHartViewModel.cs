@@ -49,12 +49,10 @@ namespace Solmera.Dalnoren.UI.Pages
       #region Override
       protected override bool CheckValidity()
       {
-         bool isValid = PrimaryVariableParameter.DisplayValue.Equals(AuxiliaryIndex)
+         return PrimaryVariableParameter.DisplayValue.Equals(AuxiliaryIndex)
             || SecondaryVariableParameter.DisplayValue.Equals(AuxiliaryIndex)
             || TertiaryVariableParameter.DisplayValue.Equals(AuxiliaryIndex)
             || QuaternaryVariableParameter.DisplayValue.Equals(AuxiliaryIndex);
-
-         return isValid;
       }
 
       #endregion

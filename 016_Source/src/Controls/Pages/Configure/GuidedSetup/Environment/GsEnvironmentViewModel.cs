@@ -114,8 +114,7 @@ namespace Solmera.Dalnoren.UI.Pages {
         }
 
         protected override bool CheckValidity() {
-            var updatedIsValid = ((Solmera.Dalnoren.Framework.UipTools) UipTools).Device.Options.GetBoolOption(LiquidOptionName) && ((Solmera.Dalnoren.Framework.UipTools) UipTools).Device.Options.GetBoolOption(SolidOptionName);
-            return updatedIsValid;
+            return ((Solmera.Dalnoren.Framework.UipTools) UipTools).Device.Options.GetBoolOption(LiquidOptionName) && ((Solmera.Dalnoren.Framework.UipTools) UipTools).Device.Options.GetBoolOption(SolidOptionName);
         }
 
         protected override void RefreshValuesCallback() {

@@ -228,8 +228,7 @@ namespace Solmera.Dalnoren.UI.Pages
             }
 
             DateTime selected = this.selectedTime;
-            Trend record = live.LastOrDefault(trend => this.GetRealTime(trend) <= selected) ?? live[0];
-            return record;
+            return live.LastOrDefault(trend => this.GetRealTime(trend) <= selected) ?? live[0];
         }
 
         /// <summary>
