@@ -82,18 +82,18 @@ namespace Solmera.Dalnoren.FENVANOR
 
 			return new Dictionary<uint, DynamicUnitParameterInfo>
 			{
-				{ 0, new DynamicUnitParameterInfo(ParameterUnitType.DeviceWithMapping, UnitType.Length, devUnit, presentUnit) },
-				{ 1, new DynamicUnitParameterInfo(ParameterUnitType.DeviceWithMapping, UnitType.Length, devUnit, presentUnit) },
-				{ 2, new DynamicUnitParameterInfo(ParameterUnitType.DeviceWithMapping, UnitType.Velocity, devUnit, presentUnit) },
-				{ 3, new DynamicUnitParameterInfo(ParameterUnitType.Static, UnitType.None, null, null, "STR_mV") },
-				{ 4, new DynamicUnitParameterInfo(ParameterUnitType.DeviceWithMapping, UnitType.Volume, devUnit, presentUnit) },
-				{ 5, new DynamicUnitParameterInfo(ParameterUnitType.Static, UnitType.None, null, null) },
-				{ 6, new DynamicUnitParameterInfo(ParameterUnitType.PresentationOnly, UnitType.None, scaledVarUnit, null) },
-				{ 7, new DynamicUnitParameterInfo(ParameterUnitType.Static, UnitType.None, null, null, "%") },
-				{ 8, new DynamicUnitParameterInfo(ParameterUnitType.Static, UnitType.None, null, null, "%") },
-				{ 9, new DynamicUnitParameterInfo(ParameterUnitType.PresentationOnly, UnitType.None, userVarUnit, null) },
-				{ 10, new DynamicUnitParameterInfo(ParameterUnitType.DeviceWithMapping, UnitType.Temperature, devUnit, presentUnit) },
-				{ 11, new DynamicUnitParameterInfo(ParameterUnitType.Static, UnitType.None, null, null) },
+				{ R3408VariableMappingProvider.IndexLevel, new DynamicUnitParameterInfo(ParameterUnitType.DeviceWithMapping, UnitType.Length, devUnit, presentUnit) },
+				{ R3408VariableMappingProvider.IndexDistance, new DynamicUnitParameterInfo(ParameterUnitType.DeviceWithMapping, UnitType.Length, devUnit, presentUnit) },
+				{ R3408VariableMappingProvider.IndexLevelRate, new DynamicUnitParameterInfo(ParameterUnitType.DeviceWithMapping, UnitType.Velocity, devUnit, presentUnit) },
+				{ R3408VariableMappingProvider.IndexSignalStrength, new DynamicUnitParameterInfo(ParameterUnitType.Static, UnitType.None, null, null, "STR_mV") },
+				{ R3408VariableMappingProvider.IndexVolume, new DynamicUnitParameterInfo(ParameterUnitType.DeviceWithMapping, UnitType.Volume, devUnit, presentUnit) },
+				{ R3408VariableMappingProvider.IndexSignalQuality, new DynamicUnitParameterInfo(ParameterUnitType.Static, UnitType.None, null, null) },
+				{ R3408VariableMappingProvider.IndexScaledVariable, new DynamicUnitParameterInfo(ParameterUnitType.PresentationOnly, UnitType.None, scaledVarUnit, null) },
+				{ R3408VariableMappingProvider.IndexPercentRangePv, new DynamicUnitParameterInfo(ParameterUnitType.Static, UnitType.None, null, null, "%") },
+				{ R3408VariableMappingProvider.IndexPercentRangeAuxiliary, new DynamicUnitParameterInfo(ParameterUnitType.Static, UnitType.None, null, null, "%") },
+				{ R3408VariableMappingProvider.IndexUserDefinedVariable, new DynamicUnitParameterInfo(ParameterUnitType.PresentationOnly, UnitType.None, userVarUnit, null) },
+				{ R3408VariableMappingProvider.IndexTemperatureVariable, new DynamicUnitParameterInfo(ParameterUnitType.DeviceWithMapping, UnitType.Temperature, devUnit, presentUnit) },
+				{ R3408VariableMappingProvider.IndexNone, new DynamicUnitParameterInfo(ParameterUnitType.Static, UnitType.None, null, null) },
 			};
 		}
 	}
