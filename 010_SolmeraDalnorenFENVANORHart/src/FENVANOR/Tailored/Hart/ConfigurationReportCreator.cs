@@ -889,7 +889,7 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
             var result = string.Empty;
 
             // Reads CM_HOST-LoopConfig, but using HART directly.
-            var hartCommand = new HartDataRequest(new HartCommandData(7, new byte[0]));
+            var hartCommand = new HartDataRequest(new HartCommandData((ushort)HartCommandData.KnownCommand.ReadLoopConfiguration, new byte[0]));
             var hartRequests = new List<HartDataRequest>();
             hartRequests.Add(hartCommand);
 
@@ -898,7 +898,7 @@ namespace Solmera.Dalnoren.FENVANOR.Hart
 
             var address = new ReadResult("AddressLocal");
             var lcm = new ReadResult("LoopCurrentMode");
-            if (hartResponse.Count > 0 && hartResponse[0].CommandData.CommandNumber == 7 && hartResponse[0].CommandData.Data.Length == 4)
+            if (hartResponse.Count > 0 && hartResponse[0].CommandData.CommandNumber == (int)HartCommandData.KnownCommand.ReadLoopConfiguration && hartResponse[0].CommandData.Data.Length == 4)
             {
                 address.SetResult(hartResponse[0].CommandData.Data[2], ReadStatus.Ok, hartResponse[0].Timestamp);
                 lcm.SetResult(hartResponse[0].CommandData.Data[3] == 0 ? 0 : 1, ReadStatus.Ok, hartResponse[0].Timestamp);
