@@ -66,18 +66,18 @@ namespace Solmera.Dalnoren.GARTAREX
 
             return new Dictionary<uint, DynamicUnitParameterInfo>
             {
-                { 0, new DynamicUnitParameterInfo(ParameterUnitType.DynamicIndexedUnit, UnitType.Length, deviceUnitsParameter, presentationUnitsParameter) },
-                { 1, new DynamicUnitParameterInfo(ParameterUnitType.DynamicIndexedUnit, UnitType.Length, deviceUnitsParameter, presentationUnitsParameter) },
-                { 2, new DynamicUnitParameterInfo(ParameterUnitType.DynamicIndexedUnit, UnitType.Velocity, deviceUnitsParameter, presentationUnitsParameter) },
-                { 3, new DynamicUnitParameterInfo(ParameterUnitType.EmbeddedString, UnitType.Unknown, null, null, "STR_mV") },
-                { 4, new DynamicUnitParameterInfo(ParameterUnitType.DynamicIndexedUnit, UnitType.Volume, deviceUnitsParameter, presentationUnitsParameter) },
-                { 5, new DynamicUnitParameterInfo(ParameterUnitType.EmbeddedString, UnitType.Unknown, null, null) },
-                { 6, new DynamicUnitParameterInfo(ParameterUnitType.StaticIndexedUnit, UnitType.Unknown, scaledVarUnit, null) },
-                { 7, new DynamicUnitParameterInfo(ParameterUnitType.EmbeddedString, UnitType.Unknown, null, null, "%") },
-                { 8, new DynamicUnitParameterInfo(ParameterUnitType.EmbeddedString, UnitType.Unknown, null, null, "%") },
-                { 9, new DynamicUnitParameterInfo(ParameterUnitType.StaticIndexedUnit, UnitType.Unknown, userVarUnit, null) },
-                { 10, new DynamicUnitParameterInfo(ParameterUnitType.DynamicIndexedUnit, UnitType.Temperature, deviceUnitsParameter, presentationUnitsParameter) },
-                { 11, new DynamicUnitParameterInfo(ParameterUnitType.EmbeddedString, UnitType.Unknown, null, null) }
+                { R5408VariableMappingProvider.IndexLevel, new DynamicUnitParameterInfo(ParameterUnitType.DynamicIndexedUnit, UnitType.Length, deviceUnitsParameter, presentationUnitsParameter) },
+                { R5408VariableMappingProvider.IndexDistance, new DynamicUnitParameterInfo(ParameterUnitType.DynamicIndexedUnit, UnitType.Length, deviceUnitsParameter, presentationUnitsParameter) },
+                { R5408VariableMappingProvider.IndexLevelRate, new DynamicUnitParameterInfo(ParameterUnitType.DynamicIndexedUnit, UnitType.Velocity, deviceUnitsParameter, presentationUnitsParameter) },
+                { R5408VariableMappingProvider.IndexSignalStrength, new DynamicUnitParameterInfo(ParameterUnitType.EmbeddedString, UnitType.Unknown, null, null, "STR_mV") },
+                { R5408VariableMappingProvider.IndexVolume, new DynamicUnitParameterInfo(ParameterUnitType.DynamicIndexedUnit, UnitType.Volume, deviceUnitsParameter, presentationUnitsParameter) },
+                { R5408VariableMappingProvider.IndexSignalQuality, new DynamicUnitParameterInfo(ParameterUnitType.EmbeddedString, UnitType.Unknown, null, null) },
+                { R5408VariableMappingProvider.IndexScaledVariable, new DynamicUnitParameterInfo(ParameterUnitType.StaticIndexedUnit, UnitType.Unknown, scaledVarUnit, null) },
+                { R5408VariableMappingProvider.IndexPercentRangePv, new DynamicUnitParameterInfo(ParameterUnitType.EmbeddedString, UnitType.Unknown, null, null, "%") },
+                { R5408VariableMappingProvider.IndexPercentRangeAuxiliary, new DynamicUnitParameterInfo(ParameterUnitType.EmbeddedString, UnitType.Unknown, null, null, "%") },
+                { R5408VariableMappingProvider.IndexUserDefinedVariable, new DynamicUnitParameterInfo(ParameterUnitType.StaticIndexedUnit, UnitType.Unknown, userVarUnit, null) },
+                { R5408VariableMappingProvider.IndexTemperatureVariable, new DynamicUnitParameterInfo(ParameterUnitType.DynamicIndexedUnit, UnitType.Temperature, deviceUnitsParameter, presentationUnitsParameter) },
+                { R5408VariableMappingProvider.IndexNone, new DynamicUnitParameterInfo(ParameterUnitType.EmbeddedString, UnitType.Unknown, null, null) }
             };
         }
     }

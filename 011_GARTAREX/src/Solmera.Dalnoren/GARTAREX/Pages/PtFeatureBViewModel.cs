@@ -23,7 +23,7 @@ namespace Solmera.Dalnoren.GARTAREX.Pages
             : base(uipTools, parentPage)
         {
             this.Label.Reference = "STR_FeatureB";
-            this.ProofTestType = (PtType)2;
+            this.ProofTestType = PtType.B;
 
             PtStepsViewModel ptStepsViewModel = new PtStepsViewModelBuilder(uipTools, this)
                 .SetAntennaParameters("PM_Tank-AntennaType", "PM_Tank-AntennaExtensionLength")
