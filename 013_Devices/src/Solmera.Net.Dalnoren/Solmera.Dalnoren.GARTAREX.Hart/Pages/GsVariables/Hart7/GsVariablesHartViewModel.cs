@@ -428,7 +428,7 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
             if (needsRead)
             {
                 // Send command 7 command manually.
-                HartCommandData commandData = new HartCommandData(7, new byte[0]);
+                HartCommandData commandData = new HartCommandData((ushort)HartCommandData.KnownCommand.ReadLoopConfiguration, new byte[0]);
                 List<HartDataRequest> requests = new List<HartDataRequest>();
 
                 requests.Add(new HartDataRequest(commandData));
@@ -439,7 +439,7 @@ namespace Solmera.Dalnoren.GARTAREX.Hart
                 ReadResult addressResult = new ReadResult("AddressLocal");
                 ReadResult modeResult = new ReadResult("LoopCurrentMode");
 
-                if (responses.Count > 0 && responses[0].CommandData.CommandNumber == 7 &&
+                if (responses.Count > 0 && responses[0].CommandData.CommandNumber == (int)HartCommandData.KnownCommand.ReadLoopConfiguration &&
                     responses[0].CommandData.Data.Length == 4)
                 {
                     addressResult.SetResult(
