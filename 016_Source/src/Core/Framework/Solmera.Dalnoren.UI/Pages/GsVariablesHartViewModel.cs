@@ -732,7 +732,7 @@ namespace Solmera.Dalnoren.UI.Pages
 
             if (readFromField)
             {
-                HartCommandData cmd = new HartCommandData(7, new byte[0]);
+                HartCommandData cmd = new HartCommandData((ushort)HartCommandData.KnownCommand.ReadLoopConfiguration, new byte[0]);
 
                 List<HartDataRequest> requests = new List<HartDataRequest>();
                 List<HartDataResponse> datares = new List<HartDataResponse>();
@@ -747,7 +747,7 @@ namespace Solmera.Dalnoren.UI.Pages
                 ReadResult readResAddressLocal = new ReadResult("AddressLocal");
                 ReadResult readResLoopcurrentmode = new ReadResult("LoopCurrentMode");
 
-                if (datares.Count > 0 && datares[0].CommandData.CommandNumber == 7 && datares[0].CommandData.Data.Length == 4)
+                if (datares.Count > 0 && datares[0].CommandData.CommandNumber == (int)HartCommandData.KnownCommand.ReadLoopConfiguration && datares[0].CommandData.Data.Length == 4)
                 {
                     readResAddressLocal.SetResult(datares[0].CommandData.Data[2], ReadStatus.Successful, datares[0].Timestamp);
                     readResLoopcurrentmode.SetResult((datares[0].CommandData.Data[3] == 0) ? 0 : 1,

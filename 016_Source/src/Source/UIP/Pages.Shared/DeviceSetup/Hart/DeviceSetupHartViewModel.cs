@@ -712,7 +712,7 @@ namespace Solmera.Dalnoren.UI.Pages
 
             if (dataUpdateRequired)
             {
-                HartCommandData readLoopConfigurationCommand = new HartCommandData(7, new byte[0]);
+                HartCommandData readLoopConfigurationCommand = new HartCommandData((ushort)HartCommandData.KnownCommand.ReadLoopConfiguration, new byte[0]);
                 List<HartDataRequest> requests = new List<HartDataRequest>();
                 List<HartDataResponse> responses = new List<HartDataResponse>();
                 requests.Add(new HartDataRequest(readLoopConfigurationCommand));
@@ -722,7 +722,7 @@ namespace Solmera.Dalnoren.UI.Pages
                 ReadResult loopCurrentModeReadResult = new ReadResult("LoopCurrentMode");
                 ReadResult addressLocalReadResult = new ReadResult("AddressLocal");
                 if (responses.Count > 0
-                  && responses[0].CommandData.CommandNumber == 7
+                  && responses[0].CommandData.CommandNumber == (int)HartCommandData.KnownCommand.ReadLoopConfiguration
                   && responses[0].CommandData.Data.Length == 4)
                 {
                     addressLocalReadResult.SetResult(responses[0].CommandData.Data[2], ReadStatus.Ok, responses[0].Timestamp);
