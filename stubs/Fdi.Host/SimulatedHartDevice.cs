@@ -1,29 +1,30 @@
 // Simulated HART device of the stand-in FDI host, for tests and the example host (not the vendor's code).
 //
-// It answers the HART commands the HART data services of 007_DalnorenEDDHart send. Every reply starts with
-// [response code][device status], as 007 reads it ("[Response Code] [Device Status] [data bytes ...]",
-// Hart/ProtocolServices/SolmeraHartDeviceDataService.cs lines 550-552 and 899-901). Numbers are big-endian (HART).
-// Registers are 32 bits wide; register n+1 has the address of register n plus 2 (RegistersData32 and the
-// "Offset + i * 2" look-ups, SolmeraHartDeviceDataService.cs line 580).
+// It answers the HART commands that the HART data services (HartDeviceDataService, SolmeraHartDeviceDataService)
+// send. Every reply starts with [response code][device status]: SolmeraHartDeviceDataService reads replies as
+// "[Response Code] [Device Status] [data bytes ...]" (ParseReadHartDataResponse, ParseWriteHartDataResponse).
+// Numbers are big-endian (HART). Registers are 32 bits wide; register n+1 has the address of register n plus 2
+// (RegistersData32 and the "Offset + i * 2" look-ups of ParseReadHartDataResponse).
 //
 // 0   identity. Request: none. Reply data (HART 7): 254, expanded device type (2), preambles, universal rev,
 //     device rev, software rev, hardware rev << 3, flags, device id (3), preambles, max device variables,
 //     configuration change counter (2), extended status, manufacturer id (2), distributor (2), profile.
 //     HART 6 ends after the extended status (17 bytes), HART 5 after the device id (12 bytes); both carry
 //     manufacturer id and device type as one byte each in bytes 1 and 2.
-// 210 read input registers, 211 read holding registers (numbers: SolmeraHartDeviceDataService.cs lines 24-26).
-//     Request: start address (2), register count (2) (HartCommandData.PutValue, lines 357-358 and 776/782;
-//     read back with GetUInt16(0)/GetUInt16(2), lines 650-651).
+// 210 read input registers, 211 read holding registers (numbers: the SolmeraHartDeviceDataService constructor).
+//     Request: start address (2), register count (2) (HartCommandData.PutValue in BeginReadRawDeviceData and
+//     PrepareReadRegistersRequest; read back with GetUInt16(0)/GetUInt16(2) when the read failed).
 //     Reply: RC, DS, start address (2), count (2), count x 4 value bytes: the RegistersData32 block that
-//     lines 564-570 parse (Data[2..]; it must be exactly 4 + 4 x count long) and that the raw read takes from
-//     byte 6 on (lines 406 and 425).
+//     ParseReadHartDataResponse parses (Data[2..]; it must be exactly 4 + 4 x count long) and that the raw read
+//     (ReadRawDeviceDataCallback) takes from byte 6 on.
 // 212 write holding registers. Request: RegistersData32.GetDataBytes() = start (2), count (2), count x 4 value
-//     bytes (lines 1131-1171). Reply as for a read, echoing the stored registers (parsed back, lines 913-930).
+//     bytes (PrepareWriteRegistersRequest). Reply as for a read, echoing the stored registers (parsed back by
+//     ParseWriteHartDataResponse).
 //     Refused with RC 2 (out of range) or RC 7 (read-only register, software options register); nothing is
-//     stored then, and 007 marks the written parameters as failed (lines 994-1023).
-// 65k commands: a 212 write of 3 registers at 65000: command, parameter 1, parameter 2 (lines 110-121).
-//     The reply needs at least 2 bytes; a response code other than 0 is a failed command (lines 290-304).
-//     Afterwards 007 may read "CM_HregCmdInfo-CmdStatus" / "-CmdDetailedStatus" (lines 221-240); these are
+//     stored then, and ParseWriteHartDataResponse marks the written parameters as failed.
+// 65k commands: a 212 write of 3 registers at 65000: command, parameter 1, parameter 2 (BeginSend65kCommand).
+//     The reply needs at least 2 bytes; a response code other than 0 is a failed command (Send65kCommandCallback).
+//     Afterwards Send65kCommand may read "CM_HregCmdInfo-CmdStatus" / "-CmdDetailedStatus"; these are
 //     ordinary registers here, at the addresses the device description gives them. The log commands 1200 to 1203
 //     fill raw holding register areas from the device's Logs (SimulatedDeviceLogs).
 // Any other command: RC 64 (command not implemented).
