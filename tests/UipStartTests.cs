@@ -128,7 +128,7 @@ namespace Solmera.Dalnoren.Tests
                 Assert.True(options.IsWriteProtected && options.IsWriteProtectedWithPassword);
                 Assert.Equal(1u, options.OperationalMode);
 
-                // A first-commit page that casts the device to its class: disabling write protection sends the password
+                // A page that casts the device to its class: disabling write protection sends the password
                 var page = new GARTAREX.Hart.WriteProtectionDisableViewModel(harness.Tools, harness.Tools.Navigation.RootPage);
                 page.SelectButton.Execute(0);
                 Assert.True(SpinWait.SpinUntil(() => device.Received65kCommands.Any(c => c.Command == 0x3C && c.Parameter1 == 1111u), 10000));
