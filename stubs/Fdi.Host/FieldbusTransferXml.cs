@@ -1,7 +1,7 @@
 // Stand-in FDI host for tests and the example host (not the vendor's code).
 // Reads the Foundation Fieldbus "sendData" request and writes the "receiveData" reply with the element, attribute and
-// namespace names of the XmlSerializer classes FieldbusTransferSendData / FieldbusReceiveData in
-// 003_Fdi/src/ExportProjectForCodeModel/Source/Fdi/FieldbusDataXml.cs (that assembly is not referenced):
+// namespace names of the XmlSerializer classes FieldbusTransferSendData / FieldbusReceiveData of Solmera.Dalnoren.Fdi
+// (that assembly is not referenced):
 //   <sendData xmlns="http://fieldbus.org/2012/fdi/profile/foundation" OPERATION="READ|WRITE|GETOD" OD_INDEX="uint"
 //             OD_SUB_INDEX="uint" DATA="hexBinary" />
 //   <receiveData xmlns="..." DATA="hexBinary"><ResponseCode ErrorClass="ushort" AdditionalCode="short"

@@ -1,7 +1,7 @@
 // Stand-in FDI host for tests and the example host (not the vendor's code).
 // Reads the HART "sendData" request and writes the "receiveData" reply with the element, attribute and namespace
-// names of the XmlSerializer classes HartTransferSendData / HartTransferResultData in
-// 003_Fdi/src/ExportProjectForCodeModel/Source/Fdi/HartTransferXml.cs (that assembly is not referenced):
+// names of the XmlSerializer classes HartTransferSendData / HartTransferResultData of Solmera.Dalnoren.Fdi (that
+// assembly is not referenced):
 //   <sendData xmlns="http://HCF/2012/FDI/PROFILE/HART" COMMAND="uint" REQUEST="hexBinary" />
 //   <receiveData xmlns="http://HCF/2012/FDI/PROFILE/HART" COMMAND="uint" REPLY="hexBinary" />
 

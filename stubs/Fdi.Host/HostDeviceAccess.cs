@@ -1,5 +1,5 @@
 // Stand-in FDI host for tests and the example host (not the vendor's code).
-// Implements the FDI device access the UIPs use (003_Fdi .../Source/Fdi/FdiConnectionBase.cs): lock, direct access,
+// Implements the FDI device access the UIPs use (FdiConnectionBase): lock, direct access,
 // transfer. HART transfers are answered by a SimulatedHartDevice, Foundation Fieldbus transfers (FdiFieldbusConnection,
 // FieldbusDataXml.cs) by a SimulatedFieldbusDevice.
 

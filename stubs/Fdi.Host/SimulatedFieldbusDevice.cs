@@ -1,6 +1,6 @@
 // Simulated Foundation Fieldbus device of the stand-in FDI host, for tests and the example host (not the vendor's code).
 //
-// It answers the object dictionary reads and writes that 005_Sources sends (FieldbusFieldDevice,
+// It answers the object dictionary reads and writes that the Fieldbus classes send (FieldbusFieldDevice,
 // SolmeraFieldbusFieldDevice, SolmeraFieldbusDeviceDataService):
 // - block parameters (MODE_BLK, units, ...): raw bytes per index and sub-index as the device description gives them
 //   (BlockParameters of the device XML). A write to the TARGET (sub-index 1) of a mode block sets its ACTUAL

@@ -168,7 +168,7 @@ namespace Fdi.Host
 
         /// <summary>
         /// Sets consecutive registers from a block in the layout of RegistersData32.GetDataBytes(): start address (2 bytes),
-        /// count (2 bytes), count x 4 value bytes, big-endian. Any value type of 007 (text, date, ...) can be encoded with
+        /// count (2 bytes), count x 4 value bytes, big-endian. Any parameter value type (text, date, ...) can be encoded with
         /// RegistersData32 of Solmera.Dalnoren.Framework.
         /// </summary>
         /// <param name="type">Register space.</param>

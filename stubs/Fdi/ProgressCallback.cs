@@ -1,5 +1,5 @@
 // Stand-in for the FDI host interface (not the vendor's code), written from its callers in this repository.
-// Callers: 004_FdiUI .../Fdi.UI/UserInterfaceBase.cs (progress.Invoke(new ProgressInfo(10))).
+// Callers: UserInterfaceBase (progress.Invoke(new ProgressInfo(10))).
 
 namespace Fdi
 {

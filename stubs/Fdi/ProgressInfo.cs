@@ -1,5 +1,5 @@
 // Stand-in for the FDI host interface (not the vendor's code), written from its callers in this repository.
-// Callers: 004_FdiUI .../Fdi.UI/UserInterfaceBase.cs (new ProgressInfo(10), new ProgressInfo(100)).
+// Callers: UserInterfaceBase (new ProgressInfo(10), new ProgressInfo(100)).
 
 namespace Fdi
 {

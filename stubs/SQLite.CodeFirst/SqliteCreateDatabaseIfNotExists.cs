@@ -1,6 +1,6 @@
 // Stand-in for SQLite.CodeFirst (not the published package), written from its callers in this repository.
-// Caller: 002_programfiles .../Dalnoren.Database/GARTAREX/DatabaseContext.cs (OnModelCreating:
-// new SqliteCreateDatabaseIfNotExists<DatabaseContext>(modelBuilder) handed to Database.SetInitializer).
+// Caller: DatabaseContext.OnModelCreating (new SqliteCreateDatabaseIfNotExists<DatabaseContext>(modelBuilder) handed
+// to Database.SetInitializer).
 
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 // Stand-in for the FDI host interface (not the vendor's code), written from its callers in this repository.
-// Callers: 003_Fdi .../Source/Fdi/FdiConnectionBase.cs, FdiHartConnection.cs, FdiFieldbusConnection.cs;
-// 004_FdiUI .../Fdi.UI/UserInterfaceBase.cs; 008 .../PluginAdapter.cs.
+// Callers: FdiConnectionBase, FdiHartConnection, FdiFieldbusConnection; UserInterfaceBase; PluginAdapter.
 
 namespace Fdi.DeviceAccess
 {

@@ -1,5 +1,5 @@
 // Stand-in for the FDI host interface (not the vendor's code), written from its callers in this repository.
-// Callers: 003_Fdi .../Source/Fdi/FdiConnectionBase.cs (InternalConnect, Disconnect, TransferFdiRequest).
+// Callers: FdiConnectionBase (InternalConnect, Disconnect, TransferFdiRequest).
 
 using System;
 

@@ -1,6 +1,6 @@
 // Stand-in for the FDI host interface (not the vendor's code), written from its callers in this repository.
-// Callers: 004_FdiUI .../Fdi.UI/UserInterfaceBase.cs (Init parameter, stored and checked for null);
-// 008 .../PluginAdapter.cs (typeof(IFrame)). No member of it is called.
+// Callers: UserInterfaceBase (Init parameter, stored and checked for null); PluginAdapter (typeof(IFrame)).
+// No member of it is called.
 
 namespace Fdi.Frame
 {

@@ -1,5 +1,5 @@
 // Stand-in for the FDI host interface (not the vendor's code), written from its callers in this repository.
-// Callers: 004_FdiUI .../Fdi.UI/UserInterfaceBase.cs (this.CloseMeRequestCallback()); 008 .../PluginAdapter.cs
+// Callers: UserInterfaceBase (this.CloseMeRequestCallback()); PluginAdapter
 // (new CloseMeRequestHandler(CloseMeRequestCallback), a void method without parameters).
 
 namespace Fdi.Dtm.Ui

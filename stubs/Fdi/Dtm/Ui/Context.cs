@@ -1,5 +1,5 @@
 // Stand-in for the FDI host interface (not the vendor's code), written from its callers in this repository.
-// Callers: 004_FdiUI .../Fdi.UI/UserInterfaceBase.cs (Init parameter); 008 .../PluginAdapter.cs (Context.Editor).
+// Callers: UserInterfaceBase (Init parameter); PluginAdapter (Context.Editor).
 
 namespace Fdi.Dtm.Ui
 {

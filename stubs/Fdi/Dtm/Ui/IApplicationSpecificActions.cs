@@ -1,5 +1,5 @@
 // Stand-in for the FDI host interface (not the vendor's code), written from its callers in this repository.
-// Callers: 004_FdiUI .../Fdi.UI/UserInterfaceBase.cs (property type only; no member is called).
+// Callers: UserInterfaceBase (property type only; no member is called).
 
 namespace Fdi.Dtm.Ui
 {

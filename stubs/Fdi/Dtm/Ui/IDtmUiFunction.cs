@@ -1,5 +1,5 @@
 // Stand-in for the FDI host interface (not the vendor's code), written from its callers in this repository.
-// Callers: 004_FdiUI .../Fdi.UI/UserInterfaceBase.cs implements it. Its members are the ones a host calls to run a UIP
+// Callers: UserInterfaceBase implements it. Its members are the ones a host calls to run a UIP
 // (Init, BeginClose, EndClose, as UserInterfaceBase declares them); the stand-in host program calls them.
 
 using System;

@@ -1,5 +1,5 @@
 // Stand-in for the FDI host interface (not the vendor's code), written from its callers in this repository.
-// Callers: 004_FdiUI .../Fdi.UI/UserInterfaceBase.cs (Init parameter, passed on, never invoked).
+// Callers: UserInterfaceBase (Init parameter, passed on, never invoked).
 // The signature is not fixed by any call site; this one is an assumption.
 
 namespace Fdi.Dtm.Ui

@@ -1,6 +1,6 @@
 // Stand-in for the FDI host interface (not the vendor's code), written from its callers in this repository.
-// Callers: 010 .../Fdi/UserInterface.xaml.cs ([UIPActivationClass]); 013 .../GARTAREX/Hart/UserInterface.xaml.cs
-// ([global::Fdi.Dtm.Ui.UIPActivationClass]); 008 .../PluginAdapter.cs (GetCustomAttributes(typeof(UIPActivationClassAttribute), true)).
+// Callers: the UserInterface class of each UIP (Solmera.Dalnoren.FENVANOR.Hart, .GARTAREX.Fieldbus and .GARTAREX.Hart:
+// [UIPActivationClass]); PluginAdapter (GetCustomAttributes(typeof(UIPActivationClassAttribute), true)).
 
 using System;
 
