@@ -67,7 +67,7 @@ namespace Solmera.Dalnoren.Framework
         /// </summary>
         TooLongPath = PathTooLong,
 
-        // Names of the GARTAREX pages (011).
+        // Names used by the GARTAREX pages.
 
         /// <summary>
         /// Same as <see cref="FileNotFound"/>.
@@ -89,7 +89,7 @@ namespace Solmera.Dalnoren.Framework
         /// </summary>
         TargetFileNameEmpty = InvalidPath,
 
-        // Names of the FENVANOR HART UIP (010).
+        // Names used by the FENVANOR HART UIP.
 
         /// <summary>
         /// The folder checked does not exist (same as <see cref="FolderNotFound"/>).
@@ -101,7 +101,7 @@ namespace Solmera.Dalnoren.Framework
         /// </summary>
         AccessDenied = NoAccess,
 
-        // Names of the GARTAREX Fieldbus UIP (012).
+        // Names used by the GARTAREX Fieldbus UIP.
 
         /// <summary>
         /// The path exists and may be written (same as <see cref="Ok"/>).
@@ -128,7 +128,7 @@ namespace Solmera.Dalnoren.Framework
         /// </summary>
         FileReadOnly = FileNoAccess,
 
-        // Names of the GARTAREX HART UIP (013).
+        // Names used by the GARTAREX HART UIP.
 
         /// <summary>
         /// The file or its folder was not found (same as <see cref="FileNotFound"/>).

@@ -23,7 +23,7 @@ namespace Solmera.Dalnoren.Framework
         /// </summary>
         Busy = 5,
 
-        // Names of the GARTAREX pages (011).
+        // Names used by the GARTAREX pages.
 
         /// <summary>
         /// Same as <see cref="Completed"/>.

@@ -46,7 +46,7 @@ namespace Solmera.Dalnoren.Framework
         /// </summary>
         SerialCommunicationInterfaceRead = Normal,
 
-        // Names of the GARTAREX pages (011).
+        // Names used by the GARTAREX pages.
 
         /// <summary>
         /// Same as <see cref="RealTime"/>.
@@ -73,7 +73,7 @@ namespace Solmera.Dalnoren.Framework
         /// </summary>
         View = Normal,
 
-        // Names of the GARTAREX HART UIP (013).
+        // Names used by the GARTAREX HART UIP.
 
         /// <summary>
         /// Same as <see cref="Normal"/>.

@@ -31,7 +31,7 @@ namespace Solmera.Dalnoren.Framework
         /// </summary>
         Error_DataAcquisition = Unknown,
 
-        // Names of the Fieldbus device and data service (005).
+        // Names used by the Fieldbus device and data service.
         /// <summary>The read is not finished yet (same as <see cref="None"/>).</summary>
         Uncompleted = None,
         /// <summary>The read failed (same as <see cref="Unknown"/>).</summary>
@@ -68,7 +68,7 @@ namespace Solmera.Dalnoren.Framework
         /// </summary>
         FailedBitError = Unknown,
 
-        // Names of the GARTAREX pages (011).
+        // Names used by the GARTAREX pages.
 
         /// <summary>
         /// Same as <see cref="Completed"/>.
@@ -80,21 +80,21 @@ namespace Solmera.Dalnoren.Framework
         /// </summary>
         UserDisconnect = None,
 
-        // Names of the FENVANOR HART UIP (010).
+        // Names used by the FENVANOR HART UIP.
 
         /// <summary>
         /// The device refused the read or its answer was no value (same as <see cref="Unknown"/>).
         /// </summary>
         Unallowed = Unknown,
 
-        // Names of the GARTAREX Fieldbus UIP (012).
+        // Names used by the GARTAREX Fieldbus UIP.
 
         /// <summary>
         /// The device has no such parameter (same as <see cref="NotSupported"/>).
         /// </summary>
         NotSupportedByDevice = NotSupported,
 
-        // Names of the GARTAREX HART UIP (013).
+        // Names used by the GARTAREX HART UIP.
 
         /// <summary>
         /// The value was read (same as <see cref="Completed"/>).

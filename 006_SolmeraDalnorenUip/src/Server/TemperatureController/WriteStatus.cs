@@ -26,7 +26,7 @@ namespace Solmera.Dalnoren.Framework
         /// </summary>
         Error = Unknown,
 
-        // Names of the Fieldbus device and data service (005).
+        // Names used by the Fieldbus device and data service.
         /// <summary>The write is not finished yet (same as <see cref="None"/>).</summary>
         Uncompleted = None,
         /// <summary>The write failed (same as <see cref="Unknown"/>).</summary>
@@ -48,14 +48,14 @@ namespace Solmera.Dalnoren.Framework
         /// </summary>
         InvalidWriteValue = Unknown,
 
-        // Names of the GARTAREX pages (011).
+        // Names used by the GARTAREX pages.
 
         /// <summary>
         /// The device did not take the value: same as <see cref="Unknown"/>.
         /// </summary>
         InvalidData = Unknown,
 
-        // Names of the GARTAREX HART UIP (013).
+        // Names used by the GARTAREX HART UIP.
 
         /// <summary>
         /// The value could not be written (same as <see cref="Unknown"/>).

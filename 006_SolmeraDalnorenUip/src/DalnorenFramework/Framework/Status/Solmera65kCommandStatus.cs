@@ -231,7 +231,7 @@ namespace Solmera.Dalnoren.Framework
         /// </summary>
         TimeExceeded = Timeout,
 
-        // Names of the GARTAREX pages (011).
+        // Names used by the GARTAREX pages.
 
         /// <summary>
         /// Same as <see cref="Success"/>.
@@ -328,7 +328,7 @@ namespace Solmera.Dalnoren.Framework
         /// </summary>
         UnrecognizedCommand = DeviceError,
 
-        // Names of the GARTAREX HART UIP (013).
+        // Names used by the GARTAREX HART UIP.
 
         /// <summary>
         /// The device did not answer (same as <see cref="CommFailure"/>).

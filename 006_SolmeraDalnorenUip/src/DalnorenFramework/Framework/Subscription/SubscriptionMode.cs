@@ -25,7 +25,7 @@ namespace Solmera.Dalnoren.Framework
         /// </summary>
         AllImmediate = Poll,
 
-        // Names of the GARTAREX pages (011).
+        // Names used by the GARTAREX pages.
 
         /// <summary>
         /// Same as <see cref="Poll"/>.
@@ -42,7 +42,7 @@ namespace Solmera.Dalnoren.Framework
         /// </summary>
         Polled = Poll,
 
-        // Names of the GARTAREX Fieldbus UIP (012).
+        // Names used by the GARTAREX Fieldbus UIP.
 
         /// <summary>
         /// The items are read at the fixed update rate (same as <see cref="Poll"/>).
@@ -59,7 +59,7 @@ namespace Solmera.Dalnoren.Framework
         /// </summary>
         Background = Poll,
 
-        // Names of the GARTAREX HART UIP (013).
+        // Names used by the GARTAREX HART UIP.
 
         /// <summary>
         /// The values and their statuses are read at the update rate (same as <see cref="Poll"/>).

@@ -13,7 +13,7 @@ namespace Solmera.Dalnoren.Framework
         /// </summary>
         Application = Internal,
 
-        // Names of the GARTAREX pages (011).
+        // Names used by the GARTAREX pages.
 
         /// <summary>
         /// The files that come with the application: same as <see cref="Internal"/>.
@@ -25,7 +25,7 @@ namespace Solmera.Dalnoren.Framework
         /// </summary>
         PhysicalDevice = External,
 
-        // Names of the GARTAREX HART UIP (013).
+        // Names used by the GARTAREX HART UIP.
 
         /// <summary>
         /// The file of the connected device type's revision: same as <see cref="External"/>.

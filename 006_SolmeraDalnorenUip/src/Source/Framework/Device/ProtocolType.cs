@@ -34,7 +34,7 @@ namespace Solmera.Dalnoren.Framework
         /// </summary>
         FOUNDATION_FIELDBUS = Fieldbus,
 
-        // Names of the GARTAREX pages (011).
+        // Names used by the GARTAREX pages.
 
         /// <summary>
         /// Same as <see cref="UnSpecified"/>.

@@ -18,7 +18,7 @@ namespace Solmera.Dalnoren.Framework
         /// </summary>
         Limited = Local,
 
-        // Names of the GARTAREX pages (011).
+        // Names used by the GARTAREX pages.
 
         /// <summary>
         /// Same as <see cref="Device"/>.

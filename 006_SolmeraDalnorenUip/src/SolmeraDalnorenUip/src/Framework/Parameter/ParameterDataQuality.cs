@@ -8,7 +8,7 @@ namespace Solmera.Dalnoren.Framework
         Uncertain,
         Good,
 
-        // Names of the GARTAREX HART UIP (013).
+        // Names used by the GARTAREX HART UIP.
 
         /// <summary>
         /// The parameter holds a valid value read from the device (same as <see cref="Good"/>).

@@ -45,7 +45,7 @@ namespace Solmera.Dalnoren.Framework
         /// </summary>
         OutOfRangeHigh = Validation,
 
-        // Names of the GARTAREX pages (011).
+        // Names used by the GARTAREX pages.
 
         /// <summary>
         /// The value could not be read: same as <see cref="CommunicationError"/>.
@@ -92,7 +92,7 @@ namespace Solmera.Dalnoren.Framework
         /// </summary>
         Missing = InvalidName,
 
-        // Names of the GARTAREX HART UIP (013).
+        // Names used by the GARTAREX HART UIP.
 
         /// <summary>
         /// The value is out of the allowed range (same as <see cref="Validation"/>).

@@ -30,7 +30,7 @@ namespace Solmera.Dalnoren.Framework
 
         BitEnumerated = Bitfield,
 
-        // Names of the Fieldbus device, data service and register messages (005).
+        // Names used by the Fieldbus device, data service and register messages.
         /// <summary>Same as <see cref="UnsignedInteger"/> (device file type "Uint").</summary>
         Uint = UnsignedInteger,
         /// <summary>Same as <see cref="Enumerated"/> (device file type "Enum").</summary>
@@ -110,7 +110,7 @@ namespace Solmera.Dalnoren.Framework
         /// </summary>
         EnumeratedParameter = Enumerated,
 
-        // Names of the GARTAREX pages (011).
+        // Names used by the GARTAREX pages.
 
         /// <summary>
         /// A float value: same as <see cref="Float"/>.

@@ -29,7 +29,7 @@ namespace Solmera.Dalnoren.Framework
         /// </summary>
         PresentationOnly = Value,
 
-        // Names of the GARTAREX pages (011).
+        // Names used by the GARTAREX pages.
 
         /// <summary>
         /// A unit given by a device unit and a presentation unit parameter: same as <see cref="UnitPair"/>.

@@ -30,7 +30,7 @@ namespace Solmera.Dalnoren.Framework
         /// </summary>
         ReadWrite = Holding,
 
-        // Names of the GARTAREX pages (011).
+        // Names used by the GARTAREX pages.
 
         /// <summary>
         /// Same as <see cref="Input"/>.
@@ -52,7 +52,7 @@ namespace Solmera.Dalnoren.Framework
         /// </summary>
         Parameter = Holding,
 
-        // Names of the GARTAREX HART UIP (013).
+        // Names used by the GARTAREX HART UIP.
 
         /// <summary>
         /// A register the device only reports (written to the "[IREG]" section): same as <see cref="Input"/>.

@@ -105,7 +105,7 @@ namespace Solmera.Dalnoren.Framework
         /// </summary>
         IN_H2O = 1030,
 
-        // Names of the Fieldbus unit converter (FieldbusUnitConverter, 005); aliases where the unit is one of the
+        // Names of the Fieldbus unit converter (FieldbusUnitConverter); aliases where the unit is one of the
         // above, else numbers from 1000 on like the HART-only units.
         Feet = Foot,
         Meters = Meter,
