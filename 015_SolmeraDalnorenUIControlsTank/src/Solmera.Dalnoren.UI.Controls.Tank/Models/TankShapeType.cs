@@ -54,7 +54,7 @@ namespace Solmera.Dalnoren.UI.Controls.Tank
         /// </summary>
         Pyramidal = CubicalTank,
 
-        // Names of the GARTAREX converters (011).
+        // Names used by the GARTAREX converters.
 
         /// <summary>
         /// A vertical cylinder, the shape with a top and a bottom shape (same as <see cref="VerticalCylinder"/>).

@@ -39,7 +39,7 @@ namespace Solmera.Dalnoren.UI.Controls.Tank
         /// </summary>
         ValidateLevelOffsetInStillpipe = VerifyLevel,
 
-        // Names of the GARTAREX pages and configuration report (011).
+        // Names used by the GARTAREX pages and configuration report.
 
         /// <summary>
         /// The geometry page's first view (same as <see cref="ConfigureFewer"/>).
@@ -96,7 +96,7 @@ namespace Solmera.Dalnoren.UI.Controls.Tank
         /// </summary>
         SmartEctrl = SmartEchoLevelTest,
 
-        // Names of the FENVANOR configuration report (010).
+        // Names used by the FENVANOR configuration report.
 
         /// <summary>
         /// The tank with its variables, as the configuration report draws it (same as <see cref="ShowTankWithVariables"/>).

@@ -29,7 +29,7 @@ namespace Solmera.Dalnoren.UI.Controls.Tank
         /// </summary>
         SignalQuality = Transmitter,
 
-        // Names of the GARTAREX variable mapping provider (011).
+        // Names used by the GARTAREX variable mapping provider.
 
         /// <summary>
         /// A level, distance or level-related variable, shown at the surface: same as <see cref="Surface"/>.
