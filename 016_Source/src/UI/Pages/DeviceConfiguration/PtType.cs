@@ -45,7 +45,7 @@ namespace Solmera.Dalnoren.UI.Pages
       /// </summary>
       G = 7,
 
-      // Names of the GARTAREX proof test pages and report (011): the feature of each proof test.
+      // Names used by the GARTAREX proof test pages and report: the feature of each proof test.
 
       /// <summary>Same as <see cref="Undefined"/>.</summary>
       None = Undefined,
