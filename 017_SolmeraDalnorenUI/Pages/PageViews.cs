@@ -13,7 +13,7 @@ namespace Solmera.Dalnoren.UI
     /// verification record by SmartMeterVerificationSimpleResultView, GARTAREX HART's device setup display tab
     /// (DeviceSetupDisplayViewModel, no DeviceSetupDisplayView) by DeviceSetupDisplayHartView. The view
     /// is looked for in the namespace and assembly of the page type, of its base types, then of the UIP (its assembly,
-    /// whose name is its namespace, and the views linked into it from GARTAREX HART, 013's DiagOverviewView); the page
+    /// whose name is its namespace, and the views linked into it from GARTAREX HART: DiagOverviewView); the page
     /// bases of this assembly have no views. A page may have none (startup pages).
     /// </summary>
     public static class PageViews
@@ -30,7 +30,7 @@ namespace Solmera.Dalnoren.UI
             { "SmartMeterVerificationRecordViewModel", "SmartMeterVerificationSimpleResultView" },
         };
 
-        // The namespace of the views that a UIP links in from GARTAREX HART (013): DiagOverviewView, the overview of a backup file
+        // The namespace of the views that a UIP links in from GARTAREX HART: DiagOverviewView, the overview of a backup file
         private const string LinkedViewNamespace = "Solmera.Dalnoren.GARTAREX.Hart";
 
         /// <summary>
