@@ -239,9 +239,7 @@ namespace Solmera.Dalnoren.Fieldbus
 
             asyncResult.AsyncWaitHandle.WaitOne(int.MaxValue);
 
-            var fieldbusResponse = op.Response as List<FieldbusDataResponse>;
-
-            return fieldbusResponse;
+            return op.Response as List<FieldbusDataResponse>;
         }
 
         public void CancelSendFieldbusData(IAsyncResult asyncResult)
@@ -265,9 +263,7 @@ namespace Solmera.Dalnoren.Fieldbus
                 CancelSendFieldbusData(ar);
             }
 
-            var res = EndSendFieldbusData(ar);
-
-            return res;
+            return EndSendFieldbusData(ar);
         }
 
         private void SendFieldbusDataCallback(IAsyncResult asyncResult)
