@@ -16,10 +16,10 @@ namespace Solmera.Dalnoren.Tests
     /// </summary>
     public class FieldbusTests : IDisposable
     {
-        private const ushort SwFuncActive = 1212;
+        private const ushort SwFuncActiveAddress = 1212;
         private const uint MtbModeBlock = 1105;
 
-        private readonly SimulatedFieldbusDevice simulated = new SimulatedFieldbusDevice(SimulatedRegisterType.Input, SwFuncActive);
+        private readonly SimulatedFieldbusDevice simulated = new SimulatedFieldbusDevice(SimulatedRegisterType.Input, SwFuncActiveAddress);
         private readonly FdiFieldbusConnection connection;
         private readonly SolmeraFieldbusFieldDevice device;
 
@@ -72,7 +72,7 @@ namespace Solmera.Dalnoren.Tests
         [Fact]
         public void ReplyTooShortOrOfAnotherRequestIsAnError()
         {
-            byte[] request = new FieldbusMessageDataBuilder(0x1234, 7, RegisterCommandType.ReadInputRegisters, 1212, 2).ToCommandDataBytes();
+            byte[] request = new FieldbusMessageDataBuilder(0x1234, 7, RegisterCommandType.ReadInputRegisters, SwFuncActiveAddress, 2).ToCommandDataBytes();
             var otherRequest = (byte[])request.Clone();
             otherRequest[2] = 8;
 
