@@ -36,7 +36,7 @@ namespace Solmera.Dalnoren.Tests
             var info = new SolmeraFieldDeviceInfo(ProtocolType.Fieldbus, 0x1151, 0x5408, 1, "1D0", "1.0");
             var unitConverter = new FieldbusUnitConverter(new CommonTemperatureConverter());
             this.device = new SolmeraFieldbusFieldDevice(info, this.connection, unitConverter, new FieldbusUnitConverter(new RangeTemperatureConverter()), new Options());
-            this.device.ExternalDeviceLocation = TestDeviceFiles.Folder("012_SolmeraDalnorenGARTAREX");
+            this.device.ExternalDeviceLocation = TestDeviceFiles.Folder("Solmera.Dalnoren.GARTAREX.Fieldbus");
             this.device.LoadDeviceInfo(info, typeof(FieldbusTests).Assembly);
         }
 
@@ -163,7 +163,7 @@ namespace Solmera.Dalnoren.Tests
             this.simulated.SetBlockParameter(1120, 0, new byte[] { 0x03, 0xFA });
             var info = new SolmeraFieldDeviceInfo(ProtocolType.Fieldbus, 0x1151, 0x5408, 1, "1D0", "1.0");
             var fieldDevice = new FieldDevice(this.connection, new Options()) { DataService = new SolmeraFieldbusDeviceDataService() };
-            fieldDevice.ExternalDeviceLocation = TestDeviceFiles.Folder("012_SolmeraDalnorenGARTAREX");
+            fieldDevice.ExternalDeviceLocation = TestDeviceFiles.Folder("Solmera.Dalnoren.GARTAREX.Fieldbus");
             fieldDevice.LoadDeviceInfo(info, typeof(FieldbusTests).Assembly);
 
             List<ReadResult> results = fieldDevice.ReadParameters(new List<string> { "AoutCtrl-HighAlarmCurrent", "MTB.LENGTH_UNITS" });
@@ -251,7 +251,7 @@ namespace Solmera.Dalnoren.Tests
         private FieldDevice UipDevice(SolmeraFieldbusDeviceDataService service)
         {
             var fieldDevice = new FieldDevice(this.connection, new Options()) { DataService = service };
-            fieldDevice.ExternalDeviceLocation = TestDeviceFiles.Folder("012_SolmeraDalnorenGARTAREX");
+            fieldDevice.ExternalDeviceLocation = TestDeviceFiles.Folder("Solmera.Dalnoren.GARTAREX.Fieldbus");
             fieldDevice.LoadDeviceInfo(new SolmeraFieldDeviceInfo(ProtocolType.Fieldbus, 0x1151, 0x5408, 1, "1D0", "1.0"), typeof(FieldbusTests).Assembly);
             return fieldDevice;
         }

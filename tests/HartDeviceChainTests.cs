@@ -32,7 +32,7 @@ namespace Solmera.Dalnoren.Tests
             var info = new SolmeraFieldDeviceInfo(ProtocolType.Hart, 0x26, 0x7A, 1, "1D0", "1.0");
             var unitConverter = new HartUnitConverter(new CommonTemperatureConverter());
             this.device = new SolmeraHartFieldDevice(info, this.connection, unitConverter, new HartUnitConverter(new RangeTemperatureConverter()), new Options());
-            this.device.ExternalDeviceLocation = TestDeviceFiles.Folder("013_Devices");
+            this.device.ExternalDeviceLocation = TestDeviceFiles.Folder("Solmera.Dalnoren.GARTAREX.Hart");
             this.device.LoadDeviceInfo(info, typeof(HartDeviceChainTests).Assembly);
         }
 
@@ -144,7 +144,7 @@ namespace Solmera.Dalnoren.Tests
             this.simulated.SetRegister(SimulatedRegisterType.Holding, 1302, 21.5f);
             var info = new SolmeraFieldDeviceInfo(ProtocolType.Hart, 0x26, 0x7A, 1, "1D0", "1.0");
             var fieldDevice = new FieldDevice(this.connection, new Options()) { DataService = new SolmeraHartDeviceDataService() };
-            fieldDevice.ExternalDeviceLocation = TestDeviceFiles.Folder("013_Devices");
+            fieldDevice.ExternalDeviceLocation = TestDeviceFiles.Folder("Solmera.Dalnoren.GARTAREX.Hart");
             fieldDevice.LoadDeviceInfo(info, typeof(HartDeviceChainTests).Assembly);
 
             Assert.Equal(21.5f, fieldDevice.ReadParameters(new List<string> { "AoutCtrl-HighAlarmCurrent" })[0].Value);

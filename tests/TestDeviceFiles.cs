@@ -4,19 +4,19 @@ using System.IO;
 namespace Solmera.Dalnoren.Tests
 {
     /// <summary>
-    /// Finds the device description files of a UIP part in the checkout, for a device's ExternalDeviceLocation.
+    /// Finds the device description files of a UIP project in the checkout, for a device's ExternalDeviceLocation.
     /// </summary>
     internal static class TestDeviceFiles
     {
-        public static string Folder(string part)
+        public static string Folder(string project)
         {
             var folder = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(folder.FullName, part)))
+            while (!Directory.Exists(Path.Combine(folder.FullName, project)))
             {
                 folder = folder.Parent;
             }
 
-            return Path.Combine(folder.FullName, part, "DeviceFiles") + Path.DirectorySeparatorChar;
+            return Path.Combine(folder.FullName, project, "DeviceFiles") + Path.DirectorySeparatorChar;
         }
     }
 }

@@ -1,6 +1,6 @@
 // Simulated device of the stand-in FDI host, for tests and the example host (not the vendor's code).
 //
-// The logs and the live echo curve of a simulated Solmera device, as the history database of 002_programfiles reads
+// The logs and the live echo curve of a simulated Solmera device, as the history database (Solmera.Dalnoren.Database) reads
 // them (DatabaseManager and its frames). They hold what a test gives them and answer four 65k commands by filling raw
 // holding register areas. A raw area is read as 16-bit words, each little-endian (ReadRawDeviceData); numbers in it
 // are little-endian:
