@@ -6,7 +6,7 @@ namespace Solmera.Dalnoren.Fieldbus
         OutOfService = 128,
 
         /// <summary>
-        /// Out of service (same as <see cref="OutOfService"/>; name of the GARTAREX Fieldbus UIP (012)).
+        /// Out of service (same as <see cref="OutOfService"/>; the name the GARTAREX Fieldbus UIP uses).
         /// </summary>
         Oos = OutOfService
     }
