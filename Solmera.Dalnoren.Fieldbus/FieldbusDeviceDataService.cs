@@ -57,13 +57,7 @@ namespace Solmera.Dalnoren.Fieldbus
             }
 
             SimpleOperation readParametersOperation = new SimpleOperation(parameters, callback, asyncState);
-            object childLinkLock = new object();
-            lock (childLinkLock)
-            {
-                SimpleOperation fieldbusDataOperation =
-                    BeginSendFieldbusData(dataRequest, priority, (ar) => { lock (childLinkLock) { } ReadParametersCallback(ar, model); }, null) as SimpleOperation;
-                readParametersOperation.SetChild(fieldbusDataOperation);
-            }
+            readParametersOperation.SetChild(childCallback => BeginSendFieldbusData(dataRequest, priority, childCallback, null), ar => ReadParametersCallback(ar, model));
 
             return readParametersOperation;
         }
@@ -316,13 +310,7 @@ namespace Solmera.Dalnoren.Fieldbus
             List<FieldbusDataRequest> dataRequest = PrepareWriteFieldbusDataRequest(model, parameters);
 
             SimpleOperation writeParametersOperation = new SimpleOperation(parameters, callback, asyncState);
-            object childLinkLock = new object();
-            lock (childLinkLock)
-            {
-                SimpleOperation queueOperation =
-                    BeginSendFieldbusData(dataRequest, priority, (ar) => { lock (childLinkLock) { } WriteParametersCallback(ar, model); }, null) as SimpleOperation;
-                writeParametersOperation.SetChild(queueOperation);
-            }
+            writeParametersOperation.SetChild(childCallback => BeginSendFieldbusData(dataRequest, priority, childCallback, null), ar => WriteParametersCallback(ar, model));
             return writeParametersOperation;
         }
 

@@ -97,12 +97,7 @@ namespace Solmera.Dalnoren.Fieldbus
                 param.Value.ReadStatus.IncreaseReadCounter((int)priority);
             }
 
-            object childLinkLock = new object();
-            lock (childLinkLock)
-            {
-                SimpleOperation childOperation = this.BeginSendFieldbusData(dataRequest, priority, ar => { lock (childLinkLock) { } this.ReadParametersCallback(ar); }, null) as SimpleOperation;
-                operation.SetChild(childOperation);
-            }
+            operation.SetChild(childCallback => this.BeginSendFieldbusData(dataRequest, priority, childCallback, null), this.ReadParametersCallback);
 
             return operation;
         }
@@ -127,12 +122,7 @@ namespace Solmera.Dalnoren.Fieldbus
             List<FieldbusDataRequest> dataRequest = this.PrepareWriteFieldbusDataRequest(parameters);
 
             SimpleOperation operation = new SimpleOperation(parameters, callback, asyncState);
-            object childLinkLock = new object();
-            lock (childLinkLock)
-            {
-                SimpleOperation childOperation = this.BeginSendFieldbusData(dataRequest, priority, ar => { lock (childLinkLock) { } this.WriteParametersCallback(ar); }, null) as SimpleOperation;
-                operation.SetChild(childOperation);
-            }
+            operation.SetChild(childCallback => this.BeginSendFieldbusData(dataRequest, priority, childCallback, null), this.WriteParametersCallback);
 
             return operation;
         }

@@ -67,12 +67,7 @@ namespace Solmera.Dalnoren.Fieldbus
             };
 
             var result = new SimpleOperation(null, callback, asyncState);
-            object childLinkLock = new object();
-            lock (childLinkLock)
-            {
-                var boundResult = BeginSendFieldbusData(requests, priority, (ar) => { lock (childLinkLock) { } Send65kCommandCallback(ar); }, null) as SimpleOperation;
-                result.SetChild(boundResult);
-            }
+            result.SetChild(childCallback => BeginSendFieldbusData(requests, priority, childCallback, null), Send65kCommandCallback);
 
             return result;
         }
@@ -302,15 +297,7 @@ namespace Solmera.Dalnoren.Fieldbus
 
             var result = new SimpleOperation(null, callback, asyncState);
 
-            object childLinkLock = new object();
-            lock (childLinkLock)
-            {
-                var boundResult =
-                    BeginSendFieldbusData(dataRequest, priority,
-                        ar => { lock (childLinkLock) { } ReadRawDeviceDataCallback(ar, address, byteCount); }, null) as SimpleOperation;
-
-                result.SetChild(boundResult);
-            }
+            result.SetChild(childCallback => BeginSendFieldbusData(dataRequest, priority, childCallback, null), ar => ReadRawDeviceDataCallback(ar, address, byteCount));
 
             return result;
         }

@@ -56,14 +56,7 @@ namespace Solmera.Dalnoren.Fieldbus
             };
 
             var result = new SimpleOperation(null, callback, asyncState);
-            object childLinkLock = new object();
-            lock (childLinkLock)
-            {
-                var o = BeginSendFieldbusData(dataRequest, priority, ar => { lock (childLinkLock) { } Send65kCommandCallback(ar); }, null) as SimpleOperation;
-                // ReSharper disable PossibleNullReferenceException
-                result.SetChild(o);
-                // ReSharper restore PossibleNullReferenceException
-            }
+            result.SetChild(childCallback => BeginSendFieldbusData(dataRequest, priority, childCallback, null), Send65kCommandCallback);
             return result;
         }
 
@@ -398,16 +391,7 @@ namespace Solmera.Dalnoren.Fieldbus
             }
 
             var result = new SimpleOperation(null, callback, asyncState);
-            object childLinkLock = new object();
-            lock (childLinkLock)
-            {
-                // ReSharper disable ImplicitlyCapturedClosure
-                var o = BeginSendFieldbusData(dataRequest, priority, ar => { lock (childLinkLock) { } ReadRawDeviceDataCallback(ar, address, byteCount); }, null) as SimpleOperation;
-                // ReSharper restore ImplicitlyCapturedClosure
-                // ReSharper disable PossibleNullReferenceException
-                result.SetChild(o);
-                // ReSharper restore PossibleNullReferenceException
-            }
+            result.SetChild(childCallback => BeginSendFieldbusData(dataRequest, priority, childCallback, null), ar => ReadRawDeviceDataCallback(ar, address, byteCount));
             return result;
         }
 

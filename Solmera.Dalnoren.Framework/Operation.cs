@@ -110,6 +110,31 @@ namespace Solmera.Dalnoren.Framework
             child.Parent = this;
         }
 
+        /// <summary>
+        /// Begins an operation as the child of this one. The child's callback runs once the child knows this parent,
+        /// also when the child completes before <paramref name="beginChild"/> returns.
+        /// </summary>
+        /// <param name="beginChild">Begins the child operation with the callback it is given.</param>
+        /// <param name="childCallback">The callback of the child operation.</param>
+        public void SetChild(Func<AsyncCallback, IAsyncResult> beginChild, AsyncCallback childCallback)
+        {
+            int pendingSteps = 2;
+            IAsyncResult childResult = null;
+            Operation child = beginChild(ar =>
+            {
+                childResult = ar;
+                if (Interlocked.Decrement(ref pendingSteps) == 0)
+                {
+                    childCallback(ar);
+                }
+            }) as Operation;
+            SetChild(child);
+            if (Interlocked.Decrement(ref pendingSteps) == 0)
+            {
+                childCallback(childResult);
+            }
+        }
+
         public void Dispose()
         {
             Dispose(true);

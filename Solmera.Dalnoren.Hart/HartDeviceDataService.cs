@@ -41,23 +41,13 @@ namespace Solmera.Dalnoren.Hart
             }
 
             SimpleOperation operation = new SimpleOperation(parameters, callback, asyncState);
-            int pendingSteps = 2;
-            IAsyncResult sentResult = null;
 
             foreach (IParameter param in paramsToRead)
             {
                 param.Value.ReadStatus.IncreaseReadCounter((int)priority);
             }
 
-            SimpleOperation subOperation = BeginSendHartData(hartRequest, priority, ar =>
-            {
-                sentResult = ar;
-                if (Interlocked.Decrement(ref pendingSteps) == 0)
-                    ReadParametersCallback(ar, model);
-            }, null) as SimpleOperation;
-            operation.SetChild(subOperation); //Cancel
-            if (Interlocked.Decrement(ref pendingSteps) == 0)
-                ReadParametersCallback(sentResult, model);
+            operation.SetChild(childCallback => BeginSendHartData(hartRequest, priority, childCallback, null), ar => ReadParametersCallback(ar, model)); //Cancel
 
             return operation;
         }
@@ -240,17 +230,7 @@ namespace Solmera.Dalnoren.Hart
             }
 
             SimpleOperation operation = new SimpleOperation(parameters, callback, asyncState);
-            int pendingSteps = 2;
-            IAsyncResult sentResult = null;
-            SimpleOperation subOperation = BeginSendHartData(hartRequest, priority, ar =>
-            {
-                sentResult = ar;
-                if (Interlocked.Decrement(ref pendingSteps) == 0)
-                    WriteParametersCallback(ar, model);
-            }, null) as SimpleOperation;
-            operation.SetChild(subOperation); //Cancel
-            if (Interlocked.Decrement(ref pendingSteps) == 0)
-                WriteParametersCallback(sentResult, model);
+            operation.SetChild(childCallback => BeginSendHartData(hartRequest, priority, childCallback, null), ar => WriteParametersCallback(ar, model)); //Cancel
 
             return operation;
         }

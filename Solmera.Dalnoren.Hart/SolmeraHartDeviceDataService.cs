@@ -122,18 +122,7 @@ namespace Solmera.Dalnoren.Hart
             };
 
             SimpleOperation so = new SimpleOperation(null, callback, asyncState);
-            int pendingSteps = 2;
-            IAsyncResult sentResult = null;
-            SimpleOperation soOp = BeginSendHartData(dr, priority, ar =>
-            {
-                sentResult = ar;
-                if (Interlocked.Decrement(ref pendingSteps) == 0)
-                    Send65kCommandCallback(ar);
-            }, null) as SimpleOperation;
-
-            so.SetChild(soOp);
-            if (Interlocked.Decrement(ref pendingSteps) == 0)
-                Send65kCommandCallback(sentResult);
+            so.SetChild(childCallback => BeginSendHartData(dr, priority, childCallback, null), Send65kCommandCallback);
 
             return so;
         }
@@ -371,20 +360,7 @@ namespace Solmera.Dalnoren.Hart
             }
 
             SimpleOperation so = new SimpleOperation(null, callback, asyncState);
-            SimpleOperation soOp;
-
-            int pendingSteps = 2;
-            IAsyncResult sentResult = null;
-            soOp = BeginSendHartData(requests, priority, ar =>
-            {
-                sentResult = ar;
-                if (Interlocked.Decrement(ref pendingSteps) == 0)
-                    ReadRawDeviceDataCallback(ar, address, byteCount);
-            }, null) as SimpleOperation;
-
-            so.SetChild(soOp);
-            if (Interlocked.Decrement(ref pendingSteps) == 0)
-                ReadRawDeviceDataCallback(sentResult, address, byteCount);
+            so.SetChild(childCallback => BeginSendHartData(requests, priority, childCallback, null), ar => ReadRawDeviceDataCallback(ar, address, byteCount));
 
             return so;
         }

@@ -34,17 +34,7 @@ namespace Solmera.Dalnoren.Hart
       hartDataRequest.Add(new HartDataRequest(new HartCommandData(WriteHoldingRegistersCommand, parameters.GetDataBytes())));
 
       var operation = new SimpleOperation(null, callback, asyncState);
-      int pendingSteps = 2;
-      IAsyncResult sentResult = null;
-      var sendingOperation = BeginSendHartData(hartDataRequest, priority, ar =>
-      {
-        sentResult = ar;
-        if (Interlocked.Decrement(ref pendingSteps) == 0)
-          Send65kCommandCallback(ar);
-      }, null) as SimpleOperation;
-      operation.SetChild(sendingOperation);
-      if (Interlocked.Decrement(ref pendingSteps) == 0)
-        Send65kCommandCallback(sentResult);
+      operation.SetChild(childCallback => BeginSendHartData(hartDataRequest, priority, childCallback, null), Send65kCommandCallback);
 
       return operation;
     }
@@ -311,17 +301,7 @@ namespace Solmera.Dalnoren.Hart
       }
 
       var operation = new SimpleOperation(null, callback, asyncState);
-      int pendingSteps = 2;
-      IAsyncResult sentResult = null;
-      var readOperation = BeginSendHartData(cmdDataList, priority, ar =>
-      {
-        sentResult = ar;
-        if (Interlocked.Decrement(ref pendingSteps) == 0)
-          ReadRawDeviceDataCallback(ar, address, byteCount);
-      }, null) as SimpleOperation;
-      operation.SetChild(readOperation);
-      if (Interlocked.Decrement(ref pendingSteps) == 0)
-        ReadRawDeviceDataCallback(sentResult, address, byteCount);
+      operation.SetChild(childCallback => BeginSendHartData(cmdDataList, priority, childCallback, null), ar => ReadRawDeviceDataCallback(ar, address, byteCount));
 
       return operation;
     }
