@@ -44,18 +44,22 @@ namespace Solmera.Dalnoren.Framework
 
         private void InternalComplete(bool success, bool validate)
         {
+            bool completedNow = false;
             lock (itemLock)
             {
                 if (!Completed)
                 {
                     Success = success;
                     Completed = true;
-
-                    if (validate)
-                    {
-                        Validate();
-                    }
+                    completedNow = true;
                 }
+            }
+
+            // Validated outside the item lock: the operation's validation takes the operation lock, under which
+            // Cancel and the timeout skip the items.
+            if (completedNow && validate)
+            {
+                Validate();
             }
         }
     }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Threading;
 using Solmera.Dalnoren.Framework;
 using Xunit;
 
@@ -57,6 +58,37 @@ namespace Solmera.Dalnoren.Tests
             Assert.True(operation.AsyncWaitHandle.WaitOne(0));
             Assert.Equal(expected, operation.Status.Result);
             Assert.Equal(progress, operation.Status.Progress);
+        }
+
+        private sealed class LockableOperation : QueueOperation<string>
+        {
+            public LockableOperation() : base(new List<string> { "a", "b" }, QueuePriority.Normal, 0, null, null)
+            {
+            }
+
+            public object Lock => OperationLock;
+        }
+
+        [Fact]
+        public void CancelWhileAWorkerCompletesAnItemDoesNotDeadlock()
+        {
+            var operation = new LockableOperation();
+            var worker = new Thread(() => operation.Items[0].Complete(true)) { IsBackground = true };
+            var canceller = new Thread(() =>
+            {
+                lock (operation.Lock)
+                {
+                    worker.Start();
+                    while ((worker.ThreadState & ThreadState.WaitSleepJoin) == 0)
+                    {
+                        Thread.Sleep(1);
+                    }
+                    operation.Cancel();
+                }
+            }) { IsBackground = true };
+            canceller.Start();
+            Assert.True(canceller.Join(5000) && worker.Join(5000));
+            Assert.Equal(OperationResult.Aborted, operation.Status.Result);
         }
 
         [Fact]
