@@ -204,7 +204,7 @@ namespace Solmera.Dalnoren.UI
                 FileName = fileName
             };
 
-            return this.ShowDialog(dialog);
+            return this.ShowDialog(dialog, path => this.CheckPathForAccessByACL(path, false));
         }
 
         /// <summary>
@@ -224,17 +224,43 @@ namespace Solmera.Dalnoren.UI
                 CheckFileExists = true
             };
 
-            return this.ShowDialog(dialog);
+            return this.ShowDialog(dialog, this.CheckFileForReading);
         }
 
-        private FileDialogResult ShowDialog(FileDialog dialog)
+        private FileDialogResult ShowDialog(FileDialog dialog, Func<string, FileCheckState> checkFile)
         {
             if (dialog.ShowDialog() != true)
             {
                 return new FileDialogResult(FileDialogState.Canceled, string.Empty, FileCheckState.Ok);
             }
 
-            return new FileDialogResult(FileDialogState.Ok, dialog.FileName, this.CheckPathForAccessByACL(dialog.FileName, false));
+            return new FileDialogResult(FileDialogState.Ok, dialog.FileName, checkFile(dialog.FileName));
+        }
+
+        /// <summary>
+        /// Checks whether a file to open can be read: a read-only file can, one that the user may not read or that
+        /// another program holds without sharing cannot.
+        /// </summary>
+        /// <param name="path">The file.</param>
+        /// <returns>The result of the check.</returns>
+        private FileCheckState CheckFileForReading(string path)
+        {
+            try
+            {
+                using (new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                {
+                }
+
+                return FileCheckState.Ok;
+            }
+            catch (UnauthorizedAccessException)
+            {
+                return FileCheckState.FileNoAccess;
+            }
+            catch (IOException)
+            {
+                return FileCheckState.Locked;
+            }
         }
     }
 }
